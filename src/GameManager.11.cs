@@ -7,19 +7,7 @@ using UnityEngine.Networking;
 using UnityEngine.Analytics;
 using UnityEngine.Events;
 
-using SM.Clubs.ClubFunctions;
-using SM.Clan.ClanFunctions;
-using SM.Club.Achievements;
-using SM.Main.Pack;
-using SM.Util.Constants;
-using SM.MatchPlay.ReplayFunctions;
-using SM.MatchPlay.MatchPlayFunctions;
-using SM.Player.PackOpening;
-using SM.Player.PlayerNamingLocation;
 using SM.Player.PlayerFunctions;
-using SM.Util.Unity;
-using SM.Tournament.Tournament;
-using SM.Pay;
 
 public partial class GameManager : MonoBehaviour {
 

@@ -8,7 +8,6 @@ using SimpleJSON;
 
 public partial class GameManager : MonoBehaviour
 {
-	public static GameManager instance = null;
 
 	public static int[] specialPacks = new int[] { 0, 1, 21 };
 

@@ -10,13 +10,11 @@ using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using UnityEngine.Events;
 using UnityEngine.Networking;
-using UnityEngine.SocialPlatforms;
 
 using FSG.iOSKeychain;
 using SimpleJSON;
 using SM.Player.PlayerFunctions;
 
-using Assets.Standard_Assets.Scripts.RequestClasses;
 
 public partial class GameManager : MonoBehaviour {
 	

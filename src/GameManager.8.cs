@@ -3,9 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
 using SM.Player.PlayerFunctions;
-using SM.Player.TransferListPlayersFunctions;
-using SM.Player.TransferListFunctions;
-using SM.Player.PackFunctions;
 
 using System;
 using System.Collections.Generic;

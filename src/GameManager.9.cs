@@ -1,14 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
-using Protocol;
 using SimpleJSON;
 using System;
 using System.Linq;
-using Com.ELVOVEX.Facebook;
-using Com.ELVOVEX.PhotonServer;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.Serialization;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using UnityEngine.Analytics;
@@ -17,7 +13,6 @@ using UnityEngine.Purchasing;
 using Newtonsoft.Json;
 using Facebook.Unity;
 using SM.Player.PlayerFunctions;
-using Stores;
 
 public partial class GameManager : MonoBehaviour
 {

@@ -1,12 +1,10 @@
 using Facebook.Unity;
-using ElleBex.Purchasing.Implementations;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -18,7 +16,7 @@ public partial class GameManager : MonoBehaviour
     public static GameManager instance;
     public bool displayPlayerChanges = true;
     public ConfigData configData;
-    public GameData gameData;
+    public GameData gameData = new GameData();
     public GameObject gameCanvas;
 
     public GameObject PlayerCard;

@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityStandIn;
+
+// The start: loads a scene by name, runs frames, and delivers a player's taps as typed lines:
+//   <object path>                     clicks the Button on that object
+//   <object path> <method> [argument] calls a script's method with SendMessage
+//   quit                              ends the program
+// Usage: Host <scene> [seconds]   (without seconds it runs until "quit" or the end of the input)
+public static class Program
+{
+	const float FrameTime = 1f / 30f;
+
+	public static int Main(string[] args)
+	{
+		string scene = args.Length > 0 ? args[0] : "GeneratedMenu";
+		double limit = args.Length > 1 ? double.Parse(args[1], System.Globalization.CultureInfo.InvariantCulture) : double.MaxValue;
+		var lines = new BlockingCollection<string>();
+		new Thread(() => { string l; while ((l = Console.ReadLine()) != null) lines.Add(l); lines.CompleteAdding(); }) { IsBackground = true }.Start();
+
+		Scenes.Register();
+		EngineLoop.LoadScene(scene);
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		double endAt = limit;
+		while (Time.time < endAt)
+		{
+			while (lines.TryTake(out var line))
+			{
+				if (line.Trim() == "quit") endAt = 0;
+				else if (line.Trim().Length > 0) Tap(line.Trim());
+			}
+			if (lines.IsCompleted && endAt == double.MaxValue) endAt = Time.time + 5;
+			EngineLoop.Step(FrameTime);
+			int wait = (int)(Time.frameCount * FrameTime * 1000 - clock.ElapsedMilliseconds);
+			if (wait > 0) Thread.Sleep(wait);
+		}
+		EngineLoop.Broadcast("OnApplicationQuit");
+		return 0;
+	}
+
+	static void Tap(string line)
+	{
+		var words = line.Split(' ');
+		int n = Enumerable.Range(1, words.Length).Reverse().FirstOrDefault(k => EngineLoop.FindExisting(string.Join(" ", words.Take(k))) != null);
+		if (n == 0) n = words.Length;
+		var target = GameObject.Find(string.Join(" ", words.Take(n)));
+		if (target == null) { Debug.Log("no active object " + line); return; }
+		if (n == words.Length)
+		{
+			var button = target.GetComponent<Button>();
+			if (button.interactable && button.isActiveAndEnabled) button.onClick.Invoke();
+		}
+		else target.SendMessage(words[n], words.Length > n + 1 ? string.Join(" ", words.Skip(n + 1)) : null);
+	}
+}

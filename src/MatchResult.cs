@@ -1,0 +1,6 @@
+public enum MatchResult
+{
+    Win,
+    Loss,
+    Draw
+}

@@ -1,0 +1,7 @@
+public enum PlayerCardType
+{
+    PackPlayer,
+    SummaryCard,
+    TacticsPlayer,
+    SquadPlayer
+}

@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Power-card levels, indexed [group id - 1].
+/// </summary>
+[Serializable]
+public class PowercardData
+{
+    public int[] level;
+    public int[] levelProgress;
+}

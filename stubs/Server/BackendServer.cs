@@ -1,0 +1,195 @@
+// Stands in for the game's backend server: answers the client's form posts (the action is the
+// "postaction" field) from each club's state, kept in memory and seeded from seed.json, and
+// serves a 1x1 PNG for every image URL under /images/.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
+using System.Web;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+public class BackendServer
+{
+	static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==");
+
+	class Club
+	{
+		public int CustomerID;
+		public string PlatformID, PlatformUserName, Language, Registered;
+		public JObject ConfigData, GameData;
+	}
+
+	readonly JObject seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+	readonly Dictionary<string, Club> byPlatform = new Dictionary<string, Club>();
+	readonly Dictionary<int, Club> byCustomer = new Dictionary<int, Club>();
+	int nextCustomerID = 1001;
+	int port;
+	HttpListener listener;
+
+	// "http://127.0.0.1:PORT/"; the address the client posts to.
+	public string BaseUrl { get; private set; }
+
+	// Port 0 picks a free port.
+	public void Start(int port)
+	{
+		if (port == 0) {
+			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+		}
+		this.port = port;
+		BaseUrl = "http://127.0.0.1:" + port + "/";
+		listener = new HttpListener();
+		listener.Prefixes.Add(BaseUrl);
+		listener.Start();
+		Task.Run(Serve);
+	}
+
+	public void Stop()
+	{
+		listener.Close();
+	}
+
+	// One request at a time, so the clubs need no locking.
+	async Task Serve()
+	{
+		while (listener.IsListening) {
+			HttpListenerContext ctx;
+			try {
+				ctx = await listener.GetContextAsync();
+			} catch (Exception) {
+				return;
+			}
+			try {
+				Answer(ctx);
+			} catch (Exception e) {
+				Console.Error.WriteLine(e);
+				try { Send(ctx.Response, "application/json", "{}"); } catch (Exception) { }
+			}
+		}
+	}
+
+	void Answer(HttpListenerContext ctx)
+	{
+		if (ctx.Request.Url.AbsolutePath.StartsWith("/images/")) {
+			ctx.Response.ContentType = "image/png";
+			ctx.Response.OutputStream.Write(Png, 0, Png.Length);
+			ctx.Response.Close();
+			return;
+		}
+		NameValueCollection form = HttpUtility.ParseQueryString(new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd());
+		Send(ctx.Response, "application/json", Reply(form).Replace("{base}", BaseUrl));
+	}
+
+	static void Send(HttpListenerResponse res, string type, string text)
+	{
+		byte[] body = Encoding.UTF8.GetBytes(text);
+		res.ContentType = type;
+		res.OutputStream.Write(body, 0, body.Length);
+		res.Close();
+	}
+
+	string Reply(NameValueCollection f)
+	{
+		Club club;
+		switch (f["postaction"]) {
+			case "getguest":
+				return Login(ClubFor(f["platformid"], "Guest", "0", f["lang"]));
+			case "getuser":
+				return Login(ClubFor(f["platformid"], f["platformuser"], "1", f["lang"]));
+			case "authenticate":
+				return Login(byPlatform.TryGetValue(f["platformid"] ?? "", out club) ? club : null);
+			case "clubdataunity":
+				return ClubDataUnity(Customer(f));
+		}
+		return "{}";
+	}
+
+	static int Now()
+	{
+		return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+	}
+
+	Club Customer(NameValueCollection f)
+	{
+		int cid;
+		Club club;
+		return int.TryParse(f["customerid"], out cid) && byCustomer.TryGetValue(cid, out club) ? club : null;
+	}
+
+	// The club signed in with this platform id, made from the seed when it is new.
+	Club ClubFor(string platformID, string userName, string registered, string lang)
+	{
+		if (string.IsNullOrEmpty(platformID)) {
+			return null;
+		}
+		Club club;
+		if (!byPlatform.TryGetValue(platformID, out club)) {
+			club = new Club {
+				CustomerID = nextCustomerID++,
+				PlatformID = platformID,
+				PlatformUserName = userName ?? "",
+				Language = string.IsNullOrEmpty(lang) ? "English" : lang,
+				Registered = registered,
+				ConfigData = (JObject)seed["configData"].DeepClone(),
+				GameData = (JObject)seed["gameData"].DeepClone()
+			};
+			JObject cd = (JObject)club.GameData["clubData"];
+			cd["clubName"] = ((string)cd["clubName"]).Replace("{cid}", club.CustomerID.ToString());
+			// Both free packs, the goal pack and the player request are ready at the start.
+			int now = Now();
+			cd["freePackDate"] = now - 28800;
+			cd["goalPackDate"] = now - 86400;
+			cd["playerRequestTime"] = now - 25200;
+			byPlatform[platformID] = club;
+			byCustomer[club.CustomerID] = club;
+		}
+		return club;
+	}
+
+	string Login(Club club)
+	{
+		if (club == null) {
+			return "{}";
+		}
+		JObject customer = new JObject {
+			["CustomerID"] = club.CustomerID.ToString(),
+			["PlatformUserID"] = club.PlatformID,
+			["PlatformUserName"] = club.PlatformUserName,
+			["Language"] = club.Language,
+			["Registered"] = club.Registered,
+			["FacebookID"] = ""
+		};
+		return new JObject { ["SocketAddress"] = "127.0.0.1:" + port, ["CustomerData"] = customer }.ToString(Formatting.None);
+	}
+
+	string ClubDataUnity(Club club)
+	{
+		if (club == null) {
+			return "{}";
+		}
+		int now = Now();
+		// The transfer list renews every hour.
+		foreach (JObject p in club.GameData["transferData"]) {
+			if (((int?)p["TransferTime"] ?? 0) <= now) {
+				p["TransferTime"] = now + 3600;
+			}
+		}
+		JObject gd = (JObject)club.GameData.DeepClone();
+		gd["serverTime"] = now;
+		club.GameData["lastOnlineDateTS"] = now;
+		// The whole collection: every player of the data pack.
+		JArray all = new JArray();
+		foreach (JObject p in gd["dataPackData"]) {
+			all.Add(new JObject { ["playerDataID"] = p["PlayerDataID"] });
+		}
+		gd["allPlayerData"] = all;
+		return new JObject { ["configData"] = club.ConfigData, ["gameData"] = gd }.ToString(Formatting.None);
+	}
+}

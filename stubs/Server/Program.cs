@@ -1,0 +1,15 @@
+// Stands in for the game's backend server: runs BackendServer on 127.0.0.1 until killed.
+using System;
+using System.Threading;
+
+static class Program
+{
+	static void Main(string[] args)
+	{
+		string port = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+		BackendServer server = new BackendServer();
+		server.Start(string.IsNullOrEmpty(port) ? 8080 : int.Parse(port));
+		Console.WriteLine("Backend stand-in listening on " + server.BaseUrl);
+		Thread.Sleep(Timeout.Infinite);
+	}
+}
