@@ -56,6 +56,10 @@ namespace UnityEngine
 		public static void SetString(string key, string value) => Change(p => p[key] = value ?? "");
 		public static bool HasKey(string key) { lock (gate) return Prefs.ContainsKey(key); }
 		public static void DeleteKey(string key) => Change(p => p.Remove(key));
-		public static void DeleteAll() => Change(p => p.RemoveAll());
+		public static void DeleteAll()
+		{
+			UnityStandIn.EngineLoop.Trace("PlayerPrefs.DeleteAll");
+			Change(p => p.RemoveAll());
+		}
 	}
 }
