@@ -9,6 +9,7 @@ using UnityStandIn;
 // The start: loads a scene by name, runs frames, and delivers a player's taps as typed lines:
 //   <object path>                     clicks the Button on that object
 //   <object path> <method> [argument] calls a script's method with SendMessage
+//   show <object path>                prints the texts shown on that object and its children
 //   quit                              ends the program
 // Usage: Host <scene> [seconds]   (without seconds it runs until "quit" or the end of the input)
 public static class Program
@@ -31,6 +32,7 @@ public static class Program
 			while (lines.TryTake(out var line))
 			{
 				if (line.Trim() == "quit") endAt = 0;
+				else if (line.StartsWith("show ")) Show(line.Substring(5).Trim());
 				else if (line.Trim().Length > 0) Tap(line.Trim());
 			}
 			if (lines.IsCompleted && endAt == double.MaxValue) endAt = Time.time + 5;
@@ -40,6 +42,12 @@ public static class Program
 		}
 		EngineLoop.Broadcast("OnApplicationQuit");
 		return 0;
+	}
+
+	static void Show(string path)
+	{
+		var target = EngineLoop.FindExisting(path);
+		Debug.Log(path + ": " + (target == null ? "no active object" : string.Join(" | ", target.GetComponentsInChildren<Text>().Select(t => t.text))));
 	}
 
 	static void Tap(string line)

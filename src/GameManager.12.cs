@@ -593,6 +593,7 @@ public partial class GameManager : MonoBehaviour
 		Dictionary<string, string> headerParams = new Dictionary<string, string>();
 		headerParams.Add("postaction", "directFriendly");
 		headerParams.Add("requestedCid", requestedId.ToString());
+		friendlyRequestedCid = requestedId;
 		headerParams.Add("betAmount", betAmount.ToString());
 		headerParams.Add("roomID", roomName);
 

@@ -325,7 +325,7 @@ public partial class GameManager : MonoBehaviour
     private float startAmountGoals;
     private float e;
     private bool endMatchScreenContinued;
-    private int friendlyRequestedCid;
+    public int friendlyRequestedCid;
     private int friendlyRequesterCid;
     #region Mono-Events
 

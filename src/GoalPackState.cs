@@ -1,4 +1,6 @@
 public enum GoalPackState
 {
-    NeedMoreGoals
+    NeedMoreGoals,
+    Open,
+    CountDown
 }

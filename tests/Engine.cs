@@ -23,5 +23,18 @@ public abstract class EngineTest : IDisposable
 		for (int i = 0; i < n; i++) EngineLoop.Step(1f / 30f);
 	}
 
+	// Runs frames until the condition holds (replies come over real HTTP); false after the time limit.
+	protected static bool RunUntil(Func<bool> condition, double seconds = 20)
+	{
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		while (!condition())
+		{
+			if (clock.Elapsed.TotalSeconds > seconds) return false;
+			Frames(1);
+			System.Threading.Thread.Sleep(1);
+		}
+		return true;
+	}
+
 	public virtual void Dispose() => Directory.Delete(Application.persistentDataPath, true);
 }

@@ -7,7 +7,9 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Net.WebSockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
 using Newtonsoft.Json;
@@ -77,6 +79,10 @@ public class BackendServer
 
 	void Answer(HttpListenerContext ctx)
 	{
+		if (ctx.Request.IsWebSocketRequest) {
+			Socket(ctx);
+			return;
+		}
 		if (ctx.Request.Url.AbsolutePath.StartsWith("/images/")) {
 			ctx.Response.ContentType = "image/png";
 			ctx.Response.OutputStream.Write(Png, 0, Png.Length);
@@ -85,6 +91,21 @@ public class BackendServer
 		}
 		NameValueCollection form = HttpUtility.ParseQueryString(new StreamReader(ctx.Request.InputStream, Encoding.UTF8).ReadToEnd());
 		Send(ctx.Response, "application/json", Reply(form).Replace("{base}", BaseUrl));
+	}
+
+	// The game's socket (/socket?cid=…): held open until the client closes it.
+	async void Socket(HttpListenerContext ctx)
+	{
+		WebSocket ws = (await ctx.AcceptWebSocketAsync(null)).WebSocket;
+		byte[] buffer = new byte[4096];
+		try {
+			while (ws.State == WebSocketState.Open) {
+				if ((await ws.ReceiveAsync(new ArraySegment<byte>(buffer), CancellationToken.None)).MessageType == WebSocketMessageType.Close) {
+					await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
+				}
+			}
+		} catch (WebSocketException) {
+		}
 	}
 
 	static void Send(HttpListenerResponse res, string type, string text)

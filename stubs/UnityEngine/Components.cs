@@ -114,14 +114,18 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		// There are no tags in a scene file here: the first enabled camera on an active object tagged or
-		// named "MainCamera", else the first enabled camera.
+		// The camera tagged "MainCamera"; where there is none, the scenes' main camera at the path both
+		// scenes name for it ("SceneManager/CameraAnchor/MenuCamera"), found or created by the lookup rule.
 		public static Camera main
 		{
 			get
 			{
-				var cams = EngineLoop.all.Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Camera>().Where(c => c.enabled).ToList();
-				return cams.FirstOrDefault(c => c.tag == "MainCamera" || c.name == "MainCamera") ?? cams.FirstOrDefault();
+				var cam = EngineLoop.all.Where(g => g.activeInHierarchy && g.tag == "MainCamera").SelectMany(g => g.components).OfType<Camera>().FirstOrDefault(c => c.enabled);
+				if (cam != null) return cam;
+				var go = GameObject.Find("SceneManager/CameraAnchor/MenuCamera");
+				if (go == null) return null;
+				go.tag = "MainCamera";
+				return go.GetComponent<Camera>();
 			}
 		}
 		public Vector3 ScreenToWorldPoint(Vector3 position) => position;

@@ -372,6 +372,7 @@ namespace UnityStandIn
 		/// <summary>Empties the world: every object, routine, pending load and the log.</summary>
 		public static void Reset()
 		{
+			foreach (var g in all.ToList()) Kill(g, false);
 			all.Clear(); routines.Clear(); invokes.Clear(); pendingDestroys.Clear(); delayedDestroys.Clear();
 			gone.Clear(); pendingScene = null; activeScene = ""; Log.Clear(); Exceptions.Clear();
 			Time.time = 0; Time.frameCount = 0;

@@ -41,6 +41,12 @@ namespace UnityEngine.UI
 		}
 	}
 
+	// The host types into it with "<path> set_text <words>".
+	public class InputField : Selectable
+	{
+		public string text { get; set; } = "";
+	}
+
 	public class Outline : MonoBehaviour
 	{
 		public Color effectColor = new Color(0, 0, 0, 0.5f);

@@ -1,0 +1,75 @@
+// Stand-in for the Google Play Games plugin (GooglePlayGames, GooglePlayGames.BasicApi). There is no Google account
+// on this machine: sign-in always fails and the local user stays signed out.
+using System;
+using System.Collections.Generic;
+using GooglePlayGames.BasicApi;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+namespace GooglePlayGames
+{
+	public class PlayGamesPlatform : ISocialPlatform, ILocalUser
+	{
+		static PlayGamesPlatform instance;
+		public static bool DebugLogEnabled;
+		public PlayGamesClientConfiguration configuration { get; private set; }
+
+		public static PlayGamesPlatform Instance => instance ?? (instance = new PlayGamesPlatform());
+
+		public static void InitializeInstance(PlayGamesClientConfiguration configuration)
+		{
+			Instance.configuration = configuration;
+		}
+
+		// Makes Play Games the platform behind UnityEngine.Social.
+		public static PlayGamesPlatform Activate()
+		{
+			Social.Active = Instance;
+			return Instance;
+		}
+
+		public ILocalUser localUser => this;
+		bool ILocalUser.authenticated => false;
+		string IUserProfile.userName => "";
+		string IUserProfile.id => "";
+
+		public void Authenticate(Action<bool> callback)
+		{
+			if (DebugLogEnabled) Debug.Log("[Play Games] Authenticate: no Google account on this device");
+			callback(false);
+		}
+
+		// Null while nobody is signed in, as the plugin answers.
+		public string GetServerAuthCode() => null;
+	}
+}
+
+namespace GooglePlayGames.BasicApi
+{
+	public class PlayGamesClientConfiguration
+	{
+		public List<string> Scopes { get; private set; }
+		public bool IsRequestingAuthCode { get; private set; }
+
+		public class Builder
+		{
+			readonly List<string> scopes = new List<string>();
+			bool requestAuthCode;
+
+			public Builder AddOauthScope(string scope)
+			{
+				scopes.Add(scope);
+				return this;
+			}
+
+			public Builder RequestServerAuthCode(bool forceRefresh)
+			{
+				requestAuthCode = true;
+				return this;
+			}
+
+			public PlayGamesClientConfiguration Build() =>
+				new PlayGamesClientConfiguration { Scopes = scopes, IsRequestingAuthCode = requestAuthCode };
+		}
+	}
+}

@@ -1,0 +1,145 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing) with a store that never takes payment: a purchase fails
+// (payment declined) unless a test delivers one with FakeStore.CompletePurchase.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine.Purchasing
+{
+	public enum ProductType { Consumable, NonConsumable, Subscription }
+	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+
+	public class ProductDefinition
+	{
+		public string id { get; }
+		public ProductType type { get; }
+		public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+	}
+
+	public class ProductMetadata
+	{
+		public string localizedPriceString { get; } = "$0.01";
+		public string localizedTitle { get; }
+		public string localizedDescription { get; } = "Fake description";
+		public string isoCurrencyCode { get; } = "USD";
+		public decimal localizedPrice { get; } = 0.01m;
+		internal ProductMetadata(string id) { localizedTitle = "Fake title for " + id; }
+	}
+
+	public class Product
+	{
+		public ProductDefinition definition { get; }
+		public ProductMetadata metadata { get; }
+		public bool availableToPurchase => true;
+		public bool hasReceipt => receipt != null;
+		public string transactionID { get; internal set; }
+		public string receipt { get; internal set; }
+		internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata(definition.id); }
+	}
+
+	public class ProductCollection
+	{
+		public Product[] all { get; }
+		internal ProductCollection(Product[] all) { this.all = all; }
+		public Product WithID(string id) => all.FirstOrDefault(p => p.definition.id == id);
+	}
+
+	public class PurchaseEventArgs
+	{
+		public Product purchasedProduct { get; }
+		internal PurchaseEventArgs(Product product) { purchasedProduct = product; }
+	}
+
+	public interface IStoreController
+	{
+		ProductCollection products { get; }
+		void InitiatePurchase(Product product);
+		void InitiatePurchase(string productId);
+		void ConfirmPendingPurchase(Product product);
+	}
+
+	public interface IExtensionProvider { }
+
+	public interface IStoreListener
+	{
+		void OnInitializeFailed(InitializationFailureReason error);
+		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
+		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+	}
+
+	public interface IPurchasingModule { }
+
+	public class StandardPurchasingModule : IPurchasingModule
+	{
+		static readonly StandardPurchasingModule instance = new StandardPurchasingModule();
+		public static StandardPurchasingModule Instance() => instance;
+	}
+
+	public class ConfigurationBuilder
+	{
+		internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
+
+		public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
+
+		public ConfigurationBuilder AddProduct(string id, ProductType type)
+		{
+			products.Add(new ProductDefinition(id, type));
+			return this;
+		}
+	}
+
+	public static class UnityPurchasing
+	{
+		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+		{
+			if (builder.products.Count == 0)
+			{
+				listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
+				return;
+			}
+			FakeStore.controller = new FakeStore(listener, builder.products);
+			listener.OnInitialized(FakeStore.controller, FakeStore.controller);
+		}
+	}
+
+	// The store behind the stand-in. Nothing is ever paid for unless a test calls CompletePurchase.
+	public class FakeStore : IStoreController, IExtensionProvider
+	{
+		internal static FakeStore controller;
+		readonly IStoreListener listener;
+
+		public ProductCollection products { get; }
+
+		internal FakeStore(IStoreListener listener, List<ProductDefinition> definitions)
+		{
+			this.listener = listener;
+			products = new ProductCollection(definitions.Select(d => new Product(d)).ToArray());
+		}
+
+		public void InitiatePurchase(Product product)
+		{
+			Debug.Log("[IAP] purchase of " + product?.definition.id + ": payment declined");
+			listener.OnPurchaseFailed(product, product == null ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.PaymentDeclined);
+		}
+
+		public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
+
+		public void ConfirmPendingPurchase(Product product) => Debug.Log("[IAP] purchase confirmed: " + product.transactionID);
+
+		/// <summary>For tests: the store delivers a paid purchase of the product. False when the store is not
+		/// initialised or has no such product.</summary>
+		public static bool CompletePurchase(string productId)
+		{
+			Product product = controller?.products.WithID(productId);
+			if (product == null) return false;
+			product.transactionID = Guid.NewGuid().ToString("N");
+			product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"ThisIsFakeReceiptData\"}";
+			Debug.Log("[IAP] purchase of " + productId + " paid: " + product.transactionID);
+			controller.listener.ProcessPurchase(new PurchaseEventArgs(product));
+			return true;
+		}
+	}
+}
