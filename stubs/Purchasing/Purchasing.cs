@@ -6,37 +6,31 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
+	public enum ProductType { Consumable }
 	public enum PurchaseProcessingResult { Complete, Pending }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
+	public enum InitializationFailureReason { NoProductsAvailable }
+	public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
 	public class ProductDefinition
 	{
 		public string id { get; }
-		public ProductType type { get; }
-		public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
+		public ProductDefinition(string id) { this.id = id; }
 	}
 
 	public class ProductMetadata
 	{
 		public string localizedPriceString { get; } = "$0.01";
-		public string localizedTitle { get; }
-		public string localizedDescription { get; } = "Fake description";
 		public string isoCurrencyCode { get; } = "USD";
 		public decimal localizedPrice { get; } = 0.01m;
-		internal ProductMetadata(string id) { localizedTitle = "Fake title for " + id; }
 	}
 
 	public class Product
 	{
 		public ProductDefinition definition { get; }
 		public ProductMetadata metadata { get; }
-		public bool availableToPurchase => true;
-		public bool hasReceipt => receipt != null;
 		public string transactionID { get; internal set; }
 		public string receipt { get; internal set; }
-		internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata(definition.id); }
+		internal Product(ProductDefinition definition) { this.definition = definition; metadata = new ProductMetadata(); }
 	}
 
 	public class ProductCollection
@@ -55,9 +49,7 @@ namespace UnityEngine.Purchasing
 	public interface IStoreController
 	{
 		ProductCollection products { get; }
-		void InitiatePurchase(Product product);
 		void InitiatePurchase(string productId);
-		void ConfirmPendingPurchase(Product product);
 	}
 
 	public interface IExtensionProvider { }
@@ -86,7 +78,7 @@ namespace UnityEngine.Purchasing
 
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
-			products.Add(new ProductDefinition(id, type));
+			products.Add(new ProductDefinition(id));
 			return this;
 		}
 	}
@@ -119,15 +111,12 @@ namespace UnityEngine.Purchasing
 			products = new ProductCollection(definitions.Select(d => new Product(d)).ToArray());
 		}
 
-		public void InitiatePurchase(Product product)
+		public void InitiatePurchase(string productId)
 		{
-			Debug.Log("[IAP] purchase of " + product?.definition.id + ": payment declined");
+			Product product = products.WithID(productId);
+			Debug.Log("[IAP] purchase of " + productId + ": payment declined");
 			listener.OnPurchaseFailed(product, product == null ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.PaymentDeclined);
 		}
-
-		public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
-
-		public void ConfirmPendingPurchase(Product product) => Debug.Log("[IAP] purchase confirmed: " + product.transactionID);
 
 		/// <summary>For tests: the store delivers a paid purchase of the product. False when the store is not
 		/// initialised or has no such product.</summary>
