@@ -44,13 +44,7 @@ namespace UnityEngine
 		public Vector2 size;
 	}
 
-	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
-
-	public class LineRenderer : Renderer
-	{
-		public void SetPosition(int index, Vector3 position) { }
-	}
 
 	public class Animator : Behaviour
 	{
@@ -59,7 +53,6 @@ namespace UnityEngine
 		Dictionary<string, object> Values { get { if (!ReferenceEquals(owner, this)) { values = new Dictionary<string, object>(); owner = this; } return values; } }
 		public void SetTrigger(string name) => Values[name] = true;
 		public void SetBool(string name, bool value) => Values[name] = value;
-		public bool GetBool(string name) => Values.TryGetValue(name, out var v) && v is bool b && b;
 		public void SetInteger(string name, int value) => Values[name] = value;
 		public void Play(string stateName) { }
 	}
@@ -128,8 +121,6 @@ namespace UnityEngine
 				return go.GetComponent<Camera>();
 			}
 		}
-		public Vector3 ScreenToWorldPoint(Vector3 position) => position;
-		public Vector3 WorldToScreenPoint(Vector3 position) => position;
 	}
 
 	public class Canvas : Behaviour
@@ -145,8 +136,7 @@ namespace UnityEngine
 
 	public class HeaderAttribute : Attribute
 	{
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 
 	public class HideInInspector : Attribute { }

@@ -203,7 +203,6 @@ namespace UnityEngine
 		internal Transform parent_;
 		internal readonly List<Transform> children = new List<Transform>();
 		public Vector3 localPosition, localScale = new Vector3(1, 1, 1), localEulerAngles;
-		public Quaternion localRotation = Quaternion.identity;
 
 		public Transform parent { get => parent_; set => SetParent(value); }
 		public Transform root => parent_ == null ? this : parent_.root;
@@ -216,10 +215,6 @@ namespace UnityEngine
 			get => parent_ == null ? localPosition : parent_.position + localPosition;
 			set => localPosition = parent_ == null ? value : value - parent_.position;
 		}
-		public Vector3 eulerAngles { get => localEulerAngles; set => localEulerAngles = value; }
-		public Quaternion rotation { get => localRotation; set => localRotation = value; }
-		public Vector3 forward => new Vector3(0, 0, 1);
-		public void Translate(Vector3 translation) => localPosition += translation;
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -232,8 +227,6 @@ namespace UnityEngine
 			if (go.activeInHierarchy) EngineLoop.AwakeTree(go);
 		}
 
-		public void SetAsLastSibling() { if (parent_ != null) { parent_.children.Remove(this); parent_.children.Add(this); } }
-		public void SetAsFirstSibling() { if (parent_ != null) { parent_.children.Remove(this); parent_.children.Insert(0, this); } }
 
 		// Sees inactive children too; a child that was never there is created.
 		public Transform Find(string n)
@@ -310,7 +303,6 @@ namespace UnityEngine
 		public static string identifier = "com.example.footballcards";
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
-		public static int targetFrameRate = -1;
 		public static string persistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH")
 			?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-client-data");
 		public static void OpenURL(string url) => EngineLoop.Trace("OpenURL " + url);

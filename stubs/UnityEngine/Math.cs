@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: value types (vectors, colours, rects) and the plain statics (Mathf, Random, Screen, Input).
+// Stand-in for the Unity engine: value types (vectors, colours, rects) and the plain statics (Mathf, Screen, Input).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -41,19 +41,6 @@ namespace UnityEngine
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
 	}
 
-	public struct Quaternion
-	{
-		public float x, y, z, w;
-		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-		public static Quaternion identity => new Quaternion(0, 0, 0, 1);
-
-		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
-			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-			a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-			a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-			a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-	}
-
 	public struct Color
 	{
 		public float r, g, b, a;
@@ -77,15 +64,6 @@ namespace UnityEngine
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0f, 1f);
 	}
 
-	// The generator's state is settable (InitState) so that a run can be repeated.
-	public static class Random
-	{
-		static System.Random rng = new System.Random();
-		public static void InitState(int seed) { rng = new System.Random(seed); }
-		public static int Range(int minInclusive, int maxExclusive) => maxExclusive > minInclusive ? rng.Next(minInclusive, maxExclusive) : minInclusive;
-		public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)rng.NextDouble() * (maxInclusive - minInclusive);
-	}
-
 	// Settable by the host; a portrait phone by default.
 	public static class Screen
 	{
@@ -95,13 +73,11 @@ namespace UnityEngine
 
 	public enum KeyCode { Escape = 27 }
 
-	// The host presses a key (by Unity's key name, e.g. "escape", "c") and moves the pointer;
+	// The host presses a key (by Unity's key name, e.g. "escape");
 	// a pressed key reads as down until the end of that frame.
 	public static class Input
 	{
 		static readonly HashSet<string> pressed = new HashSet<string>();
-		public static Vector3 mousePosition { get; set; }
-		public static bool GetKeyDown(string name) => pressed.Contains(name);
 		public static bool GetKeyDown(KeyCode key) => pressed.Contains(key.ToString().ToLowerInvariant());
 		public static void PressKey(string name) => pressed.Add(name.ToLowerInvariant());
 		internal static void EndFrame() => pressed.Clear();
