@@ -45,6 +45,7 @@ public class SeUtil
     SeFixtureInfo.SePlayerInfo[] Players(PlayerData[] squad, GameData gd)
     {
         SeFixtureInfo.SePlayerInfo[] players = new SeFixtureInfo.SePlayerInfo[squad.Length + 1];
+        int abilityCount = AbilityCatalogue.SetupAbilityConfig().Length;
         for (int i = 0; i < squad.Length; i++)
         {
             PlayerData p = squad[i];
@@ -60,7 +61,7 @@ public class SeUtil
                 ratingOrig = p.rating,
                 level = p.level,
                 playerCost = 1 + p.rating / 20,
-                abilities = new int[] { p.playerDataID % AbilityCatalogue.SetupAbilityConfig().Length }
+                abilities = new int[] { p.playerDataID % abilityCount }
             };
         }
         return players;
