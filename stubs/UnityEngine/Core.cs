@@ -490,6 +490,14 @@ namespace UnityStandIn
 		internal static string PathOf(Transform t) => t.parent == null ? t.go.name : PathOf(t.parent) + "/" + t.go.name;
 		internal static bool IsGone(string path) => gone.Contains(path);
 
+		/// <summary>A prefab asset: an object outside the scene that Instantiate copies into it.</summary>
+		public static GameObject Prefab(string name)
+		{
+			var g = new GameObject(name);
+			all.Remove(g);
+			return g;
+		}
+
 		/// <summary>The active object at a path, without creating one.</summary>
 		public static GameObject FindExisting(string path) => Find(path, false);
 
