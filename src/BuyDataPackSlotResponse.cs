@@ -4,4 +4,6 @@ using System;
 public class BuyDataPackSlotResponse
 {
     public int numPackEditSlots;
+    // The club's credits after paying for the slot.
+    public int credits;
 }

@@ -25,15 +25,19 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	public void recreateGameCanvas()
 	{
-		foreach (GameObject card in spawnedTacticsCards)
+		// drawSquadScreen spawns no squad cards without gameCanvas.
+		if (spawnedPlayerCards != null)
 		{
-			card.GetComponent<PlayerCard>().FillPlayerCard(PlayerCardType.TacticsPlayer, false);
+			foreach (GameObject card in spawnedTacticsCards)
+			{
+				card.GetComponent<PlayerCard>().FillPlayerCard(PlayerCardType.TacticsPlayer, false);
+			}
+			foreach (GameObject card in spawnedPlayerCards)
+			{
+				card.GetComponent<PlayerCard>().FillPlayerCard(PlayerCardType.SquadPlayer, false);
+			}
+			toggleSquadCardsStats(squadViewStats, true, -1);
 		}
-		foreach (GameObject card in spawnedPlayerCards)
-		{
-			card.GetComponent<PlayerCard>().FillPlayerCard(PlayerCardType.SquadPlayer, false);
-		}
-		toggleSquadCardsStats(squadViewStats, true, -1);
 		drawTransferList(gameData.transferData);
 		updateDPPlayerImages();
 	}

@@ -668,6 +668,7 @@ public partial class GameManager : MonoBehaviour {
         if (packSlotResponse.numPackEditSlots > 0)
         {
             gameData.numPackEditSlots = packSlotResponse.numPackEditSlots;
+            UpdateCredits(packSlotResponse.credits);
             Util.DebugLog("Data pack edit added");
             GameObject dataPackEditScreen = GameObject.Find("DataPackPaidEditPanel");
             dataPackEditScreen.SetActive(false);

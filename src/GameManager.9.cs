@@ -223,7 +223,7 @@ public partial class GameManager : MonoBehaviour
             UpdateCreditsBalanceFeedback(gameData.clubData.credits, specialOfferCreditAmount, cardContainer);
             // Give player Cash
             Util.DebugLog("packReady: " + packReady);
-            UpdateCashBalanceFeedback(specialOfferCashAmount, gameData.clubData.cash, cardContainer);
+            UpdateCashBalanceFeedback(gameData.clubData.cash - specialOfferCashAmount, gameData.clubData.cash, cardContainer);
 
             specialOfferOpenPack = false;
         }
@@ -267,7 +267,7 @@ public partial class GameManager : MonoBehaviour
             // Update Credits balance with Feedback
             UpdateCreditsBalanceFeedback(gameData.clubData.credits, specialOfferCreditAmount, cardContainer);
             // Give player Cash
-            UpdateCashBalanceFeedback(specialOfferCashAmount, gameData.clubData.cash, cardContainer);
+            UpdateCashBalanceFeedback(gameData.clubData.cash - specialOfferCashAmount, gameData.clubData.cash, cardContainer);
             specialOfferOpenPack = false;
         }
 
@@ -742,6 +742,7 @@ public partial class GameManager : MonoBehaviour
 
         formFields.Add("postaction", "rewardvideo");
         formFields.Add("buttonname", name);
+        UnityRewardAdsState.activeButton = name;
         
         ar.Post(formFields, giveRewardVideoCashCallback);
     }

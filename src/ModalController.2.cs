@@ -36,6 +36,7 @@ public partial class ModalController : MonoBehaviour {
       public void showDataPackList()
       {
             GameObject modalDatapack = displayModal(dataPackList, string.Empty,1,true);
+            DrawDataPackList(modalDatapack);
       }
       
       public void showDataPackEdit()
@@ -43,6 +44,7 @@ public partial class ModalController : MonoBehaviour {
             // Other modals are closed first so the editor is the only one open.
             closeAllModals ();
             GameObject modalDatapack = displayModal(dataPackEditor, string.Empty);
+            DrawDataPackEditor(modalDatapack);
             // Disabling the active modal panel's button keeps a click on the backdrop from
             // dismissing the editor.
             activeModalPanel.GetComponent<Button> ().interactable = false;

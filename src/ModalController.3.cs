@@ -473,7 +473,8 @@ public partial class ModalController : MonoBehaviour
         modal.transform.Find("BottomPanel/Text").GetComponent<Text>().text = string.Join("\n", names.ToArray());
     }
 
-    // One slot per owned kit; tapping one makes it the club's kit on the server.
+    // One slot per owned kit; tapping one makes it the club's kit on the server, which puts it first
+    // in clubKits (the kit the squad wears).
     public void ShowChooseKitModal()
     {
         GameManager gm = GameManager.instance;
@@ -493,7 +494,15 @@ public partial class ModalController : MonoBehaviour
                 var formData = new Dictionary<string, string>();
                 formData.Add("postaction", "chooseKit");
                 formData.Add("kitid", kitID.ToString());
-                ajax.Post(formData, response => { });
+                ajax.Post(formData, response =>
+                {
+                    GameData reply = JsonUtility.FromJson<GameData>(response.downloadHandler.text);
+                    if (reply.success > 0)
+                    {
+                        gm.gameData.clubKits = reply.clubKits;
+                        GameObject.Find("MenuGlobals").GetComponent<KitImageController>().DrawKitChooseSquadIcon();
+                    }
+                });
                 closeModal();
             });
         }

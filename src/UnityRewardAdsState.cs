@@ -1,6 +1,6 @@
 /// <summary>
 /// State of rewarded videos: the name of the button that started the last one, where its reward is
-/// shown. Set by the rewarded-video code.
+/// shown. Set by GameManager.giveRewardVideoCash from the button name it sends.
 /// </summary>
 public static class UnityRewardAdsState
 {

@@ -118,17 +118,20 @@ namespace UnityEngine.Purchasing
 			listener.OnPurchaseFailed(product, product == null ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.PaymentDeclined);
 		}
 
-		/// <summary>For tests: the store delivers a paid purchase of the product. False when the store is not
-		/// initialised or has no such product.</summary>
-		public static bool CompletePurchase(string productId)
+		/// <summary>For tests: the store delivers a paid purchase of the product, a new transaction or (given its
+		/// id) one delivered before again. The transaction id; null when the store is not initialised or has no
+		/// such product.</summary>
+		public static string CompletePurchase(string productId, string transactionID = null)
 		{
 			Product product = controller?.products.WithID(productId);
-			if (product == null) return false;
-			product.transactionID = Guid.NewGuid().ToString("N");
-			product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"ThisIsFakeReceiptData\"}";
+			if (product == null) return null;
+			product.transactionID = transactionID ?? Guid.NewGuid().ToString("N");
+			// The receipt names the transaction and, in its payload, the product and the order.
+			string payload = "{\"productId\":\"" + productId + "\",\"orderId\":\"" + product.transactionID + "\"}";
+			product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + payload.Replace("\"", "\\\"") + "\"}";
 			Debug.Log("[IAP] purchase of " + productId + " paid: " + product.transactionID);
 			controller.listener.ProcessPurchase(new PurchaseEventArgs(product));
-			return true;
+			return product.transactionID;
 		}
 	}
 }

@@ -128,6 +128,14 @@ public partial class BackendServer
 				return Login(byPlatform.TryGetValue(f["platformid"] ?? "", out club) ? club : null);
 			case "clubdataunity":
 				return ClubDataUnity(Customer(f));
+			case "buycash": return BuyCash(Customer(f), f);
+			case "buycredits": return BuyCredits(Customer(f), f);
+			case "rewardvideo": return RewardVideo(Customer(f));
+			case "buyKit": return BuyKit(Customer(f), f);
+			case "chooseKit": return ChooseKit(Customer(f), f);
+			case "getCredits": return GetCredits(Customer(f));
+			case "buyDataPackSlot": return BuyDataPackSlot(Customer(f));
+			case "editDataPack": return EditDataPack(Customer(f), f);
 		}
 		return "{}";
 	}
