@@ -60,6 +60,17 @@ public class ShopTests : EngineTest
 	}
 
 	[Fact]
+	public void ACashBalanceOf100000RecordsTheThreeCashAchievements()
+	{
+		Menu();
+		FakeStore.CompletePurchase("credits_vault");
+		Assert.True(RunUntil(() => Club.credits == 6600));
+		Gm.buyCash(3);
+		Assert.True(RunUntil(() => Club.cash == 105000));
+		Assert.True(RunUntil(() => Posted("achievementmade") == 3));
+	}
+
+	[Fact]
 	public void CreditsCountOnlyForAPaidPurchaseTheServerVerifiesOnce()
 	{
 		Menu();
