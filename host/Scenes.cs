@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using UnityStandIn;
 
 // Each scene's start script on its object, and the few objects a scene file must hold before that
@@ -34,6 +35,105 @@ public static class Scenes
 				"OpenPackScreenCreditOutter", "OpenPackScreenLevelOutter", "openPackScreen", "packSlotLocked",
 				"packSlotUnlock", "packSlotCountDown", "packSlotOpen");
 		};
+		EngineLoop.SceneStarters["Match"] = () =>
+		{
+			var audioPlayer = new GameObject("AudioPlayer");
+			for (int i = 0; i < 3; i++) audioPlayer.AddComponent<AudioSource>();
+			var mac = audioPlayer.AddComponent<MatchAudioController>();
+			foreach (var clip in typeof(MatchAudioController).GetFields()) if (clip.FieldType == typeof(AudioClip)) clip.SetValue(mac, new AudioClip { name = clip.Name });
+			new GameObject("Multiplayer").AddComponent<PhotonMultiplayer>();
+			new GameObject("EventSystem").AddComponent<UnityEngine.EventSystems.EventSystem>();
+			new GameObject("MenuGlobals").AddComponent<PlayerAbilityImageController>();
+			Prefabs(new GameObject("SceneManager").AddComponent<MatchPrefabController>(), "cashFlying");
+			var mainCam = GameObject.Find("SceneManager/CameraAnchor/MenuCamera");
+			mainCam.tag = "MainCamera";
+			mainCam.AddComponent<Camera>();
+			mainCam.AddComponent<UnityEngine.EventSystems.Physics2DRaycaster>();
+			foreach (string cam in new[] { "ShootingCamera", "GoalkeeperCamera", "ReplayCamera" })
+			{
+				GameObject.Find(cam + "/Gimble/Camera").AddComponent<Camera>().enabled = false;
+				GameObject.Find(cam + "/Gimble/Camera").AddComponent<UnityEngine.EventSystems.PhysicsRaycaster>().enabled = false;
+				GameObject.Find(cam + "/Gimble/BallAnchor/BallPrefab/ParticlesBallTrail");
+				GameObject.Find(cam + "/Gimble/CamTarget");
+			}
+			GameObject.Find("3DPitch/GoalTarget");
+
+			// The match canvas (375 x 667 units) and its parts, children in the order the code counts them.
+			var canvas = GameObject.Find("MatchCanvas");
+			canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(375, 667);
+			canvas.AddComponent<CanvasScaler>().referenceResolution = new Vector2(375, 667);
+			foreach (string path in new[] { "3DShootUI/ShotPowerBar", "3DShootUI/ShotTimerCircle", "3DShootUI/BallSpeedIndicator/SpeedText",
+				"3DShootUI/SwipeTutPointer", "3DKeeperUI/KeeperPowerBar", "3DKeeperUI/KeeperTimerCircle", "3DKeeperUI/GKSwipeTutPointer",
+				"HomeMatchSlots/PitchShootButton/KeyboardButtonImage", "HomeMatchSlots/PitchShootButton/ShootButtonFill",
+				"HomeMatchSlots/PitchShootButton/ShootFlames", "HomeMatchSlots/PitchShootButton/ShootText",
+				"HomeMatchSlots/PitchShootButton/TutPointer", "MatchHeader/HomeScore", "MatchHeader/AwayScore", "MatchHeader/Time",
+				"PenaltiesHeader/HomePanel", "PenaltiesHeader/AwayPanel", "IntroText" })
+				GameObject.Find("MatchCanvas/" + path);
+			GameObject.Find("MatchCanvas/3DShootUI/ShotPowerBar").AddComponent<ShotPowerBar>();
+			GameObject.Find("MatchCanvas/3DKeeperUI/KeeperPowerBar").AddComponent<ShotPowerBar>();
+			GameObject.Find("MatchCanvas/3DShootUI/ShotTimerCircle").AddComponent<PauseTimerController>();
+			GameObject.Find("MatchCanvas/3DKeeperUI/KeeperTimerCircle").AddComponent<PauseTimerController>();
+			GameObject.Find("MatchCanvas/PensCoinFlip").AddComponent<CoinFlipController>();
+			GameObject.Find("MatchCanvas/ShotAimer").AddComponent<SwingometerController>();
+			GameObject.Find("MatchCanvas/ShotAimer/AimerShootButton").AddComponent<SwingometerButton>();
+			GameObject.Find("MatchCanvas/ShotAimer/AimerShootButton/ShotButtonTimer").AddComponent<PauseTimerController>();
+			GameObject.Find("MatchCanvas/PauseTimer").AddComponent<PauseTimerController>();
+			GameObject.Find("MatchCanvas/PenaltiesHeader").AddComponent<MatchPenaltiesBars>();
+			GameObject.Find("MatchCanvas/HomeMatchSlots/AbilityButtons").AddComponent<AbilityButtonController>();
+			GameObject.Find("MatchCanvas/HomeMatchSlots/PlayerCardBar/LeftPlayerCard/LeftPlayerAbilitySlot").AddComponent<MatchCardCycler>();
+			GameObject.Find("MatchCanvas/HomeMatchSlots/PlayerCardBar/LeftPlayerCard/PlayerCardHolder").AddComponent<PlayerBottomBarController>();
+			GameObject.Find("MatchCanvas/HomeMatchSlots/PlayerCardBar/RightPlayerCard/PlayerCardHolder").AddComponent<PlayerBottomBarController>();
+			GameObject.Find("MatchCanvas/HomeMatchSlots/PlayerCardBar/ChangeTacticsButton").AddComponent<MatchTacticsController>();
+			GameObject.Find("GeneralCanvas").AddComponent<Canvas>();
+			GameObject.Find("PassCircle/Icons/Icon");
+			GameObject.Find("PassCircle/TempIcons");
+			new GameObject("PitchInput").AddComponent<PitchInputHandler>();
+			new GameObject("PitchSwipe").AddComponent<MatchBallSwipe>();
+			new GameObject("KeeperSwipe").AddComponent<MatchKeeperSwipe>();
+			new GameObject("PitchRaycastZone").AddComponent<PitchCardController>();
+			new GameObject("ValidPlayZone").AddComponent<Selectable>();
+			Prefabs(new GameObject("EffectsController").AddComponent<PitchEffects>(), "subTPEffect");
+			var generator = new GameObject("PlayerGenerator").AddComponent<PlayerModelGenerator>();
+			Prefabs(generator, "playerModelPrefab");
+			Tree(generator.playerModelPrefab, "Rig/Bip01/Bip01 Pelvis/Bip01 Spine/Bip01 Spine1/Bip01 Neck/Bip01 R Clavicle/Bip01 R UpperArm/Bip01 R Forearm/Bip01 R Hand/Bip01 R Finger0", "Rig/Body");
+			generator.playerModelPrefab.transform.Find("Rig/Body").gameObject.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Kit" };
+
+			var se = new GameObject("PitchHolder").AddComponent<SeController>();
+			Prefabs(se, "newBallPrefab", "tapPreview", "playerDetailsPrefab", "fingerTrailPrefab", "pitchPrefab", "tackleResolutionBarPrefab",
+				"playerPreview", "countDownPopup", "goalPopup", "savedPopup", "missedPopup", "hitPostPopup", "timeoutPopup", "popUpGameText",
+				"pitchPoint", "powerupCircle", "powerUpTextPrefab");
+			Tree(se.playerDetailsPrefab, "PlayerCircle/FeetCircle", "UsableMarker", "TeamColours/Colour", "TeamColours/Highlight",
+				"TeamColours/Shadow", "TeamColours/TeamHighlight", "ClickHitbox", "TargetEffect/TargetEffectSpikes", "TargetEffectDashed",
+				"PlayerCircleCanvas/PassTargetEffect");
+			foreach (var button in new System.Type[] { typeof(SubPitchButton), typeof(PlayerPitchButton), typeof(BoxCollider2D) })
+				se.playerDetailsPrefab.transform.Find("ClickHitbox").gameObject.AddComponent(button);
+			se.playerDetailsPrefab.AddComponent<PlayerDetailsCircleController>();
+			Tree(se.tackleResolutionBarPrefab, "Bars/BarsHolder").AddComponent<TackleResolution>();
+			Tree(se.playerPreview, "Model", "Line");
+			Tree(se.pitchPoint, "Point");
+			Tree(se.popUpGameText, "Text", "SubText");
+			foreach (Transform text in se.popUpGameText.transform) text.gameObject.AddComponent<Text>();
+			foreach (var material in new[] { "homeTeamHighlightMaterial", "awayTeamHighlightMaterial", "yellowTeamHighlightMaterial", "ballYellowMat", "arrowedLineMat" })
+				typeof(SeController).GetField(material).SetValue(se, new Material(Shader.Find("Sprites/Default")) { name = material });
+		};
+	}
+
+	// The children a prefab holds where the code counts them by index: each path's parts, in order,
+	// made outside the scene as the prefab is.
+	static GameObject Tree(GameObject prefab, params string[] paths)
+	{
+		foreach (string path in paths)
+		{
+			Transform t = prefab.transform;
+			foreach (string part in path.Split('/'))
+			{
+				Transform next = null;
+				foreach (Transform child in t) if (child.name == part) next = child;
+				if (next == null) { next = EngineLoop.Prefab(part).transform; next.SetParent(t, false); }
+				t = next;
+			}
+		}
+		return prefab;
 	}
 
 	// The prefabs a scene file hands a script: a blank one for each field the code instantiates, named

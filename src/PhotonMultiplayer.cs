@@ -11,6 +11,16 @@ public class PhotonMultiplayer : MonoBehaviour
 {
     // Sent to the room when the interactive tutorial is finished.
     const byte TUTORIAL_FINISHED_EVENT = 1;
+    // Sent to the room while this player watches a replay, and when it is over.
+    const byte PLAYBACK_PAUSE_EVENT = 2;
+    const byte PLAYBACK_UNPAUSE_EVENT = 3;
+    // Tactics changes each side may make in a match.
+    const int TACTICS_CHANGES = 3;
+
+    // Tactics changes left [home, away], as the room keeps them; empty until it has told.
+    public int[] tacticsUses = new int[0];
+    // Set once the match scene has taken the count.
+    public bool tacticsSet;
 
     // One connection for the whole run; the component is found again in each scene.
     static readonly LoadBalancingClient client = new LoadBalancingClient();
@@ -21,13 +31,13 @@ public class PhotonMultiplayer : MonoBehaviour
     public void StartTutorialGame(int stage, int level)
     {
         Util.DebugLog("PhotonMultiplayer.StartTutorialGame(" + stage + ", " + level + ")");
-        StartMatch(Guid.NewGuid().ToString("N"), new MatchLeagueOrFriendlyData { isInteractiveTutorial = true, isHome = true });
+        StartMatch(Guid.NewGuid().ToString("N"), new MatchLeagueOrFriendlyData { isInteractiveTutorial = true, isHome = true }, Translation.GetText("tutorial"));
     }
 
     public void StartTrainingGame()
     {
         Util.DebugLog("PhotonMultiplayer.StartTrainingGame()");
-        StartMatch(Guid.NewGuid().ToString("N"), new MatchLeagueOrFriendlyData { isTraining = true, isHome = true });
+        StartMatch(Guid.NewGuid().ToString("N"), new MatchLeagueOrFriendlyData { isTraining = true, isHome = true }, Translation.GetText("arenaName-Training"));
     }
 
     /// <summary>
@@ -36,7 +46,8 @@ public class PhotonMultiplayer : MonoBehaviour
     public void JoinFriendlyGame(int opponentClubId, string roomID, int betAmount)
     {
         Util.DebugLog("PhotonMultiplayer.JoinFriendlyGame(" + opponentClubId + ", " + roomID + ", " + betAmount + ")");
-        StartMatch(roomID, new MatchLeagueOrFriendlyData { isFriendly = true, isHome = false });
+        DirectFriendlyData inviter = GameManager.instance.gameData.activeDirectFriendlyRequest;
+        StartMatch(roomID, new MatchLeagueOrFriendlyData { isFriendly = true, isHome = false, friendlyArenaLevel = Util.GetArenaLevel(inviter.gamePoints) }, inviter.clubName);
     }
 
     /// <summary>
@@ -56,6 +67,8 @@ public class PhotonMultiplayer : MonoBehaviour
             Util.DebugLog("PhotonMultiplayer: room " + roomID + " is gone, nothing to rejoin");
             return;
         }
+        // stage 2: the room's match data (the kind of match and both clubs, as StartMatch set them) must
+        // be in gameData.mpData again by now; the club data reloaded after a disconnect does not hold it.
         gm.gameData.mpData.isRejoining = true;
         gm.LoadMatchScene();
     }
@@ -66,6 +79,29 @@ public class PhotonMultiplayer : MonoBehaviour
     public void TutorialContinue()
     {
         GameManager.instance.LoadMatchScene();
+    }
+
+    public void SendPlaybackPause()
+    {
+        client.OpRaiseEvent(PLAYBACK_PAUSE_EVENT, null);
+    }
+
+    public void SendPlaybackUnpause()
+    {
+        client.OpRaiseEvent(PLAYBACK_UNPAUSE_EVENT, null);
+    }
+
+    /// <summary>
+    /// Asks the room for the tactics changes left. The room is this client's own, so it answers at once:
+    /// a match's full count for each side until changes are made.
+    /// </summary>
+    public void SendTacticsSyncRequest()
+    {
+        if (tacticsUses.Length == 0) {
+            tacticsUses = new int[] { TACTICS_CHANGES, TACTICS_CHANGES };
+        }
+        GameObject.Find("PitchHolder").GetComponent<SeController>().SetTacticalChangeCount(tacticsUses);
+        // stage 2: a change made in the match (MatchTacticsController) takes one from its side here.
     }
 
     public void SendTutorialFinishedMessage()
@@ -92,7 +128,11 @@ public class PhotonMultiplayer : MonoBehaviour
         transform.Find("TempInitScreen").gameObject.SetActive(false);
     }
 
-    void StartMatch(string roomName, MatchLeagueOrFriendlyData matchData)
+    /// <summary>
+    /// The user's club plays the side matchData.isHome says, in its first kit; the engine's own side,
+    /// named opponentName, plays the other in the first kit of another colour.
+    /// </summary>
+    void StartMatch(string roomName, MatchLeagueOrFriendlyData matchData, string opponentName)
     {
         if (client.InRoom) {
             client.OpLeaveRoom(false);
@@ -103,7 +143,16 @@ public class PhotonMultiplayer : MonoBehaviour
         client.OpJoinOrCreateRoom(roomName);
 
         GameManager gm = GameManager.instance;
-        gm.gameData.mpData = matchData;
+        GameData gd = gm.gameData;
+        MPClubData user = new MPClubData { clubName = gd.clubData.clubName, kitID = gd.clubKits[0], gamePoints = gd.clubData.gamePoints };
+        KitData userKit = gm.GetKitData(user.kitID);
+        KitData opponentKit = Array.Find(gd.kitData, k => k.TextColour != userKit.TextColour);
+        MPClubData opponent = new MPClubData { clubName = opponentName, kitID = opponentKit.KitID };
+        matchData.homeClubData = matchData.isHome ? user : opponent;
+        matchData.awayClubData = matchData.isHome ? opponent : user;
+        tacticsUses = new int[0];
+        tacticsSet = false;
+        gd.mpData = matchData;
         gm.LoadMatchScene();
     }
 }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
-using Exponent;
 using System.Runtime.Serialization.Formatters.Binary;
 
 public partial class SeController : MonoBehaviour

@@ -2,16 +2,11 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using System.Collections.Generic;
 using System;
-using SuperSoccerStars;
 using ES2Types;
 using UnityEngine.UI;
-using SM.Analytics.Controllers;
 using UnityEngine.EventSystems;
-using MPUtils;
 using SM.Player.PlayerFunctions;
-using InputProfiles;
 using Photon.Realtime;
-using Core.Services;
 
 public partial class SeController : MonoBehaviour {
 
@@ -414,6 +409,7 @@ public partial class SeController : MonoBehaviour {
 
 			}
 
+			team++;
 		}
 
 		cardController = GameObject.Find ("LeftPlayerAbilitySlot").GetComponent<MatchCardCycler> ();

@@ -1,23 +1,27 @@
 using System;
 
 /// <summary>
-/// Builds the match fixture from the club's data: the home side is the club's lineup and then its
-/// bench (index 0 unused, 1 the keeper); the away side is the engine's own (AI) side, drawn from
-/// the catalogue of all players.
+/// Builds the match fixture from the club's data: the user's club plays the side gameData.mpData.isHome
+/// says, its lineup and then its bench; the other side is the engine's own (AI), drawn from the catalogue
+/// of all players. Each side has SeController.NUM_PLAYERS places: index 0 unused, 1 the keeper, and
+/// one unused place at the end.
 /// </summary>
 public class SeUtil
 {
+    /// <summary>A kit id of 0 gives the side the kit of its club in gameData.mpData.</summary>
     public SeFixtureInfo GAME_loadToSE(GameData gd, int homeKitID, int awayKitID, int seed)
     {
         SeFixtureInfo fixture = new SeFixtureInfo();
         SeFixtureInfo.SeFixtureInfoData info = fixture.fixtureInfo;
         info.seed = seed;
+        MatchLeagueOrFriendlyData mp = gd.mpData;
+        SeFixtureInfo.SeFixtureInfoTeamData user = mp.isHome ? info.home : info.away;
+        SeFixtureInfo.SeFixtureInfoTeamData engine = mp.isHome ? info.away : info.home;
 
-        info.home.name = gd.clubData.clubName;
-        info.home.isAI = false;
-        info.home.kitID = homeKitID;
-        info.home.formationID = gd.tacticsData.formationID;
-        info.home.tacticsData = gd.tacticsData;
+        user.name = gd.clubData.clubName;
+        user.isAI = false;
+        user.formationID = gd.tacticsData.formationID;
+        user.tacticsData = gd.tacticsData;
         PlayerData[] squad = new PlayerData[gd.playerData.Length];
         int n = 0;
         foreach (int id in gd.tacticsData.lineup)
@@ -31,22 +35,24 @@ public class SeUtil
                 squad[n++] = p;
             }
         }
-        info.home.players = Players(squad, gd);
+        user.players = Players(squad, gd);
 
-        info.away.name = Translation.GetText("string-clubs");
-        info.away.isAI = true;
-        info.away.kitID = awayKitID;
-        info.away.formationID = gd.tacticsData.formationID;
-        info.away.tacticsData = new TacticsData() { formationID = gd.tacticsData.formationID, lineup = gd.tacticsData.lineup, powerCards = gd.tacticsData.powerCards };
-        info.away.players = Players(gd.allPlayerData, gd);
+        engine.name = mp.isHome ? mp.GetAwayClubData().clubName : mp.GetHomeClubData().clubName;
+        engine.isAI = true;
+        engine.formationID = gd.tacticsData.formationID;
+        engine.tacticsData = new TacticsData() { formationID = gd.tacticsData.formationID, lineup = gd.tacticsData.lineup, powerCards = gd.tacticsData.powerCards };
+        engine.players = Players(gd.allPlayerData, gd);
+
+        info.home.kitID = homeKitID != 0 ? homeKitID : mp.GetHomeClubData().kitID;
+        info.away.kitID = awayKitID != 0 ? awayKitID : mp.GetAwayClubData().kitID;
         return fixture;
     }
 
     SeFixtureInfo.SePlayerInfo[] Players(PlayerData[] squad, GameData gd)
     {
-        SeFixtureInfo.SePlayerInfo[] players = new SeFixtureInfo.SePlayerInfo[squad.Length + 1];
+        SeFixtureInfo.SePlayerInfo[] players = new SeFixtureInfo.SePlayerInfo[SeController.NUM_PLAYERS + 2];
         int abilityCount = AbilityCatalogue.SetupAbilityConfig().Length;
-        for (int i = 0; i < squad.Length; i++)
+        for (int i = 0; i < squad.Length && i < SeController.NUM_PLAYERS; i++)
         {
             PlayerData p = squad[i];
             DataPackData dp = Array.Find(gd.dataPackData, d => d.PlayerDataID == p.playerDataID);

@@ -231,6 +231,37 @@ public static class Util
         return new Color(1f, 1f, 1f, 1f);
     }
 
+    /// <summary>
+    /// Whether text in this colour needs a dark outline to be read on the light popups: a perceived
+    /// brightness (ITU-R 601 weights) above 0.7.
+    /// </summary>
+    public static bool IsColourTooBright(Color colour)
+    {
+        return 0.299f * colour.r + 0.587f * colour.g + 0.114f * colour.b > 0.7f;
+    }
+
+    /// <summary>
+    /// How many times a player may use each of his abilities in a match: one more per card type above
+    /// standard (0..4), and one more from level 5.
+    /// </summary>
+    public static int GetSpecialAbilitiesUses(int cardType, int level)
+    {
+        return 1 + cardType + (level >= 5 ? 1 : 0);
+    }
+
+    /// <summary>
+    /// The text-key suffix of a legacy match card ("m-" + name): a power card's ability name (ids 1..8,
+    /// config id - 1); "sub" for a player card (ids above 1000).
+    /// </summary>
+    public static string getPowerCardName(int id)
+    {
+        if (id > 1000)
+        {
+            return "sub";
+        }
+        return GameManager.instance.configData.configPowerCards[id - 1].abilityName;
+    }
+
     public static string GetLoadingText()
     {
         return Translation.GetText("loading") + "...";

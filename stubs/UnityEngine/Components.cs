@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: renderers, materials, animators, audio, particles, cameras, canvases, inspector attributes and Social.
+// Stand-in for the Unity engine: renderers, materials, animators, audio, particles, cameras, canvases, colliders, inspector attributes and Social.
 // Nothing is drawn or played; the components keep the values the code sets. A copy made by Instantiate gets
 // its own material, animator parameters and listeners, as in Unity.
 using System;
@@ -14,6 +14,7 @@ namespace UnityEngine
 		public Color color = new Color(1, 1, 1);
 		public Material(Material source) { name = source.name; color = source.color; }
 		public Material(Shader shader) { }
+		public void SetTextureScale(string name, Vector2 scale) { }
 	}
 
 	public class Shader : Object
@@ -44,7 +45,13 @@ namespace UnityEngine
 		public Vector2 size;
 	}
 
+	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
+
+	public class LineRenderer : Renderer
+	{
+		public void SetPosition(int index, Vector3 position) { }
+	}
 
 	public class Animator : Behaviour
 	{
@@ -53,23 +60,36 @@ namespace UnityEngine
 		Dictionary<string, object> Values { get { if (!ReferenceEquals(owner, this)) { values = new Dictionary<string, object>(); owner = this; } return values; } }
 		public void SetTrigger(string name) => Values[name] = true;
 		public void SetBool(string name, bool value) => Values[name] = value;
+		public bool GetBool(string name) => Values.TryGetValue(name, out var v) && v is bool b && b;
 		public void SetInteger(string name, int value) => Values[name] = value;
+		public void SetFloat(string name, float value) => Values[name] = value;
+		public void SetLayerWeight(int layerIndex, float weight) => Values["layer " + layerIndex] = weight;
+		public float speed = 1f;
 		public void Play(string stateName) { }
 	}
 
-	public class AudioClip : Object { }
+	// A clip's length in seconds, as its asset says (a blank placeholder is silent: 0).
+	public class AudioClip : Object
+	{
+		public float length;
+	}
 
+	// Nothing is heard; a clip counts as playing from Play until its length has passed (a loop until stopped).
 	public class AudioSource : Behaviour
 	{
+		float startedAt = float.NegativeInfinity;
 		public float volume = 1f;
 		public AudioClip clip;
-		public void Play() { }
+		public bool loop;
+		public bool isPlaying => clip != null && (loop ? startedAt > float.NegativeInfinity : Time.time < startedAt + clip.length);
+		public void Play() => startedAt = Time.time;
 	}
 
 	public class ParticleSystem : Component
 	{
 		Color color = new Color(1, 1, 1);
 		MinMaxCurve rate = new MinMaxCurve { constantMax = 10 };
+		float simulationSpeed = 1f;
 		public bool isPlaying { get; private set; }
 		public void Play() => isPlaying = true;
 		public void Stop() => isPlaying = false;
@@ -83,6 +103,7 @@ namespace UnityEngine
 			readonly ParticleSystem ps;
 			internal MainModule(ParticleSystem ps) { this.ps = ps; }
 			public MinMaxGradient startColor { get => new MinMaxGradient(ps.color); set => ps.color = value.color; }
+			public float simulationSpeed { get => ps.simulationSpeed; set => ps.simulationSpeed = value; }
 		}
 
 		public struct EmissionModule
@@ -90,11 +111,13 @@ namespace UnityEngine
 			readonly ParticleSystem ps;
 			internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
 			public MinMaxCurve rate { get => ps.rate; set => ps.rate = value; }
+			public MinMaxCurve rateOverTime { get => ps.rate; set => ps.rate = value; }
 		}
 
 		public struct MinMaxCurve
 		{
 			public float constantMax { get; set; }
+			public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve { constantMax = constant };
 		}
 
 		public struct MinMaxGradient
@@ -121,12 +144,29 @@ namespace UnityEngine
 				return go.GetComponent<Camera>();
 			}
 		}
+		public Vector3 ScreenToWorldPoint(Vector3 position) => position;
+		public Vector3 WorldToScreenPoint(Vector3 position) => position;
 	}
 
 	public class Canvas : Behaviour
 	{
 		public string sortingLayerName = "Default";
+		public Camera worldCamera;
 	}
+
+	public class Collider : Component
+	{
+		public bool enabled = true;
+	}
+
+	public class CapsuleCollider : Collider
+	{
+		public Vector3 center;
+		public float height = 2f;
+	}
+
+	public class Collider2D : Behaviour { }
+	public class BoxCollider2D : Collider2D { }
 
 	public class CanvasGroup : Behaviour
 	{

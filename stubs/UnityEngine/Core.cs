@@ -203,6 +203,7 @@ namespace UnityEngine
 		internal Transform parent_;
 		internal readonly List<Transform> children = new List<Transform>();
 		public Vector3 localPosition, localScale = new Vector3(1, 1, 1), localEulerAngles;
+		public Quaternion localRotation = Quaternion.identity;
 
 		public Transform parent { get => parent_; set => SetParent(value); }
 		public Transform root => parent_ == null ? this : parent_.root;
@@ -215,6 +216,9 @@ namespace UnityEngine
 			get => parent_ == null ? localPosition : parent_.position + localPosition;
 			set => localPosition = parent_ == null ? value : value - parent_.position;
 		}
+		public Vector3 eulerAngles { get => localEulerAngles; set => localEulerAngles = value; }
+		public Vector3 forward => new Vector3(0, 0, 1);
+		public void Translate(Vector3 translation) => localPosition += translation;
 
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
@@ -303,6 +307,7 @@ namespace UnityEngine
 		public static string identifier = "com.example.footballcards";
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
+		public static int targetFrameRate = -1;
 		public static string persistentDataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH")
 			?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-client-data");
 		public static void OpenURL(string url) => EngineLoop.Trace("OpenURL " + url);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: value types (vectors, colours, rects) and the plain statics (Mathf, Screen, Input).
+// Stand-in for the Unity engine: value types (vectors, quaternions, colours, rects) and the plain statics (Mathf, Random, Screen, Input).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -9,6 +9,15 @@ namespace UnityEngine
 	{
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
+		public static Vector2 left => new Vector2(-1, 0);
+
+		// The unsigned angle in degrees, 0 to 180.
+		public static float Angle(Vector2 from, Vector2 to)
+		{
+			double d = Math.Sqrt((from.x * from.x + from.y * from.y) * (to.x * to.x + to.y * to.y));
+			if (d < 1e-15) return 0f;
+			return (float)(Math.Acos(Math.Clamp((from.x * to.x + from.y * to.y) / d, -1.0, 1.0)) * 180.0 / Math.PI);
+		}
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
 		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
@@ -28,6 +37,11 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+		public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : new Vector3(0, 0, 0); } }
+		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Math.Clamp(t, 0f, 1f); return a + (b - a) * t; }
+		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -41,11 +55,26 @@ namespace UnityEngine
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
 	}
 
+	public struct Quaternion
+	{
+		public float x, y, z, w;
+		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public static Quaternion identity => new Quaternion(0, 0, 0, 1);
+
+		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
+			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+			a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+			a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+			a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+	}
+
 	public struct Color
 	{
 		public float r, g, b, a;
 		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+		public static Color red => new Color(1, 0, 0, 1);
+		public static Color white => new Color(1, 1, 1, 1);
 	}
 
 	public struct Rect
@@ -62,6 +91,36 @@ namespace UnityEngine
 		public static float Floor(float f) => (float)Math.Floor(f);
 		public static float Round(float f) => (float)Math.Round(f);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Math.Clamp(t, 0f, 1f);
+		public const float PI = (float)Math.PI;
+		public const float Rad2Deg = 180f / PI;
+		public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+
+		// Unity's critically damped spring over the frame's deltaTime (Game Programming Gems 4, 1.10).
+		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
+		{
+			smoothTime = Math.Max(0.0001f, smoothTime);
+			float omega = 2f / smoothTime, dt = Time.deltaTime, x = omega * dt;
+			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+			float change = current - target;
+			float temp = (currentVelocity + omega * change) * dt;
+			currentVelocity = (currentVelocity - omega * temp) * exp;
+			float output = target + (change + temp) * exp;
+			if (target - current > 0f == output > target)
+			{
+				output = target;
+				currentVelocity = 0f;
+			}
+			return output;
+		}
+	}
+
+	// The generator's state is settable (InitState) so that a run can be repeated.
+	public static class Random
+	{
+		static System.Random rng = new System.Random();
+		public static void InitState(int seed) { rng = new System.Random(seed); }
+		public static int Range(int minInclusive, int maxExclusive) => maxExclusive > minInclusive ? rng.Next(minInclusive, maxExclusive) : minInclusive;
 	}
 
 	// Settable by the host; a portrait phone by default.
@@ -73,11 +132,13 @@ namespace UnityEngine
 
 	public enum KeyCode { Escape = 27 }
 
-	// The host presses a key (by Unity's key name, e.g. "escape");
+	// The host presses a key (by Unity's key name, e.g. "escape", "c") and moves the pointer;
 	// a pressed key reads as down until the end of that frame.
 	public static class Input
 	{
 		static readonly HashSet<string> pressed = new HashSet<string>();
+		public static Vector3 mousePosition { get; set; }
+		public static bool GetKeyDown(string name) => pressed.Contains(name);
 		public static bool GetKeyDown(KeyCode key) => pressed.Contains(key.ToString().ToLowerInvariant());
 		public static void PressKey(string name) => pressed.Add(name.ToLowerInvariant());
 		internal static void EndFrame() => pressed.Clear();

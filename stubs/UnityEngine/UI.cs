@@ -17,6 +17,7 @@ namespace UnityEngine.UI
 	public class Image : Graphic
 	{
 		public Sprite sprite;
+		public float fillAmount = 1f;
 	}
 
 	public class Selectable : MonoBehaviour
@@ -46,4 +47,15 @@ namespace UnityEngine.UI
 		public string text { get; set; } = "";
 	}
 
+	public class Outline : MonoBehaviour
+	{
+		public Color effectColor = new Color(0, 0, 0, 0.5f);
+	}
+
+	public class GraphicRaycaster : MonoBehaviour { }
+
+	public class CanvasScaler : MonoBehaviour
+	{
+		public Vector2 referenceResolution = new Vector2(800, 600);
+	}
 }

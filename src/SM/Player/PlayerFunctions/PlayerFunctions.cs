@@ -59,6 +59,12 @@ namespace SM.Player.PlayerFunctions
 			return level * (GetPlayerCardType(rating) + 1) * 5;
 		}
 
+		/// <summary>Loads a player's image into target and caches it under url; it comes at its own size (width x height is what the card asks for).</summary>
+		public static void UpdatePlayerImage(string url, GameObject target, int playerDataID, int width, int height)
+		{
+			global::GameManager.instance.StartCoroutine(UpdateDPImage(url, target, playerDataID, false, true));
+		}
+
 		/// <summary>
 		/// Downloads the image, shows it on go (UI Image if it has one, else SpriteRenderer) and, with
 		/// cache, keeps the sprite under the url (url + "-big" for big images), the key
