@@ -23,7 +23,7 @@ public class cSoccerEngine
 	// The engine's only source of chance, seeded, so a match plays the same from the same seed.
 	internal System.Random random;
 
-	/// <summary>mode: 0 for a match played from its start (the only one the callers make).</summary>
+	/// <summary>mode: 0, a match played from its kick-off (the only kind the callers make).</summary>
 	public cSoccerEngine(int seed, GameManager gm, int mode)
 	{
 		random = new System.Random(seed);
@@ -49,7 +49,6 @@ public class cSoccerEngine
 
 		matchStats = new cMatchStats();
 		match = new cMatch(this, info);
-		// stage 2 engine: mode 0 starts at kick-off; nothing else is asked for by the callers.
 	}
 
 	/// <summary>
