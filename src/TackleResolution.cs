@@ -48,6 +48,12 @@ public class TackleResolution : MonoBehaviour
 	/// <summary>A tackle as the engine resolves it, for the bars to show.</summary>
 	public class TackleInfo
 	{
-		// stage 2 engine: the players (home and away cPlayer), their attributes, who has the ball and who wins.
+		public cPlayer homePlayer;
+		public cPlayer awayPlayer;
+		// Their tackling (the defender) and dribbling (the player on the ball) attributes, 0..100.
+		public float homeAttr;
+		public float awayAttr;
+		public bool homeOnBall;
+		public bool homeWins;
 	}
 }

@@ -106,6 +106,67 @@ public class cMatch
 		// state.teamIndex (0 home, 1 away) for its duration.
 	}
 
+	// The commands of a side (team 0 home, 1 away): the local player's input (PitchInputHandler, the
+	// swingometer and the swipes, the tactics button) and the engine's own side give them alike. Each one
+	// returns whether the engine took it; a command the current state does not allow changes nothing.
+
+	/// <summary>The player on the ball passes to the team-mate toShirt.</summary>
+	public bool requestPass(int team, int toShirt)
+	{
+		// stage 2 engine
+		return false;
+	}
+
+	/// <summary>The player on the ball runs with it towards target.</summary>
+	public bool requestDribble(int team, v3d target)
+	{
+		// stage 2 engine
+		return false;
+	}
+
+	/// <summary>Player shirt runs to target (off the ball, or to a free ball).</summary>
+	public bool requestRun(int team, int shirt, v3d target)
+	{
+		// stage 2 engine
+		return false;
+	}
+
+	/// <summary>Player shirt tries to win the ball from the opponent on the ball (the tackle bar shows it).</summary>
+	public bool requestTackle(int team, int shirt)
+	{
+		// stage 2 engine
+		return false;
+	}
+
+	/// <summary>
+	/// The player on the ball shoots: the shot pause starts (controller.ShowShotPauseVisuals); refused,
+	/// the controller hears controller.ShotRequestWasInvalid(team).
+	/// </summary>
+	public bool requestShot(int team)
+	{
+		// stage 2 engine
+		return false;
+	}
+
+	/// <summary>The shooter's aim in the shot pause: accuracy and power 0..1 (1 the best).</summary>
+	public void shotAim(int team, float accuracy, float power)
+	{
+		// stage 2 engine
+	}
+
+	/// <summary>The defending keeper's dive in the shot pause: direction -1 (his left) to 1, quality 0..1.</summary>
+	public void keeperAim(int team, float direction, float quality)
+	{
+		// stage 2 engine
+	}
+
+	/// <summary>The side plays on in formation formationID (formationdata) from now.</summary>
+	public bool requestFormation(int team, int formationID)
+	{
+		// stage 2 engine
+		return false;
+	}
+
 	/// <summary>One kick of the shoot-out.</summary>
 	public class PenaltyKick
 	{
