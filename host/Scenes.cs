@@ -24,8 +24,15 @@ public static class Scenes
 				"donationsMessage", "dataPackNoDataPackModal", "rateAppModal", "newOrOldDeviceModal", "linkCodeModal",
 				"enterLinkCodeModal", "friendlyModal", "newFeaturesModal", "newPlayersModal", "cdkeyModal", "activityModal",
 				"playerRow", "infoRowText", "friendsModal", "genericModal", "buyKitModal", "chooseKitModal",
-				"friendliesPickerModal", "playerShopModal", "smallCardTemplate");
-			Prefabs(new GameObject("GameManager").AddComponent<GameManager>(),
+				"friendliesPickerModal", "playerShopModal", "smallCardTemplate", "playerModal=PlayerCardModal");
+			var gameManager = new GameObject("GameManager").AddComponent<GameManager>();
+			// The menu's canvas with the squad screen's card list, the top bar's level panel and the
+			// navigation bar, which the code also finds by their names alone.
+			GameObject.Find("GameCanvas/ScreenScroller/SquadScreen/ScrollView/Viewport/Content/SquadList");
+			GameObject.Find("OverlayCanvas/TopBar2(Clone)/TopBarLevelPanel");
+			GameObject.Find("OverlayCanvas/NavigationBarSlide");
+			gameManager.gameCanvas = GameObject.Find("GameCanvas");
+			Prefabs(gameManager,
 				"PlayerCard", "TacticPlayerCard", "PlayerCardLarge", "smallCardTemplate", "CashCardTemplate",
 				"CreditCardTemplate", "SmallCashCardTemplate", "SmallCreditCardTemplate", "packSummaryElement",
 				"helpScreenPrefab=HelpScreen", "playerUpgradeScreen", "managerLevelUpScreen", "loadingActionScreen",
@@ -33,6 +40,10 @@ public static class Scenes
 				"PowerCardMatchTemplate", "kitBuySlot", "kitPageIcon", "kitPageIconOff", "OpenPackScreenCashOutter",
 				"OpenPackScreenCreditOutter", "OpenPackScreenLevelOutter", "openPackScreen", "packSlotLocked",
 				"packSlotUnlock", "packSlotCountDown", "packSlotOpen");
+			// The menu holds no match canvas (the lineup is saved only outside a match).
+			Object.Destroy(new GameObject("MatchCanvas"));
+			// A card's "new" mark is off until the code shows it.
+			gameManager.PlayerCard.transform.Find("NewCard").gameObject.SetActive(false);
 		};
 	}
 

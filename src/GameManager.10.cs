@@ -891,6 +891,7 @@ public partial class GameManager : MonoBehaviour
 			Destroy(GameObject.Find(deletePlayerTactics));
 			redrawSquadScreen(false);
 			drawTransferList(gameData.transferData);
+			GameObject.Find("TopBarCashText").GetComponent<Text>().text = Util.NumberFormatter(gameData.clubData.cash);
 		}
 	}
 	

@@ -448,6 +448,13 @@ public partial class GameManager : MonoBehaviour {
 		GameObject.Find("FormationButtonRight").GetComponent<Button>().onClick.AddListener(() => {
 			MyTactics.changeFormation(gameData.tacticsData.formationID + 1);
 		});
+		// The squad heading's buttons: position filters 0 (all) to 4, orders 0 to 2, stats view.
+		for (int i = 0; i <= 4; i++) {
+			int value = i;
+			GameObject.Find("SquadFilterButton" + i).GetComponent<Button>().onClick.AddListener(() => { toggleSquadFilter(value, true); });
+			if (i <= 2) GameObject.Find("SquadOrderButton" + i).GetComponent<Button>().onClick.AddListener(() => { toggleSquadOrder(value, true); });
+		}
+		GameObject.Find("SquadStatsButton").GetComponent<Button>().onClick.AddListener(() => { toggleSquadCardsStats(!squadViewStats, true, -1); });
 		spawnedPlayerCards = new List<GameObject>();
 		spawnedTacticsCards = new List<GameObject>();
 		Util.DebugLog ("Tactics = " + gameData.tacticsData.lineup.Length);

@@ -19,16 +19,16 @@ public class ManagerPointsController : MonoBehaviour
 
     /// <summary>
     /// Counts the points up to the new value over the given time; on a new level the count starts
-    /// from 0.
+    /// from 0, and at the end the level-up screen shows and the level-points badge is redrawn.
     /// </summary>
     public void StartManagerPointsTransition(int points, int level, float seconds)
     {
         StopAllCoroutines();
         int startPoints = level == shownLevel ? shownPoints : 0;
-        StartCoroutine(Transition(startPoints, points, level, seconds));
+        StartCoroutine(Transition(startPoints, points, level, seconds, shownLevel));
     }
 
-    IEnumerator Transition(int startPoints, int endPoints, int level, float seconds)
+    IEnumerator Transition(int startPoints, int endPoints, int level, float seconds, int startLevel)
     {
         for (float t = 0f; t < seconds; t += Time.deltaTime)
         {
@@ -37,6 +37,11 @@ public class ManagerPointsController : MonoBehaviour
         }
         Draw(level, endPoints);
         Util.DebugLog("Manager level " + level + ": " + endPoints + "/" + Util.GetNextManagerLevelXP(level));
+        if (level > startLevel)
+        {
+            GameManager.instance.DrawManagerLevelUpScreen(startLevel);
+            GameManager.instance.SetManagerLevelPointsNotification();
+        }
     }
 
     void Draw(int level, int points)

@@ -7,7 +7,8 @@ public class PlayerUpgradeScreen : MonoBehaviour
 {
 	/// <summary>
 	/// Records the player as the one being upgraded (UpgradePlayer on the GameManager object) and
-	/// shows name, level step, cost, attributes and the big image.
+	/// shows name, level step, cost, attributes and the big image. Its continue button closes the
+	/// screen and plays the upgrade's reward (GameManager.ReturnFromPlayerUpgrade).
 	/// </summary>
 	public void DrawUpgradeStart(int playerDataID, string playerName, int level, int levelProgress, int rating, string photoFilename, int positionID, int[] attributes)
 	{
@@ -21,5 +22,6 @@ public class PlayerUpgradeScreen : MonoBehaviour
 			transform.Find("Attribute" + i).GetComponent<Text>().text = attributes[i].ToString();
 		}
 		GameManager.instance.getPlayerImage(playerDataID, transform.Find("PlayerImage").gameObject, false, true);
+		transform.Find("ContinueButton").GetComponent<Button>().onClick.AddListener(delegate { GameManager.instance.ReturnFromPlayerUpgrade(playerDataID); });
 	}
 }

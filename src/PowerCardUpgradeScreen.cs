@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>The power card upgrade screen.</summary>
+/// <summary>The power card upgrade screen; its continue button closes it.</summary>
 public class PowerCardUpgradeScreen : MonoBehaviour
 {
 	public void DrawUpgradeStart(int powerCardDataID, int level, int levelProgress)
@@ -9,5 +9,6 @@ public class PowerCardUpgradeScreen : MonoBehaviour
 		transform.Find("PowerCardName").GetComponent<Text>().text = GameManager.instance.configData.configPowerCards[powerCardDataID - 1].abilityName;
 		transform.Find("PowerCardLevel").GetComponent<Text>().text = level.ToString();
 		transform.Find("PowerCardProgress").GetComponent<Text>().text = levelProgress.ToString();
+		transform.Find("ContinueButton").GetComponent<Button>().onClick.AddListener(delegate { GameManager.instance.ReturnFromPlayerUpgrade(); });
 	}
 }

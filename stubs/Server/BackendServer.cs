@@ -128,13 +128,22 @@ public partial class BackendServer
 				return Login(byPlatform.TryGetValue(f["platformid"] ?? "", out club) ? club : null);
 			case "clubdataunity":
 				return ClubDataUnity(Customer(f));
+			case "saveLineup": return (club = Customer(f)) == null ? "{}" : SaveLineup(club, f["tacticsdata"]);
+			case "setNewPlayer": return (club = Customer(f)) == null ? "{}" : SetNewPlayer(club, int.Parse(f["pid"]));
+			case "upgradeplayer": return (club = Customer(f)) == null ? "{}" : UpgradePlayer(club, int.Parse(f["pid"]));
+			case "sellplayer": return (club = Customer(f)) == null ? "{}" : SellPlayer(club, int.Parse(f["pid"]));
+			case "getTransferList": return (club = Customer(f)) == null ? "{}" : GetTransferList(club);
+			case "buyplayer": return (club = Customer(f)) == null ? "{}" : BuyPlayer(club, int.Parse(f["pid"]), f["multiBuy"] == "True");
 		}
 		return "{}";
 	}
 
+	// Seconds the server's clock runs ahead (tests move it on).
+	public static int ClockShift;
+
 	static int Now()
 	{
-		return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+		return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ClockShift;
 	}
 
 	Club Customer(NameValueCollection f)
@@ -168,6 +177,9 @@ public partial class BackendServer
 			cd["freePackDate"] = now - 28800;
 			cd["goalPackDate"] = now - 86400;
 			cd["playerRequestTime"] = now - 25200;
+			foreach (JObject p in club.GameData["transferData"]) {
+				p["TransferTime"] = now + TransferListSeconds;
+			}
 			byPlatform[platformID] = club;
 			byCustomer[club.CustomerID] = club;
 		}
@@ -196,12 +208,7 @@ public partial class BackendServer
 			return "{}";
 		}
 		int now = Now();
-		// The transfer list renews every hour.
-		foreach (JObject p in club.GameData["transferData"]) {
-			if (((int?)p["TransferTime"] ?? 0) <= now) {
-				p["TransferTime"] = now + 3600;
-			}
-		}
+		RenewTransferList(club, now);
 		JObject gd = (JObject)club.GameData.DeepClone();
 		gd["serverTime"] = now;
 		club.GameData["lastOnlineDateTS"] = now;
