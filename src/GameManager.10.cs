@@ -557,6 +557,7 @@ public partial class GameManager : MonoBehaviour
 	public void MakePlayerUpgradeRequest(PlayerData playerData)
 	{
 		playerUpgradeRequestWaiting = true;
+		GetComponent<UpgradePlayer>().SetUpgradingPlayerID(playerData.playerDataID);
 		
 		AjaxRequest ajax = gameObject.AddComponent<AjaxRequest>();
 		
