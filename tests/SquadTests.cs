@@ -12,6 +12,7 @@ public class SquadTests : EngineTest
 	const string Shop = "GameCanvas/ScreenScroller/ShopScreen/PlayerCardsSection/PlayerCardsHolder/";
 	const string CardModal = "OverlayCanvas/ModalPanel(Clone)/PlayerCardModal(Clone)/";
 	const string ShopModal = "OverlayCanvas/ModalPanel(Clone)/PlayerCardShopModal/";
+	const string Badge = "OverlayCanvas/NavigationBarSlide/NavImageLayer/SquadImage/NewPlayerNotificationImage";
 	readonly BackendServer server = new BackendServer();
 
 	public SquadTests()
@@ -95,6 +96,26 @@ public class SquadTests : EngineTest
 	}
 
 	[Fact]
+	public void TournamentRulesFlagLineupPlayersAndHideBenchPlayersThatBreakThem()
+	{
+		Tournaments.instance.ParseTournamentData("{\"typeID\":7,\"ruleCountry\":\"ENG\"}");
+		Gm.tournamentMode = true;
+		Gm.tournamentModeTypeID = 7;
+		Gm.redrawSquadScreen(false);
+		Assert.Equal("Ward | 1 | Goalkeeper | XP | 0 / 10", Shown(Content + "SquadList"));
+		Assert.Null(EngineLoop.FindExisting(Content + "TacticsPitchTemplate/playerbox1/tactics102/PlayerWarning"));
+		Assert.NotNull(EngineLoop.FindExisting(Content + "TacticsPitchTemplate/playerbox2/tactics103/PlayerWarning"));
+		Assert.NotNull(EngineLoop.FindExisting(Content + "TacticsPitchTemplate/JoinDisabled"));
+		Assert.Null(EngineLoop.FindExisting(Content + "TacticsPitchTemplate/Join"));
+
+		Gm.tournamentMode = false;
+		Gm.redrawSquadScreen(false);
+		Assert.Null(EngineLoop.FindExisting(Content + "TacticsPitchTemplate/playerbox2/tactics103/PlayerWarning"));
+		Assert.Contains("Olsen", Shown(Content + "SquadList"));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void TheFormationButtonsChangeTheFormationAndTheSavedLineupComesBackWithTheClub()
 	{
 		Tap("FormationButtonLeft");
@@ -116,6 +137,10 @@ public class SquadTests : EngineTest
 		NextTransferList();
 		Buy(104, false);
 		Assert.Equal(10, Player(104).levelProgress);
+		const string shimmer = "/CardTemplate-ProgressBar/CardTemplateProgressBarSmall(Clone)/Shimmer";
+		Assert.NotNull(EngineLoop.FindExisting(Content + "TacticsPitchTemplate/playerbox3/tactics104" + shimmer));
+		Assert.Null(EngineLoop.FindExisting(Content + "TacticsPitchTemplate/playerbox0/tactics101" + shimmer));
+		Assert.Equal("1", Shown(Badge));
 
 		OpenCard("TacticsPitchTemplate/playerbox3/tactics104");
 		Assert.Equal("100", Shown(CardModal + "UpgradeButton/CostText"));
@@ -128,6 +153,8 @@ public class SquadTests : EngineTest
 		Assert.Equal(0, Player(104).levelProgress);
 		Assert.Equal("3,900", Shown("OverlayCanvas/TopBar2(Clone)/TopBarLayer2/TopBarCashText"));
 		Assert.Equal("+5", Shown(Content + "TacticsPitchTemplate/playerbox3/tactics104/MPTextToast"));
+		Assert.Null(EngineLoop.FindExisting(Content + "TacticsPitchTemplate/playerbox3/tactics104" + shimmer));
+		Assert.Null(EngineLoop.FindExisting(Badge));
 		Frames(160);
 		Assert.Equal("5/100", Shown("OverlayCanvas/TopBar2(Clone)/TopBarLevelPanel/PointsText"));
 		Assert.DoesNotContain(EngineLoop.Log, l => l.StartsWith("AjaxRequest achievementmade"));
@@ -237,10 +264,10 @@ public class SquadTests : EngineTest
 
 		Start();
 		Assert.Equal("NEW", Shown(Content + "SquadList/squad111/NewCard"));
-		Assert.Equal("1", Shown("OverlayCanvas/NavigationBarSlide/NavImageLayer/SquadImage/NewPlayerNotificationImage"));
+		Assert.Equal("1", Shown(Badge));
 		Posted("setNewPlayer", () => OpenCard("SquadList/squad111"));
 		Assert.Null(EngineLoop.FindExisting(Content + "SquadList/squad111/NewCard"));
-		Assert.Null(EngineLoop.FindExisting("OverlayCanvas/NavigationBarSlide/NavImageLayer/SquadImage/NewPlayerNotificationImage"));
+		Assert.Null(EngineLoop.FindExisting(Badge));
 		Start();
 		Assert.Equal(0, Player(111).newPlayer);
 		Assert.Empty(EngineLoop.Exceptions);
