@@ -557,6 +557,7 @@ public partial class GameManager : MonoBehaviour
 	public void MakePlayerUpgradeRequest(PlayerData playerData)
 	{
 		playerUpgradeRequestWaiting = true;
+		GetComponent<UpgradePlayer>().SetUpgradingPlayerID(playerData.playerDataID);
 		
 		AjaxRequest ajax = gameObject.AddComponent<AjaxRequest>();
 		
@@ -891,6 +892,7 @@ public partial class GameManager : MonoBehaviour
 			Destroy(GameObject.Find(deletePlayerTactics));
 			redrawSquadScreen(false);
 			drawTransferList(gameData.transferData);
+			GameObject.Find("TopBarCashText").GetComponent<Text>().text = Util.NumberFormatter(gameData.clubData.cash);
 		}
 	}
 	
