@@ -30,6 +30,11 @@ public class AjaxRequest : MonoBehaviour
         {
             data.AddField("customerid", PlayerPrefs.GetString("ASDFLKJASFD2321-S01zk"));
         }
+        // A linked device signs in with the session the server gave it.
+        if (PlayerPrefs.HasKey("ASDFLKJASFD2321-O1000zk"))
+        {
+            data.AddField("sessionid", PlayerPrefs.GetString("ASDFLKJASFD2321-O1000zk"));
+        }
 
         UnityWebRequest www = UnityWebRequest.Post(serverUrl, data);
         yield return www.Send();

@@ -241,10 +241,10 @@ public partial class ModalController : MonoBehaviour {
 
           // An already open profile modal is reused, so switching between own and opponent views
           // redraws in place instead of stacking a second modal.
-          if (GameObject.Find ("PlayerProfileModal") == null) {
+          if (getOpenModal ("PlayerProfileModal(Clone)") == null) {
                 modal = displayModal (playerProfileModal, Translation.GetText ("club-profile"), pageNumber, true);
           } else {
-                modal = GameObject.Find ("PlayerProfileModal");
+                modal = getOpenModal ("PlayerProfileModal(Clone)");
           }
 
           GameObject bottomPanel = modal.transform.Find ("BottomPanel/ScrollView").gameObject;

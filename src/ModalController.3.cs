@@ -245,10 +245,11 @@ public partial class ModalController : MonoBehaviour
         });
     }
 
-    // The contents are drawn apart from the modal (ModalContents); the scroll view holds the hitboxes.
+    // The contents are copied from ModalContents into the modal's scroll view, so they close with the modal.
     private IEnumerator SetupModalScrollArea(GameObject content, GameObject scrollView, int contentsIndex)
     {
         currentlyVisibleCamera = content;
+        content.transform.SetParent(scrollView.transform, false);
         yield return null; // the modal lays itself out in its first frame
         RectTransform contentRect = content.GetComponent<RectTransform>();
         contentRect.sizeDelta = new Vector2(scrollView.GetComponent<RectTransform>().sizeDelta.x, contentRect.sizeDelta.y);
@@ -262,6 +263,7 @@ public partial class ModalController : MonoBehaviour
         content.Find("ManagerLevel").GetComponent<Text>().text = club.level.ToString();
         content.Find("MatchesPlayed").GetComponent<Text>().text = club.matchesPlayed.ToString();
         content.Find("Wins").GetComponent<Text>().text = club.wins.ToString();
+        content.Find("Players").GetComponent<Text>().text = players.Length.ToString();
     }
 
     // tactics.lineup holds playerDataIDs; the index is the pitch slot ("playerbox" + index).

@@ -125,9 +125,13 @@ public partial class BackendServer
 			case "getuser":
 				return Login(ClubFor(f["platformid"], f["platformuser"], "1", f["lang"]));
 			case "authenticate":
-				return Login(byPlatform.TryGetValue(f["platformid"] ?? "", out club) ? club : null);
+				return Login(Session(f) ?? (byPlatform.TryGetValue(f["platformid"] ?? "", out club) ? club : null));
 			case "clubdataunity":
 				return ClubDataUnity(Customer(f));
+			case "changename": return ChangeName(Customer(f), f["name"]);
+			case "cdkey": return CodeKey(Customer(f), f["cdkey"]);
+			case "getlinkcode": return GetLinkCode(Customer(f));
+			case "linkdevice": return LinkDevice(f["linkcode"]);
 		}
 		return "{}";
 	}
