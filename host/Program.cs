@@ -10,6 +10,7 @@ using UnityStandIn;
 //   <object path>                     clicks the Button on that object
 //   <object path> <method> [argument] calls a script's method with SendMessage
 //   show <object path>                prints the texts shown on that object and its children
+//   key <key name>                    presses a key for one frame (e.g. "key escape", the back button)
 //   quit                              ends the program
 // Usage: Host <scene> [seconds]   (without seconds it runs until "quit" or the end of the input)
 public static class Program
@@ -33,6 +34,7 @@ public static class Program
 			{
 				if (line.Trim() == "quit") endAt = 0;
 				else if (line.StartsWith("show ")) Show(line.Substring(5).Trim());
+				else if (line.StartsWith("key ")) Input.PressKey(line.Substring(4).Trim());
 				else if (line.Trim().Length > 0) Tap(line.Trim());
 			}
 			if (lines.IsCompleted && endAt == double.MaxValue) endAt = Time.time + 5;
@@ -60,7 +62,8 @@ public static class Program
 		if (n == words.Length)
 		{
 			var button = target.GetComponent<Button>();
-			if (button.interactable && button.isActiveAndEnabled) button.onClick.Invoke();
+			// As the engine's event system does, an exception in a tap's listener is logged and the run goes on.
+			if (button.interactable && button.isActiveAndEnabled) try { button.onClick.Invoke(); } catch (Exception e) { Debug.Log("Exception: " + e); }
 		}
 		else target.SendMessage(words[n], words.Length > n + 1 ? string.Join(" ", words.Skip(n + 1)) : null);
 	}

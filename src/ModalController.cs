@@ -130,11 +130,6 @@ public partial class ModalController : MonoBehaviour
 
     private void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
-        {
-            closeAllModals();
-        }
-
         if (!showFixtureShareButton)
         {
             showFixtureShareTimer -= Time.deltaTime;
