@@ -252,6 +252,11 @@ public class ModalTests : EngineTest
 		Tap(Panel + "/GenericModal(Clone)/BottomPanel/NoButton");
 		Assert.Equal(0, Modals.ModalCount);
 
+		// The leaderboard's replays tab on the first modal of the run.
+		Tap("GameCanvas/ScreenScroller/MainScreen/MainContents/OptionsPanel/LeaderboardsButton");
+		Tap(Panel + "/LeaderboardModal/TabsPanel/ReplaysButton");
+		Tap(Panel);
+
 		// 4,500 cash costs more credits than the club has.
 		Gm.buyCash(3);
 		Assert.Equal(Translation.GetText("not-enough-credits"), Shown(Panel + "/NoCreditsModal(Clone)/TopPanel/ModalTopPanel/TitleText"));
