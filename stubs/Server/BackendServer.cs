@@ -125,7 +125,7 @@ public partial class BackendServer
 			case "getuser":
 				return Login(ClubFor(f["platformid"], f["platformuser"], "1", f["lang"]));
 			case "authenticate":
-				return Login(byPlatform.TryGetValue(f["platformid"] ?? "", out club) ? club : null);
+				return Login(Session(f) ?? (byPlatform.TryGetValue(f["platformid"] ?? "", out club) ? club : null));
 			case "clubdataunity":
 				return ClubDataUnity(Customer(f));
 			case "buycash": return BuyCash(Customer(f), f);
@@ -142,6 +142,10 @@ public partial class BackendServer
 			case "sellplayer": return (club = Customer(f)) == null ? "{}" : SellPlayer(club, int.Parse(f["pid"]));
 			case "getTransferList": return (club = Customer(f)) == null ? "{}" : GetTransferList(club);
 			case "buyplayer": return (club = Customer(f)) == null ? "{}" : BuyPlayer(club, int.Parse(f["pid"]), f["multiBuy"] == "True");
+			case "changename": return ChangeName(Customer(f), f["name"]);
+			case "cdkey": return CodeKey(Customer(f), f["cdkey"]);
+			case "getlinkcode": return GetLinkCode(Customer(f));
+			case "linkdevice": return LinkDevice(f["linkcode"]);
 		}
 		return "{}";
 	}
