@@ -24,7 +24,7 @@ public static class Scenes
 				"donationsMessage", "dataPackNoDataPackModal", "rateAppModal", "newOrOldDeviceModal", "linkCodeModal",
 				"enterLinkCodeModal", "friendlyModal", "newFeaturesModal", "newPlayersModal", "cdkeyModal", "activityModal",
 				"playerRow", "infoRowText", "friendsModal", "genericModal", "buyKitModal", "chooseKitModal",
-				"friendliesPickerModal", "playerShopModal", "smallCardTemplate");
+				"friendliesPickerModal", "playerShopModal", "smallCardTemplate", "packModal");
 			Prefabs(new GameObject("GameManager").AddComponent<GameManager>(),
 				"PlayerCard", "TacticPlayerCard", "PlayerCardLarge", "smallCardTemplate", "CashCardTemplate",
 				"CreditCardTemplate", "SmallCashCardTemplate", "SmallCreditCardTemplate", "packSummaryElement",
@@ -32,7 +32,7 @@ public static class Scenes
 				"endTutorialStageScreen", "endMatchScreen=MatchEndScreen", "endMatchStatsPanel", "PlayerMatchCardTemplate",
 				"PowerCardMatchTemplate", "kitBuySlot", "kitPageIcon", "kitPageIconOff", "OpenPackScreenCashOutter",
 				"OpenPackScreenCreditOutter", "OpenPackScreenLevelOutter", "openPackScreen", "packSlotLocked",
-				"packSlotUnlock", "packSlotCountDown", "packSlotOpen");
+				"packSlotUnlock", "packSlotCountDown", "packSlotOpen", "gameCanvas");
 		};
 	}
 

@@ -374,8 +374,8 @@ public partial class GameManager : MonoBehaviour
 				slotPackCreditAmount = pack.transform.Find("PackSlot-CreditAmount").gameObject;
 				slotPackStart = true;
 				updateslotPackCountDown(now);
-				// The unlocking pack can be opened at once for credits.
-				packButton.onClick.AddListener(delegate { buyPack(packLevel, packSlot, SlotPackOpenCost()); });
+				// The unlocking pack's speed-up modal opens it at once for credits.
+				packButton.onClick.AddListener(delegate { ModalController.Instance().ShowSlotPackModal(packLevel, packSlot, unlockTime); });
 			}
 			else if (state == 3)
 			{
@@ -558,11 +558,11 @@ public partial class GameManager : MonoBehaviour
 		seconds.GetComponent<Text>().text = ":" + left.Seconds.ToString("00");
 	}
 
-	// Opening the unlocking slot pack early costs a credit per started 10 minutes left, at least one
-	// (as the speed-up modal counts).
-	int SlotPackOpenCost()
+	// Opening the unlocking slot pack early costs a credit per started 10 whole minutes left, at
+	// least one (as the speed-up modal counts).
+	public int SlotPackOpenCost()
 	{
 		int now = (int)(DateTime.UtcNow - epochStart).TotalSeconds + serverTimeDifference;
-		return Math.Max(1, (int)Math.Ceiling((slotPackTimer1 - now) / 600));
+		return Math.Max(1, (int)Math.Ceiling(Math.Floor((slotPackTimer1 - now) / 60) / 10));
 	}
 }

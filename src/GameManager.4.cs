@@ -166,6 +166,10 @@ public partial class GameManager : MonoBehaviour {
 		GameObject.Find("Shop-PackSlot1").transform.Find("PackSlot1-Amount").GetComponent<Text>().text = Util.NumberFormatter( Util.GetBuyPackAmount(5, 0) );
 		GameObject.Find("Shop-PackSlot2").transform.Find("PackSlot2-Amount").GetComponent<Text>().text = Util.NumberFormatter( Util.GetBuyPackAmount(6, 0) );
 		GameObject.Find("Shop-PackSlot3").transform.Find("PackSlot3-Amount").GetComponent<Text>().text = Util.NumberFormatter( Util.GetBuyPackAmount(7, 0) );
+		// A shop pack is bought at its level's price (buyPack's credit check) and opened at once.
+		GameObject.Find("Shop-PackSlot1").GetComponent<Button>().onClick.AddListener(delegate { buyPack(5, 0, 0); });
+		GameObject.Find("Shop-PackSlot2").GetComponent<Button>().onClick.AddListener(delegate { buyPack(6, 0, 0); });
+		GameObject.Find("Shop-PackSlot3").GetComponent<Button>().onClick.AddListener(delegate { buyPack(7, 0, 0); });
 		
 		// This is the same level computed for the arena panel, shown on all three shop pack slots.
 		string pseudoArenaLevelName = Util.GetArenaLevelName(Util.GetArenaLevel(gameData.clubData.gamePoints));

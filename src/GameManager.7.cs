@@ -129,7 +129,7 @@ public partial class GameManager : MonoBehaviour
 		if(initialPack)
 		{
 			// An initial pack treats every owned player as a progress player and indexes
-			// playerData directly from the end, ignoring packData.levelProgressPlayers.
+			// playerData directly, ignoring packData.levelProgressPlayers.
 			levelProgressPlayersNum = gameData.playerDataIDs.Length;
 		}
 
@@ -143,12 +143,11 @@ public partial class GameManager : MonoBehaviour
 			if(addedPlayersNum >0)
 			{
 
-				// Decremented before use, so added players are read from the last entry of
-				// addedPlayers backwards.
+				// Card i holds addedPlayers[i]: openPack reveals card c with addedPlayers[c].
 				addedPlayersNum--;
 				// IndexOf returns -1 when the ID is not in playerDataIDs, and playerData[-1] then
 				// throws.
-				int key = System.Array.IndexOf(gameData.playerDataIDs, gameData.packData.addedPlayers[addedPlayersNum]);
+				int key = System.Array.IndexOf(gameData.playerDataIDs, gameData.packData.addedPlayers[gameData.packData.addedPlayersNum - 1 - addedPlayersNum]);
 				PlayerData playerData = gameData.playerData[key];
 				GameObject playerCardObj = Instantiate(PlayerCardLarge, openPackScreenTemp.transform.Find("OpenPackScreen-CardStack").Find("CardStackHolder"), false) as GameObject;
 			    RectTransform rect = playerCardObj.transform.GetComponent<RectTransform>();
@@ -174,8 +173,9 @@ public partial class GameManager : MonoBehaviour
 				int key = 0;
 				if(initialPack)
 				{
+					// Card i holds playerData[i]: openInitialPack reveals card c with playerData[c].
 					levelProgressPlayersNum--;
-					key = levelProgressPlayersNum;
+					key = gameData.playerDataIDs.Length - 1 - levelProgressPlayersNum;
 				}
 				else
 				{

@@ -516,6 +516,28 @@ public partial class ModalController : MonoBehaviour
         laterButton.onClick.AddListener(closeModal);
     }
 
+    // The speed-up modal of the unlocking slot pack: updateslotPackCountDown shows the time left and
+    // the credits that open the pack now each second, and closes the modal once the pack unlocks.
+    public void ShowSlotPackModal(int packLevel, int packSlot, double unlockTime)
+    {
+        GameObject modal = displayModal(packModal, Util.GetPackName(packLevel, true));
+        Transform bottomPanel = modal.transform.Find("BottomPanel");
+        bottomPanel.Find("PackImage").GetComponent<PackImageController>().LoadPackImage(packLevel);
+        slotPackTimerMinuteOutter = bottomPanel.Find("PackSlot-Timer-Digital").gameObject;
+        slotPackTimerSecondsOutter = bottomPanel.Find("PackSlot-Timer-Digital-seconds").gameObject;
+        Button openButton = bottomPanel.Find("OpenButton").GetComponent<Button>();
+        openButton.transform.Find("Text").GetComponent<Text>().text = Translation.GetText("pack-open");
+        slotPackCreditAmount = openButton.transform.Find("PackSlot-CreditAmount").gameObject;
+        slotPackTimer1 = unlockTime;
+        slotPackStart = true;
+        updateslotPackCountDown();
+        openButton.onClick.AddListener(delegate
+        {
+            closeModal();
+            GameManager.instance.buyPack(packLevel, packSlot, GameManager.instance.SlotPackOpenCost());
+        });
+    }
+
     // BuyKitCallback (GameManager) finds this modal as "BuyKitModal(Clone)".
     public void ShowBuyKitModal(int kitID, int coinAmount)
     {

@@ -30,9 +30,9 @@ public class PackOpening : MonoBehaviour
 
 	/// <summary>
 	/// Instantiates the pack screen (GameManager.openPackScreen) on "OverlayCanvas" as
-	/// "OpenPackScreen" and keeps it in GameManager.openPackScreenTemp. Without a prefab the screen
-	/// is built from screenParts, the card stack and the summary hidden. The starter-pack title and
-	/// text show only for the initial pack.
+	/// "OpenPackScreen" and keeps it in GameManager.openPackScreenTemp. The parts of screenParts the
+	/// prefab lacks are added; the card stack and the summary start hidden. The starter-pack title
+	/// and text show only for the initial pack.
 	/// </summary>
 	public void DrawPackOpeningScreen(int packLevel, bool initialPack)
 	{
@@ -42,16 +42,13 @@ public class PackOpening : MonoBehaviour
 		gm.openPackScreenTemp = screen;
 		Transform t = screen.transform;
 
-		if (gm.openPackScreen == null)
+		foreach (string part in screenParts)
 		{
-			foreach (string part in screenParts)
-			{
-				Build(t, part);
-			}
-			t.Find("OpenPackScreen-CardStack/CardStackHolder").GetComponent<CanvasGroup>().alpha = 0f;
-			t.Find("Summary").GetComponent<CanvasGroup>().alpha = 0f;
-			t.Find("Summary/PackImage").gameObject.SetActive(false);
+			Build(t, part);
 		}
+		t.Find("OpenPackScreen-CardStack/CardStackHolder").GetComponent<CanvasGroup>().alpha = 0f;
+		t.Find("Summary").GetComponent<CanvasGroup>().alpha = 0f;
+		t.Find("Summary/PackImage").gameObject.SetActive(false);
 
 		Transform pack = t.Find("PackOpenModel").GetChild(0);
 		pack.GetComponent<PackOpeningController>().initialPack = initialPack;

@@ -26,12 +26,20 @@ public partial class BackendServer
 		public JObject ConfigData, GameData;
 	}
 
-	readonly JObject seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+	readonly JObject seed;
 	readonly Dictionary<string, Club> byPlatform = new Dictionary<string, Club>();
 	readonly Dictionary<int, Club> byCustomer = new Dictionary<int, Club>();
 	int nextCustomerID = 1001;
 	int port;
 	HttpListener listener;
+
+	// New clubs are made from seed.json with the values of another data file in stubs/Server laid
+	// over it (seed-tutorial.json: a club at the start of its tutorial).
+	public BackendServer(string seedFile = "seed.json")
+	{
+		seed = JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "seed.json")));
+		seed.Merge(JObject.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, seedFile))), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+	}
 
 	// "http://127.0.0.1:PORT/"; the address the client posts to.
 	public string BaseUrl { get; private set; }
@@ -128,6 +136,10 @@ public partial class BackendServer
 				return Login(byPlatform.TryGetValue(f["platformid"] ?? "", out club) ? club : null);
 			case "clubdataunity":
 				return ClubDataUnity(Customer(f));
+			case "buypack":
+				return BuyPack(Customer(f), f);
+			case "packstart":
+				return PackStart(Customer(f), f);
 		}
 		return "{}";
 	}
