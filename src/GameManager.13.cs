@@ -502,8 +502,8 @@ public partial class GameManager : MonoBehaviour
 
 	/// <summary>
 	/// Matches the cards to the players by name ("tactics"/"squad" + ID) and rebuilds both lists in
-	/// gameData.playerData order, split by the lineup, as redrawSquadScreen indexes them. Cards of
-	/// players no longer in the squad are destroyed.
+	/// gameData.playerData order, split by the lineup, as redrawSquadScreen indexes them. Players
+	/// without a card get one; cards of players no longer in the squad are destroyed.
 	/// </summary>
 	public void syncSquadSpawnedList()
 	{
@@ -513,7 +513,12 @@ public partial class GameManager : MonoBehaviour
 		foreach (PlayerData player in gameData.playerData)
 		{
 			GameObject card = cards.Find(c => c.name == "tactics" + player.playerDataID || c.name == "squad" + player.playerDataID);
-			if (card != null)
+			if (card == null)
+			{
+				// A player who has no card yet (a pack closed before its cards were dealt) gets one.
+				addPlayerToSpawnedArray(player.playerDataID, true);
+			}
+			else
 			{
 				cards.Remove(card);
 				if (Array.IndexOf(gameData.tacticsData.lineup, player.playerDataID) >= 0)

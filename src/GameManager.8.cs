@@ -97,10 +97,14 @@ public partial class GameManager : MonoBehaviour
 
                     } else if (gameData.packData.rewardCount == 0) {
                         cardStack.Find("ParticlesFireflies").GetComponent<ParticleSystem>().Stop();
+                        // Without a pack snapshot (closed before the rip) the summary closes the
+                        // screen instead; there is then no summary to wait on and no card to remove.
+                        showPackSummary = previousPack != null;
                         ShowPackOpeningSummary();
-                        showPackSummary = true;
 
-                        Destroy(cardStack.Find("CardStackHolder").GetChild(gameData.packData.rewardCount).gameObject);
+                        if (showPackSummary) {
+                            Destroy(cardStack.Find("CardStackHolder").GetChild(gameData.packData.rewardCount).gameObject);
+                        }
 
                     } else {
 
