@@ -46,6 +46,12 @@ public class PackOpening : MonoBehaviour
 		{
 			Build(t, part);
 		}
+		// The card stack's opening animation sends its events to a SkipCardAnimation.
+		GameObject cardStack = t.Find("OpenPackScreen-CardStack").gameObject;
+		if (cardStack.GetComponent<SkipCardAnimation>() == null)
+		{
+			cardStack.AddComponent<SkipCardAnimation>();
+		}
 		t.Find("OpenPackScreen-CardStack/CardStackHolder").GetComponent<CanvasGroup>().alpha = 0f;
 		t.Find("Summary").GetComponent<CanvasGroup>().alpha = 0f;
 		t.Find("Summary/PackImage").gameObject.SetActive(false);
