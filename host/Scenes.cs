@@ -25,7 +25,7 @@ public static class Scenes
 				"donationsMessage", "dataPackNoDataPackModal", "rateAppModal", "newOrOldDeviceModal", "linkCodeModal",
 				"enterLinkCodeModal", "friendlyModal", "newFeaturesModal", "newPlayersModal", "cdkeyModal", "activityModal",
 				"playerRow", "infoRowText", "friendsModal", "genericModal", "buyKitModal", "chooseKitModal",
-				"friendliesPickerModal", "playerShopModal", "smallCardTemplate", "playerModal=PlayerCardModal");
+				"friendliesPickerModal", "playerShopModal", "smallCardTemplate", "playerModal=PlayerCardModal", "packModal");
 			var gameManager = new GameObject("GameManager").AddComponent<GameManager>();
 			// The menu's canvas with the squad screen's card list, the top bar's level panel and the
 			// navigation bar, which the code also finds by their names alone.

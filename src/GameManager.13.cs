@@ -378,8 +378,8 @@ public partial class GameManager : MonoBehaviour
 				slotPackCreditAmount = pack.transform.Find("PackSlot-CreditAmount").gameObject;
 				slotPackStart = true;
 				updateslotPackCountDown(now);
-				// The unlocking pack can be opened at once for credits.
-				packButton.onClick.AddListener(delegate { buyPack(packLevel, packSlot, SlotPackOpenCost()); });
+				// The unlocking pack's speed-up modal opens it at once for credits.
+				packButton.onClick.AddListener(delegate { ModalController.Instance().ShowSlotPackModal(packLevel, packSlot, unlockTime); });
 			}
 			else if (state == 3)
 			{
@@ -506,8 +506,8 @@ public partial class GameManager : MonoBehaviour
 
 	/// <summary>
 	/// Matches the cards to the players by name ("tactics"/"squad" + ID) and rebuilds both lists in
-	/// gameData.playerData order, split by the lineup, as redrawSquadScreen indexes them. Cards of
-	/// players no longer in the squad are destroyed.
+	/// gameData.playerData order, split by the lineup, as redrawSquadScreen indexes them. Players
+	/// without a card get one; cards of players no longer in the squad are destroyed.
 	/// </summary>
 	public void syncSquadSpawnedList()
 	{
@@ -517,7 +517,12 @@ public partial class GameManager : MonoBehaviour
 		foreach (PlayerData player in gameData.playerData)
 		{
 			GameObject card = cards.Find(c => c.name == "tactics" + player.playerDataID || c.name == "squad" + player.playerDataID);
-			if (card != null)
+			if (card == null)
+			{
+				// A player who has no card yet (a pack closed before its cards were dealt) gets one.
+				addPlayerToSpawnedArray(player.playerDataID, true);
+			}
+			else
 			{
 				cards.Remove(card);
 				if (Array.IndexOf(gameData.tacticsData.lineup, player.playerDataID) >= 0)
@@ -562,11 +567,11 @@ public partial class GameManager : MonoBehaviour
 		seconds.GetComponent<Text>().text = ":" + left.Seconds.ToString("00");
 	}
 
-	// Opening the unlocking slot pack early costs a credit per started 10 minutes left, at least one
-	// (as the speed-up modal counts).
-	int SlotPackOpenCost()
+	// Opening the unlocking slot pack early costs a credit per started 10 whole minutes left, at
+	// least one (as the speed-up modal counts).
+	public int SlotPackOpenCost()
 	{
 		int now = (int)(DateTime.UtcNow - epochStart).TotalSeconds + serverTimeDifference;
-		return Math.Max(1, (int)Math.Ceiling((slotPackTimer1 - now) / 600));
+		return Math.Max(1, (int)Math.Ceiling(Math.Floor((slotPackTimer1 - now) / 60) / 10));
 	}
 }
