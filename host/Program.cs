@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.Linq;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityStandIn;
 
@@ -10,6 +12,7 @@ using UnityStandIn;
 //   <object path>                     clicks the Button on that object
 //   <object path> <method> [argument] calls a script's method with SendMessage
 //   show <object path>                prints the texts shown on that object and its children
+//   press|release|tap <path> [x y]    the pointer down, up or both on that object at screen point x y
 //   quit                              ends the program
 // Usage: Host <scene> [seconds]   (without seconds it runs until "quit" or the end of the input)
 public static class Program
@@ -33,6 +36,7 @@ public static class Program
 			{
 				if (line.Trim() == "quit") endAt = 0;
 				else if (line.StartsWith("show ")) Show(line.Substring(5).Trim());
+				else if (Pointer(line.Trim())) { }
 				else if (line.Trim().Length > 0) Tap(line.Trim());
 			}
 			if (lines.IsCompleted && endAt == double.MaxValue) endAt = Time.time + 5;
@@ -48,6 +52,31 @@ public static class Program
 	{
 		var target = EngineLoop.FindExisting(path);
 		Debug.Log(path + ": " + (target == null ? "no active object" : string.Join(" | ", target.GetComponentsInChildren<Text>().Select(t => t.text))));
+	}
+
+	// press|release|tap <object path> [x y]: the pointer goes down, up or both at screen point x y (else where
+	// it is) on that object, as the input module delivers it: a press selects the object if it is a
+	// Selectable (else nothing), and the object's pointer handlers hear it.
+	public static bool Pointer(string line)
+	{
+		var words = line.Split(' ').ToList();
+		if (words[0] != "press" && words[0] != "release" && words[0] != "tap") return false;
+		if (words.Count > 3 && float.TryParse(words[^2], NumberStyles.Float, CultureInfo.InvariantCulture, out float x) && float.TryParse(words[^1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y))
+		{
+			Input.mousePosition = new Vector3(x, y, 0);
+			words.RemoveRange(words.Count - 2, 2);
+		}
+		var target = EngineLoop.FindExisting(string.Join(" ", words.Skip(1)));
+		if (target == null) { Debug.Log("no active object " + line); return true; }
+		var data = new PointerEventData(EventSystem.current);
+		if (words[0] != "release")
+		{
+			var selectable = target.GetComponents<Component>().OfType<Selectable>().FirstOrDefault(s => s.enabled && s.interactable);
+			EventSystem.current?.SetSelectedGameObject(selectable != null ? target : null);
+			foreach (var handler in target.GetComponents<Component>().OfType<IPointerDownHandler>()) handler.OnPointerDown(data);
+		}
+		if (words[0] != "press") foreach (var handler in target.GetComponents<Component>().OfType<IPointerUpHandler>()) handler.OnPointerUp(data);
+		return true;
 	}
 
 	static void Tap(string line)

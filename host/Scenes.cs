@@ -90,13 +90,21 @@ public static class Scenes
 			new GameObject("PitchInput").AddComponent<PitchInputHandler>();
 			new GameObject("PitchSwipe").AddComponent<MatchBallSwipe>();
 			new GameObject("KeeperSwipe").AddComponent<MatchKeeperSwipe>();
-			new GameObject("PitchRaycastZone").AddComponent<PitchCardController>();
+			Prefabs(new GameObject("PitchRaycastZone").AddComponent<PitchCardController>(), "subCardPrefab");
 			new GameObject("ValidPlayZone").AddComponent<Selectable>();
 			Prefabs(new GameObject("EffectsController").AddComponent<PitchEffects>(), "subTPEffect");
 			var generator = new GameObject("PlayerGenerator").AddComponent<PlayerModelGenerator>();
 			Prefabs(generator, "playerModelPrefab");
 			Tree(generator.playerModelPrefab, "Rig/Bip01/Bip01 Pelvis/Bip01 Spine/Bip01 Spine1/Bip01 Neck/Bip01 R Clavicle/Bip01 R UpperArm/Bip01 R Forearm/Bip01 R Hand/Bip01 R Finger0", "Rig/Body");
 			generator.playerModelPrefab.transform.Find("Rig/Body").gameObject.AddComponent<SkinnedMeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Kit" };
+
+			// The card hands: both sides' boost-card slots, the ability hand (four slots, the next card) and the sub cards' place.
+			foreach (string side in new[] { "HomeMatchSlots/BoostCards/", "AwayBoostCards/Away" })
+				foreach (string slot in new[] { "PackSlot1", "PackSlot2", "PackSlot3", "PackSlot4", "NextPackSlot" })
+					GameObject.Find("MatchCanvas/" + side + slot);
+			for (int i = 0; i < 4; i++) GameObject.Find("MatchCanvas/HomeMatchSlots/PowerCards/Card" + (i + 1)).AddComponent<PowerCardElement>().slotIndex = i;
+			Prefabs(GameObject.Find("MatchCanvas/HomeMatchSlots/PowerCards").AddComponent<PowerCardController>(), "powerCardPrefab");
+			GameObject.Find("MatchCanvas/HomeMatchSlots/SubCards");
 
 			var se = new GameObject("PitchHolder").AddComponent<SeController>();
 			Prefabs(se, "newBallPrefab", "tapPreview", "playerDetailsPrefab", "fingerTrailPrefab", "pitchPrefab", "tackleResolutionBarPrefab",
@@ -105,6 +113,7 @@ public static class Scenes
 			Tree(se.playerDetailsPrefab, "PlayerCircle/FeetCircle", "UsableMarker", "TeamColours/Colour", "TeamColours/Highlight",
 				"TeamColours/Shadow", "TeamColours/TeamHighlight", "ClickHitbox", "TargetEffect/TargetEffectSpikes", "TargetEffectDashed",
 				"PlayerCircleCanvas/PassTargetEffect");
+			se.playerDetailsPrefab.transform.Find("UsableMarker").gameObject.SetActive(false);
 			foreach (var button in new System.Type[] { typeof(SubPitchButton), typeof(PlayerPitchButton), typeof(BoxCollider2D) })
 				se.playerDetailsPrefab.transform.Find("ClickHitbox").gameObject.AddComponent(button);
 			se.playerDetailsPrefab.AddComponent<PlayerDetailsCircleController>();

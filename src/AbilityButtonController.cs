@@ -15,6 +15,9 @@ public class AbilityButtonController : MonoBehaviour
 	readonly Dictionary<int, PlayerAbility[]> abilities = new Dictionary<int, PlayerAbility[]>();
 	int shownShirt;
 	int buttonsShown;
+	PlayerAbility[] shown;
+	// The button pressed (its ability armed for the pitch input), -1 none.
+	int usedButton = -1;
 	PlayerAbility fakeAbility;
 
 	public void AddPlayersAbilities(PlayerAbility[] playerAbilities, int shirt)
@@ -36,7 +39,7 @@ public class AbilityButtonController : MonoBehaviour
 	public void ShowPlayersAbilityButtons(int shirt)
 	{
 		shownShirt = shirt;
-		PlayerAbility[] shown;
+		shown = null;
 		abilities.TryGetValue(shirt, out shown);
 		DrawButtons(shown);
 	}
@@ -46,10 +49,28 @@ public class AbilityButtonController : MonoBehaviour
 		ShowPlayersAbilityButtons(shownShirt);
 	}
 
+	/// <summary>Clears the mark of the button pressed, so that it can be pressed again.</summary>
 	public void ClearButtonUsed()
 	{
-		// stage 2: clear the mark of the button whose ability was just used (UsePlayerAbility), so that
-		// it can be pressed again.
+		usedButton = -1;
+		RedrawPlayerAbilities();
+	}
+
+	/// <summary>
+	/// A tap on button index: its ability (acting on the player shown) is armed for the pitch input's next
+	/// command, and the button is marked until ClearButtonUsed.
+	/// </summary>
+	public void UseAbilityButton(int index)
+	{
+		if (shown == null || usedButton >= 0 || !shown[index].IsUsable())
+		{
+			return;
+		}
+		PlayerAbility ability = shown[index];
+		ability.SetTargetPlayer(shownShirt);
+		GameObject.Find("PitchInput").GetComponent<PitchInputHandler>().SetButtonAbility(ability);
+		usedButton = index;
+		RedrawPlayerAbilities();
 	}
 
 	/// <summary>The tutorial's ability: shown on the buttons by ShowFakeAbility, not played.</summary>
@@ -61,23 +82,29 @@ public class AbilityButtonController : MonoBehaviour
 
 	public void ShowFakeAbility()
 	{
+		shown = null;
 		DrawButtons(new PlayerAbility[] { fakeAbility });
 	}
 
-	void DrawButtons(PlayerAbility[] shown)
+	// Each button taps UseAbilityButton with its index; while one is marked, none is interactable.
+	void DrawButtons(PlayerAbility[] drawn)
 	{
-		// stage 2: a tap on a button plays its ability through SeController.UsePlayerAbility; which
-		// abilities may be used where (own half, opposition half, box, shot pause) is decided here.
-		int count = shown == null || disabledInTutorial || hideButtons ? 0 : shown.Length;
+		int count = drawn == null || disabledInTutorial || hideButtons ? 0 : drawn.Length;
 		for (int i = 0; i < System.Math.Max(count, buttonsShown); i++)
 		{
 			Transform button = transform.Find("AbilityButton" + i);
 			button.gameObject.SetActive(i < count);
 			if (i < count)
 			{
-				AbilityState state = shown[i].GetCurrentState();
+				AbilityState state = drawn[i].GetCurrentState();
 				button.Find("Name").GetComponent<Text>().text = state.name;
 				button.Find("Cost").GetComponent<Text>().text = state.abilityCost.ToString();
+				int index = i;
+				Button tap = button.GetComponent<Button>();
+				tap.onClick.RemoveAllListeners();
+				tap.onClick.AddListener(delegate { UseAbilityButton(index); });
+				tap.interactable = usedButton < 0;
+				button.Find("Used").gameObject.SetActive(i == usedButton);
 			}
 		}
 		buttonsShown = count;

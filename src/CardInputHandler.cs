@@ -95,7 +95,7 @@ public class CardInputHandler : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     void Update () {
 
         // Done on the first frame rather than in Start, so the canvas rect has been laid out. The
-        // scales are stored but not read anywhere in this class.
+        // scales turn the pointer's screen position into the canvas units of the card's label.
         if (runOnce)
         {
             Rect canvasRectSize = GameObject.Find("MatchCanvas").GetComponent<RectTransform>().rect;
@@ -163,14 +163,16 @@ public class CardInputHandler : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         // Use proceeds only when the team's power is strictly greater than the cost, so a cost of
         // 5 needs more than 5 power.
         SeController powerController = GameObject.Find("PitchHolder").GetComponent<SeController>();
-        float currentTeamsPower = powerController.getTeamsPower(0);
+        // The local user's side: 0 home, 1 away.
+        int team = powerController.GetLocalTeam();
+        float currentTeamsPower = powerController.getTeamsPower(team);
         int cost = powerController.getPowerCost(cardID);
 
         if (currentTeamsPower > cost) {
 
             // The next card ID is fetched before playCard runs, which works from the slot's
             // current card.
-            int nextCard = powerController.getNextCard(cardID, 0);
+            int nextCard = powerController.getNextCard(cardID, team);
 
             string newCardName = Util.getPowerCardName(nextCard);
             localAnimator.SetBool("Confirmed", true);
@@ -206,13 +208,13 @@ public class CardInputHandler : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
                 string powerUpText = Translation.GetText("m-" + cardName);
 
-                powerController.playCard(slotNumber, newCardName, nextCard, cardID, cardName, xyz, 0, cost);
+                powerController.playCard(slotNumber, newCardName, nextCard, cardID, cardName, xyz, team, cost);
                 GameObject text = Instantiate(powerController.powerUpTextPrefab);
                 Text textBubble = text.GetComponent<Text>();
                 textBubble.text = powerUpText;
 
                 text.transform.SetParent(GameObject.Find("MatchCanvas").transform, false); // to be parented in local coordinates
-                text.GetComponent<RectTransform>().anchoredPosition = new Vector2(correctedPosition.x , correctedPosition.y);
+                text.GetComponent<RectTransform>().anchoredPosition = new Vector2(correctedPosition.x / screenWidthScale, correctedPosition.y / screenHeightScale);
                 text.GetComponent<Text>().color = new Color(1f, 0.2f, 0.2f, 0.8f);
 
 
@@ -225,15 +227,15 @@ public class CardInputHandler : MonoBehaviour, IPointerDownHandler, IPointerUpHa
             {
 
                 Vector3 xyz = Camera.main.ScreenToWorldPoint(correctedPosition);
-                powerController.playCard(slotNumber, newCardName, nextCard, cardID, cardName, xyz, 0, cost);
+                powerController.playCard(slotNumber, newCardName, nextCard, cardID, cardName, xyz, team, cost);
 
                 //player power up
                 GameObject text = Instantiate(powerController.powerUpTextPrefab);
                 Text textBubble = text.GetComponent<Text>();
-                textBubble.text = powerController.getPlayerSurname(0,cardID);
+                textBubble.text = powerController.getPlayerSurname(team,cardID);
 
                 text.transform.SetParent(GameObject.Find("MatchCanvas").transform, false); // to be parented in local coordinates
-                text.GetComponent<RectTransform>().anchoredPosition = new Vector2(correctedPosition.x, correctedPosition.y);
+                text.GetComponent<RectTransform>().anchoredPosition = new Vector2(correctedPosition.x / screenWidthScale, correctedPosition.y / screenHeightScale);
                 text.GetComponent<Text>().color = new Color(1f, 0.2f, 0.2f, 0.8f);
 
                 Destroy(text, 3f);

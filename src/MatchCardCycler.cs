@@ -41,9 +41,17 @@ public class MatchCardCycler : MonoBehaviour
 		return abilities[currentShirt];
 	}
 
+	/// <summary>
+	/// Called for every player on the pitch; for the player on the card (of the card's side), fills the
+	/// recharge bar ("RechargeFill") with his side's power towards the ability's cost.
+	/// </summary>
 	public void UpdateCardRechargeFill(cPlayer player)
 	{
-		// stage 2: for the player on the card (player.playerNum == the card's shirt), fill the card's
-		// recharge bar ("RechargeFill" Image) from how far his side's power is towards the ability's cost.
+		PlayerAbility[] shown;
+		if (player.playerNum != currentShirt || !abilities.TryGetValue(currentShirt, out shown) || shown[0].GetCurrentState().teamIndex != (player.team.homeAway == "home" ? 0 : 1))
+		{
+			return;
+		}
+		transform.Find("RechargeFill").GetComponent<Image>().fillAmount = Mathf.Clamp(player.team.power / shown[0].GetAbilityCost(), 0f, 1f);
 	}
 }

@@ -9,6 +9,8 @@ public class PauseTimerController : MonoBehaviour
 {
 	public bool tutorial;
 
+	const float TUTORIAL_SECONDS = 10f;
+
 	float seconds;
 	float left;
 	bool running;
@@ -36,10 +38,10 @@ public class PauseTimerController : MonoBehaviour
 		}
 	}
 
+	/// <summary>The tutorial's shoot-button countdown, longer than a match's pause, for the user's side.</summary>
 	public void StartTutorialLongTimer()
 	{
-		// stage 2: the tutorial's shoot-button countdown: a timer longer than a match's pause, started
-		// when the tutorial asks the player to shoot.
+		StartTimer(true, GameManager.instance.gameData.mpData.isHome, TUTORIAL_SECONDS);
 	}
 
 	void Update()

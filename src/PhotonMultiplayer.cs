@@ -101,7 +101,16 @@ public class PhotonMultiplayer : MonoBehaviour
             tacticsUses = new int[] { TACTICS_CHANGES, TACTICS_CHANGES };
         }
         GameObject.Find("PitchHolder").GetComponent<SeController>().SetTacticalChangeCount(tacticsUses);
-        // stage 2: a change made in the match (MatchTacticsController) takes one from its side here.
+    }
+
+    /// <summary>
+    /// A change made in the match (MatchTacticsController) takes one of its side's (0 home, 1 away) from
+    /// the room's count; the room answers with the counts left.
+    /// </summary>
+    public void SendTacticsChange(int side)
+    {
+        tacticsUses[side]--;
+        SendTacticsSyncRequest();
     }
 
     public void SendTutorialFinishedMessage()

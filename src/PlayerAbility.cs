@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// One ability of one player in a match: the ability (its config), the player who has it and the side,
 /// the uses it has and the player's level. Matches use the level-0 cost of the config.
@@ -46,5 +48,30 @@ public class PlayerAbility
 		return state.abilityCost;
 	}
 
-	// stage 2: spend one of the uses when the ability is played (and refuse it with none left).
+	/// <summary>Its side's power covers the cost and a use is left.</summary>
+	public bool IsUsable()
+	{
+		return uses > 0 && Controller().getTeamsPower(state.teamIndex) >= state.abilityCost;
+	}
+
+	/// <summary>
+	/// Plays the ability on its target player through the match (the engine spends the power), using one
+	/// of its uses; refused when it is not usable.
+	/// </summary>
+	public bool Play()
+	{
+		bool usable = IsUsable();
+		Util.DebugLog("Ability " + config.abilityName + " of " + state.playerIndex + (usable ? " played" : " refused") + ", uses left " + (usable ? uses - 1 : uses));
+		if (usable)
+		{
+			uses--;
+			Controller().UsePlayerAbility(state);
+		}
+		return usable;
+	}
+
+	static SeController Controller()
+	{
+		return GameObject.Find("PitchHolder").GetComponent<SeController>();
+	}
 }

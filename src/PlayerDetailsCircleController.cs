@@ -47,10 +47,15 @@ public class PlayerDetailsCircleController : MonoBehaviour
 		transform.Find("PlayerCircleCanvas").GetComponent<CanvasGroup>().alpha = alpha;
 	}
 
+	/// <summary>Each ability icon is bright while his side's power covers the ability's cost, dimmed below it.</summary>
 	public void UpdateCircleIcons(cPlayer player)
 	{
-		// stage 2: show on the circle's ability icons which of the player's abilities his side can use
-		// now (team power against each ability's cost, uses left), as the ability buttons do.
+		int[] abilities = player.playerSetup.abilities;
+		for (int slot = 0; slot < abilities.Length; slot++)
+		{
+			int cost = GameManager.instance.configData.configPowerCards[abilities[slot]].powerCardCost[0];
+			Part("AbilityIcon" + slot).GetComponent<Image>().color = new Color(1f, 1f, 1f, player.team.power >= cost ? 1f : 0.4f);
+		}
 	}
 
 	// The arrow that points a shooting opponent's aim.

@@ -1,7 +1,13 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 
-/// <summary>On a player's "ClickHitbox": the player a tap on the pitch selects; SetTeam(true) on the local side's.</summary>
-public class PlayerPitchButton : MonoBehaviour
+/// <summary>
+/// On a player's "ClickHitbox": the player a tap on the pitch selects; SetTeam(true) on the local side's.
+/// A press plays the ability card chosen (PitchCardController) on a player of the local side, or hands the
+/// player to the pitch input (a pass to a team-mate, a tackle on the opponent on the ball). With a sub card
+/// chosen the tap is the substitution's (SubPitchButton beside, on the release).
+/// </summary>
+public class PlayerPitchButton : MonoBehaviour, IPointerDownHandler
 {
 	int shirt;
 	bool isKeeper;
@@ -18,6 +24,26 @@ public class PlayerPitchButton : MonoBehaviour
 		localTeam = isLocalTeam;
 	}
 
-	// stage 2: on a tap, hand the player to the pitch input (a pass to him on the local side, a tackle on
-	// the other side) and show SeController.ShowPlayerPressedVisualFeedback(shirt, localTeam).
+	public bool IsLocalTeam()
+	{
+		return localTeam;
+	}
+
+	public void OnPointerDown(PointerEventData data)
+	{
+		PitchCardController cards = GameObject.Find("PitchRaycastZone").GetComponent<PitchCardController>();
+		if (cards.SubSet())
+		{
+			return;
+		}
+		if (cards.AbilitySet())
+		{
+			if (localTeam)
+			{
+				cards.PlayAbilityOn(shirt);
+			}
+			return;
+		}
+		GameObject.Find("PitchInput").GetComponent<PitchInputHandler>().PlayerTapped(shirt, localTeam);
+	}
 }

@@ -25,6 +25,9 @@ public partial class SeController : MonoBehaviour
         }
         timeInt = 0;
         timeIntPrev = 0;
+        changeHomeFormation(homeFormationID);
+        changeAwayFormation(awayFormationID);
+        DealHands();
 
     }
 
@@ -870,6 +873,7 @@ public partial class SeController : MonoBehaviour
             }
             time = match.update(time, true, dt);
         }
+        runPlayback();
 
         // Engine states of 240 and up mean penalties. The pitch is flipped only while the
         // goalkeeper camera is active, and this is rechecked every frame.

@@ -781,15 +781,16 @@ public partial class SeController : MonoBehaviour {
     }
 
     public void ShowUsablePlayers(bool allowPlayers, bool allowKeeper) {
-        // Only team1 markers are shown and hidden here.
+        // The markers of the local user's side: team1 at home, team2 away.
+        GameObject[] playerDetails = isHome ? team1PlayerPlayerDetails : team2PlayerPlayerDetails;
         if (allowKeeper) {
-            GameObject player = team1KeeperPlayerDetails.transform.GetChild(1).gameObject;
+            GameObject player = (isHome ? team1KeeperPlayerDetails : team2KeeperPlayerDetails).transform.GetChild(1).gameObject;
             player.SetActive(true);
         }
         if (allowPlayers) {
-            for (int i = 0; i < team1PlayerPlayerDetails.Length; i++) {
-                if (team1PlayerPlayerDetails[i] != null) {
-                    GameObject player = team1PlayerPlayerDetails[i].transform.GetChild(1).gameObject;
+            for (int i = 0; i < playerDetails.Length; i++) {
+                if (playerDetails[i] != null) {
+                    GameObject player = playerDetails[i].transform.GetChild(1).gameObject;
                     player.SetActive(true);
                 }
             }
@@ -797,11 +798,12 @@ public partial class SeController : MonoBehaviour {
     }
 
     public void HideUsablePlayers() {
-        GameObject player = team1KeeperPlayerDetails.transform.GetChild(1).gameObject;
+        GameObject[] playerDetails = isHome ? team1PlayerPlayerDetails : team2PlayerPlayerDetails;
+        GameObject player = (isHome ? team1KeeperPlayerDetails : team2KeeperPlayerDetails).transform.GetChild(1).gameObject;
         player.SetActive(false);
-        for (int i = 0; i < team1PlayerPlayerDetails.Length; i++) {
-            if (team1PlayerPlayerDetails[i] != null) {
-                player = team1PlayerPlayerDetails[i].transform.GetChild(1).gameObject;
+        for (int i = 0; i < playerDetails.Length; i++) {
+            if (playerDetails[i] != null) {
+                player = playerDetails[i].transform.GetChild(1).gameObject;
                 player.SetActive(false);
             }
         }

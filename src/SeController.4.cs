@@ -488,10 +488,12 @@ public partial class SeController : MonoBehaviour {
             ttnum = 0; htnum = 1;
         }
 
+        topPauseTimerController.StartTimer(true, teamRequesting == 0, 2.5f);
         if (htnum == teamRequesting)
         {
             //this was shot
             shooting3D = true;
+            shootingMeterController.StartSwinging();
 
             RequestCameraChange(CameraMode.SHOOT);
 
@@ -569,6 +571,7 @@ public partial class SeController : MonoBehaviour {
 
     public void ShowTackleBar(TackleResolution.TackleInfo tackleInfo){
         tackleResolutionController.SetTackling(tackleInfo);
+        barVisible = true;
     }
 
     public void RedrawTackleAbilityButtons(){

@@ -466,7 +466,7 @@ public partial class SeController : MonoBehaviour {
 				// Index 1 is the keeper, who has no entry in the outfield controller array. Player
 				// i sits at slot i-2.
 				if (i != 1) {
-					team1PlayerPlayerDetailsController [i - 2].setAbilityCost (ppcd [ep].powerCardCost [0]);
+					GetDetailsController (i, abilityTeam).setAbilityCost (ppcd [ep].powerCardCost [0]);
 				}
 
 			}

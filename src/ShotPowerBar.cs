@@ -29,6 +29,12 @@ public class ShotPowerBar : MonoBehaviour
 		transform.Find("GKReflexBox").GetComponent<Image>().fillAmount = reflex;
 	}
 
+	/// <summary>The power of the swipe, 0 to 1: the bar's fill.</summary>
+	public void SetPower(float power)
+	{
+		transform.Find("Fill").GetComponent<Image>().fillAmount = power;
+	}
+
 	public void ResetBar()
 	{
 		transform.Find("Fill").GetComponent<Image>().fillAmount = 0f;

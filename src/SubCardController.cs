@@ -1,9 +1,13 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
-/// Component with empty Start and Update methods; it has no behaviour of its own.
+/// A sub card of the match: the bench player it brings on. A tap chooses it (or drops the choice) for a
+/// tap on a player of the pitch (PitchCardController).
 /// </summary>
-public class SubCardController : MonoBehaviour {
+public class SubCardController : MonoBehaviour, IPointerUpHandler {
+
+	public int shirt;
 
 	// Use this for initialization
 	void Start () {
@@ -13,5 +17,10 @@ public class SubCardController : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 	
+	}
+
+	public void OnPointerUp(PointerEventData data)
+	{
+		GameObject.Find("PitchRaycastZone").GetComponent<PitchCardController>().ChooseSub(this);
 	}
 }

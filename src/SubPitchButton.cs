@@ -1,10 +1,12 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
 /// On a player's "ClickHitbox": the player a substitution takes off the pitch when he is tapped while a
-/// sub card is chosen.
+/// sub card is chosen (PitchCardController). Only the local side's outfield players are replaced (the
+/// bench holds no keeper's place).
 /// </summary>
-public class SubPitchButton : MonoBehaviour
+public class SubPitchButton : MonoBehaviour, IPointerUpHandler
 {
 	int shirt;
 	bool isKeeper;
@@ -15,7 +17,12 @@ public class SubPitchButton : MonoBehaviour
 		isKeeper = keeper;
 	}
 
-	// stage 2: on a tap of this hitbox with a sub chosen (PitchCardController.SubSet), call
-	// SeController.RequestSubstitution(sub's shirt, shirt, local side) and clear the sub; keepers
-	// (isKeeper) are replaced by keepers only, if at all.
+	public void OnPointerUp(PointerEventData data)
+	{
+		PitchCardController cards = GameObject.Find("PitchRaycastZone").GetComponent<PitchCardController>();
+		if (cards.SubSet() && !isKeeper && GetComponent<PlayerPitchButton>().IsLocalTeam())
+		{
+			cards.Substitute(shirt);
+		}
+	}
 }

@@ -9,7 +9,15 @@ public class TackleResolution : MonoBehaviour
 {
 	public bool tutorialMode;
 
+	// Seconds the bars take to grow, and again to reach the result.
+	const float BAR_SECONDS = 0.75f;
+
 	TackleInfo tackle;
+	float leftAttr;
+	float rightAttr;
+	bool leftWins;
+	float progress;
+	bool moving;
 
 	Transform Bars()
 	{
@@ -27,22 +35,70 @@ public class TackleResolution : MonoBehaviour
 		Bars().Find("RightBox/AttrRightBox").GetComponent<SpriteRenderer>().color = right;
 	}
 
+	/// <summary>
+	/// The bars start empty, the local side's player on the left; they run unless tutorialMode waits for
+	/// StartBarsMoving.
+	/// </summary>
 	public void SetTackling(TackleInfo info)
 	{
 		tackle = info;
 		transform.GetChild(0).gameObject.SetActive(true);
-		// stage 2: lay the bars out from the tackle (each player's tackling/dribbling attribute into
-		// the boxes) and start them unless tutorialMode waits for StartBarsMoving.
+		bool home = GameManager.instance.gameData.mpData.isHome;
+		leftAttr = home ? info.homeAttr : info.awayAttr;
+		rightAttr = home ? info.awayAttr : info.homeAttr;
+		leftWins = info.homeWins == home;
+		progress = 0f;
+		ShowBars(0f);
+		moving = false;
+		if (!tutorialMode)
+		{
+			StartBarsMoving();
+		}
 	}
 
+	/// <summary>
+	/// The bars grow to the two players' attributes; then the winner's fills and the loser's empties, and
+	/// the players play the tackle's result.
+	/// </summary>
 	public void StartBarsMoving()
 	{
-		// stage 2: run the bars towards the tackle's result; PlayTackleResultAnimation at the end.
+		moving = true;
 	}
 
+	/// <summary>The tutorial's bounce of the two values before the result.</summary>
 	public void BounceTacklingBarValues()
 	{
-		// stage 2: the tutorial's bounce of the two values before the result.
+		Bars().GetComponent<Animator>().SetTrigger("Bounce");
+	}
+
+	void Update()
+	{
+		if (!moving)
+		{
+			return;
+		}
+		progress += Time.deltaTime / BAR_SECONDS;
+		ShowBars(progress);
+		if (progress >= 2f)
+		{
+			moving = false;
+			GameObject.Find("PitchHolder").GetComponent<SeController>().PlayTackleResultAnimation(tackle.homePlayer, tackle.awayPlayer, tackle.homeWins, tackle.homeOnBall);
+		}
+	}
+
+	// Up to 1 the bars grow to the attributes, from 1 to 2 they go to the result.
+	void ShowBars(float at)
+	{
+		float grow = Mathf.Clamp(at, 0f, 1f);
+		float settle = Mathf.Clamp(at - 1f, 0f, 1f);
+		SetBar("BarLeft", Mathf.Lerp(leftAttr / 100f * grow, leftWins ? 1f : 0f, settle));
+		SetBar("BarRight", Mathf.Lerp(rightAttr / 100f * grow, leftWins ? 0f : 1f, settle));
+	}
+
+	void SetBar(string bar, float fill)
+	{
+		Transform t = Bars().Find(bar);
+		t.localScale = new Vector3(fill, t.localScale.y, t.localScale.z);
 	}
 
 	/// <summary>A tackle as the engine resolves it, for the bars to show.</summary>
