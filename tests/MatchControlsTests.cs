@@ -337,6 +337,15 @@ public class MatchControlsTests : EngineTest
 		Vector2 at = label.GetComponent<RectTransform>().anchoredPosition;
 		Assert.Equal(540f * 375f / Screen.width, at.x, 3);
 		Assert.Equal(960f * 667f / Screen.height, at.y, 3);
+
+		// The engine's side plays from its own hand.
+		Transform botSlot = GameObject.Find("AwayPackSlot2").transform;
+		BoostCardController botCard = botSlot.GetChild(0).GetComponent<BoostCardController>();
+		int botNext = GameObject.Find("AwayNextPackSlot").transform.GetChild(0).GetComponent<BoostCardController>().cardID;
+		Se.PlayBotCard(2, botCard.cardID, botCard.cardName, Se.getPowerCost(botCard.cardID));
+		Assert.Equal(botNext, botSlot.GetChild(botSlot.childCount - 1).GetComponent<BoostCardController>().cardID);
+		Frames(1);
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
