@@ -313,7 +313,7 @@ public class MatchControlsTests : EngineTest
 	}
 
 	[Fact]
-	public void ABoostCardPlaysOnlyAboveItsCostAndItsSlotTakesTheNextCard()
+	public void ABoostCardPlaysWhenItsSidesPowerIsAboveItsCostAndItsSlotTakesTheNextCard()
 	{
 		StartMatch();
 		Transform slot = GameObject.Find("PackSlot1").transform;
@@ -322,7 +322,7 @@ public class MatchControlsTests : EngineTest
 		int next = GameObject.Find("NextPackSlot").transform.GetChild(0).GetComponent<BoostCardController>().cardID;
 		string path = "MatchCanvas/HomeMatchSlots/BoostCards/PackSlot1/" + card.name;
 
-		Match.teams["home"].power = Se.getPowerCost(id);
+		Match.teams["home"].power = Se.getPowerCost(id) - 1;
 		Pointer("tap " + path);
 		Pointer("press ValidPlayZone 540 960");
 		Frames(1);
