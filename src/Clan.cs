@@ -1,25 +1,99 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.UI;
 
 /// <summary>
-/// The clan side of the menu, on the "Clan" object. The server offers no clan action that src
-/// posts, so these only act on the data the club already holds.
+/// The clan side of the menu, on the "Clan" object. The club's clan (gameData.clanData, with its
+/// members) comes from the server; joining, kicking and friendly invites go through it.
 /// </summary>
 public class Clan : MonoBehaviour
 {
+    // The clan's leader may kick members.
+    const int CLAN_LEADER = 1;
+
     /// <summary>
-    /// On resume. There is no clan data request to make, so the notification is redrawn from the
-    /// data held.
+    /// On resume: the clan may have changed while the game was away.
     /// </summary>
     public void GetUsersClanData()
     {
-        Util.DebugLog("Clan.GetUsersClanData(): clan " + GameManager.instance.gameData.clanData.clanID);
+        PostClanAction("getclandata", null, null);
+    }
+
+    /// <summary>
+    /// From the join button of the page shown outside a clan.
+    /// </summary>
+    public void JoinClan()
+    {
+        PostClanAction("joinclan", null, null);
+    }
+
+    void PostClanAction(string action, string field, string value)
+    {
+        Dictionary<string, string> formData = new Dictionary<string, string>();
+        formData.Add("postaction", action);
+        if (field != null)
+        {
+            formData.Add(field, value);
+        }
+        gameObject.AddComponent<AjaxRequest>().Post(formData, ClanDataCallback);
+    }
+
+    // Every clan action answers with the club's clan and its role in it.
+    void ClanDataCallback(UnityWebRequest response)
+    {
+        GameManager gm = GameManager.instance;
+        GameData reply = JsonUtility.FromJson<GameData>(response.downloadHandler.text);
+        gm.gameData.clanData = reply.clanData;
+        gm.gameData.clubData.clanRoleID = reply.clubData.clanRoleID;
+        gm.DrawClanPage();
         UpdateMsgNotificationImageForFacebook();
     }
 
+    public static bool IsOwnClub(ClanMember member)
+    {
+        return member.customerID.ToString() == PlayerPrefs.GetString("ASDFLKJASFD2321-S01zk");
+    }
+
+    public static bool IsLeader()
+    {
+        return GameManager.instance.gameData.clubData.clanRoleID == CLAN_LEADER;
+    }
+
+    /// <summary>
+    /// The clubmates to invite to a friendly: tapping one opens the friendly modal and sends the
+    /// invite, which waits until the friend answers or the modal is closed.
+    /// </summary>
     public void ShowFriendliesPicker()
     {
         ModalController modals = ModalController.Instance();
-        modals.displayModal(modals.friendliesPickerModal, Translation.GetText("friendly-match"));
+        GameObject picker = modals.displayModal(modals.friendliesPickerModal, Translation.GetText("friendly-match"));
+        Transform list = picker.transform.Find("BottomPanel/ScrollView/FriendsPanel");
+        int friends = 0;
+        foreach (ClanMember member in GameManager.instance.gameData.clanData.members)
+        {
+            if (IsOwnClub(member))
+            {
+                continue;
+            }
+            friends++;
+            GameObject row = Instantiate(modals.playerRow, list, false);
+            row.name = "FriendRow" + member.customerID;
+            row.transform.Find("Name").GetComponent<Text>().text = member.clubName;
+            row.transform.Find("Value").GetComponent<Text>().text = member.gamePoints.ToString();
+            ClanMember friend = member;
+            row.transform.Find("PlayButton").GetComponent<Button>().onClick.AddListener(delegate { InviteToFriendly(friend); });
+        }
+        picker.transform.Find("BottomPanel/Text").GetComponent<Text>().text = friends == 0 ? Translation.GetText("no-friends") : string.Empty;
+    }
+
+    void InviteToFriendly(ClanMember friend)
+    {
+        ModalController modals = ModalController.Instance();
+        GameObject modal = modals.displayModal(modals.friendlyModal, Translation.GetText("friendly-match"));
+        modal.transform.Find("BottomPanel/Text").GetComponent<Text>().text = friend.clubName;
+        GameManager.instance.SendDirectFriendlyRequest(Guid.NewGuid().ToString("N"), string.Empty, 0, friend.customerID);
     }
 
     /// <summary>
@@ -46,10 +120,11 @@ public class Clan : MonoBehaviour
     }
 
     /// <summary>
-    /// Confirmed in the kick dialog. No kick action exists on the server, so it is only logged.
+    /// Confirmed in the kick dialog: the server removes the member and answers with the clan left.
     /// </summary>
     public void KickClanMember(int customerID, string clubName)
     {
-        Util.DebugLog("Clan.KickClanMember(" + customerID + ", " + clubName + "): no clan action on the server");
+        Util.DebugLog("Clan.KickClanMember(" + customerID + ", " + clubName + ")");
+        PostClanAction("kickclanmember", "membercid", customerID.ToString());
     }
 }

@@ -385,7 +385,8 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the join/create page outside a clan and the clan's own page inside one.
+	/// Shows the join page outside a clan and the clan's own page inside one: its name and its
+	/// members by trophies, with a kick button on the others for the leader.
 	/// </summary>
 	public void DrawClanPage()
 	{
@@ -393,6 +394,29 @@ public partial class GameManager : MonoBehaviour
 		bool inClan = gameData.clanData.clanID > 0;
 		clubsScreen.Find("Club-NotInClubScreen").gameObject.SetActive(!inClan);
 		clubsScreen.Find("Club-InClubScreen").gameObject.SetActive(inClan);
+
+		Button joinButton = clubsScreen.Find("Club-NotInClubScreen/JoinButton").GetComponent<Button>();
+		joinButton.onClick.RemoveAllListeners();
+		joinButton.onClick.AddListener(delegate { clan.JoinClan(); });
+
+		Transform inClubScreen = clubsScreen.Find("Club-InClubScreen");
+		inClubScreen.Find("ClanName").GetComponent<Text>().text = gameData.clanData.clanName;
+		Transform membersPanel = inClubScreen.Find("MembersPanel");
+		foreach (Transform oldRow in membersPanel)
+		{
+			Destroy(oldRow.gameObject);
+		}
+		foreach (ClanMember member in gameData.clanData.members)
+		{
+			GameObject row = Instantiate(ModalController.Instance().playerRow, membersPanel, false);
+			row.name = "MemberRow" + member.customerID;
+			row.transform.Find("Name").GetComponent<Text>().text = member.clubName;
+			row.transform.Find("Value").GetComponent<Text>().text = member.gamePoints.ToString();
+			GameObject kickButton = row.transform.Find("KickButton").gameObject;
+			kickButton.SetActive(Clan.IsLeader() && !Clan.IsOwnClub(member));
+			ClanMember kicked = member;
+			kickButton.GetComponent<Button>().onClick.AddListener(delegate { ModalController.Instance().KickClanMember(kicked.customerID, kicked.clubName); });
+		}
 	}
 
 	/// <summary>
@@ -409,6 +433,7 @@ public partial class GameManager : MonoBehaviour
 		tabsPanel.Find("TournamentsTab").GetComponent<Button>().onClick.AddListener(delegate { challengesPanel.SetActive(false); tournamentsPanel.SetActive(true); });
 		challengesPanel.SetActive(false);
 		tournamentsPanel.SetActive(true);
+		Tournaments.instance.GetTournaments();
 	}
 
 	/// <summary>

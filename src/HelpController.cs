@@ -52,5 +52,7 @@ public class HelpController : MonoBehaviour
         Transform helpScreen = GameObject.Find("OverlayCanvas").transform.Find("HelpScreen(Clone)");
         helpScreen.Find("FAQText").GetComponent<Text>().text = text;
         Util.DebugLog("FAQ:\n" + text);
+        // The server counts the support messages as read once the help screen is shown.
+        GameManager.instance.ResetSupportNotificationCount();
     }
 }

@@ -276,7 +276,7 @@ public partial class ModalController : MonoBehaviour {
 
       }
 
-      private void KickClanMember(int customerID, string clubName)
+      public void KickClanMember(int customerID, string clubName)
       {
             string kickText = Translation.GetText("clan-kick-dialog");
             // Only the literal "{Name}" placeholder is replaced; a translation without it shows no

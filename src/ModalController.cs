@@ -125,6 +125,7 @@ public partial class ModalController : MonoBehaviour
         settings = GameObject.Find("Settings").GetComponent<Settings>();
         translation = GameObject.Find("Startup").GetComponent<Translation>();
         clan = GameObject.Find("Clan").GetComponent<Clan>();
+        gm = GameObject.Find("GameManager").GetComponent<GameManager>();
 		modalContentManager = GameObject.Find("ModalCanvas").transform.Find("ModalContents").GetComponent<ModalContentsManager>();
 	}
 

@@ -97,6 +97,7 @@ public partial class BackendServer
 	async void Socket(HttpListenerContext ctx)
 	{
 		WebSocket ws = (await ctx.AcceptWebSocketAsync(null)).WebSocket;
+		SocketOpened(ctx.Request.QueryString["cid"], ws);
 		byte[] buffer = new byte[4096];
 		try {
 			while (ws.State == WebSocketState.Open) {
@@ -106,6 +107,7 @@ public partial class BackendServer
 			}
 		} catch (WebSocketException) {
 		}
+		SocketClosed(ws);
 	}
 
 	static void Send(HttpListenerResponse res, string type, string text)
@@ -128,6 +130,18 @@ public partial class BackendServer
 				return Login(byPlatform.TryGetValue(f["platformid"] ?? "", out club) ? club : null);
 			case "clubdataunity":
 				return ClubDataUnity(Customer(f));
+			case "achievementmade": return Signed(f, AchievementMade);
+			case "achievementclaimed": return Signed(f, AchievementClaimed);
+			case "leaderboarddata": return Signed(f, LeaderboardData);
+			case "directFriendly": return Signed(f, DirectFriendly);
+			case "rejectDirectFriendly": return Signed(f, RejectDirectFriendly);
+			case "cancelDirectFriendly": return Signed(f, CancelDirectFriendly);
+			case "getclandata": return Signed(f, GetClanData);
+			case "joinclan": return Signed(f, JoinClan);
+			case "kickclanmember": return Signed(f, KickClanMember);
+			case "gettournaments": return Signed(f, Tournaments);
+			case "jointournament": return Signed(f, JoinTournament);
+			case "getfaq": return Signed(f, Faq);
 		}
 		return "{}";
 	}

@@ -187,7 +187,8 @@ namespace UnityEngine
 				received = true;
 				var ps = m.GetParameters();
 				object arg = ps.Length == 0 ? null : value is string s && ps[0].ParameterType != typeof(string)
-					? Convert.ChangeType(s, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) : value;
+					? (ps[0].ParameterType.IsEnum ? Enum.Parse(ps[0].ParameterType, s)
+					: Convert.ChangeType(s, ps[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture)) : value;
 				EngineLoop.Call(c, m, ps.Length == 0 ? null : new[] { arg });
 			}
 			if (!received) Debug.LogError("SendMessage " + methodName + " has no receiver!");

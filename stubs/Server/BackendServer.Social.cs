@@ -1,0 +1,294 @@
+// Stands in for the game's backend server, its social side: achievements, leaderboards, direct
+// friendlies (delivered to the other club's socket), clans, tournaments and the FAQ.
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using System.Net;
+using System.Net.WebSockets;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+public partial class BackendServer
+{
+	// The tier of each achievement type (1..30) in its chain; the reward goes up with the tier.
+	static readonly int[] achievementTier = { 1, 1, 2, 3, 1, 2, 3, 1, 2, 3, 1, 1, 2, 1, 1, 1, 2, 3, 1, 2, 3, 1, 2, 3, 1, 2, 3, 1, 2, 3 };
+	static readonly int[] tierCredits = { 10, 20, 50 };
+	static readonly int[] tierManagerPoints = { 50, 100, 200 };
+	const int ClanSize = 50;
+	const int LeaderboardSize = 50;
+	const int ClanLeader = 1, ClanMember = 2;
+
+	// The tournaments on offer: the arena they are played in and their squad rules.
+	static readonly JArray tournamentTypes = JArray.Parse(@"[
+		{""typeID"":1,""ArenaLevel"":1,""ruleArenaLevel"":1,""ruleCountry"":"""",""ruleCardType"":0,""rulePosition"":0,""ruleMaxLegend"":0,""ruleMaxElite"":0,""ruleMaxSuperb"":-1,""ruleMaxStandard"":-1},
+		{""typeID"":2,""ArenaLevel"":2,""ruleArenaLevel"":0,""ruleCountry"":""ENG"",""ruleCardType"":0,""rulePosition"":0,""ruleMaxLegend"":-1,""ruleMaxElite"":-1,""ruleMaxSuperb"":-1,""ruleMaxStandard"":-1},
+		{""typeID"":3,""ArenaLevel"":3,""ruleArenaLevel"":0,""ruleCountry"":"""",""ruleCardType"":0,""rulePosition"":0,""ruleMaxLegend"":-1,""ruleMaxElite"":-1,""ruleMaxSuperb"":1,""ruleMaxStandard"":-1}]");
+
+	static readonly JObject faq = JObject.Parse(@"{
+		""catTitle"":[""Matches"",""Cards"",""Clubs""],
+		""catCnt"":[2,2,2],
+		""title"":[""How do I win trophies?"",""What is a friendly?"",""How do I get new players?"",""How do players level up?"",""What is a club?"",""How do I invite a clubmate to a friendly?""],
+		""answer"":[""Win league matches: each win adds trophies, each loss takes some away."",""A match against a clubmate; it wins no trophies."",""Open packs: free packs, goal packs, slot packs won in matches, or packs bought in the shop."",""Cards of a player you already own add XP to him; upgrade him when the bar is full."",""A group of managers who play friendlies with each other."",""Open Friendly on the main screen and pick the clubmate.""]}");
+
+	class ClanRecord
+	{
+		public int ClanID;
+		public string Name;
+		// In joining order; the first is the leader.
+		public List<Club> Members = new List<Club>();
+	}
+
+	readonly List<ClanRecord> clans = new List<ClanRecord>();
+	readonly Dictionary<int, WebSocket> sockets = new Dictionary<int, WebSocket>();
+	int nextTournamentID = 1;
+
+	JObject ClubData(Club club) => (JObject)club.GameData["clubData"];
+
+	// The game's socket of a customer, from its connection on /socket?cid=…, until it closes.
+	void SocketOpened(string cid, WebSocket ws)
+	{
+		int id;
+		if (int.TryParse(cid, out id)) {
+			lock (sockets) {
+				sockets[id] = ws;
+			}
+		}
+	}
+
+	void SocketClosed(WebSocket ws)
+	{
+		lock (sockets) {
+			foreach (int id in sockets.Where(s => s.Value == ws).Select(s => s.Key).ToList()) {
+				sockets.Remove(id);
+			}
+		}
+	}
+
+	// A realtime message to a customer whose game is connected; one that is not gets it at login.
+	void Push(int customerID, JObject message)
+	{
+		WebSocket ws;
+		lock (sockets) {
+			if (!sockets.TryGetValue(customerID, out ws) || ws.State != WebSocketState.Open) {
+				return;
+			}
+		}
+		byte[] body = Encoding.UTF8.GetBytes(message.ToString(Formatting.None));
+		try {
+			ws.SendAsync(new ArraySegment<byte>(body), WebSocketMessageType.Text, true, CancellationToken.None).Wait(5000);
+		} catch (Exception e) {
+			Console.Error.WriteLine("socket of " + customerID + ": " + e.Message);
+		}
+	}
+
+	// An action of a signed-in club; "{}" for an unknown customer.
+	string Signed(NameValueCollection f, Func<Club, NameValueCollection, string> handler)
+	{
+		Club club = Customer(f);
+		return club == null ? "{}" : handler(club, f);
+	}
+
+	static int Int(NameValueCollection f, string key)
+	{
+		int value;
+		return int.TryParse(f[key], out value) ? value : 0;
+	}
+
+	// Achievements are recorded once a type, achieved and not yet claimed.
+	string AchievementMade(Club club, NameValueCollection f)
+	{
+		int type = Int(f, "achievementtype");
+		if (type < 1 || type > achievementTier.Length) {
+			return "{\"success\":0}";
+		}
+		JArray list = (JArray)club.GameData["achievementsData"];
+		if (!list.Any(a => (int)a["achievementType"] == type)) {
+			list.Add(new JObject { ["achievementType"] = type, ["achieved"] = 1, ["claimed"] = 0 });
+		}
+		return new JObject { ["success"] = 1, ["AchievementType"] = type, ["achievementsData"] = list }.ToString(Formatting.None);
+	}
+
+	// The reward is the server's own for the type; a claim of another amount, of an achievement not
+	// achieved or already claimed gets nothing and no AchievementType.
+	string AchievementClaimed(Club club, NameValueCollection f)
+	{
+		int type = Int(f, "achievementtype");
+		JArray list = (JArray)club.GameData["achievementsData"];
+		JToken entry = list.FirstOrDefault(a => (int)a["achievementType"] == type);
+		int tier = type >= 1 && type <= achievementTier.Length ? achievementTier[type - 1] : 0;
+		if (entry == null || (int)entry["achieved"] != 1 || (int)entry["claimed"] != 0
+			|| Int(f, "credits") != tierCredits[tier - 1] || Int(f, "managerpoints") != tierManagerPoints[tier - 1]) {
+			return new JObject { ["success"] = 0, ["achievementsData"] = list }.ToString(Formatting.None);
+		}
+		entry["claimed"] = 1;
+		JObject cd = ClubData(club);
+		cd["credits"] = (int)cd["credits"] + tierCredits[tier - 1];
+		// Manager points raise the level as the game counts it: level x 100 points a level.
+		int points = (int)cd["managerPoints"] + tierManagerPoints[tier - 1];
+		int level = (int)cd["level"];
+		if (points >= level * 100) {
+			points -= level * 100;
+			cd["level"] = level + 1;
+		}
+		cd["managerPoints"] = points;
+		return new JObject { ["success"] = 1, ["AchievementType"] = type, ["achievementsData"] = list, ["clubData"] = cd }.ToString(Formatting.None);
+	}
+
+	// Players: every club by trophies; clubs: every clan by its members' trophies together. The server
+	// keeps no match replays, so that list is empty.
+	string LeaderboardData(Club club, NameValueCollection f)
+	{
+		JArray players = new JArray(byCustomer.Values.OrderByDescending(c => (int)ClubData(c)["gamePoints"]).Take(LeaderboardSize)
+			.Select(c => new JObject { ["name"] = ClubData(c)["clubName"], ["value"] = ClubData(c)["gamePoints"].ToString() }));
+		JArray clubs = new JArray(clans.Select(c => new { c.Name, Points = c.Members.Sum(m => (int)ClubData(m)["gamePoints"]) })
+			.OrderByDescending(c => c.Points).Take(LeaderboardSize)
+			.Select(c => new JObject { ["name"] = c.Name, ["value"] = c.Points.ToString() }));
+		return new JObject { ["players"] = players, ["clubs"] = clubs, ["replays"] = new JArray() }.ToString(Formatting.None);
+	}
+
+	// The invite waits on the friend's club (shown at login) and reaches a connected game at once.
+	string DirectFriendly(Club club, NameValueCollection f)
+	{
+		Club friend;
+		int bet = Int(f, "betAmount");
+		if (!byCustomer.TryGetValue(Int(f, "requestedCid"), out friend) || friend == club || bet < 0 || bet > (int)ClubData(club)["cash"]) {
+			return "{\"success\":0}";
+		}
+		JObject invite = new JObject {
+			["customerID"] = club.CustomerID,
+			["gamePoints"] = ClubData(club)["gamePoints"],
+			["betAmount"] = bet,
+			["clubID"] = club.CustomerID,
+			["clubName"] = ClubData(club)["clubName"],
+			["roomID"] = f["roomID"] ?? ""
+		};
+		friend.GameData["activeDirectFriendlyRequest"] = invite;
+		JObject message = (JObject)invite.DeepClone();
+		message["type"] = "directFriendly";
+		Push(friend.CustomerID, message);
+		return "{\"success\":1}";
+	}
+
+	// Clears the invite of requesterCid waiting on this club; true if there was one.
+	bool ClearInvite(Club club, int requesterCid)
+	{
+		JObject invite = (JObject)club.GameData["activeDirectFriendlyRequest"];
+		if ((int?)invite["customerID"] != requesterCid || requesterCid == 0) {
+			return false;
+		}
+		club.GameData["activeDirectFriendlyRequest"] = new JObject { ["customerID"] = 0, ["gamePoints"] = 0, ["betAmount"] = 0, ["clubID"] = 0, ["clubName"] = "", ["roomID"] = "" };
+		return true;
+	}
+
+	string RejectDirectFriendly(Club club, NameValueCollection f)
+	{
+		int requester = Int(f, "requesterCid");
+		if (!ClearInvite(club, requester)) {
+			return "{\"success\":0}";
+		}
+		Push(requester, new JObject { ["type"] = "rejectDirectFriendly", ["requestedCid"] = club.CustomerID });
+		return "{\"success\":1}";
+	}
+
+	string CancelDirectFriendly(Club club, NameValueCollection f)
+	{
+		Club friend;
+		if (!byCustomer.TryGetValue(Int(f, "requestedCid"), out friend) || !ClearInvite(friend, club.CustomerID)) {
+			return "{\"success\":0}";
+		}
+		Push(friend.CustomerID, new JObject { ["type"] = "cancelDirectFriendly", ["requesterCid"] = club.CustomerID });
+		return "{\"success\":1}";
+	}
+
+	ClanRecord ClanOf(Club club) => clans.FirstOrDefault(c => c.Members.Contains(club));
+
+	// Writes the clan, as its members see it, into each member's club (and clears a club that left).
+	void StoreClan(ClanRecord clan)
+	{
+		JArray members = new JArray(clan.Members.Select((m, i) => new JObject {
+			["customerID"] = m.CustomerID,
+			["clubName"] = ClubData(m)["clubName"],
+			["gamePoints"] = ClubData(m)["gamePoints"],
+			["clanRoleID"] = i == 0 ? ClanLeader : ClanMember
+		}));
+		for (int i = 0; i < clan.Members.Count; i++) {
+			clan.Members[i].GameData["clanData"] = new JObject { ["clanID"] = clan.ClanID, ["clanName"] = clan.Name, ["members"] = members };
+			ClubData(clan.Members[i])["clanRoleID"] = i == 0 ? ClanLeader : ClanMember;
+		}
+	}
+
+	string GetClanData(Club club, NameValueCollection f) => ClanReply(club, 1);
+
+	string ClanReply(Club club, int success)
+	{
+		ClanRecord clan = ClanOf(club);
+		if (clan != null) {
+			StoreClan(clan);
+		}
+		return new JObject { ["success"] = success, ["clanData"] = club.GameData["clanData"], ["clubData"] = ClubData(club) }.ToString(Formatting.None);
+	}
+
+	// Joins the first clan with room; with none, the club founds a new one and leads it.
+	string JoinClan(Club club, NameValueCollection f)
+	{
+		if (ClanOf(club) != null) {
+			return ClanReply(club, 0);
+		}
+		ClanRecord clan = clans.FirstOrDefault(c => c.Members.Count < ClanSize);
+		if (clan == null) {
+			clan = new ClanRecord { ClanID = clans.Count + 1, Name = "Clan " + (clans.Count + 1) };
+			clans.Add(clan);
+		}
+		clan.Members.Add(club);
+		return ClanReply(club, 1);
+	}
+
+	// Only the leader kicks, and only another member of the clan.
+	string KickClanMember(Club club, NameValueCollection f)
+	{
+		ClanRecord clan = ClanOf(club);
+		Club member;
+		if (clan == null || clan.Members[0] != club || !byCustomer.TryGetValue(Int(f, "membercid"), out member) || member == club || !clan.Members.Remove(member)) {
+			return ClanReply(club, 0);
+		}
+		member.GameData["clanData"] = new JObject { ["clanID"] = 0 };
+		ClubData(member)["clanRoleID"] = 0;
+		return ClanReply(club, 1);
+	}
+
+	// The tournaments on offer, and the one the club plays in (if any) as tournamentData.
+	string Tournaments(Club club, NameValueCollection f)
+	{
+		JObject reply = new JObject { ["tournaments"] = tournamentTypes };
+		JToken current = tournamentTypes.FirstOrDefault(t => (int)t["typeID"] == (int)ClubData(club)["tournamentTypeID"]);
+		if ((int)ClubData(club)["tournamentID"] > 0 && current != null) {
+			reply["tournamentData"] = current;
+		}
+		return reply.ToString(Formatting.None);
+	}
+
+	// Enters a tournament of the type; a club plays one tournament at a time.
+	string JoinTournament(Club club, NameValueCollection f)
+	{
+		JObject cd = ClubData(club);
+		if ((int)cd["tournamentID"] > 0 || !tournamentTypes.Any(t => (int)t["typeID"] == Int(f, "typeid"))) {
+			return new JObject { ["success"] = 0, ["clubData"] = cd }.ToString(Formatting.None);
+		}
+		cd["tournamentID"] = nextTournamentID++;
+		cd["tournamentTypeID"] = Int(f, "typeid");
+		JObject reply = JObject.Parse(Tournaments(club, f));
+		reply["success"] = 1;
+		reply["clubData"] = cd;
+		return reply.ToString(Formatting.None);
+	}
+
+	// Opening the help screen reads the support messages too.
+	string Faq(Club club, NameValueCollection f)
+	{
+		club.GameData["numSupportMsgs"] = 0;
+		return new JObject { ["faqData"] = faq }.ToString(Formatting.None);
+	}
+}
