@@ -15,6 +15,9 @@ public static class Scenes
 			for (int i = 0; i < 3; i++) audioPlayer.AddComponent<AudioSource>();
 			audioPlayer.AddComponent<MatchAudioController>();
 			new GameObject("Tournaments").AddComponent<Tournaments>();
+			// The top bar and the navigation bar are in the scene before the menu looks parts of them up by name.
+			GameObject.Find("OverlayCanvas/TopBar2(Clone)/TopBarLevelPanel");
+			GameObject.Find("OverlayCanvas/NavigationBarSlide");
 			Prefabs(new GameObject("SceneManager").AddComponent<MenuPrefabController>(),
 				"packReward", "ballFlying", "cashFlying", "coinsFlying", "ManagerLevelBillboard");
 			// The modals open on the overlay canvas, beside their controller.

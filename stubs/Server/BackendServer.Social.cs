@@ -58,11 +58,20 @@ public partial class BackendServer
 		}
 	}
 
+	// An invite is open while the inviter's game waits for the answer: when it disconnects, its
+	// invites are withdrawn.
 	void SocketClosed(WebSocket ws)
 	{
+		List<int> gone;
 		lock (sockets) {
-			foreach (int id in sockets.Where(s => s.Value == ws).Select(s => s.Key).ToList()) {
-				sockets.Remove(id);
+			gone = sockets.Where(s => s.Value == ws).Select(s => s.Key).ToList();
+			gone.ForEach(id => sockets.Remove(id));
+		}
+		lock (this) {
+			foreach (int id in gone) {
+				foreach (Club friend in byCustomer.Values.Where(c => ClearInvite(c, id)).ToList()) {
+					Push(friend.CustomerID, new JObject { ["type"] = "cancelDirectFriendly", ["requesterCid"] = id });
+				}
 			}
 		}
 	}

@@ -58,7 +58,7 @@ public partial class BackendServer
 		listener.Close();
 	}
 
-	// One request at a time, so the clubs need no locking.
+	// One request at a time; a closing socket (BackendServer.Social.cs) waits for it.
 	async Task Serve()
 	{
 		while (listener.IsListening) {
@@ -69,7 +69,9 @@ public partial class BackendServer
 				return;
 			}
 			try {
-				Answer(ctx);
+				lock (this) {
+					Answer(ctx);
+				}
 			} catch (Exception e) {
 				Console.Error.WriteLine(e);
 				try { Send(ctx.Response, "application/json", "{}"); } catch (Exception) { }
