@@ -560,12 +560,13 @@ public partial class GameManager : MonoBehaviour
 		JSONNode dataJson = JSON.Parse(data);
 		int requesterCid = dataJson["requesterCid"].AsInt;
 
-		// Hides whichever full invite toast is showing.
+		// Hides the invite toast, full or small: closing a modal would bring a small one back full.
 		GameObject popupToast = GameObject.Find ("GeneralCanvas").transform.Find ("PopDownInvite").gameObject;
 		if (popupToast != null)
 		{
 			popupToast.SetActive (false);
 		}
+		GameObject.Find ("GeneralCanvas").transform.Find ("PopDownInviteSmall").gameObject.SetActive (false);
 	}
 
 	public void RejectDirectFriendlyHandler(string data)
