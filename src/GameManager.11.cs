@@ -557,8 +557,9 @@ public partial class GameManager : MonoBehaviour {
                     .transform.Find("JoinNotificationImage").gameObject;
                 JoinNotificationImage.GetComponentInChildren<Text>().text = Translation.GetText("achievement-description-1");
                 JoinNotificationImage.SetActive(true);
-                PlayerPrefs.SetInt("ASDFLKJASFD2321-O6000zk", sblv + 1);
             }
+            // Every check counts, so after the first three the bubble comes back on every fifth.
+            PlayerPrefs.SetInt("ASDFLKJASFD2321-O6000zk", sblv + 1);
         }
     }
 
