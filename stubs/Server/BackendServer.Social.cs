@@ -45,7 +45,7 @@ public partial class BackendServer
 	readonly Dictionary<int, WebSocket> sockets = new Dictionary<int, WebSocket>();
 	int nextTournamentID = 1;
 
-	JObject ClubData(Club club) => (JObject)club.GameData["clubData"];
+	static JObject ClubFields(Club club) => (JObject)club.GameData["clubData"];
 
 	// The game's socket of a customer, from its connection on /socket?cid=…, until it closes.
 	void SocketOpened(string cid, WebSocket ws)
@@ -100,7 +100,7 @@ public partial class BackendServer
 		return club == null ? "{}" : handler(club, f);
 	}
 
-	static int Int(NameValueCollection f, string key)
+	static int FormInt(NameValueCollection f, string key)
 	{
 		int value;
 		return int.TryParse(f[key], out value) ? value : 0;
@@ -109,7 +109,7 @@ public partial class BackendServer
 	// Achievements are recorded once a type, achieved and not yet claimed.
 	string AchievementMade(Club club, NameValueCollection f)
 	{
-		int type = Int(f, "achievementtype");
+		int type = FormInt(f, "achievementtype");
 		if (type < 1 || type > achievementTier.Length) {
 			return "{\"success\":0}";
 		}
@@ -124,16 +124,16 @@ public partial class BackendServer
 	// achieved or already claimed gets nothing and no AchievementType.
 	string AchievementClaimed(Club club, NameValueCollection f)
 	{
-		int type = Int(f, "achievementtype");
+		int type = FormInt(f, "achievementtype");
 		JArray list = (JArray)club.GameData["achievementsData"];
 		JToken entry = list.FirstOrDefault(a => (int)a["achievementType"] == type);
 		int tier = type >= 1 && type <= achievementTier.Length ? achievementTier[type - 1] : 0;
 		if (entry == null || (int)entry["achieved"] != 1 || (int)entry["claimed"] != 0
-			|| Int(f, "credits") != tierCredits[tier - 1] || Int(f, "managerpoints") != tierManagerPoints[tier - 1]) {
+			|| FormInt(f, "credits") != tierCredits[tier - 1] || FormInt(f, "managerpoints") != tierManagerPoints[tier - 1]) {
 			return new JObject { ["success"] = 0, ["achievementsData"] = list }.ToString(Formatting.None);
 		}
 		entry["claimed"] = 1;
-		JObject cd = ClubData(club);
+		JObject cd = ClubFields(club);
 		cd["credits"] = (int)cd["credits"] + tierCredits[tier - 1];
 		// Manager points raise the level as the game counts it: level x 100 points a level.
 		int points = (int)cd["managerPoints"] + tierManagerPoints[tier - 1];
@@ -150,9 +150,9 @@ public partial class BackendServer
 	// keeps no match replays, so that list is empty.
 	string LeaderboardData(Club club, NameValueCollection f)
 	{
-		JArray players = new JArray(byCustomer.Values.OrderByDescending(c => (int)ClubData(c)["gamePoints"]).Take(LeaderboardSize)
-			.Select(c => new JObject { ["name"] = ClubData(c)["clubName"], ["value"] = ClubData(c)["gamePoints"].ToString() }));
-		JArray clubs = new JArray(clans.Select(c => new { c.Name, Points = c.Members.Sum(m => (int)ClubData(m)["gamePoints"]) })
+		JArray players = new JArray(byCustomer.Values.OrderByDescending(c => (int)ClubFields(c)["gamePoints"]).Take(LeaderboardSize)
+			.Select(c => new JObject { ["name"] = ClubFields(c)["clubName"], ["value"] = ClubFields(c)["gamePoints"].ToString() }));
+		JArray clubs = new JArray(clans.Select(c => new { c.Name, Points = c.Members.Sum(m => (int)ClubFields(m)["gamePoints"]) })
 			.OrderByDescending(c => c.Points).Take(LeaderboardSize)
 			.Select(c => new JObject { ["name"] = c.Name, ["value"] = c.Points.ToString() }));
 		return new JObject { ["players"] = players, ["clubs"] = clubs, ["replays"] = new JArray() }.ToString(Formatting.None);
@@ -162,16 +162,16 @@ public partial class BackendServer
 	string DirectFriendly(Club club, NameValueCollection f)
 	{
 		Club friend;
-		int bet = Int(f, "betAmount");
-		if (!byCustomer.TryGetValue(Int(f, "requestedCid"), out friend) || friend == club || bet < 0 || bet > (int)ClubData(club)["cash"]) {
+		int bet = FormInt(f, "betAmount");
+		if (!byCustomer.TryGetValue(FormInt(f, "requestedCid"), out friend) || friend == club || bet < 0 || bet > (int)ClubFields(club)["cash"]) {
 			return "{\"success\":0}";
 		}
 		JObject invite = new JObject {
 			["customerID"] = club.CustomerID,
-			["gamePoints"] = ClubData(club)["gamePoints"],
+			["gamePoints"] = ClubFields(club)["gamePoints"],
 			["betAmount"] = bet,
 			["clubID"] = club.CustomerID,
-			["clubName"] = ClubData(club)["clubName"],
+			["clubName"] = ClubFields(club)["clubName"],
 			["roomID"] = f["roomID"] ?? ""
 		};
 		friend.GameData["activeDirectFriendlyRequest"] = invite;
@@ -194,7 +194,7 @@ public partial class BackendServer
 
 	string RejectDirectFriendly(Club club, NameValueCollection f)
 	{
-		int requester = Int(f, "requesterCid");
+		int requester = FormInt(f, "requesterCid");
 		if (!ClearInvite(club, requester)) {
 			return "{\"success\":0}";
 		}
@@ -205,7 +205,7 @@ public partial class BackendServer
 	string CancelDirectFriendly(Club club, NameValueCollection f)
 	{
 		Club friend;
-		if (!byCustomer.TryGetValue(Int(f, "requestedCid"), out friend) || !ClearInvite(friend, club.CustomerID)) {
+		if (!byCustomer.TryGetValue(FormInt(f, "requestedCid"), out friend) || !ClearInvite(friend, club.CustomerID)) {
 			return "{\"success\":0}";
 		}
 		Push(friend.CustomerID, new JObject { ["type"] = "cancelDirectFriendly", ["requesterCid"] = club.CustomerID });
@@ -219,13 +219,13 @@ public partial class BackendServer
 	{
 		JArray members = new JArray(clan.Members.Select((m, i) => new JObject {
 			["customerID"] = m.CustomerID,
-			["clubName"] = ClubData(m)["clubName"],
-			["gamePoints"] = ClubData(m)["gamePoints"],
+			["clubName"] = ClubFields(m)["clubName"],
+			["gamePoints"] = ClubFields(m)["gamePoints"],
 			["clanRoleID"] = i == 0 ? ClanLeader : ClanMember
 		}));
 		for (int i = 0; i < clan.Members.Count; i++) {
 			clan.Members[i].GameData["clanData"] = new JObject { ["clanID"] = clan.ClanID, ["clanName"] = clan.Name, ["members"] = members };
-			ClubData(clan.Members[i])["clanRoleID"] = i == 0 ? ClanLeader : ClanMember;
+			ClubFields(clan.Members[i])["clanRoleID"] = i == 0 ? ClanLeader : ClanMember;
 		}
 	}
 
@@ -237,7 +237,7 @@ public partial class BackendServer
 		if (clan != null) {
 			StoreClan(clan);
 		}
-		return new JObject { ["success"] = success, ["clanData"] = club.GameData["clanData"], ["clubData"] = ClubData(club) }.ToString(Formatting.None);
+		return new JObject { ["success"] = success, ["clanData"] = club.GameData["clanData"], ["clubData"] = ClubFields(club) }.ToString(Formatting.None);
 	}
 
 	// Joins the first clan with room; with none, the club founds a new one and leads it.
@@ -260,11 +260,11 @@ public partial class BackendServer
 	{
 		ClanRecord clan = ClanOf(club);
 		Club member;
-		if (clan == null || clan.Members[0] != club || !byCustomer.TryGetValue(Int(f, "membercid"), out member) || member == club || !clan.Members.Remove(member)) {
+		if (clan == null || clan.Members[0] != club || !byCustomer.TryGetValue(FormInt(f, "membercid"), out member) || member == club || !clan.Members.Remove(member)) {
 			return ClanReply(club, 0);
 		}
 		member.GameData["clanData"] = new JObject { ["clanID"] = 0 };
-		ClubData(member)["clanRoleID"] = 0;
+		ClubFields(member)["clanRoleID"] = 0;
 		return ClanReply(club, 1);
 	}
 
@@ -272,8 +272,8 @@ public partial class BackendServer
 	string Tournaments(Club club, NameValueCollection f)
 	{
 		JObject reply = new JObject { ["tournaments"] = tournamentTypes };
-		JToken current = tournamentTypes.FirstOrDefault(t => (int)t["typeID"] == (int)ClubData(club)["tournamentTypeID"]);
-		if ((int)ClubData(club)["tournamentID"] > 0 && current != null) {
+		JToken current = tournamentTypes.FirstOrDefault(t => (int)t["typeID"] == (int)ClubFields(club)["tournamentTypeID"]);
+		if ((int)ClubFields(club)["tournamentID"] > 0 && current != null) {
 			reply["tournamentData"] = current;
 		}
 		return reply.ToString(Formatting.None);
@@ -282,12 +282,12 @@ public partial class BackendServer
 	// Enters a tournament of the type; a club plays one tournament at a time.
 	string JoinTournament(Club club, NameValueCollection f)
 	{
-		JObject cd = ClubData(club);
-		if ((int)cd["tournamentID"] > 0 || !tournamentTypes.Any(t => (int)t["typeID"] == Int(f, "typeid"))) {
+		JObject cd = ClubFields(club);
+		if ((int)cd["tournamentID"] > 0 || !tournamentTypes.Any(t => (int)t["typeID"] == FormInt(f, "typeid"))) {
 			return new JObject { ["success"] = 0, ["clubData"] = cd }.ToString(Formatting.None);
 		}
 		cd["tournamentID"] = nextTournamentID++;
-		cd["tournamentTypeID"] = Int(f, "typeid");
+		cd["tournamentTypeID"] = FormInt(f, "typeid");
 		JObject reply = JObject.Parse(Tournaments(club, f));
 		reply["success"] = 1;
 		reply["clubData"] = cd;
