@@ -16,6 +16,9 @@ public static class Scenes
 			for (int i = 0; i < 3; i++) audioPlayer.AddComponent<AudioSource>();
 			audioPlayer.AddComponent<MatchAudioController>();
 			new GameObject("Tournaments").AddComponent<Tournaments>();
+			// The top bar and the navigation bar are in the scene before the menu looks parts of them up by name.
+			GameObject.Find("OverlayCanvas/TopBar2(Clone)/TopBarLevelPanel");
+			GameObject.Find("OverlayCanvas/NavigationBarSlide");
 			Prefabs(new GameObject("SceneManager").AddComponent<MenuPrefabController>(),
 				"packReward", "ballFlying", "cashFlying", "coinsFlying", "ManagerLevelBillboard");
 			// The modals open on the overlay canvas, beside their controller.
@@ -27,11 +30,8 @@ public static class Scenes
 				"playerRow", "infoRowText", "friendsModal", "genericModal", "buyKitModal", "chooseKitModal",
 				"friendliesPickerModal", "playerShopModal", "smallCardTemplate", "playerModal=PlayerCardModal", "packModal");
 			var gameManager = new GameObject("GameManager").AddComponent<GameManager>();
-			// The menu's canvas with the squad screen's card list, the top bar's level panel and the
-			// navigation bar, which the code also finds by their names alone.
+			// The menu's canvas with the squad screen's card list, which the code also finds by its name alone.
 			GameObject.Find("GameCanvas/ScreenScroller/SquadScreen/ScrollView/Viewport/Content/SquadList");
-			GameObject.Find("OverlayCanvas/TopBar2(Clone)/TopBarLevelPanel");
-			GameObject.Find("OverlayCanvas/NavigationBarSlide");
 			gameManager.gameCanvas = GameObject.Find("GameCanvas");
 			Prefabs(gameManager,
 				"PlayerCard", "TacticPlayerCard", "PlayerCardLarge", "smallCardTemplate", "CashCardTemplate",

@@ -66,7 +66,7 @@ public partial class BackendServer
 		listener.Close();
 	}
 
-	// One request at a time, so the clubs need no locking.
+	// One request at a time; a closing socket (BackendServer.Social.cs) waits for it.
 	async Task Serve()
 	{
 		while (listener.IsListening) {
@@ -77,7 +77,9 @@ public partial class BackendServer
 				return;
 			}
 			try {
-				Answer(ctx);
+				lock (this) {
+					Answer(ctx);
+				}
 			} catch (Exception e) {
 				Console.Error.WriteLine(e);
 				try { Send(ctx.Response, "application/json", "{}"); } catch (Exception) { }
@@ -105,6 +107,7 @@ public partial class BackendServer
 	async void Socket(HttpListenerContext ctx)
 	{
 		WebSocket ws = (await ctx.AcceptWebSocketAsync(null)).WebSocket;
+		SocketOpened(ctx.Request.QueryString["cid"], ws);
 		byte[] buffer = new byte[4096];
 		try {
 			while (ws.State == WebSocketState.Open) {
@@ -114,6 +117,7 @@ public partial class BackendServer
 			}
 		} catch (WebSocketException) {
 		}
+		SocketClosed(ws);
 	}
 
 	static void Send(HttpListenerResponse res, string type, string text)
@@ -158,6 +162,18 @@ public partial class BackendServer
 				return BuyPack(Customer(f), f);
 			case "packstart":
 				return PackStart(Customer(f), f);
+			case "achievementmade": return Signed(f, AchievementMade);
+			case "achievementclaimed": return Signed(f, AchievementClaimed);
+			case "leaderboarddata": return Signed(f, LeaderboardData);
+			case "directFriendly": return Signed(f, DirectFriendly);
+			case "rejectDirectFriendly": return Signed(f, RejectDirectFriendly);
+			case "cancelDirectFriendly": return Signed(f, CancelDirectFriendly);
+			case "getclandata": return Signed(f, GetClanData);
+			case "joinclan": return Signed(f, JoinClan);
+			case "kickclanmember": return Signed(f, KickClanMember);
+			case "gettournaments": return Signed(f, Tournaments);
+			case "jointournament": return Signed(f, JoinTournament);
+			case "getfaq": return Signed(f, Faq);
 		}
 		return "{}";
 	}
