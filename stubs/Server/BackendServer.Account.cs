@@ -34,7 +34,7 @@ public partial class BackendServer
 	string ChangeName(Club club, string name)
 	{
 		name = (name ?? "").Trim();
-		if (club == null || name.Length == 0) {
+		if (name.Length == 0) {
 			return "{\"success\":0}";
 		}
 		foreach (Club other in byCustomer.Values) {
@@ -52,7 +52,7 @@ public partial class BackendServer
 	{
 		code = (code ?? "").Trim().ToUpperInvariant();
 		int credits;
-		if (club == null || !CodeKeys.TryGetValue(code, out credits) || !redeemedCodes.Add(club.CustomerID + "/" + code)) {
+		if (!CodeKeys.TryGetValue(code, out credits) || !redeemedCodes.Add(club.CustomerID + "/" + code)) {
 			return "{\"success\":0}";
 		}
 		JObject cd = (JObject)club.GameData["clubData"];
@@ -63,9 +63,6 @@ public partial class BackendServer
 	// A code for the old device to show; it is good once, for ten minutes.
 	string GetLinkCode(Club club)
 	{
-		if (club == null) {
-			return "{}";
-		}
 		string code;
 		do {
 			code = random.Next(100000, 1000000).ToString();

@@ -50,7 +50,7 @@ public partial class BackendServer
 	{
 		JObject refused = new JObject { ["success"] = 0 };
 		int level, slot;
-		if (club == null || !int.TryParse(f["pl"], out level) || !int.TryParse(f["ps"], out slot)) {
+		if (!int.TryParse(f["pl"], out level) || !int.TryParse(f["ps"], out slot)) {
 			return refused.ToString(Formatting.None);
 		}
 		JObject cd = (JObject)club.GameData["clubData"];
@@ -151,9 +151,6 @@ public partial class BackendServer
 	// The reply always carries the club's pack dates and levels (the client copies every field).
 	string PackStart(Club club, NameValueCollection f)
 	{
-		if (club == null) {
-			return "{}";
-		}
 		JObject cd = (JObject)club.GameData["clubData"];
 		int now = Now();
 		int slot;

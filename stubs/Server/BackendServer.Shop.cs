@@ -67,8 +67,8 @@ public partial class BackendServer
 	string BuyCash(Club club, NameValueCollection f)
 	{
 		int level;
-		if (club == null || !int.TryParse(f["pl"], out level) || level < 1 || level > cashPrices.Length || !Pay(club, cashPrices[level - 1])) {
-			return club == null ? "{}" : ShopReply(club, 0);
+		if (!int.TryParse(f["pl"], out level) || level < 1 || level > cashPrices.Length || !Pay(club, cashPrices[level - 1])) {
+			return ShopReply(club, 0);
 		}
 		Add(club, "cash", cashAmounts[level - 1]);
 		return ShopReply(club, level);
@@ -86,7 +86,7 @@ public partial class BackendServer
 		if (product.StartsWith(OfferProduct)) {
 			int.TryParse(product.Substring(OfferProduct.Length), out offer);
 		}
-		if (club == null || (bundle < 0 && (offer < 1 || offer > cashAmounts.Length)) || transaction == "" || f["transactionid"] != transaction
+		if ((bundle < 0 && (offer < 1 || offer > cashAmounts.Length)) || transaction == "" || f["transactionid"] != transaction
 			|| creditedTransactions.Contains(transaction) || !ReceiptNames(f["receipt"], product, transaction)) {
 			return new JObject { ["verified"] = false }.ToString(Formatting.None);
 		}
@@ -145,9 +145,6 @@ public partial class BackendServer
 
 	string RewardVideo(Club club)
 	{
-		if (club == null) {
-			return "{}";
-		}
 		Add(club, "cash", RewardVideoCash * ArenaLevel(club));
 		return ShopReply(club, 1);
 	}
@@ -156,7 +153,7 @@ public partial class BackendServer
 	string BuyKit(Club club, NameValueCollection f)
 	{
 		int kitID;
-		if (club == null || !int.TryParse(f["kitid"], out kitID)) {
+		if (!int.TryParse(f["kitid"], out kitID)) {
 			return "{}";
 		}
 		JArray owned = (JArray)club.GameData["clubKits"];
@@ -172,7 +169,7 @@ public partial class BackendServer
 	string ChooseKit(Club club, NameValueCollection f)
 	{
 		int kitID;
-		if (club == null || !int.TryParse(f["kitid"], out kitID)) {
+		if (!int.TryParse(f["kitid"], out kitID)) {
 			return "{}";
 		}
 		JArray owned = (JArray)club.GameData["clubKits"];
@@ -187,15 +184,12 @@ public partial class BackendServer
 
 	string GetCredits(Club club)
 	{
-		return club == null ? "{}" : new JObject { ["credits"] = ClubData(club)["credits"] }.ToString(Formatting.None);
+		return new JObject { ["credits"] = ClubData(club)["credits"] }.ToString(Formatting.None);
 	}
 
 	// One more data-pack edit slot: the new count (0 when not bought) and the credits left.
 	string BuyDataPackSlot(Club club)
 	{
-		if (club == null) {
-			return "{}";
-		}
 		int slots = 0;
 		if (Pay(club, DataPackSlotPrice)) {
 			slots = (int)club.GameData["numPackEditSlots"] + 1;
@@ -208,9 +202,6 @@ public partial class BackendServer
 	// save takes an edit slot. The reply carries the pack as setPlayerDataPack takes it.
 	string EditDataPack(Club club, NameValueCollection f)
 	{
-		if (club == null) {
-			return "{}";
-		}
 		JObject gd = club.GameData;
 		int slots = (int)gd["numPackEditSlots"];
 		if (slots <= 0) {

@@ -93,13 +93,6 @@ public partial class BackendServer
 		}
 	}
 
-	// An action of a signed-in club; "{}" for an unknown customer.
-	string Signed(NameValueCollection f, Func<Club, NameValueCollection, string> handler)
-	{
-		Club club = Customer(f);
-		return club == null ? "{}" : handler(club, f);
-	}
-
 	static int FormInt(NameValueCollection f, string key)
 	{
 		int value;

@@ -138,42 +138,47 @@ public partial class BackendServer
 				return Login(ClubFor(f["platformid"], f["platformuser"], "1", f["lang"]));
 			case "authenticate":
 				return Login(Session(f) ?? (byPlatform.TryGetValue(f["platformid"] ?? "", out club) ? club : null));
-			case "clubdataunity":
-				return ClubDataUnity(Customer(f));
-			case "buycash": return BuyCash(Customer(f), f);
-			case "buycredits": return BuyCredits(Customer(f), f);
-			case "rewardvideo": return RewardVideo(Customer(f));
-			case "buyKit": return BuyKit(Customer(f), f);
-			case "chooseKit": return ChooseKit(Customer(f), f);
-			case "getCredits": return GetCredits(Customer(f));
-			case "buyDataPackSlot": return BuyDataPackSlot(Customer(f));
-			case "editDataPack": return EditDataPack(Customer(f), f);
-			case "saveLineup": return (club = Customer(f)) == null ? "{}" : SaveLineup(club, f["tacticsdata"]);
-			case "setNewPlayer": return (club = Customer(f)) == null ? "{}" : SetNewPlayer(club, int.Parse(f["pid"]));
-			case "upgradeplayer": return (club = Customer(f)) == null ? "{}" : UpgradePlayer(club, int.Parse(f["pid"]));
-			case "sellplayer": return (club = Customer(f)) == null ? "{}" : SellPlayer(club, int.Parse(f["pid"]));
-			case "getTransferList": return (club = Customer(f)) == null ? "{}" : GetTransferList(club);
-			case "buyplayer": return (club = Customer(f)) == null ? "{}" : BuyPlayer(club, int.Parse(f["pid"]), f["multiBuy"] == "True");
-			case "changename": return ChangeName(Customer(f), f["name"]);
-			case "cdkey": return CodeKey(Customer(f), f["cdkey"]);
-			case "getlinkcode": return GetLinkCode(Customer(f));
-			case "linkdevice": return LinkDevice(f["linkcode"]);
-			case "buypack":
-				return BuyPack(Customer(f), f);
-			case "packstart":
-				return PackStart(Customer(f), f);
-			case "achievementmade": return Signed(f, AchievementMade);
-			case "achievementclaimed": return Signed(f, AchievementClaimed);
-			case "leaderboarddata": return Signed(f, LeaderboardData);
-			case "directFriendly": return Signed(f, DirectFriendly);
-			case "rejectDirectFriendly": return Signed(f, RejectDirectFriendly);
-			case "cancelDirectFriendly": return Signed(f, CancelDirectFriendly);
-			case "getclandata": return Signed(f, GetClanData);
-			case "joinclan": return Signed(f, JoinClan);
-			case "kickclanmember": return Signed(f, KickClanMember);
-			case "gettournaments": return Signed(f, Tournaments);
-			case "jointournament": return Signed(f, JoinTournament);
-			case "getfaq": return Signed(f, Faq);
+			case "linkdevice":
+				return LinkDevice(f["linkcode"]);
+		}
+		// Every other action is a signed-in club's.
+		club = Customer(f);
+		if (club == null) {
+			return "{}";
+		}
+		switch (f["postaction"]) {
+			case "clubdataunity": return ClubDataUnity(club);
+			case "buycash": return BuyCash(club, f);
+			case "buycredits": return BuyCredits(club, f);
+			case "rewardvideo": return RewardVideo(club);
+			case "buyKit": return BuyKit(club, f);
+			case "chooseKit": return ChooseKit(club, f);
+			case "getCredits": return GetCredits(club);
+			case "buyDataPackSlot": return BuyDataPackSlot(club);
+			case "editDataPack": return EditDataPack(club, f);
+			case "saveLineup": return SaveLineup(club, f["tacticsdata"]);
+			case "setNewPlayer": return SetNewPlayer(club, int.Parse(f["pid"]));
+			case "upgradeplayer": return UpgradePlayer(club, int.Parse(f["pid"]));
+			case "sellplayer": return SellPlayer(club, int.Parse(f["pid"]));
+			case "getTransferList": return GetTransferList(club);
+			case "buyplayer": return BuyPlayer(club, int.Parse(f["pid"]), f["multiBuy"] == "True");
+			case "changename": return ChangeName(club, f["name"]);
+			case "cdkey": return CodeKey(club, f["cdkey"]);
+			case "getlinkcode": return GetLinkCode(club);
+			case "buypack": return BuyPack(club, f);
+			case "packstart": return PackStart(club, f);
+			case "achievementmade": return AchievementMade(club, f);
+			case "achievementclaimed": return AchievementClaimed(club, f);
+			case "leaderboarddata": return LeaderboardData(club, f);
+			case "directFriendly": return DirectFriendly(club, f);
+			case "rejectDirectFriendly": return RejectDirectFriendly(club, f);
+			case "cancelDirectFriendly": return CancelDirectFriendly(club, f);
+			case "getclandata": return GetClanData(club, f);
+			case "joinclan": return JoinClan(club, f);
+			case "kickclanmember": return KickClanMember(club, f);
+			case "gettournaments": return Tournaments(club, f);
+			case "jointournament": return JoinTournament(club, f);
+			case "getfaq": return Faq(club, f);
 		}
 		return "{}";
 	}
@@ -244,9 +249,6 @@ public partial class BackendServer
 
 	string ClubDataUnity(Club club)
 	{
-		if (club == null) {
-			return "{}";
-		}
 		int now = Now();
 		RenewTransferList(club, now);
 		JObject gd = (JObject)club.GameData.DeepClone();
