@@ -16,6 +16,7 @@ public static class Scenes
 			for (int i = 0; i < 3; i++) audioPlayer.AddComponent<AudioSource>();
 			audioPlayer.AddComponent<MatchAudioController>();
 			new GameObject("Tournaments").AddComponent<Tournaments>();
+			new GameObject("Multiplayer").AddComponent<PhotonMultiplayer>();
 			Prefabs(new GameObject("SceneManager").AddComponent<MenuPrefabController>(),
 				"packReward", "ballFlying", "cashFlying", "coinsFlying", "ManagerLevelBillboard");
 			// The modals open on the overlay canvas, beside their controller.

@@ -1,11 +1,16 @@
 using System;
+using System.Collections.Generic;
 using Photon.Realtime;
+using SimpleJSON;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 /// <summary>
 /// The realtime side of matches, on the "Multiplayer" object of both scenes. A match is played in a
 /// room of the Photon cloud, where no other player joins here. Starting a match sets its type in
-/// gameData.mpData and loads the "Match" scene.
+/// gameData.mpData and loads the "Match" scene; the room tells the game's web service of the match
+/// (web RPCs "matchstart" and, with the engine's result, "matchresult", whose answer holds the rewards),
+/// and the end of the match shows the end screen.
 /// </summary>
 public class PhotonMultiplayer : MonoBehaviour
 {
@@ -16,6 +21,9 @@ public class PhotonMultiplayer : MonoBehaviour
     const byte PLAYBACK_UNPAUSE_EVENT = 3;
     // Tactics changes each side may make in a match.
     const int TACTICS_CHANGES = 3;
+    // The web service's calls for a match in a room.
+    const string MATCH_START_RPC = "matchstart";
+    const string MATCH_RESULT_RPC = "matchresult";
 
     // Tactics changes left [home, away], as the room keeps them; empty until it has told.
     public int[] tacticsUses = new int[0];
@@ -24,6 +32,81 @@ public class PhotonMultiplayer : MonoBehaviour
 
     // One connection for the whole run; the component is found again in each scene.
     static readonly LoadBalancingClient client = new LoadBalancingClient();
+    // The credits staked on the friendly being played.
+    static int betAmount;
+
+    /// <summary>
+    /// Back in the menu after a match (the menu was drawn before), the menu's data is loaded again from
+    /// the server, with the match's result in it.
+    /// </summary>
+    void Start()
+    {
+        GameManager gm = GameManager.instance;
+        if (SceneManager.GetActiveScene().name == "GeneratedMenu" && gm != null && gm.initialScreensDrawn) {
+            gm.GetInitialDataNowAuthenticated();
+        }
+    }
+
+    void Update()
+    {
+        client.Service();
+    }
+
+    /// <summary>
+    /// Sent to the background in a match, the connection drops (the room keeps the player's place); back,
+    /// the player returns to the menu, from where the match in the room is rejoined.
+    /// </summary>
+    void OnApplicationPause(bool paused)
+    {
+        if (SceneManager.GetActiveScene().name != "Match") {
+            return;
+        }
+        if (paused) {
+            client.Disconnect();
+            GameManager.instance.ToggleBadConnectionFeedback(true);
+        }
+        else {
+            Connect();
+            GameManager.instance.RejoinMatchAfterDisconnect();
+        }
+    }
+
+    /// <summary>
+    /// The engine has decided the match: its result goes into the match data and, through the room, to
+    /// the game's web service, which records it and answers the rewards; then the end screen shows (the
+    /// stage's end screen in the tutorial, with the tutorial's progress).
+    /// </summary>
+    public void MatchEnded(cMatch match)
+    {
+        GameManager gm = GameManager.instance;
+        MatchLeagueOrFriendlyData mp = gm.gameData.mpData;
+        Dictionary<string, cSoccerEngine.cTeamStats> stats = match.matchStats.teams;
+        mp.finalHomeScore = mp.homeClubData.score = stats["home"].score;
+        mp.finalAwayScore = mp.awayClubData.score = stats["away"].score;
+        mp.result = match.winner == (mp.isHome ? 0 : 1) ? MatchResult.Win : MatchResult.Loss;
+        mp.matchStats = new MatchStatsData {
+            homePossession = stats["home"].possession, awayPossession = stats["away"].possession,
+            homeShots = stats["home"].shots, awayShots = stats["away"].shots,
+            homeShotsOnTarget = stats["home"].shotsOnTarget, awayShotsOnTarget = stats["away"].shotsOnTarget,
+            homeWonTackle = stats["home"].tacklesWon, awayWonTackle = stats["away"].tacklesWon
+        };
+        Dictionary<string, string> call = new Dictionary<string, string> { { "room", client.CurrentRoom.Name }, { "match", JsonUtility.ToJson(mp) }, { "bet", betAmount.ToString() } };
+        client.OpWebRpc(MATCH_RESULT_RPC, call, reply => {
+            Util.DebugLog("PhotonMultiplayer: match recorded " + reply);
+            JSONNode rewards = JSON.Parse(reply ?? "{}");
+            mp.cashWon = rewards["cashWon"].AsInt;
+            mp.creditsWon = rewards["creditsWon"].AsInt;
+            mp.gamePointsWon = rewards["gamePointsWon"].AsInt;
+            mp.packLevelWon = rewards["packLevelWon"].AsInt;
+            mp.packSlot = rewards["packSlot"].AsInt;
+            if (mp.isInteractiveTutorial) {
+                gm.drawTutorialStageEndScreen(rewards["tutorialWins"].AsInt, rewards["tutorialComplete"].AsInt == 1);
+            }
+            else {
+                gm.drawEndMatchScreen();
+            }
+        });
+    }
 
     /// <summary>
     /// Every caller passes (0, 0).
@@ -47,12 +130,13 @@ public class PhotonMultiplayer : MonoBehaviour
     {
         Util.DebugLog("PhotonMultiplayer.JoinFriendlyGame(" + opponentClubId + ", " + roomID + ", " + betAmount + ")");
         DirectFriendlyData inviter = GameManager.instance.gameData.activeDirectFriendlyRequest;
+        PhotonMultiplayer.betAmount = betAmount;
         StartMatch(roomID, new MatchLeagueOrFriendlyData { isFriendly = true, isHome = false, friendlyArenaLevel = Util.GetArenaLevel(inviter.gamePoints) }, inviter.clubName);
     }
 
     /// <summary>
-    /// For the room of clubData.roomID. The match data from the server stays; only a room that is
-    /// still there can be rejoined.
+    /// For the room of clubData.roomID. The match data is the server's record of the match in the room
+    /// (it came with the club data); only a room that is still there can be rejoined.
     /// </summary>
     public void AttemptReJoinGame(bool newSession, GameType gameType)
     {
@@ -60,15 +144,11 @@ public class PhotonMultiplayer : MonoBehaviour
         string roomID = gm.gameData.clubData.roomID;
         Util.DebugLog("PhotonMultiplayer.AttemptReJoinGame(" + newSession + ", " + gameType + ") room " + roomID);
 
-        if (!client.IsConnected) {
-            client.ConnectToMasterServer();
-        }
+        Connect();
         if (!client.OpRejoinRoom(roomID)) {
             Util.DebugLog("PhotonMultiplayer: room " + roomID + " is gone, nothing to rejoin");
             return;
         }
-        // stage 2: the room's match data (the kind of match and both clubs, as StartMatch set them) must
-        // be in gameData.mpData again by now; the club data reloaded after a disconnect does not hold it.
         gm.gameData.mpData.isRejoining = true;
         gm.LoadMatchScene();
     }
@@ -78,6 +158,7 @@ public class PhotonMultiplayer : MonoBehaviour
     /// </summary>
     public void TutorialContinue()
     {
+        RecordMatchStart();
         GameManager.instance.LoadMatchScene();
     }
 
@@ -137,9 +218,7 @@ public class PhotonMultiplayer : MonoBehaviour
         if (client.InRoom) {
             client.OpLeaveRoom(false);
         }
-        if (!client.IsConnected) {
-            client.ConnectToMasterServer();
-        }
+        Connect();
         client.OpJoinOrCreateRoom(roomName);
 
         GameManager gm = GameManager.instance;
@@ -153,6 +232,23 @@ public class PhotonMultiplayer : MonoBehaviour
         tacticsUses = new int[0];
         tacticsSet = false;
         gd.mpData = matchData;
+        RecordMatchStart();
         gm.LoadMatchScene();
+    }
+
+    // The cloud knows the client as the signed-in customer.
+    void Connect()
+    {
+        client.UserId = PlayerPrefs.GetString("ASDFLKJASFD2321-S01zk");
+        if (!client.IsConnected) {
+            client.ConnectToMasterServer();
+        }
+    }
+
+    // The web service learns that the club plays this match in the room (it is rejoined from there).
+    void RecordMatchStart()
+    {
+        Dictionary<string, string> call = new Dictionary<string, string> { { "room", client.CurrentRoom.Name }, { "match", JsonUtility.ToJson(GameManager.instance.gameData.mpData) } };
+        client.OpWebRpc(MATCH_START_RPC, call, reply => Util.DebugLog("PhotonMultiplayer: match started " + reply));
     }
 }

@@ -22,6 +22,10 @@ public class cSoccerEngine
 
 	// The engine's only source of chance, seeded, so a match plays the same from the same seed.
 	internal System.Random random;
+	// Each side's manager-level match data (GameManager.GetManagerLevelMatchData), [0] home, [1] away.
+	internal float[][] levelData;
+	// The abilities and power cards (by ability id; power cards by card id - 1).
+	internal ConfigPowerCardData[] powerCards;
 
 	/// <summary>mode: 0, a match played from its kick-off (the only kind the callers make).</summary>
 	public cSoccerEngine(int seed, GameManager gm, int mode)
@@ -38,6 +42,8 @@ public class cSoccerEngine
 		float[] awayAttacks = mp.isHome ? engineLevel : userLevel;
 		goalSize[1] = new v3d(0f, homeAttacks[0], homeAttacks[1]);
 		goalSize[-1] = new v3d(0f, awayAttacks[0], awayAttacks[1]);
+		levelData = new float[][] { homeAttacks, awayAttacks };
+		powerCards = gm.configData.configPowerCards;
 
 		places = new cPlaces();
 		float goalX = PITCH_LENGTH / 2f;
@@ -91,5 +97,10 @@ public class cSoccerEngine
 	public class cTeamStats
 	{
 		public int score;
+		public int shots;
+		public int shotsOnTarget;
+		public int tacklesWon;
+		// Seconds with the ball while the clock ran.
+		public float possession;
 	}
 }

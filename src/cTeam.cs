@@ -21,16 +21,15 @@ public class cTeam
 	public Dictionary<int, cPlayer> playerCache = new Dictionary<int, cPlayer>();
 
 	internal cMatch match;
+	// The formation it plays in (formationdata cells, the keeper's first).
+	internal int[][] formation;
 
 	public cTeam(cMatch match, string homeAway, SeFixtureInfo.SeFixtureInfoTeamData info)
 	{
 		this.match = match;
 		this.homeAway = homeAway;
 		teamInfo = info;
-		int[][] formation = new formationdata().arenaFormations[info.formationID];
-		// The formation is laid out on the team's own half: grid rows 0 (goal line) to 9 (halfway),
-		// columns 0 to 6 across; home defends -x, away +x.
-		float side = homeAway == "home" ? -1f : 1f;
+		formation = new formationdata().arenaFormations[info.formationID];
 		for (int i = 1; i < info.players.Length; i++)
 		{
 			if (info.players[i] == null)
@@ -41,13 +40,24 @@ public class cTeam
 			playerCache[i] = p;
 			if (i <= PLAYERS_ON_PITCH)
 			{
-				int[] cell = formation[i - 1];
-				p.pos = new v3d(side * (cSoccerEngine.PITCH_LENGTH / 2f) * (1f - cell[1] / 9f), cell[0] / 6f * cSoccerEngine.PITCH_WIDTH - cSoccerEngine.PITCH_WIDTH / 2f, 0f);
+				p.pos = basePos(p);
+				p.tgt = p.pos;
 				p.onPitch = true;
 				players[i] = p;
 				teamPos[i] = p;
 			}
 		}
+	}
+
+	/// <summary>
+	/// Where the player's formation place is on the team's own half: grid rows 0 (goal line) to 9
+	/// (halfway), columns 0 to 6 across; home defends -x, away +x.
+	/// </summary>
+	internal v3d basePos(cPlayer p)
+	{
+		int[] cell = formation[p.slot];
+		float side = homeAway == "home" ? -1f : 1f;
+		return new v3d(side * (cSoccerEngine.PITCH_LENGTH / 2f) * (1f - cell[1] / 9f), cell[0] / 6f * cSoccerEngine.PITCH_WIDTH - cSoccerEngine.PITCH_WIDTH / 2f, 0f);
 	}
 
 	/// <summary>
@@ -71,14 +81,25 @@ public class cTeam
 		return getClosestPlayers(pos, null, null, liveTime)[0];
 	}
 
-	/// <summary>Player playerOn (a shirt from the bench) takes the place of playerOff on the pitch.</summary>
-	public void subOn(int playerOn, int playerOff)
+	/// <summary>
+	/// Player playerOn (a shirt from the bench) takes the place of playerOff on the pitch: his formation
+	/// place, his run in the current state and the ball if playerOff has it. The keeper is not replaced, a
+	/// player who has been off does not come back, and nothing changes in a shot, in the shoot-out or once
+	/// the match is over. Whether the substitution was made.
+	/// </summary>
+	public bool subOn(int playerOn, int playerOff)
 	{
-		// stage 2: the rules of when a substitution may be made (play stopped, the side's own subs) and
-		// what the engine does with the change in its current state.
-		cPlayer on = playerCache[playerOn];
-		cPlayer off = playerCache[playerOff];
-		on.pos = off.getPosition(match.now - match.time);
+		cPlayer on, off;
+		if (!playerCache.TryGetValue(playerOn, out on) || on.onPitch || on.slot < 0 || !players.TryGetValue(playerOff, out off) || off.slot == 0 || !match.substitutionAllowed())
+		{
+			return false;
+		}
+		on.pos = off.pos;
+		on.tgt = off.tgt;
+		on.spd = off.spd;
+		on.face = off.face;
+		on.slot = off.slot;
+		off.slot = -1;
 		off.onPitch = false;
 		players.Remove(playerOff);
 		teamPos.Remove(playerOff);
@@ -86,5 +107,7 @@ public class cTeam
 		on.justSubbed = true;
 		players[playerOn] = on;
 		teamPos[playerOn] = on;
+		match.substituted(off, on);
+		return true;
 	}
 }

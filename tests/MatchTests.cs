@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandIn;
 using Xunit;
@@ -12,6 +13,7 @@ public class MatchTests : EngineTest
 	{
 		server.Start(0);
 		AjaxRequest.serverUrl = server.BaseUrl;
+		Photon.Realtime.LoadBalancingClient.WebServiceUrl = server.BaseUrl;
 	}
 
 	public override void Dispose()
@@ -24,14 +26,21 @@ public class MatchTests : EngineTest
 
 	static void Tap(string path) => GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
 
-	[Fact]
-	public void ATrainingMatchStartedFromTheMenuBuildsTheMatchScene()
+	static bool MenuShown() => GameManager.instance != null && GameManager.instance.initialScreensDrawn && EngineLoop.FindExisting("InitScreen") == null;
+
+	static void StartTrainingMatch()
 	{
 		EngineLoop.LoadScene("GeneratedMenu");
-		Assert.True(RunUntil(() => GameManager.instance != null && GameManager.instance.initialScreensDrawn && EngineLoop.FindExisting("InitScreen") == null));
+		Assert.True(RunUntil(MenuShown));
 		Tap("TrainingMatchButton");
 		Tap("OverlayCanvas/ModalPanel(Clone)/GenericModal(Clone)/BottomPanel/YesButton");
 		Assert.True(RunUntil(() => EngineLoop.FindExisting("PitchHolder") != null));
+	}
+
+	[Fact]
+	public void ATrainingMatchStartedFromTheMenuBuildsTheMatchScene()
+	{
+		StartTrainingMatch();
 		Frames(30);
 
 		MatchLeagueOrFriendlyData mp = GameManager.instance.gameData.mpData;
@@ -43,6 +52,36 @@ public class MatchTests : EngineTest
 		Assert.Equal("3:00", Shown("MatchCanvas/MatchHeader/Time"));
 		Assert.Equal("0", Shown("MatchCanvas/MatchHeader/HomeScore"));
 		Assert.Equal(3, GameObject.Find("MatchCanvas/HomeMatchSlots/PlayerCardBar/ChangeTacticsButton").GetComponent<MatchTacticsController>().remainingTactics);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void ATrainingMatchPlaysToItsEndAndTheMenuComesBackWithTheResult()
+	{
+		StartTrainingMatch();
+
+		// No one touches the controls: the engine plays both sides, in half-second frames.
+		for (int i = 0; i < 1500 && EngineLoop.FindExisting("MatchCanvas/MatchEndScreen(Clone)") == null; i++)
+		{
+			EngineLoop.Step(0.5f);
+			System.Threading.Thread.Sleep(1);
+		}
+		Assert.True(RunUntil(() => EngineLoop.FindExisting("MatchCanvas/MatchEndScreen(Clone)") != null));
+		MatchLeagueOrFriendlyData mp = GameManager.instance.gameData.mpData;
+		string home = Shown("MatchCanvas/MatchHeader/HomeScore"), away = Shown("MatchCanvas/MatchHeader/AwayScore");
+		Assert.Equal("0:00", Shown("MatchCanvas/MatchHeader/Time"));
+		Assert.Equal(home, Shown("MatchCanvas/MatchEndScreen(Clone)/HomePanel/HomeScore"));
+		Assert.Equal(away, Shown("MatchCanvas/MatchEndScreen(Clone)/AwayPanel/AwayScore"));
+		Assert.Equal(home + "-" + away, mp.finalHomeScore + "-" + mp.finalAwayScore);
+
+		Tap("MatchCanvas/MatchEndScreen(Clone)/BottomPanel/ContinueButton");
+		// The menu is drawn again, from the club's data as the server keeps it after the match: the match
+		// counted, its result recorded.
+		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "GeneratedMenu" && EngineLoop.FindExisting("OverlayCanvas/TopBar2(Clone)") != null && MenuShown()));
+		Assert.NotSame(mp, GameManager.instance.gameData.mpData);
+		Assert.Equal(1, GameManager.instance.gameData.clubData.matchesPlayed);
+		Assert.Equal("0", GameManager.instance.gameData.clubData.roomID);
+		Assert.Equal(home + "-" + away, GameManager.instance.gameData.mpData.finalHomeScore + "-" + GameManager.instance.gameData.mpData.finalAwayScore);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }

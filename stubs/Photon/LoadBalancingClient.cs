@@ -1,6 +1,10 @@
 // Stand-in for the Photon Realtime client (Photon.Realtime) and the Photon cloud behind it. The rooms live in this
-// process: a room is made by whoever joins it first, no other player ever joins, and events reach nobody.
+// process: a room is made by whoever joins it first, no other player ever joins, and events reach nobody. Web RPCs
+// are forwarded, as the cloud does, to the game's web service: the backend at WebServiceUrl.
+using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Net.Http;
 using UnityEngine;
 
 namespace Photon.Realtime
@@ -17,7 +21,14 @@ namespace Photon.Realtime
 		// The cloud's rooms, by name. A room left inactive stays, so its player can rejoin it.
 		static readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
 
+		// The application's web service on the cloud: this machine's backend.
+		public static string WebServiceUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://127.0.0.1:8080/";
+		// Web RPC answers waiting for Service().
+		readonly ConcurrentQueue<Action> answers = new ConcurrentQueue<Action>();
+
 		public bool IsConnected { get; private set; }
+		// The user the cloud knows this client as (the game's customer id).
+		public string UserId { get; set; }
 		public Room CurrentRoom { get; private set; }
 		public bool InRoom => CurrentRoom != null;
 
@@ -64,6 +75,24 @@ namespace Photon.Realtime
 			if (!InRoom) return false;
 			Debug.Log("[Photon] event " + eventCode + " to room " + CurrentRoom.Name + " (no other player)");
 			return true;
+		}
+
+		// A web RPC: the cloud posts the call to the web service as its action, with the user and the
+		// parameters; the answer (null when none came) is handed back in Service().
+		public bool OpWebRpc(string uriPath, Dictionary<string, string> parameters, Action<string> answered)
+		{
+			if (!IsConnected) return false;
+			var form = new Dictionary<string, string>(parameters) { ["postaction"] = uriPath, ["customerid"] = UserId };
+			Debug.Log("[Photon] web RPC " + uriPath);
+			Http.Run(() => new HttpRequestMessage(HttpMethod.Post, WebServiceUrl) { Content = new FormUrlEncodedContent(form) },
+				(code, body, reason) => answers.Enqueue(() => answered(code == 200 ? System.Text.Encoding.UTF8.GetString(body) : null)));
+			return true;
+		}
+
+		// Dispatches what has come in from the cloud (the game calls it every frame).
+		public void Service()
+		{
+			while (answers.TryDequeue(out Action answer)) answer();
 		}
 
 		// A disconnection leaves the room inactive, as the cloud keeps a dropped player's place.

@@ -136,6 +136,9 @@ public partial class BackendServer
 			case "getCredits": return GetCredits(Customer(f));
 			case "buyDataPackSlot": return BuyDataPackSlot(Customer(f));
 			case "editDataPack": return EditDataPack(Customer(f), f);
+			case "matchstart": return MatchStart(Customer(f), f);
+			case "matchresult": return MatchResult(Customer(f), f);
+			case "matchEndData": return MatchEndData(Customer(f));
 		}
 		return "{}";
 	}
@@ -219,6 +222,7 @@ public partial class BackendServer
 			all.Add(new JObject { ["playerDataID"] = p["PlayerDataID"] });
 		}
 		gd["allPlayerData"] = all;
+		MatchDelivered(club);
 		return new JObject { ["configData"] = club.ConfigData, ["gameData"] = gd }.ToString(Formatting.None);
 	}
 }
