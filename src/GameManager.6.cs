@@ -484,20 +484,21 @@ public partial class GameManager : MonoBehaviour
 
     MatchPenaltiesBars penaltyBarsFound = GameObject.Find("MatchCanvas/PenaltiesHeader").GetComponent<MatchPenaltiesBars>();
 
-    // Coin-flip winner 0 makes home the winner even when the away side scored more, because this
-    // branch is tested first; -1 on a level score shows the draw text, and 1 (or a higher away
-    // score) shows the away winner.
-    if( (homeScore > awayScore) || (penaltyBarsFound.coinFlipWinner == 0) ) {
+    // A level match is won in the shoot-out (the coin toss only chose who kicked first): 0 home,
+    // 1 away, -1 none (the draw text).
+    int[] penaltyScore = penaltyBarsFound.GetHomeAndAwayScore();
+    int levelWinner = !penaltyBarsFound.WentToPenalties() ? -1 : penaltyScore[0] > penaltyScore[1] ? 0 : 1;
+    if( (homeScore > awayScore) || (levelWinner == 0) ) {
       awayWinText.SetActive(false);
       drawText.SetActive(false);
     }
 
 
-    else if ((homeScore == awayScore) && (penaltyBarsFound.coinFlipWinner == -1) ) {
+    else if ((homeScore == awayScore) && (levelWinner == -1) ) {
       homeWinText.SetActive(false);
       awayWinText.SetActive(false);
     }
-    else if ((homeScore < awayScore) || (penaltyBarsFound.coinFlipWinner ==1)) {
+    else if ((homeScore < awayScore) || (levelWinner ==1)) {
       homeWinText.SetActive(false);
       drawText.SetActive(false);
     }

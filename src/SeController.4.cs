@@ -569,6 +569,7 @@ public partial class SeController : MonoBehaviour {
 
     public void ShowTackleBar(TackleResolution.TackleInfo tackleInfo){
         tackleResolutionController.SetTackling(tackleInfo);
+        barVisible = true;
     }
 
     public void RedrawTackleAbilityButtons(){

@@ -41,7 +41,8 @@ public partial class SeController : MonoBehaviour {
 	double randomNum;
 	int randomFrustration;
 	float prevClock;
-	float rejoinTime;
+	// The clock when the match was rejoined (the start clock otherwise): the 30-second warning needs more than 30.
+	float rejoinTime = cMatch.MATCH_SECONDS;
 	bool matchEnded;
 	bool penaltiesStarted;
 	bool maxGoalWinDisplayed;

@@ -143,7 +143,7 @@ public class cMatch
 
 	/// <summary>
 	/// The local simulation waits for nothing, so the controller may step it at once: its pause time is
-	/// set beyond any match. The engine lowers it to hold the match (cards, replays).
+	/// set beyond any match.
 	/// </summary>
 	public void setController(SeController seController)
 	{
@@ -153,11 +153,15 @@ public class cMatch
 
 	/// <summary>
 	/// Steps the match from time by dt and returns the new time (live is true for the live match): each
-	/// state that ends on the way makes the next.
+	/// state that ends on the way makes the next. A time before the simulation's (a replay's) changes nothing.
 	/// </summary>
 	public float update(float time, bool live, float dt)
 	{
 		float end = time + dt;
+		if (firstStateReceived && end < simTime)
+		{
+			return end;
+		}
 		if (!firstStateReceived)
 		{
 			firstStateReceived = true;
@@ -799,6 +803,10 @@ public class cMatch
 
 	void endPeriod(float t)
 	{
+		if (engineState == TACKLE)
+		{
+			tell(c => c.HideTacklebarOnPitch());
+		}
 		ball.player = null;
 		playerOnBall = nextPlayerOnBall = 0;
 		setState(ENDED, NO_SHOT, t, 3f);

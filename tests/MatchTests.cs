@@ -28,14 +28,27 @@ public class MatchTests : EngineTest
 
 	static bool MenuShown() => GameManager.instance != null && GameManager.instance.initialScreensDrawn && EngineLoop.FindExisting("InitScreen") == null;
 
-	static void StartTrainingMatch()
+	// No one touches the controls: the engine plays both sides, in half-second frames, until path shows.
+	static void PlayUntilShown(string path)
+	{
+		for (int i = 0; i < 1500 && EngineLoop.FindExisting(path) == null; i++)
+		{
+			EngineLoop.Step(0.5f);
+			System.Threading.Thread.Sleep(1);
+		}
+		Assert.True(RunUntil(() => EngineLoop.FindExisting(path) != null));
+	}
+
+	// From the menu, the taps that start a match; until the match scene is there.
+	static void StartMatch(params string[] taps)
 	{
 		EngineLoop.LoadScene("GeneratedMenu");
 		Assert.True(RunUntil(MenuShown));
-		Tap("TrainingMatchButton");
-		Tap("OverlayCanvas/ModalPanel(Clone)/GenericModal(Clone)/BottomPanel/YesButton");
+		foreach (string tap in taps) Tap(tap);
 		Assert.True(RunUntil(() => EngineLoop.FindExisting("PitchHolder") != null));
 	}
+
+	static void StartTrainingMatch() => StartMatch("TrainingMatchButton", "OverlayCanvas/ModalPanel(Clone)/GenericModal(Clone)/BottomPanel/YesButton");
 
 	[Fact]
 	public void ATrainingMatchStartedFromTheMenuBuildsTheMatchScene()
@@ -60,13 +73,7 @@ public class MatchTests : EngineTest
 	{
 		StartTrainingMatch();
 
-		// No one touches the controls: the engine plays both sides, in half-second frames.
-		for (int i = 0; i < 1500 && EngineLoop.FindExisting("MatchCanvas/MatchEndScreen(Clone)") == null; i++)
-		{
-			EngineLoop.Step(0.5f);
-			System.Threading.Thread.Sleep(1);
-		}
-		Assert.True(RunUntil(() => EngineLoop.FindExisting("MatchCanvas/MatchEndScreen(Clone)") != null));
+		PlayUntilShown("MatchCanvas/MatchEndScreen(Clone)");
 		MatchLeagueOrFriendlyData mp = GameManager.instance.gameData.mpData;
 		string home = Shown("MatchCanvas/MatchHeader/HomeScore"), away = Shown("MatchCanvas/MatchHeader/AwayScore");
 		Assert.Equal("0:00", Shown("MatchCanvas/MatchHeader/Time"));
@@ -83,5 +90,56 @@ public class MatchTests : EngineTest
 		Assert.Equal("0", GameManager.instance.gameData.clubData.roomID);
 		Assert.Equal(home + "-" + away, GameManager.instance.gameData.mpData.finalHomeScore + "-" + GameManager.instance.gameData.mpData.finalAwayScore);
 		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void TheTutorialRedoneFromTheSettingsEndsOnTheStageScreenAndReturnsToTheMenu()
+	{
+		StartMatch("GameCanvas/ScreenScroller/MainScreen/MainContents/UserInfo/Panel/SettingsButton (1)",
+			"OverlayCanvas/ModalPanel(Clone)/SettingsModal(Clone)/BottomPanel/ScrollView/SettingsPanel/RedoTutorialButton");
+		Assert.True(GameManager.instance.gameData.mpData.isInteractiveTutorial);
+
+		PlayUntilShown("MatchCanvas/EndTutorialStageScreen(Clone)");
+		Assert.Equal("2 / 2", Shown("MatchCanvas/EndTutorialStageScreen(Clone)/TutorialProgressBar/Tutorial-ProgressText"));
+		Tap("MatchCanvas/EndTutorialStageScreen(Clone)/ContinueButton");
+		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "GeneratedMenu" && EngineLoop.FindExisting("OverlayCanvas/TopBar2(Clone)") != null && MenuShown()));
+		Assert.Equal(6, GameManager.instance.gameData.clubData.tutorialStage);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void AMatchLeftInTheBackgroundIsRejoinedThroughTheMenu()
+	{
+		StartTrainingMatch();
+		Frames(60);
+		GameObject.Find("Multiplayer").SendMessage("OnApplicationPause", true);
+		Frames(5);
+		GameObject.Find("Multiplayer").SendMessage("OnApplicationPause", false);
+
+		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "GeneratedMenu"));
+		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Match" && EngineLoop.FindExisting("PitchHolder") != null));
+		MatchLeagueOrFriendlyData mp = GameManager.instance.gameData.mpData;
+		Assert.True(mp.isRejoining && mp.isTraining);
+		Frames(30);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
+	public void AfterAShootOutTheEndScreenNamesItsWinnerNotTheTossWinner()
+	{
+		StartTrainingMatch();
+		Frames(1);
+		MatchLeagueOrFriendlyData mp = GameManager.instance.gameData.mpData;
+		mp.finalHomeScore = mp.finalAwayScore = 1;
+		MatchPenaltiesBars bars = GameObject.Find("MatchCanvas/PenaltiesHeader").GetComponent<MatchPenaltiesBars>();
+		// Home won the toss and kicked first; away won the kicks.
+		bars.coinFlipWinner = 0;
+		bars.UpdateScores(new System.Collections.Generic.List<cMatch.PenaltyKick> {
+			new cMatch.PenaltyKick { home = true, scored = false }, new cMatch.PenaltyKick { home = false, scored = true } }, true);
+		GameManager.instance.drawEndMatchScreen();
+
+		Assert.NotNull(EngineLoop.FindExisting("MatchCanvas/MatchEndScreen(Clone)/AwayPanel/AwayWinner"));
+		Assert.Null(EngineLoop.FindExisting("MatchCanvas/MatchEndScreen(Clone)/HomePanel/HomeWinner"));
+		Assert.Equal("(0 - 1)", Shown("MatchCanvas/MatchEndScreen(Clone)/PenaltiesScore"));
 	}
 }
