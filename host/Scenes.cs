@@ -19,6 +19,7 @@ public static class Scenes
 			// The top bar and the navigation bar are in the scene before the menu looks parts of them up by name.
 			GameObject.Find("OverlayCanvas/TopBar2(Clone)/TopBarLevelPanel");
 			GameObject.Find("OverlayCanvas/NavigationBarSlide");
+			new GameObject("Multiplayer").AddComponent<PhotonMultiplayer>();
 			Prefabs(new GameObject("SceneManager").AddComponent<MenuPrefabController>(),
 				"packReward", "ballFlying", "cashFlying", "coinsFlying", "ManagerLevelBillboard");
 			// The modals open on the overlay canvas, beside their controller.

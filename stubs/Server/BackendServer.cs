@@ -179,6 +179,9 @@ public partial class BackendServer
 			case "gettournaments": return Tournaments(club, f);
 			case "jointournament": return JoinTournament(club, f);
 			case "getfaq": return Faq(club, f);
+			case "matchstart": return MatchStart(club, f);
+			case "matchresult": return MatchResult(club, f);
+			case "matchEndData": return MatchEndData(club);
 		}
 		return "{}";
 	}
@@ -260,6 +263,7 @@ public partial class BackendServer
 			all.Add(new JObject { ["playerDataID"] = p["PlayerDataID"] });
 		}
 		gd["allPlayerData"] = all;
+		MatchDelivered(club);
 		return new JObject { ["configData"] = club.ConfigData, ["gameData"] = gd }.ToString(Formatting.None);
 	}
 }
