@@ -38,3 +38,23 @@ public abstract class EngineTest : IDisposable
 
 	public virtual void Dispose() => Directory.Delete(Application.persistentDataPath, true);
 }
+
+// A test against the backend stand-in, in-process on a free port: the client posts to it, and so does the
+// realtime room's web RPC.
+public abstract class ServerTest : EngineTest
+{
+	protected readonly BackendServer server = new BackendServer();
+
+	protected ServerTest()
+	{
+		server.Start(0);
+		AjaxRequest.serverUrl = server.BaseUrl;
+		Photon.Realtime.LoadBalancingClient.WebServiceUrl = server.BaseUrl;
+	}
+
+	public override void Dispose()
+	{
+		server.Stop();
+		base.Dispose();
+	}
+}

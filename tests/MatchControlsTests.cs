@@ -6,21 +6,8 @@ using Xunit;
 
 // The player's controls in a match started from the menu, delivered as the host delivers them (clicks,
 // pointer presses and releases); the engine's side of each command is the engine's own tests'.
-public class MatchControlsTests : EngineTest
+public class MatchControlsTests : ServerTest
 {
-	readonly BackendServer server = new BackendServer();
-
-	public MatchControlsTests()
-	{
-		server.Start(0);
-		AjaxRequest.serverUrl = server.BaseUrl;
-	}
-
-	public override void Dispose()
-	{
-		server.Stop();
-		base.Dispose();
-	}
 
 	static SeController Se => GameObject.Find("PitchHolder").GetComponent<SeController>();
 	static cMatch Match => Se.GetMatch();

@@ -5,22 +5,8 @@ using UnityStandIn;
 using Xunit;
 
 // The match as the program starts it from the menu, against the backend stand-in.
-public class MatchTests : EngineTest
+public class MatchTests : ServerTest
 {
-	readonly BackendServer server = new BackendServer();
-
-	public MatchTests()
-	{
-		server.Start(0);
-		AjaxRequest.serverUrl = server.BaseUrl;
-		Photon.Realtime.LoadBalancingClient.WebServiceUrl = server.BaseUrl;
-	}
-
-	public override void Dispose()
-	{
-		server.Stop();
-		base.Dispose();
-	}
 
 	static string Shown(string path) => GameObject.Find(path).GetComponent<Text>().text;
 

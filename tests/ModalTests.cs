@@ -7,24 +7,15 @@ using Xunit;
 
 // The menu's modals, settings, account actions, back button, toasts and pause, tapped through the
 // program's own buttons against the backend stand-in.
-public class ModalTests : EngineTest
+public class ModalTests : ServerTest
 {
 	const string Panel = "OverlayCanvas/ModalPanel(Clone)";
 	const string Settings = Panel + "/SettingsModal(Clone)/BottomPanel/ScrollView/SettingsPanel/";
 	const string MenuName = "GameCanvas/ScreenScroller/MainScreen/MainContents/UserInfo/Info/Name";
-	readonly BackendServer server = new BackendServer();
 
 	public ModalTests()
 	{
-		server.Start(0);
-		AjaxRequest.serverUrl = server.BaseUrl;
 		StartMenu();
-	}
-
-	public override void Dispose()
-	{
-		server.Stop();
-		base.Dispose();
 	}
 
 	static void StartMenu()

@@ -6,22 +6,9 @@ using UnityStandIn;
 using Xunit;
 
 // The shop's jobs from the menu, through the game's own buttons and methods, against the backend stand-in.
-public class ShopTests : EngineTest
+public class ShopTests : ServerTest
 {
 	const string TopBar = "OverlayCanvas/TopBar2(Clone)/TopBarLayer2/";
-	readonly BackendServer server = new BackendServer();
-
-	public ShopTests()
-	{
-		server.Start(0);
-		AjaxRequest.serverUrl = server.BaseUrl;
-	}
-
-	public override void Dispose()
-	{
-		server.Stop();
-		base.Dispose();
-	}
 
 	static GameManager Gm => GameManager.instance;
 	static ClubData Club => Gm.gameData.clubData;

@@ -14,38 +14,19 @@ using Xunit;
 // Achievements, leaderboards, direct friendlies, clan, tournaments and the FAQ, through the menu's own
 // buttons against the backend stand-in. A second club ("the friend") talks to the server as its game
 // would: form posts and the socket.
-public class SocialTests : EngineTest
+public class SocialTests : ServerTest
 {
 	const string Main = "GameCanvas/ScreenScroller/MainScreen/";
 	const string Clubs = "GameCanvas/ScreenScroller/ClubsScreen/";
 	const string Modals = "OverlayCanvas/ModalPanel(Clone)/";
 	const string Picker = Modals + "FriendliesPickerModal(Clone)/BottomPanel/ScrollView/FriendsPanel/";
-	readonly BackendServer server = new BackendServer();
 	readonly HttpClient http = new HttpClient();
-
-	public SocialTests()
-	{
-		server.Start(0);
-		AjaxRequest.serverUrl = server.BaseUrl;
-	}
-
-	public override void Dispose()
-	{
-		server.Stop();
-		base.Dispose();
-	}
 
 	static GameManager Gm => GameManager.instance;
 
 	static void StartMenu()
 	{
 		EngineLoop.LoadScene("GeneratedMenu");
-		// The scene's canvas, which the squad screen draws on (the squad's scene set-up hands it over).
-		if (Gm.gameCanvas == null)
-		{
-			GameObject.Find("GameCanvas/ScreenScroller/SquadScreen/ScrollView/Viewport/Content/SquadList");
-			Gm.gameCanvas = GameObject.Find("GameCanvas");
-		}
 		Assert.True(RunUntil(() => Gm != null && Gm.initialScreensDrawn && EngineLoop.FindExisting("InitScreen") == null));
 	}
 

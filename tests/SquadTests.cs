@@ -6,26 +6,22 @@ using UnityStandIn;
 using Xunit;
 
 // The squad jobs as a player taps through them from the menu, against the backend stand-in.
-public class SquadTests : EngineTest
+public class SquadTests : ServerTest
 {
 	const string Content = "GameCanvas/ScreenScroller/SquadScreen/ScrollView/Viewport/Content/";
 	const string Shop = "GameCanvas/ScreenScroller/ShopScreen/PlayerCardsSection/PlayerCardsHolder/";
 	const string CardModal = "OverlayCanvas/ModalPanel(Clone)/PlayerCardModal(Clone)/";
 	const string ShopModal = "OverlayCanvas/ModalPanel(Clone)/PlayerCardShopModal/";
 	const string Badge = "OverlayCanvas/NavigationBarSlide/NavImageLayer/SquadImage/NewPlayerNotificationImage";
-	readonly BackendServer server = new BackendServer();
 
 	public SquadTests()
 	{
-		server.Start(0);
-		AjaxRequest.serverUrl = server.BaseUrl;
 		Start();
 	}
 
 	public override void Dispose()
 	{
 		BackendServer.ClockShift = 0;
-		server.Stop();
 		base.Dispose();
 	}
 

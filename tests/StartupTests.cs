@@ -5,21 +5,8 @@ using UnityStandIn;
 using Xunit;
 
 // The start-up chain as the program runs it, against the backend stand-in.
-public class StartupTests : EngineTest
+public class StartupTests : ServerTest
 {
-	readonly BackendServer server = new BackendServer();
-
-	public StartupTests()
-	{
-		server.Start(0);
-		AjaxRequest.serverUrl = server.BaseUrl;
-	}
-
-	public override void Dispose()
-	{
-		server.Stop();
-		base.Dispose();
-	}
 
 	static string Shown(string path) => GameObject.Find(path).GetComponent<Text>().text;
 
