@@ -22,14 +22,7 @@ public static class Scenes
 			new GameObject("Multiplayer").AddComponent<PhotonMultiplayer>();
 			Prefabs(new GameObject("SceneManager").AddComponent<MenuPrefabController>(),
 				"packReward", "ballFlying", "cashFlying", "coinsFlying", "ManagerLevelBillboard");
-			// The modals open on the overlay canvas, beside their controller.
-			Prefabs(GameObject.Find("OverlayCanvas/ModalController").AddComponent<ModalController>(),
-				"modalTopPanel", "modalPanel", "settingsModal", "leaderboardModal", "languageModal", "changeNameModal",
-				"playerProfileModal", "noCreditsModal", "arenasModal", "achievementsModal", "dataPackList", "dataPackEditor",
-				"donationsMessage", "dataPackNoDataPackModal", "rateAppModal", "newOrOldDeviceModal", "linkCodeModal",
-				"enterLinkCodeModal", "friendlyModal", "newFeaturesModal", "newPlayersModal", "cdkeyModal", "activityModal",
-				"playerRow", "infoRowText", "friendsModal", "genericModal", "buyKitModal", "chooseKitModal",
-				"friendliesPickerModal", "playerShopModal", "smallCardTemplate", "playerModal=PlayerCardModal", "packModal");
+			// GameManager is ahead of ModalController in the scene: its back button closes the modals first.
 			var gameManager = new GameObject("GameManager").AddComponent<GameManager>();
 			// The menu's canvas with the squad screen's card list, which the code also finds by its name alone.
 			GameObject.Find("GameCanvas/ScreenScroller/SquadScreen/ScrollView/Viewport/Content/SquadList");
@@ -42,6 +35,14 @@ public static class Scenes
 				"PowerCardMatchTemplate", "kitBuySlot", "kitPageIcon", "kitPageIconOff", "OpenPackScreenCashOutter",
 				"OpenPackScreenCreditOutter", "OpenPackScreenLevelOutter", "openPackScreen", "packSlotLocked",
 				"packSlotUnlock", "packSlotCountDown", "packSlotOpen");
+			// The modals open on the overlay canvas, beside their controller.
+			Prefabs(GameObject.Find("OverlayCanvas/ModalController").AddComponent<ModalController>(),
+				"modalTopPanel", "modalPanel", "settingsModal", "leaderboardModal", "languageModal", "changeNameModal",
+				"playerProfileModal", "noCreditsModal", "arenasModal", "achievementsModal", "dataPackList", "dataPackEditor",
+				"donationsMessage", "dataPackNoDataPackModal", "rateAppModal", "newOrOldDeviceModal", "linkCodeModal",
+				"enterLinkCodeModal", "friendlyModal", "newFeaturesModal", "newPlayersModal", "cdkeyModal", "activityModal",
+				"playerRow", "infoRowText", "friendsModal", "genericModal", "buyKitModal", "chooseKitModal",
+				"friendliesPickerModal", "playerShopModal", "smallCardTemplate", "playerModal=PlayerCardModal", "packModal");
 			// The menu holds no match canvas (the lineup is saved only outside a match).
 			Object.Destroy(new GameObject("MatchCanvas"));
 			// A card's "new" mark is off until the code shows it.

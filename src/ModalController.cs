@@ -131,6 +131,11 @@ public partial class ModalController : MonoBehaviour
 
     private void Update()
     {
+        if (Input.GetKeyDown(KeyCode.Escape))
+        {
+            closeAllModals();
+        }
+
         if (!showFixtureShareButton)
         {
             showFixtureShareTimer -= Time.deltaTime;
