@@ -85,8 +85,8 @@ public static class Program
 	{
 		var words = line.Split(' ');
 		int n = Enumerable.Range(1, words.Length).Reverse().FirstOrDefault(k => EngineLoop.FindExisting(string.Join(" ", words.Take(k))) != null);
-		if (n == 0) n = words.Length;
-		var target = GameObject.Find(string.Join(" ", words.Take(n)));
+		// Nothing active on the line's path: nothing is made there (a later line would find that blank object first).
+		var target = n == 0 ? null : GameObject.Find(string.Join(" ", words.Take(n)));
 		if (target == null) { Debug.Log("no active object " + line); return; }
 		if (n == words.Length)
 		{

@@ -265,6 +265,8 @@ public partial class SeController : MonoBehaviour {
 
 
     public void PlayBotCard(int slotNumber, int cardID, string cardName, int cost) {
+        // The engine's side: away when the local user is home, else home.
+        int botTeam = isHome ? 1 : 0;
         System.Random rnd = new System.Random();
         // Next excludes its upper bound, so x lies in 120..249 and y in 200..449, in canvas units
         // before scaling.
@@ -276,7 +278,7 @@ public partial class SeController : MonoBehaviour {
             yPos = rnd.Next(350, 450);
         }
 
-        int level = getNextCard(cardID, 1);
+        int level = getNextCard(cardID, botTeam);
 
         string powerType = Util.getPowerCardName(level);
 
@@ -293,7 +295,7 @@ public partial class SeController : MonoBehaviour {
 
             Vector3 cardPosBotLocal = mainCam.ScreenToWorldPoint(iconPos);
 
-            Vector3 playerPos = getNearestPlayerPos(cardPosBotLocal);
+            Vector3 playerPos = getNearestPlayerPos(cardPosBotLocal, botTeam);
             // z is flattened so the circle sits on the canvas plane and not at the player's depth.
             playerPos.z = 0;
             powerupCircleObj.transform.position = playerPos;
@@ -303,7 +305,7 @@ public partial class SeController : MonoBehaviour {
 
             string powerType2 = Translation.GetText(("m-" + cardName));
 
-            playCard(slotNumber, powerType, level, cardID, cardName, playerPos, 1, cost);
+            playCard(slotNumber, powerType, level, cardID, cardName, playerPos, botTeam, cost);
 
 
             Vector3 ptPos = mainCam.WorldToScreenPoint(playerPos);
@@ -323,12 +325,12 @@ public partial class SeController : MonoBehaviour {
             //PLAYER POWERUP
 
             Vector3 cardPosBot = mainCam.ScreenToWorldPoint(iconPos);
-            playCard(slotNumber, powerType, level, cardID, cardName, cardPosBot, 1, cost);
+            playCard(slotNumber, powerType, level, cardID, cardName, cardPosBot, botTeam, cost);
 
             var textObj = (GameObject)Instantiate( powerUpTextPrefab);
 
             Text txt = textObj.GetComponent<Text>();
-            txt.text = getPlayerSurname(1, cardID);
+            txt.text = getPlayerSurname(botTeam, cardID);
             textObj.transform.SetParent(GameObject.Find("MatchCanvas").transform, false);
             // Player cards put their label at the random canvas spot directly, with no scaling.
             textObj.GetComponent<RectTransform>().anchoredPosition = new Vector2(powerupTextPos.x, powerupTextPos.y);

@@ -1016,6 +1016,8 @@ public partial class SeController : MonoBehaviour {
         if(isHome)useri = 0;
 
         tacticsPause = true;
+        // The match holds (the engine steps only while time is before pauseTime) until the change is made.
+        pauseTime = time;
 
         if(IsSpectator){
         }else if(useri != team){
@@ -1034,6 +1036,7 @@ public partial class SeController : MonoBehaviour {
         tacticsController.HideAndResetTactics();
         doOtherActions("tactical-changes", string.Empty);
         tacticsPause = false;
+        pauseTime = float.MaxValue;
     }
 
     /// <summary>

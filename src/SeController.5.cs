@@ -161,11 +161,15 @@ public partial class SeController : MonoBehaviour
 		
 		switch (requestedCameraMode) 
 		{
-			// Unlike the other cases, this leaves currentCameraMode as it is, so this case runs
-			// again on every frame unless SwitchToDefaultCamera sets it.
+			// Unlike the other cases, this leaves currentCameraMode as it is until the camera is back;
+			// one return is under way at a time.
 			case CameraMode.DEFAULT:
 			{
-				SwitchToDefaultCamera();
+				if (!cameraReturning)
+				{
+					cameraReturning = true;
+					SwitchToDefaultCamera();
+				}
 				break;
 			}
 			case CameraMode.SHOOT:

@@ -288,6 +288,7 @@ public partial class SeController : MonoBehaviour
         // Cleared so the next shot starts as neither instant nor long.
         instantCameraEvent = false;
         longCameraEvent = false;
+        cameraReturning = false;
         shootUI3D.SetActive(false);
         keeperUI3D.SetActive(false);
 

@@ -101,6 +101,8 @@ public partial class SeController : MonoBehaviour {
 	bool cameraEventFinished;
 	bool instantCameraEvent;
 	bool longCameraEvent;
+	// A return to the default camera (SwitchAfterDelay) is under way.
+	bool cameraReturning;
 	// Who takes the shot that the shot cameras show; set when a shot pause starts.
 	public int playerDoingShot;
 	public bool homeTeamDoingShot;

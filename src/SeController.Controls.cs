@@ -34,6 +34,23 @@ public partial class SeController : MonoBehaviour
 		sm.match.keeperAim(GetLocalTeam(), direction, quality);
 	}
 
+	/// <summary>
+	/// The engine's side plays the boost card in slot (1 to 4) of its hand, if its power is above the
+	/// card's cost (as the local side's cards are checked, CardInputHandler).
+	/// </summary>
+	public void PlayBotCardFromHand(int slot)
+	{
+		int bot = 1 - GetLocalTeam();
+		Transform hand = GameObject.Find((bot == 0 ? "PackSlot" : "AwayPackSlot") + slot).transform;
+		BoostCardController card = hand.GetChild(hand.childCount - 1).GetComponent<BoostCardController>();
+		int cost = getPowerCost(card.cardID);
+		if (getTeamsPower(bot) > cost)
+		{
+			Util.DebugLog("Bot card " + card.cardName + " played (" + bot + ")");
+			PlayBotCard(slot, card.cardID, card.cardName, cost);
+		}
+	}
+
 	static string Number(float value)
 	{
 		return value.ToString("0.00", CultureInfo.InvariantCulture);

@@ -27,6 +27,9 @@ public class cMatch
 	const float DECIDE_SECONDS = 0.5f;
 	const int PENALTY_ROUNDS = 5;
 	const float PENALTY_SPOT = 11f;
+	// How long the states are kept for replays, and how long a goal's replay goes on after the ball is in.
+	const float REPLAY_KEEP = 10f;
+	const float REPLAY_AFTER_GOAL = 1f;
 
 	// Engine states (engineState).
 	const int PLAY = 1;             // open play: the player on the ball runs with it, the others take their places
@@ -124,6 +127,11 @@ public class cMatch
 	float aimAccuracy, aimPower, diveDirection, diveQuality;
 	int shotResult;
 	const int SCORED = 0, CAUGHT = 1, PARRIED = 2, POST = 3, WIDE = 4;
+	// The states of the last REPLAY_KEEP seconds as each started, for replays; the live state while a replay
+	// shows an earlier one; the replay a goal asks for (from the kick to just after the goal).
+	readonly List<Moment> moments = new List<Moment>();
+	Moment liveMoment;
+	float replayFrom, replayTo;
 
 	public cMatch(cSoccerEngine engine, SeFixtureInfo.SeFixtureInfoData info)
 	{
@@ -153,14 +161,29 @@ public class cMatch
 
 	/// <summary>
 	/// Steps the match from time by dt and returns the new time (live is true for the live match): each
-	/// state that ends on the way makes the next. A time before the simulation's (a replay's) changes nothing.
+	/// state that ends on the way makes the next. A goal's replay starts once its end is reached: the
+	/// controller rewinds (startPlayback), and a time before the simulation's shows the state the match was
+	/// in then, until the live time is back.
 	/// </summary>
 	public float update(float time, bool live, float dt)
 	{
+		if (replayTo > 0f && time >= replayTo && controller != null)
+		{
+			controller.startPlayback(replayFrom, replayTo);
+			time = replayFrom;
+			replayTo = 0f;
+		}
 		float end = time + dt;
 		if (firstStateReceived && end < simTime)
 		{
+			liveMoment = liveMoment ?? new Moment(this);
+			(moments.LastOrDefault(m => m.time <= end) ?? moments[0]).restore(this);
 			return end;
+		}
+		if (liveMoment != null)
+		{
+			liveMoment.restore(this);
+			liveMoment = null;
 		}
 		if (!firstStateReceived)
 		{
@@ -255,6 +278,8 @@ public class cMatch
 		action = code;
 		time = t;
 		nextStateTime = t + (clockRuns(state) && clock > 0f ? Math.Min(dur, clock) : dur);
+		moments.Add(new Moment(this));
+		moments.RemoveAll(m => m.time < t - REPLAY_KEEP);
 	}
 
 	// The current state is over at t: what comes next.
@@ -386,6 +411,12 @@ public class cMatch
 			if (isAI[a] && rnd() < 0.04f)
 			{
 				useAbility(a, h);
+			}
+			if (isAI[a] && rnd() < 0.04f)
+			{
+				// A boost card from its hand, which the controller deals and shows.
+				int slot = 1 + random.Next(4);
+				tell(c => c.PlayBotCardFromHand(slot));
 			}
 			if (h.pos.vx * dir(a) > 0f && (toGoal < 9f || toGoal < 18f && rnd() < 0.45f || toGoal < 30f && rnd() < 0.08f) && act(() => requestShot(a)))
 			{
@@ -762,6 +793,8 @@ public class cMatch
 		{
 			case SCORED:
 				matchStats.teams[name(shooter)].score++;
+				replayFrom = time;
+				replayTo = t + REPLAY_AFTER_GOAL;
 				tell(c => { c.doGoalActions(shooter == 0); c.SetGoalScored(true); });
 				foreach (cPlayer p in side(shooter).players.Values)
 				{
@@ -963,7 +996,7 @@ public class cMatch
 
 	internal bool substitutionAllowed()
 	{
-		return !finished && engineState < PENALTIES && engineState != SHOT_PAUSE && engineState != SHOT;
+		return !finished && engineState < PENALTIES && engineState != SHOT_PAUSE && engineState != SHOT && liveMoment == null;
 	}
 
 	// The substitute takes over what the player he replaced was doing.
@@ -1250,6 +1283,59 @@ public class cMatch
 	static float distToSegment(v3d p, v3d a, v3d b)
 	{
 		return v3d.dist(p, nearestOnSegment(p, a, b));
+	}
+
+	// Where the ball and the players on the pitch were going, and who had the ball, as a state started.
+	sealed class Moment
+	{
+		internal readonly float time, nextStateTime;
+		readonly string teamInPlay, nextTeamInPlay;
+		readonly int playerOnBall, nextPlayerOnBall;
+		readonly cPlayer holder;
+		readonly v3d ballPos, ballTgt;
+		readonly float ballDur, ballPeak;
+		readonly Dictionary<cPlayer, object[]> paths = new Dictionary<cPlayer, object[]>();
+
+		internal Moment(cMatch m)
+		{
+			time = m.time;
+			nextStateTime = m.nextStateTime;
+			teamInPlay = m.teamInPlay;
+			nextTeamInPlay = m.nextTeamInPlay;
+			playerOnBall = m.playerOnBall;
+			nextPlayerOnBall = m.nextPlayerOnBall;
+			holder = m.ball.player;
+			ballPos = m.ball.pos;
+			ballTgt = m.ball.tgt;
+			ballDur = m.ball.dur;
+			ballPeak = m.ball.peak;
+			foreach (cPlayer p in m.side(0).players.Values.Concat(m.side(1).players.Values))
+			{
+				paths[p] = new object[] { p.pos, p.tgt, p.spd, p.face };
+			}
+		}
+
+		internal void restore(cMatch m)
+		{
+			m.time = time;
+			m.nextStateTime = nextStateTime;
+			m.teamInPlay = teamInPlay;
+			m.nextTeamInPlay = nextTeamInPlay;
+			m.playerOnBall = playerOnBall;
+			m.nextPlayerOnBall = nextPlayerOnBall;
+			m.ball.player = holder;
+			m.ball.pos = ballPos;
+			m.ball.tgt = ballTgt;
+			m.ball.dur = ballDur;
+			m.ball.peak = ballPeak;
+			foreach (KeyValuePair<cPlayer, object[]> path in paths)
+			{
+				path.Key.pos = (v3d)path.Value[0];
+				path.Key.tgt = (v3d)path.Value[1];
+				path.Key.spd = (float)path.Value[2];
+				path.Key.face = (float)path.Value[3];
+			}
+		}
 	}
 
 	/// <summary>One kick of the shoot-out.</summary>

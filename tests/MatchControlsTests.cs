@@ -46,47 +46,115 @@ public class MatchControlsTests : ServerTest
 		Frames(5);
 	}
 
-	// The local side (home) has the ball at shirt on the ball.
-	static void HomeOnBall(int shirt)
+	// Frames until the condition holds: the engine plays on, and plays the user's side too while it gives no command.
+	static bool Until(System.Func<bool> condition, int seconds = 120, int framesPerSecond = 30)
 	{
-		Match.teamInPlay = Match.nextTeamInPlay = "home";
-		Match.playerOnBall = Match.nextPlayerOnBall = shirt;
+		for (int i = 0; i < seconds * framesPerSecond && !condition(); i++) EngineLoop.Step(1f / framesPerSecond);
+		return condition();
+	}
+
+	// The controller's match time.
+	static float Now => Se.GetLiveTime() + Match.time;
+
+	static v3d At(cPlayer p) => p.getPosition(Se.GetLiveTime());
+
+	// Open play with side on the ball.
+	static bool InPlay(string side) => Match.engineState == 1 && Match.teamInPlay == side && Match.ball.player != null;
+
+	static bool Taken(string command) => EngineLoop.Log.Any(l => l.StartsWith("PitchInput: " + command) && l.EndsWith(" taken"));
+
+	[Fact]
+	public void TheEngineTakesTheTapsToPassDribbleTackleAndRun()
+	{
+		StartMatch();
+		// The user's side (home) on the ball: a tap on a team-mate passes to him.
+		Assert.True(Until(() => InPlay("home")));
+		int mate = Match.teams["home"].players.Keys.First(s => s > 1 && s != Match.playerOnBall);
+		Pointer("press " + Hitbox("Player10" + mate));
+		Assert.True(Taken("requestPass(0, " + mate + ")"));
+		Assert.Equal(2, Match.engineState);
+		Assert.Null(Match.ball.player);
+
+		// On the ball again: a press shows the ghost of the player on the ball, the release dribbles him there.
+		Assert.True(Until(() => InPlay("home")));
+		cPlayer holder = Match.ball.player;
+		v3d to = new v3d(At(holder).vx + 15f, 0f, 0f);
+		Pointer("press PitchInput" + At(to.vx, to.vy));
+		Assert.True(Se.GetPlayerGhost(holder.playerNum).activeSelf);
+		Pointer("release PitchInput" + At(to.vx, to.vy));
+		Assert.True(Taken("requestDribble(0, "));
+		float away = v3d.dist(At(holder), to);
+		Frames(5);
+		Assert.True(v3d.dist(At(holder), to) < away);
+
+		// The opponent on the ball near one of ours: a tap on him is a tackle, the bar shows until it is decided.
+		Assert.True(Until(() => InPlay("away") && Match.ball.player.playerNum > 1 && v3d.dist(At(Match.teams["home"].players[Match.teams["home"].getClosestPlayers(At(Match.ball.player))[0]]), At(Match.ball.player)) < 3f));
+		Pointer("press " + Hitbox("PitchPlayer2Sprite" + (Match.playerOnBall - 1)));
+		Assert.True(Taken("requestTackle(0, "));
+		Assert.Equal(8, Match.engineState);
+		Assert.NotNull(EngineLoop.FindExisting("PitchHolder/TackleResolutionBarPrefab(Clone)/Bars"));
+		Assert.True(Until(() => Match.engineState != 8, 2));
+		Frames(1);
+		Assert.Null(EngineLoop.FindExisting("PitchHolder/TackleResolutionBarPrefab(Clone)/Bars"));
+
+		// A free ball: the nearest player runs to the point tapped.
+		Assert.True(Until(() => Match.engineState == 62));
+		int runner = Match.teams["home"].getClosestPlayers(new v3d(-30f, 0f, 0f))[0];
+		Pointer("tap PitchInput" + At(-30f, 0f));
+		Assert.True(Taken("requestRun(0, " + runner + ", (-30, 0))"));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
-	public void TouchesOnThePitchBecomeTheEnginesCommandsWithTheirPreviews()
+	public void TheShootButtonsShotPauseTakesTheSwingometersAimAndTheCameraComesBack()
 	{
 		StartMatch();
-		HomeOnBall(3);
+		Assert.True(Until(() => Se.IsShootingValidCurrently()));
+		Pointer("press MatchCanvas/HomeMatchSlots/PitchShootButton");
+		Assert.True(Taken("requestShot(0)"));
+		Assert.Equal(5, Match.engineState);
+		Frames(1);
+		Assert.True(Se.GetShootingCamera().enabled);
+		SwingometerController meter = GameObject.Find("MatchCanvas/ShotAimer").GetComponent<SwingometerController>();
+		Assert.True(meter.IsSwinging());
+		Frames(20);
+		string accuracy = meter.Accuracy().ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+		GameObject.Find("MatchCanvas/ShotAimer/AimerShootButton").SendMessage("SwingometerButtonClicked");
+		Assert.True(Logged("Swingometer: shotAim(0, " + accuracy + ", 1.00)"));
+		// The engine's keeper dived at once: the ball is struck.
+		Frames(1);
+		Assert.Equal(6, Match.engineState);
+		Assert.False(meter.IsOnScreen());
+		Assert.True(Until(() => Se.GetMainCamera().enabled, 4));
+		Assert.Empty(EngineLoop.Exceptions);
+	}
 
-		// A press shows the ghost of the player on the ball running to the point; the release dribbles there.
-		Pointer("press PitchInput" + At(20f, 10f));
-		GameObject ghost = Se.GetPlayerGhost(3);
-		Assert.True(ghost.activeSelf);
-		Assert.True(Vector3.Distance(Se.pitchToWorld(new v3d(20f, 10f, 0f)), ghost.transform.localPosition) < 0.001f);
-		Pointer("release PitchInput" + At(20f, 10f));
-		Assert.True(Logged("PitchInput: requestDribble(0, (20, 10))"));
+	[Fact]
+	public void TheSwipesAimTheUsersShotAndTheKeepersDive()
+	{
+		StartMatch();
+		// The "c" key shoots; an upward swipe on the ball aims the shot.
+		Assert.True(Until(() => Se.IsShootingValidCurrently()));
+		Input.PressKey("c");
+		Frames(2);
+		Assert.Equal(5, Match.engineState);
+		Pointer("press PitchSwipe 0 0");
+		Pointer("release PitchSwipe 0 3");
+		Assert.True(Logged("PitchSwipe: shotAim(0, "));
+		Frames(1);
+		Assert.Equal(6, Match.engineState);
 
-		// A tap on a team-mate passes to him; a swipe towards the goal shoots only when a shot is on.
-		Pointer("press " + Hitbox("Player104"));
-		Assert.True(Logged("PitchInput: requestPass(0, 4)"));
-		Pointer("press PitchInput" + At(0f, 0f));
-		Pointer("release PitchInput" + At(30f, 0f));
-		Assert.Equal(Se.IsShootingValidCurrently(), Logged("PitchInput: requestShot(0)"));
-
-		// The opponent on the ball: a tap on him (or near the ball) is a tackle by the nearest player.
-		Match.teamInPlay = Match.nextTeamInPlay = "away";
-		Match.playerOnBall = Match.nextPlayerOnBall = 3;
-		Pointer("press " + Hitbox("PitchPlayer2Sprite2"));
-		Assert.True(Logged("PitchInput: requestTackle(0, "));
-
-		// A free ball: the nearest player runs to the point.
-		Match.playerOnBall = Match.nextPlayerOnBall = 0;
-		Match.ball.player = null;
-		Assert.True(Se.IsFreeBall());
-		int nearest = Match.teams["home"].getClosestPlayers(new v3d(-30f, 0f, 0f))[0];
-		Pointer("tap PitchInput" + At(-30f, 0f));
-		Assert.True(Logged("PitchInput: requestRun(0, " + nearest + ", (-30, 0))"));
+		// The engine's side shoots: the keeper camera; a finger already down lifts first, then a swipe to the keeper's left dives.
+		Assert.True(Until(() => Match.engineState == 5 && Match.teamInPlay == "away"));
+		Frames(1);
+		Assert.True(Se.GetGoalkeeperCamera().enabled);
+		Pointer("release KeeperSwipe 0 0");
+		Assert.False(Logged("KeeperSwipe"));
+		Pointer("press KeeperSwipe 0 0");
+		Pointer("release KeeperSwipe -2 0");
+		Assert.True(Logged("KeeperSwipe: keeperAim(0, -1.00, 0.67)"));
+		Frames(1);
+		Assert.Equal(6, Match.engineState);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -94,10 +162,11 @@ public class MatchControlsTests : ServerTest
 	public void AnAbilityButtonArmsItsAbilityForTheNextCommandOnceItsSideHasThePower()
 	{
 		StartMatch();
-		HomeOnBall(3);
+		Assert.True(Until(() => InPlay("home")));
+		int shirt = Match.playerOnBall;
 		AbilityButtonController buttons = GameObject.Find("AbilityButtons").GetComponent<AbilityButtonController>();
-		buttons.ShowPlayersAbilityButtons(3);
-		PlayerAbility ability = buttons.GetAbilityForPlayer(3, 0);
+		buttons.ShowPlayersAbilityButtons(shirt);
+		PlayerAbility ability = buttons.GetAbilityForPlayer(shirt, 0);
 		string name = GameManager.instance.configData.configPowerCards[ability.GetCurrentState().abilityID].abilityName;
 
 		// Without the power the button arms nothing.
@@ -110,8 +179,9 @@ public class MatchControlsTests : ServerTest
 		Click("MatchCanvas/HomeMatchSlots/AbilityButtons/AbilityButton0");
 		Assert.False(GameObject.Find("MatchCanvas/HomeMatchSlots/AbilityButtons/AbilityButton0").GetComponent<Button>().interactable);
 		Pointer("tap PitchInput" + At(10f, 0f));
-		Assert.True(Logged("Ability " + name + " of 3 played"));
+		Assert.True(Logged("Ability " + name + " of " + shirt + " played"));
 		Assert.Contains(name, EngineLoop.Log);
+		Assert.Equal(0f, Match.teams["home"].power);
 
 		// Armed once: the next command carries no ability until the mark is cleared.
 		EngineLoop.Log.Clear();
@@ -141,6 +211,7 @@ public class MatchControlsTests : ServerTest
 		Match.teams["home"].power = 10f;
 		Pointer("press " + Hitbox("Player103"));
 		Assert.Equal(3, card.GetCurrentState().playerIndex);
+		Assert.Equal(10f - card.GetCurrentState().abilityCost, Match.teams["home"].power);
 		Assert.True(Logged("Ability " + GameManager.instance.configData.configPowerCards[card.GetCurrentState().abilityID].abilityName + " of 3 played"));
 		Assert.False(cards.AbilitySet());
 		Assert.NotSame(card, slot.ability);
@@ -163,8 +234,18 @@ public class MatchControlsTests : ServerTest
 		Assert.True(Match.teams["home"].players.ContainsKey(1));
 		Assert.False(Match.teams["home"].players.ContainsKey(6));
 
+		// Nor while the engine refuses one: in a shot pause.
+		Assert.True(Until(() => Match.engineState == 5));
+		Pointer("tap " + Hitbox("Player103"));
+		Assert.True(Logged("Substitution 6 for 3 refused"));
+
+		// In play the substitute takes over the player's place and run.
+		Assert.True(Until(() => Match.engineState == 1));
+		v3d place = At(Match.teams["home"].players[3]);
+		Pointer("release " + card);
 		Pointer("tap " + Hitbox("Player103"));
 		Assert.True(Match.teams["home"].players.ContainsKey(6));
+		Assert.True(v3d.dist(place, At(Match.teams["home"].players[6])) < 0.01f);
 		Assert.False(Match.teams["home"].players.ContainsKey(3));
 		Assert.Equal("Moreno", GameObject.Find(card + "/Name").GetComponent<Text>().text);
 		Assert.False(GameObject.Find("PitchRaycastZone").GetComponent<PitchCardController>().SubSet());
@@ -181,16 +262,23 @@ public class MatchControlsTests : ServerTest
 		string button = "MatchCanvas/HomeMatchSlots/PlayerCardBar/ChangeTacticsButton";
 		MatchTacticsController tactics = GameObject.Find(button).GetComponent<MatchTacticsController>();
 		PhotonMultiplayer room = GameObject.Find("Multiplayer").GetComponent<PhotonMultiplayer>();
+		Frames(150);
 		for (int change = 1; change <= 3; change++)
 		{
+			// The match holds while the tactics are open.
 			Click(button);
 			Assert.True(tactics.tacticsModalVisible);
+			float held = Now, clock = Match.clock;
+			Frames(10);
+			Assert.Equal(held, Now);
+			Assert.Equal(clock, Match.clock);
 			Click("MatchCanvas/TacticsModal/Formation" + change);
-			Assert.True(Logged("Tactics: requestFormation(0, " + change + ")"));
+			Assert.True(Logged("Tactics: requestFormation(0, " + change + ") taken"));
 			Assert.False(tactics.tacticsModalVisible);
 			Assert.Equal(3 - change, room.tacticsUses[0]);
 			Frames(1);
 			Assert.Equal((3 - change).ToString(), GameObject.Find(button + "/Count").GetComponent<Text>().text);
+			Assert.True(Now > held);
 		}
 		Assert.Equal(3, room.tacticsUses[1]);
 		Assert.False(GameObject.Find(button).GetComponent<Button>().interactable);
@@ -199,104 +287,71 @@ public class MatchControlsTests : ServerTest
 	}
 
 	[Fact]
-	public void TheSwingometersShotTakesItsAccuracyFromWhereTheArrowIs()
+	public void TheShootOutsKicksAreTakenWithTheControlsAndItsWinnerIsShownOnThePenaltyBars()
 	{
 		StartMatch();
-		HomeOnBall(3);
-		Se.ShowShotPauseVisuals(20f, 0, 60f);
-		SwingometerController meter = GameObject.Find("MatchCanvas/ShotAimer").GetComponent<SwingometerController>();
-		Assert.True(meter.IsOnScreen() && meter.IsSwinging());
-		// One sweep a second from the shooter's end: after 0.7 s the arrow is past his zone (0 to 0.6),
-		// halfway to the keeper's (0.8 to 1).
-		Frames(21);
-		Assert.Equal(0.5f, meter.Accuracy(), 2);
-		GameObject.Find("MatchCanvas/ShotAimer/AimerShootButton").SendMessage("SwingometerButtonClicked");
-		Assert.True(Logged("Swingometer: shotAim(0, 0.50, 1.00)"));
-		Assert.False(meter.IsSwinging());
-		Assert.True(Se.GetShootingCamera().enabled);
-		Assert.Empty(EngineLoop.Exceptions);
-	}
-
-	[Fact]
-	public void TheShotAndKeeperSwipesAimInTheirViews()
-	{
-		StartMatch();
-		HomeOnBall(3);
-		Se.ShowShotPauseVisuals(20f, 0, 60f);
-		Frames(1);
-		// Straight up and long: full power, but power beyond the shooter's 60 costs accuracy.
-		Pointer("press PitchSwipe 0 0");
-		Pointer("release PitchSwipe 0 3");
-		Assert.True(Logged("PitchSwipe: shotAim(0, 0.60, 1.00)"));
-		Assert.Equal(1f, GameObject.Find("MatchCanvas/3DShootUI/ShotPowerBar/Fill").GetComponent<Image>().fillAmount);
-		Se.HideShotPauseVisuals();
-		Frames(40);
-
-		Match.teamInPlay = "away";
-		Se.ShowShotPauseVisuals(60f, 1, 70f);
-		Frames(1);
-		Assert.True(Se.GetGoalkeeperCamera().enabled);
-		// A finger down before the pause is lifted first; then a swipe to the keeper's left.
-		Pointer("release KeeperSwipe 0 0");
-		Assert.False(Logged("KeeperSwipe"));
-		Pointer("press KeeperSwipe 0 0");
-		Pointer("release KeeperSwipe -2 0");
-		Assert.True(Logged("KeeperSwipe: keeperAim(0, -1.00, 0.67)"));
-		Assert.Empty(EngineLoop.Exceptions);
-	}
-
-	[Fact]
-	public void TheTackleBarRunsToTheResultAndHides()
-	{
-		StartMatch();
-		cPlayer home = Match.teams["home"].players[3];
-		cPlayer away = Match.teams["away"].players[2];
-		Se.ShowTackleBar(new TackleResolution.TackleInfo { homePlayer = home, awayPlayer = away, homeAttr = 70f, awayAttr = 40f, homeOnBall = false, homeWins = true });
-		Transform bars = GameObject.Find("PitchHolder/TackleResolutionBarPrefab(Clone)/Bars/BarsHolder").transform;
-		Assert.Equal(0f, bars.Find("BarLeft").localScale.x);
-		Frames(60);
-		Assert.Equal(1f, bars.Find("BarLeft").localScale.x);
-		Assert.Equal(0f, bars.Find("BarRight").localScale.x);
-		Assert.True(home.currentObject.transform.GetChild(0).GetComponent<Animator>().GetBool("Tackle"));
-		Se.HideTacklebarOnPitch();
-		Assert.Null(EngineLoop.FindExisting("PitchHolder/TackleResolutionBarPrefab(Clone)/Bars"));
-	}
-
-	[Fact]
-	public void ThePenaltyBarsShowTheShootOutsKicks()
-	{
-		StartMatch();
-		Match.tossWin = 1;
-		Se.CoinTossNeeded();
-		Assert.Equal("Training", GameObject.Find("MatchCanvas/PensCoinFlip/WinnerText").GetComponent<Text>().text);
-		Match.penaltiesResults.Add(new cMatch.PenaltyKick { home = false, scored = true });
-		Match.penaltiesResults.Add(new cMatch.PenaltyKick { home = true, scored = false });
-		Match.penaltiesResults.Add(new cMatch.PenaltyKick { home = false, scored = true });
-		Match.penaltyUpdate = true;
-		Frames(1);
+		// Level at the end of extra time: the coin toss, then the kicks. The user's kicks are aimed with
+		// the meter, his keeper dives with the swipe.
+		Match.currentPeriod = 1;
+		Match.clock = 0.5f;
+		SwingometerController meter = GameObject.Find("MatchCanvas").transform.Find("ShotAimer").GetComponent<SwingometerController>();
+		int aims = 0, dives = 0;
+		Assert.True(Until(() =>
+		{
+			if (meter.IsSwinging())
+			{
+				GameObject.Find("MatchCanvas/ShotAimer/AimerShootButton").SendMessage("SwingometerButtonClicked");
+				aims++;
+			}
+			else if (Match.engineState == 242 && Se.GetGoalkeeperCamera().enabled && !GameObject.Find("KeeperSwipe").GetComponent<MatchKeeperSwipe>().timedOut)
+			{
+				Pointer("press KeeperSwipe 0 0");
+				Pointer("release KeeperSwipe 1 1");
+				dives++;
+			}
+			return Match.engineState == 250;
+		}));
+		string winner = (Match.tossWin == 0 ? "Club 1001" : "Training");
+		Assert.Equal(winner, GameObject.Find("MatchCanvas/PensCoinFlip/WinnerText").GetComponent<Text>().text);
+		int home = Match.penaltiesResults.Count(k => k.home && k.scored), away = Match.penaltiesResults.Count(k => !k.home && k.scored);
+		Assert.Equal(Match.penaltiesResults.Count(k => k.home), aims);
+		Assert.Equal(Match.penaltiesResults.Count(k => !k.home), dives);
 		MatchPenaltiesBars bars = GameObject.Find("MatchCanvas/PenaltiesHeader").GetComponent<MatchPenaltiesBars>();
-		Assert.Equal(new[] { 0, 2 }, bars.GetHomeAndAwayScore());
-		Assert.Equal("2", GameObject.Find("MatchCanvas/PenaltiesHeader/AwayPanel/Score").GetComponent<Text>().text);
-		Assert.True(GameObject.Find("MatchCanvas/PenaltiesHeader/AwayPanel/Kick2").activeSelf);
-		Assert.Equal(1, bars.coinFlipWinner);
-		Assert.NotNull(EngineLoop.FindExisting("MatchCanvas/GoalPopup(Clone)"));
+		Assert.Equal(new[] { home, away }, bars.GetHomeAndAwayScore());
+		Assert.Equal(away.ToString(), GameObject.Find("MatchCanvas/PenaltiesHeader/AwayPanel/Score").GetComponent<Text>().text);
+		Assert.Equal(Match.tossWin, bars.coinFlipWinner);
+		Assert.True(RunUntil(() => EngineLoop.FindExisting("MatchCanvas/MatchEndScreen(Clone)") != null));
+		Assert.NotNull(EngineLoop.FindExisting("MatchCanvas/MatchEndScreen(Clone)/" + (home > away ? "HomePanel/HomeWinner" : "AwayPanel/AwayWinner")));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
-	public void AReplayRewindsTheMatchAndRestoresItsTime()
+	public void AGoalIsReplayedFromItsKickOnTheReplayCameraAndTheLiveTimeComesBack()
 	{
 		StartMatch();
-		Frames(30);
-		float live = Se.GetLiveTime() + Match.time;
-		Se.startPlayback(live - 1f, live - 0.5f);
-		Assert.Equal(live - 1f, Se.GetLiveTime() + Match.time, 3);
-		Frames(2);
-		Assert.True(EngineLoop.FindExisting("ReplayCamera/Gimble/Camera").GetComponent<Camera>().enabled);
-		// Replays run at 0.7 of the speed; when the replay's end is reached the live time is back.
-		Assert.True(RunUntil(() => Logged("[Photon] event 3"), 5));
-		Assert.Equal(live, Se.GetLiveTime() + Match.time, 3);
-		Frames(10);
-		Assert.True(Se.GetMainCamera().enabled);
+		// The engine plays on (the user's side too, untouched) until its side scores; shortly after, the replay starts.
+		float live = 0f, scored = 0f;
+		Assert.True(Until(() =>
+		{
+			scored = Match.engineState == 7 && scored == 0f ? Now : scored;
+			live = Logged("[Photon] event 2") ? live : Now;
+			return Logged("[Photon] event 2");
+		}, 200, 10));
+		int[] score = { Match.matchStats.teams["home"].score, Match.matchStats.teams["away"].score };
+		// Rewound to the kick: the ball is on its way, not yet in the net.
+		Assert.True(Now < scored - 0.2f);
+		Assert.True(System.Math.Abs(Match.ball.getPosition(Se.GetLiveTime()).vx) < 50f);
+		// Replays run at 0.7 of the speed, on the replay camera throughout; at the replay's end the live time is
+		// back, and the match goes on to its kick-off.
+		Camera replay = EngineLoop.FindExisting("ReplayCamera/Gimble/Camera").GetComponent<Camera>();
+		Frames(1);
+		Assert.True(Until(() => !replay.enabled || Logged("[Photon] event 3"), 10));
+		Assert.True(replay.enabled);
+		Assert.Equal(live, Now, 3);
+		Assert.True(Until(() => Match.engineState == 220, 5));
+		Assert.Equal(score, new[] { Match.matchStats.teams["home"].score, Match.matchStats.teams["away"].score });
+		Assert.True(Until(() => Se.GetMainCamera().enabled, 5));
+		Assert.Empty(EngineLoop.Exceptions);
 	}
 
 	[Fact]
@@ -318,19 +373,13 @@ public class MatchControlsTests : ServerTest
 
 		Match.teams["home"].power = Se.getPowerCost(id) + 1;
 		Frames(2);
+		Assert.Equal(1f, Match.teams["home"].power);
 		Assert.Equal(next, slot.GetChild(slot.childCount - 1).GetComponent<BoostCardController>().cardID);
 		// The label stands where the card was put, in the canvas's units.
 		Text label = GameObject.Find("MatchCanvas").GetComponentsInChildren<Text>().Last(t => t.name.StartsWith("PowerUpTextPrefab"));
 		Vector2 at = label.GetComponent<RectTransform>().anchoredPosition;
 		Assert.Equal(540f * 375f / Screen.width, at.x, 3);
 		Assert.Equal(960f * 667f / Screen.height, at.y, 3);
-
-		// The engine's side plays from its own hand.
-		Transform botSlot = GameObject.Find("AwayPackSlot2").transform;
-		BoostCardController botCard = botSlot.GetChild(0).GetComponent<BoostCardController>();
-		int botNext = GameObject.Find("AwayNextPackSlot").transform.GetChild(0).GetComponent<BoostCardController>().cardID;
-		Se.PlayBotCard(2, botCard.cardID, botCard.cardName, Se.getPowerCost(botCard.cardID));
-		Assert.Equal(botNext, botSlot.GetChild(botSlot.childCount - 1).GetComponent<BoostCardController>().cardID);
 		Frames(1);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
@@ -356,6 +405,17 @@ public class MatchControlsTests : ServerTest
 		Frames(2);
 		Assert.DoesNotContain("Not enough energy!", EngineLoop.Log);
 		Assert.NotSame(card, slot.GetChild(slot.childCount - 1).gameObject);
+		Assert.Equal(10f - Se.getPowerCost(card.GetComponent<BoostCardController>().cardID), Match.teams["away"].power);
+
+		// The engine's side (home) plays from its own hand, with its own power.
+		Match.teams["home"].power = 10f;
+		Transform botSlot = GameObject.Find("PackSlot2").transform;
+		int botCost = Se.getPowerCost(botSlot.GetChild(0).GetComponent<BoostCardController>().cardID);
+		int botNext = GameObject.Find("NextPackSlot").transform.GetChild(0).GetComponent<BoostCardController>().cardID;
+		Se.PlayBotCardFromHand(2);
+		Assert.Equal(botNext, botSlot.GetChild(botSlot.childCount - 1).GetComponent<BoostCardController>().cardID);
+		Assert.Equal(10f - botCost, Match.teams["home"].power);
+		Frames(1);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 }

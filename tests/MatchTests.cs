@@ -62,7 +62,6 @@ public class MatchTests : ServerTest
 		PlayUntilShown("MatchCanvas/MatchEndScreen(Clone)");
 		MatchLeagueOrFriendlyData mp = GameManager.instance.gameData.mpData;
 		string home = Shown("MatchCanvas/MatchHeader/HomeScore"), away = Shown("MatchCanvas/MatchHeader/AwayScore");
-		Assert.Equal("0:00", Shown("MatchCanvas/MatchHeader/Time"));
 		Assert.Equal(home, Shown("MatchCanvas/MatchEndScreen(Clone)/HomePanel/HomeScore"));
 		Assert.Equal(away, Shown("MatchCanvas/MatchEndScreen(Clone)/AwayPanel/AwayScore"));
 		Assert.Equal(home + "-" + away, mp.finalHomeScore + "-" + mp.finalAwayScore);

@@ -36,8 +36,14 @@ namespace UnityEngine.EventSystems
 
 	public enum EventTriggerType { PointerDown = 2 }
 
-	public class EventTrigger : MonoBehaviour
+	// A pointer press on its object runs the entries for PointerDown.
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler
 	{
+		public void OnPointerDown(PointerEventData eventData)
+		{
+			foreach (var entry in triggers.FindAll(e => e.eventID == EventTriggerType.PointerDown)) entry.callback.Invoke(eventData);
+		}
+
 		public class TriggerEvent : UnityEvent<BaseEventData> { }
 
 		public class Entry
