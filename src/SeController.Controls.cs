@@ -20,18 +20,20 @@ public partial class SeController : MonoBehaviour
 		return isHome ? 0 : 1;
 	}
 
-	/// <summary>The local shooter's aim (from: the control that took it), 0 to 1 each.</summary>
+	/// <summary>The local shooter's aim (from: the control that took it), 0 to 1 each; the shot's result then shows (shotMade).</summary>
 	public void SendShotAim(string from, float accuracy, float power)
 	{
 		Util.DebugLog(from + ": shotAim(" + GetLocalTeam() + ", " + Number(accuracy) + ", " + Number(power) + ")");
 		sm.match.shotAim(GetLocalTeam(), accuracy, power);
+		shotMade = true;
 	}
 
-	/// <summary>The local keeper's dive: direction -1 (his left) to 1, quality 0 to 1.</summary>
+	/// <summary>The local keeper's dive: direction -1 (his left) to 1, quality 0 to 1; the shot's result then shows.</summary>
 	public void SendKeeperAim(float direction, float quality)
 	{
 		Util.DebugLog("KeeperSwipe: keeperAim(" + GetLocalTeam() + ", " + Number(direction) + ", " + Number(quality) + ")");
 		sm.match.keeperAim(GetLocalTeam(), direction, quality);
+		shotMade = true;
 	}
 
 	/// <summary>

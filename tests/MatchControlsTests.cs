@@ -5,7 +5,7 @@ using UnityStandIn;
 using Xunit;
 
 // The player's controls in a match started from the menu, delivered as the host delivers them (clicks,
-// pointer presses and releases); the engine's side of each command is the engine's own tests'.
+// pointer presses and releases), on the running match: what the engine's state shows of each.
 public class MatchControlsTests : ServerTest
 {
 
@@ -121,10 +121,11 @@ public class MatchControlsTests : ServerTest
 		string accuracy = meter.Accuracy().ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 		GameObject.Find("MatchCanvas/ShotAimer/AimerShootButton").SendMessage("SwingometerButtonClicked");
 		Assert.True(Logged("Swingometer: shotAim(0, " + accuracy + ", 1.00)"));
-		// The engine's keeper dived at once: the ball is struck.
+		// The engine's keeper dived at once: the ball is struck, and its result shows.
 		Frames(1);
 		Assert.Equal(6, Match.engineState);
 		Assert.False(meter.IsOnScreen());
+		Assert.True(Until(() => new[] { "Goal", "Saved", "Missed", "HitPost" }.Any(p => EngineLoop.FindExisting("MatchCanvas/" + p + "Popup(Clone)") != null), 4));
 		Assert.True(Until(() => Se.GetMainCamera().enabled, 4));
 		Assert.Empty(EngineLoop.Exceptions);
 	}

@@ -84,11 +84,12 @@ public class MatchTests : ServerTest
 		Assert.True(GameManager.instance.gameData.mpData.isInteractiveTutorial);
 
 		PlayUntilShown("MatchCanvas/EndTutorialStageScreen(Clone)");
-		Assert.Equal("2 / 2", Shown("MatchCanvas/EndTutorialStageScreen(Clone)/TutorialProgressBar/Tutorial-ProgressText"));
+		string progress = Shown("MatchCanvas/EndTutorialStageScreen(Clone)/TutorialProgressBar/Tutorial-ProgressText");
 		GameData played = GameManager.instance.gameData;
 		Tap("MatchCanvas/EndTutorialStageScreen(Clone)/ContinueButton");
 		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "GeneratedMenu" && GameManager.instance.gameData != played && MenuShown()));
 		Assert.Equal(6, GameManager.instance.gameData.clubData.tutorialStage);
+		Assert.Equal(GameManager.instance.gameData.clubData.tutorialWins + " / 2", progress);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
