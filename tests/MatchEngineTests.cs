@@ -94,6 +94,18 @@ public class MatchEngineTests : EngineTest
 	}
 
 	[Fact]
+	public void NeitherTheKeeperIsSubstitutedNorDoesAPlayerWhoWentOffComeBack()
+	{
+		cMatch m = NewMatch(1, false);
+		m.update(0f, true, 6f);
+		cTeam home = m.teams["home"];
+		Assert.False(home.subOn(6, 1));
+		Assert.True(home.subOn(6, 3));
+		Assert.False(home.subOn(3, 6));
+		Assert.True(home.players.ContainsKey(6) && !home.players.ContainsKey(3));
+	}
+
+	[Fact]
 	public void ACardOrAnAbilityCostsPowerAndIsRefusedWithoutEnough()
 	{
 		cMatch m = NewMatch(1, false);
