@@ -20,18 +20,37 @@ public partial class SeController : MonoBehaviour
 		return isHome ? 0 : 1;
 	}
 
-	/// <summary>The local shooter's aim (from: the control that took it), 0 to 1 each.</summary>
+	/// <summary>The local shooter's aim (from: the control that took it), 0 to 1 each; the shot's result then shows (shotMade).</summary>
 	public void SendShotAim(string from, float accuracy, float power)
 	{
 		Util.DebugLog(from + ": shotAim(" + GetLocalTeam() + ", " + Number(accuracy) + ", " + Number(power) + ")");
 		sm.match.shotAim(GetLocalTeam(), accuracy, power);
+		shotMade = true;
 	}
 
-	/// <summary>The local keeper's dive: direction -1 (his left) to 1, quality 0 to 1.</summary>
+	/// <summary>The local keeper's dive: direction -1 (his left) to 1, quality 0 to 1; the shot's result then shows.</summary>
 	public void SendKeeperAim(float direction, float quality)
 	{
 		Util.DebugLog("KeeperSwipe: keeperAim(" + GetLocalTeam() + ", " + Number(direction) + ", " + Number(quality) + ")");
 		sm.match.keeperAim(GetLocalTeam(), direction, quality);
+		shotMade = true;
+	}
+
+	/// <summary>
+	/// The engine's side plays the boost card in slot (1 to 4) of its hand, if its power is above the
+	/// card's cost (as the local side's cards are checked, CardInputHandler).
+	/// </summary>
+	public void PlayBotCardFromHand(int slot)
+	{
+		int bot = 1 - GetLocalTeam();
+		Transform hand = GameObject.Find((bot == 0 ? "PackSlot" : "AwayPackSlot") + slot).transform;
+		BoostCardController card = hand.GetChild(hand.childCount - 1).GetComponent<BoostCardController>();
+		int cost = getPowerCost(card.cardID);
+		if (getTeamsPower(bot) > cost)
+		{
+			Util.DebugLog("Bot card " + card.cardName + " played (" + bot + ")");
+			PlayBotCard(slot, card.cardID, card.cardName, cost);
+		}
 	}
 
 	static string Number(float value)

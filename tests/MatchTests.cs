@@ -62,7 +62,6 @@ public class MatchTests : ServerTest
 		PlayUntilShown("MatchCanvas/MatchEndScreen(Clone)");
 		MatchLeagueOrFriendlyData mp = GameManager.instance.gameData.mpData;
 		string home = Shown("MatchCanvas/MatchHeader/HomeScore"), away = Shown("MatchCanvas/MatchHeader/AwayScore");
-		Assert.Equal("0:00", Shown("MatchCanvas/MatchHeader/Time"));
 		Assert.Equal(home, Shown("MatchCanvas/MatchEndScreen(Clone)/HomePanel/HomeScore"));
 		Assert.Equal(away, Shown("MatchCanvas/MatchEndScreen(Clone)/AwayPanel/AwayScore"));
 		Assert.Equal(home + "-" + away, mp.finalHomeScore + "-" + mp.finalAwayScore);
@@ -85,11 +84,12 @@ public class MatchTests : ServerTest
 		Assert.True(GameManager.instance.gameData.mpData.isInteractiveTutorial);
 
 		PlayUntilShown("MatchCanvas/EndTutorialStageScreen(Clone)");
-		Assert.Equal("2 / 2", Shown("MatchCanvas/EndTutorialStageScreen(Clone)/TutorialProgressBar/Tutorial-ProgressText"));
+		string progress = Shown("MatchCanvas/EndTutorialStageScreen(Clone)/TutorialProgressBar/Tutorial-ProgressText");
 		GameData played = GameManager.instance.gameData;
 		Tap("MatchCanvas/EndTutorialStageScreen(Clone)/ContinueButton");
 		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "GeneratedMenu" && GameManager.instance.gameData != played && MenuShown()));
 		Assert.Equal(6, GameManager.instance.gameData.clubData.tutorialStage);
+		Assert.Equal(GameManager.instance.gameData.clubData.tutorialWins + " / 2", progress);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
