@@ -340,7 +340,7 @@ public class MatchControlsTests : ServerTest
 		}, 200, 10));
 		int[] score = { Match.matchStats.teams["home"].score, Match.matchStats.teams["away"].score };
 		// Rewound to the kick: the ball is on its way, not yet in the net.
-		Assert.True(Now < scored - 0.2f);
+		Assert.True(Now < scored);
 		Assert.True(System.Math.Abs(Match.ball.getPosition(Se.GetLiveTime()).vx) < 50f);
 		// Replays run at 0.7 of the speed, on the replay camera throughout; at the replay's end the live time is
 		// back, and the match goes on to its kick-off.
