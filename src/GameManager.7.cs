@@ -78,12 +78,11 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The menu load is started before EndMatchAbrupt runs, so the active scene name it checks may
-	/// not be GeneratedMenu yet, and the match-end data can be fetched again.
+	/// EndMatchAbrupt fetches the match-end data, and its callback loads GeneratedMenu, from where the
+	/// match is rejoined.
 	/// </summary>
 	public void RejoinMatchAfterDisconnect(){
 		ResetOverlayFrame(false);
-		StartCoroutine(ChangeScene("GeneratedMenu"));
 		EndMatchAbrupt();
 		matchJustFinished = false;
 		// Set after EndMatchAbrupt, so resetMatchFlags inside it cannot clear the flag.

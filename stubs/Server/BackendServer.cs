@@ -103,10 +103,15 @@ public partial class BackendServer
 		Send(ctx.Response, "application/json", Reply(form).Replace("{base}", BaseUrl));
 	}
 
-	// The game's socket (/socket?cid=…): held open until the client closes it.
+	// The game's socket (/socket?cid=…): held open until the client closes it or the server stops.
 	async void Socket(HttpListenerContext ctx)
 	{
-		WebSocket ws = (await ctx.AcceptWebSocketAsync(null)).WebSocket;
+		WebSocket ws;
+		try {
+			ws = (await ctx.AcceptWebSocketAsync(null)).WebSocket;
+		} catch (Exception) {
+			return;
+		}
 		SocketOpened(ctx.Request.QueryString["cid"], ws);
 		byte[] buffer = new byte[4096];
 		try {
@@ -115,7 +120,7 @@ public partial class BackendServer
 					await ws.CloseAsync(WebSocketCloseStatus.NormalClosure, "", CancellationToken.None);
 				}
 			}
-		} catch (WebSocketException) {
+		} catch (Exception) {
 		}
 		SocketClosed(ws);
 	}
