@@ -25,11 +25,6 @@ public partial class BackendServer
 		return sessions.TryGetValue(f["sessionid"] ?? "", out club) ? club : null;
 	}
 
-	static string Success(Club club)
-	{
-		return new JObject { ["success"] = 1, ["clubData"] = club.GameData["clubData"] }.ToString(Formatting.None);
-	}
-
 	// Refused: an empty name, or one another club has.
 	string ChangeName(Club club, string name)
 	{
@@ -42,10 +37,10 @@ public partial class BackendServer
 				return "{\"success\":0}";
 			}
 		}
-		JObject cd = (JObject)club.GameData["clubData"];
+		JObject cd = ClubData(club);
 		cd["clubName"] = name;
 		cd["changeNameCounter"] = (int)cd["changeNameCounter"] + 1;
-		return Success(club);
+		return ClubDataReply(club, 1);
 	}
 
 	string CodeKey(Club club, string code)
@@ -55,9 +50,9 @@ public partial class BackendServer
 		if (!CodeKeys.TryGetValue(code, out credits) || !redeemedCodes.Add(club.CustomerID + "/" + code)) {
 			return "{\"success\":0}";
 		}
-		JObject cd = (JObject)club.GameData["clubData"];
+		JObject cd = ClubData(club);
 		cd["credits"] = (int)cd["credits"] + credits;
-		return Success(club);
+		return ClubDataReply(club, 1);
 	}
 
 	// A code for the old device to show; it is good once, for ten minutes.

@@ -53,7 +53,7 @@ public partial class BackendServer
 		if (!int.TryParse(f["pl"], out level) || !int.TryParse(f["ps"], out slot)) {
 			return refused.ToString(Formatting.None);
 		}
-		JObject cd = (JObject)club.GameData["clubData"];
+		JObject cd = ClubData(club);
 		int now = Now();
 		int price;
 		if (slot >= 1 && slot <= 4) {
@@ -151,7 +151,7 @@ public partial class BackendServer
 	// The reply always carries the club's pack dates and levels (the client copies every field).
 	string PackStart(Club club, NameValueCollection f)
 	{
-		JObject cd = (JObject)club.GameData["clubData"];
+		JObject cd = ClubData(club);
 		int now = Now();
 		int slot;
 		bool unlocking = Enumerable.Range(1, 4).Any(s => (int)cd["slot" + s + "PackDate"] > 0 && SlotPackCost(cd, s, now) > 0);

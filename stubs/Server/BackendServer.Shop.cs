@@ -26,24 +26,9 @@ public partial class BackendServer
 	readonly HashSet<string> creditedTransactions = new HashSet<string>();
 	readonly Random shopRandom = new Random();
 
-	static JObject ClubData(Club club)
-	{
-		return (JObject)club.GameData["clubData"];
-	}
-
 	static int ArenaLevel(Club club)
 	{
 		return Math.Min(10, 1 + Math.Max(0, (int)ClubData(club)["gamePoints"]) / 400);
-	}
-
-	// The club's clubData and whatever else the callback reads, with success.
-	static string ShopReply(Club club, int success, JObject extra = null)
-	{
-		JObject reply = new JObject { ["success"] = success, ["clubData"] = ClubData(club) };
-		if (extra != null) {
-			reply.Merge(extra);
-		}
-		return reply.ToString(Formatting.None);
 	}
 
 	// Takes the credits when the club has them.
@@ -68,10 +53,10 @@ public partial class BackendServer
 	{
 		int level;
 		if (!int.TryParse(f["pl"], out level) || level < 1 || level > cashPrices.Length || !Pay(club, cashPrices[level - 1])) {
-			return ShopReply(club, 0);
+			return ClubDataReply(club, 0);
 		}
 		Add(club, "cash", cashAmounts[level - 1]);
-		return ShopReply(club, level);
+		return ClubDataReply(club, level);
 	}
 
 	// A store purchase counts only when its receipt names the product and the transaction the client
@@ -106,7 +91,7 @@ public partial class BackendServer
 			Add(club, "credits", (int)pack["CreditBonus"]);
 			club.GameData["offerTime"] = Now();
 		}
-		return ShopReply(club, success, new JObject {
+		return ClubDataReply(club, success, new JObject {
 			["verified"] = true,
 			["productid"] = product,
 			["localprice"] = f["localprice"],
@@ -146,7 +131,7 @@ public partial class BackendServer
 	string RewardVideo(Club club)
 	{
 		Add(club, "cash", RewardVideoCash * ArenaLevel(club));
-		return ShopReply(club, 1);
+		return ClubDataReply(club, 1);
 	}
 
 	// A kit on sale that the club does not own yet, for its credit price.
@@ -159,10 +144,10 @@ public partial class BackendServer
 		JArray owned = (JArray)club.GameData["clubKits"];
 		JToken kit = club.GameData["kitData"].FirstOrDefault(k => (int)k["KitID"] == kitID && (int)k["IsAvailableInShop"] == 1);
 		if (kit == null || owned.Any(k => (int)k == kitID) || !Pay(club, (int)kit["CoinAmount"])) {
-			return ShopReply(club, 0);
+			return ClubDataReply(club, 0);
 		}
 		owned.Add(kitID);
-		return ShopReply(club, 1, new JObject { ["clubKits"] = owned, ["kitId"] = kitID, ["credits"] = ClubData(club)["credits"] });
+		return ClubDataReply(club, 1, new JObject { ["clubKits"] = owned, ["kitId"] = kitID, ["credits"] = ClubData(club)["credits"] });
 	}
 
 	// The chosen kit, which the squad wears, leads the club's kits.
@@ -175,11 +160,11 @@ public partial class BackendServer
 		JArray owned = (JArray)club.GameData["clubKits"];
 		JToken kit = owned.FirstOrDefault(k => (int)k == kitID);
 		if (kit == null) {
-			return ShopReply(club, 0);
+			return ClubDataReply(club, 0);
 		}
 		kit.Remove();
 		owned.Insert(0, kitID);
-		return ShopReply(club, 1, new JObject { ["clubKits"] = owned });
+		return ClubDataReply(club, 1, new JObject { ["clubKits"] = owned });
 	}
 
 	string GetCredits(Club club)
@@ -205,7 +190,7 @@ public partial class BackendServer
 		JObject gd = club.GameData;
 		int slots = (int)gd["numPackEditSlots"];
 		if (slots <= 0) {
-			return ShopReply(club, 0);
+			return ClubDataReply(club, 0);
 		}
 		foreach (JObject p in gd["dataPackData"]) {
 			string name = f["n" + p["PlayerDataID"]];

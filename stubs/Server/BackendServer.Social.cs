@@ -45,7 +45,6 @@ public partial class BackendServer
 	readonly Dictionary<int, WebSocket> sockets = new Dictionary<int, WebSocket>();
 	int nextTournamentID = 1;
 
-	static JObject ClubFields(Club club) => (JObject)club.GameData["clubData"];
 
 	// The game's socket of a customer, from its connection on /socket?cid=…, until it closes.
 	void SocketOpened(string cid, WebSocket ws)
@@ -126,7 +125,7 @@ public partial class BackendServer
 			return new JObject { ["success"] = 0, ["achievementsData"] = list }.ToString(Formatting.None);
 		}
 		entry["claimed"] = 1;
-		JObject cd = ClubFields(club);
+		JObject cd = ClubData(club);
 		cd["credits"] = (int)cd["credits"] + tierCredits[tier - 1];
 		// Manager points raise the level as the game counts it: level x 100 points a level.
 		int points = (int)cd["managerPoints"] + tierManagerPoints[tier - 1];
@@ -143,9 +142,9 @@ public partial class BackendServer
 	// keeps no match replays, so that list is empty.
 	string LeaderboardData(Club club, NameValueCollection f)
 	{
-		JArray players = new JArray(byCustomer.Values.OrderByDescending(c => (int)ClubFields(c)["gamePoints"]).Take(LeaderboardSize)
-			.Select(c => new JObject { ["name"] = ClubFields(c)["clubName"], ["value"] = ClubFields(c)["gamePoints"].ToString() }));
-		JArray clubs = new JArray(clans.Select(c => new { c.Name, Points = c.Members.Sum(m => (int)ClubFields(m)["gamePoints"]) })
+		JArray players = new JArray(byCustomer.Values.OrderByDescending(c => (int)ClubData(c)["gamePoints"]).Take(LeaderboardSize)
+			.Select(c => new JObject { ["name"] = ClubData(c)["clubName"], ["value"] = ClubData(c)["gamePoints"].ToString() }));
+		JArray clubs = new JArray(clans.Select(c => new { c.Name, Points = c.Members.Sum(m => (int)ClubData(m)["gamePoints"]) })
 			.OrderByDescending(c => c.Points).Take(LeaderboardSize)
 			.Select(c => new JObject { ["name"] = c.Name, ["value"] = c.Points.ToString() }));
 		return new JObject { ["players"] = players, ["clubs"] = clubs, ["replays"] = new JArray() }.ToString(Formatting.None);
@@ -156,15 +155,15 @@ public partial class BackendServer
 	{
 		Club friend;
 		int bet = FormInt(f, "betAmount");
-		if (!byCustomer.TryGetValue(FormInt(f, "requestedCid"), out friend) || friend == club || bet < 0 || bet > (int)ClubFields(club)["cash"]) {
+		if (!byCustomer.TryGetValue(FormInt(f, "requestedCid"), out friend) || friend == club || bet < 0 || bet > (int)ClubData(club)["cash"]) {
 			return "{\"success\":0}";
 		}
 		JObject invite = new JObject {
 			["customerID"] = club.CustomerID,
-			["gamePoints"] = ClubFields(club)["gamePoints"],
+			["gamePoints"] = ClubData(club)["gamePoints"],
 			["betAmount"] = bet,
 			["clubID"] = club.CustomerID,
-			["clubName"] = ClubFields(club)["clubName"],
+			["clubName"] = ClubData(club)["clubName"],
 			["roomID"] = f["roomID"] ?? ""
 		};
 		friend.GameData["activeDirectFriendlyRequest"] = invite;
@@ -212,13 +211,13 @@ public partial class BackendServer
 	{
 		JArray members = new JArray(clan.Members.Select((m, i) => new JObject {
 			["customerID"] = m.CustomerID,
-			["clubName"] = ClubFields(m)["clubName"],
-			["gamePoints"] = ClubFields(m)["gamePoints"],
+			["clubName"] = ClubData(m)["clubName"],
+			["gamePoints"] = ClubData(m)["gamePoints"],
 			["clanRoleID"] = i == 0 ? ClanLeader : ClanMember
 		}));
 		for (int i = 0; i < clan.Members.Count; i++) {
 			clan.Members[i].GameData["clanData"] = new JObject { ["clanID"] = clan.ClanID, ["clanName"] = clan.Name, ["members"] = members };
-			ClubFields(clan.Members[i])["clanRoleID"] = i == 0 ? ClanLeader : ClanMember;
+			ClubData(clan.Members[i])["clanRoleID"] = i == 0 ? ClanLeader : ClanMember;
 		}
 	}
 
@@ -230,7 +229,7 @@ public partial class BackendServer
 		if (clan != null) {
 			StoreClan(clan);
 		}
-		return new JObject { ["success"] = success, ["clanData"] = club.GameData["clanData"], ["clubData"] = ClubFields(club) }.ToString(Formatting.None);
+		return new JObject { ["success"] = success, ["clanData"] = club.GameData["clanData"], ["clubData"] = ClubData(club) }.ToString(Formatting.None);
 	}
 
 	// Joins the first clan with room; with none, the club founds a new one and leads it.
@@ -257,7 +256,7 @@ public partial class BackendServer
 			return ClanReply(club, 0);
 		}
 		member.GameData["clanData"] = new JObject { ["clanID"] = 0 };
-		ClubFields(member)["clanRoleID"] = 0;
+		ClubData(member)["clanRoleID"] = 0;
 		return ClanReply(club, 1);
 	}
 
@@ -265,8 +264,8 @@ public partial class BackendServer
 	string Tournaments(Club club, NameValueCollection f)
 	{
 		JObject reply = new JObject { ["tournaments"] = tournamentTypes };
-		JToken current = tournamentTypes.FirstOrDefault(t => (int)t["typeID"] == (int)ClubFields(club)["tournamentTypeID"]);
-		if ((int)ClubFields(club)["tournamentID"] > 0 && current != null) {
+		JToken current = tournamentTypes.FirstOrDefault(t => (int)t["typeID"] == (int)ClubData(club)["tournamentTypeID"]);
+		if ((int)ClubData(club)["tournamentID"] > 0 && current != null) {
 			reply["tournamentData"] = current;
 		}
 		return reply.ToString(Formatting.None);
@@ -275,7 +274,7 @@ public partial class BackendServer
 	// Enters a tournament of the type; a club plays one tournament at a time.
 	string JoinTournament(Club club, NameValueCollection f)
 	{
-		JObject cd = ClubFields(club);
+		JObject cd = ClubData(club);
 		if ((int)cd["tournamentID"] > 0 || !tournamentTypes.Any(t => (int)t["typeID"] == FormInt(f, "typeid"))) {
 			return new JObject { ["success"] = 0, ["clubData"] = cd }.ToString(Formatting.None);
 		}

@@ -72,7 +72,7 @@ public partial class BackendServer
 	string UpgradePlayer(Club club, int playerDataID)
 	{
 		JObject player = Owned(club, playerDataID);
-		JObject clubData = (JObject)club.GameData["clubData"];
+		JObject clubData = ClubData(club);
 		bool upgrade = player != null && (string)player["retired"] != "Y" && (int)player["level"] < maximumLevels[CardType(player)]
 			&& (int)player["levelProgress"] >= LevelStep(player, 10) && (int)clubData["cash"] >= LevelStep(player, 100);
 		if (upgrade) {
@@ -96,7 +96,7 @@ public partial class BackendServer
 		JObject player = Owned(club, playerDataID);
 		bool sell = player != null && !club.GameData["tacticsData"]["lineup"].Values<int>().Contains(playerDataID);
 		if (sell) {
-			JObject clubData = (JObject)club.GameData["clubData"];
+			JObject clubData = ClubData(club);
 			clubData["cash"] = (int)clubData["cash"] + LevelStep(player, 250);
 			clubData["numPlayers"] = (int)clubData["numPlayers"] - 1;
 			player.Remove();
@@ -138,7 +138,7 @@ public partial class BackendServer
 	string BuyPlayer(Club club, int playerDataID, bool multiBuy)
 	{
 		JToken offer = club.GameData["transferData"].FirstOrDefault(p => (int)p["playerDataID"] == playerDataID);
-		JObject clubData = (JObject)club.GameData["clubData"];
+		JObject clubData = ClubData(club);
 		int cards = multiBuy ? 5 : 1;
 		int price = offer == null ? 0 : cards * (CardType(offer) + 1) * 1000;
 		if (offer == null || (int)offer["TransferTime"] <= Now() || (int)clubData["cash"] < price) {

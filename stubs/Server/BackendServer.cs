@@ -199,6 +199,22 @@ public partial class BackendServer
 		return (int)DateTimeOffset.UtcNow.ToUnixTimeSeconds() + ClockShift;
 	}
 
+	// The club's clubData, as the server keeps it.
+	static JObject ClubData(Club club)
+	{
+		return (JObject)club.GameData["clubData"];
+	}
+
+	// The club's clubData and whatever else the callback reads, with success.
+	static string ClubDataReply(Club club, int success, JObject extra = null)
+	{
+		JObject reply = new JObject { ["success"] = success, ["clubData"] = ClubData(club) };
+		if (extra != null) {
+			reply.Merge(extra);
+		}
+		return reply.ToString(Formatting.None);
+	}
+
 	Club Customer(NameValueCollection f)
 	{
 		int cid;
@@ -223,7 +239,7 @@ public partial class BackendServer
 				ConfigData = (JObject)seed["configData"].DeepClone(),
 				GameData = (JObject)seed["gameData"].DeepClone()
 			};
-			JObject cd = (JObject)club.GameData["clubData"];
+			JObject cd = ClubData(club);
 			cd["clubName"] = ((string)cd["clubName"]).Replace("{cid}", club.CustomerID.ToString());
 			// Both free packs, the goal pack and the player request are ready at the start.
 			int now = Now();
