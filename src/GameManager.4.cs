@@ -396,6 +396,8 @@ public partial class GameManager : MonoBehaviour {
 					}
 				}
 			}
+			// Kept across starts, so the offer shows for its day and then waits out the cycle.
+			PlayerPrefs.SetInt("shopPromoStart" + ArenaLevel, promoData.promoStart);
 			
 			if (showShopSpecialOffer)
 			{

@@ -1,6 +1,6 @@
 /// <summary>
 /// The shop's special offer for an arena (from Util.GetShopPromotionData). promoStart (unix s) is
-/// written back by the shop, so the instance is kept.
+/// written back by the shop and kept in the player prefs.
 /// </summary>
 public class ShopPromo
 {

@@ -13,8 +13,8 @@ public static class Util
     const int TROPHIES_PER_ARENA = 400;
     const int MAX_ARENA = 10;
 
-    // Shop promotions, one per arena level. GameManager writes promoStart back into the instance,
-    // so the same instance must come back on every call.
+    // Shop promotions, one per arena level. promoStart comes from the player prefs on every call
+    // (GameManager keeps it there when it starts an offer).
     static readonly Dictionary<int, ShopPromo> shopPromotions = new Dictionary<int, ShopPromo>();
 
     public static void DebugLog(string message)
@@ -181,7 +181,6 @@ public static class Util
             int tier = Math.Min(3, 1 + (Math.Max(1, arenaLevel) - 1) / 3);
             promo = new ShopPromo();
             promo.arenaToShow = arenaLevel;
-            promo.promoStart = 0;
             promo.packRarity = tier;
             promo.coinLevel = Math.Min(6, Math.Max(1, arenaLevel));
             promo.cashLevel = tier;
@@ -190,6 +189,7 @@ public static class Util
             promo.valueStar = 2 + tier;
             shopPromotions[arenaLevel] = promo;
         }
+        promo.promoStart = PlayerPrefs.GetInt("shopPromoStart" + arenaLevel);
         return promo;
     }
 

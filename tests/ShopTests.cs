@@ -102,6 +102,17 @@ public class ShopTests : ServerTest
 	}
 
 	[Fact]
+	public void TheSpecialOfferShowsForItsDayAndThenWaitsOutItsCycle()
+	{
+		// This device was shown the offer of arena 1 two days ago.
+		PlayerPrefs.SetInt("shopPromoStart1", (int)System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 2 * 86400);
+		Menu();
+		Assert.Null(EngineLoop.FindExisting("ShopSpecialOffer"));
+		Assert.DoesNotContain("[Analytics] ShopOfferShown", EngineLoop.Log);
+		Assert.Empty(EngineLoop.Exceptions);
+	}
+
+	[Fact]
 	public void ARewardedVideoGivesTheCashTheServerDecides()
 	{
 		Menu();
