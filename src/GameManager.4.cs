@@ -257,6 +257,9 @@ public partial class GameManager : MonoBehaviour {
 		toggleSquadOrder(squadOrder, false);
 		drawTransferList(gameData.transferData);
 		
+		// Every countdown runs on the menu; drawPackSlots then keeps the slot pack's only while a pack
+		// unlocks.
+		startAllTimers();
 		// The pause display is cleared before the pack slots are drawn.
 		slotPackPauseDisplay = false;
 		drawPackSlots(0);

@@ -129,6 +129,8 @@ public class SocialTests : ServerTest
 		Assert.True(RunUntil(() => Replied("getclandata")));
 		Frames(1);
 		Assert.Equal("Clan 1 | Club 1001 | 0 | Club 1002 | 0", Shown(Clubs + "Club-InClubScreen"));
+		// The request countdown runs from the start: a new club's request is ready.
+		Assert.True(RunUntil(() => Active(Clubs + "Club-InClubScreen/RequestPanel/RequestButton")));
 
 		string kick = Clubs + "Club-InClubScreen/MembersPanel/MemberRow" + friend + "/KickButton";
 		Tap(kick);
