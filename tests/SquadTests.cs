@@ -111,20 +111,25 @@ public class SquadTests : ServerTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
+	static Vector2 Slot(int box) => EngineLoop.FindExisting(Content + "TacticsPitchTemplate/playerbox" + box).GetComponent<RectTransform>().anchoredPosition;
+
 	[Fact]
-	public void TheFormationButtonsChangeTheFormationAndTheSavedLineupComesBackWithTheClub()
+	public void AFormationChangeIsSavedAndDrawnAsTheMatchPlaysIt()
 	{
-		Tap("FormationButtonLeft");
-		Assert.Equal("3-1-1", Shown(Content + "TacticsPitchTemplate/FormationText"));
-		Assert.Equal(new Vector2(-125, 150), EngineLoop.FindExisting(Content + "TacticsPitchTemplate/playerbox1").GetComponent<RectTransform>().anchoredPosition);
-		Tap("FormationButtonRight");
-		Tap("FormationButtonRight");
-		Assert.Equal("2-1-2", Shown(Content + "TacticsPitchTemplate/FormationText"));
-		Assert.Contains("\"success\":1", Posted("saveLineup", () => Gm.SaveTactics()));
+		// Formation 3 of the match: the keeper, one, one and two; the sixth lineup card is the substitute.
+		Posted("saveLineup", () => Tap("FormationButtonLeft"));
+		Assert.Equal("1-1-2", Shown(Content + "TacticsPitchTemplate/FormationText"));
+		Assert.Equal(new Vector2(-62.5f, 450), Slot(3));
+		Assert.Equal(new Vector2(250, 0), Slot(5));
+		Assert.Contains("\"success\":1", Posted("saveLineup", () => Tap("FormationButtonLeft")));
+		// A redraw in the same formation saves nothing.
+		int saves = EngineLoop.Log.Count(l => l.StartsWith("AjaxRequest saveLineup"));
+		Gm.redrawSquadScreen(false);
+		Assert.False(RunUntil(() => EngineLoop.Log.Count(l => l.StartsWith("AjaxRequest saveLineup")) > saves, 1));
 
 		Start();
-		Assert.Equal(1, Gm.gameData.tacticsData.formationID);
-		Assert.Equal("2-1-2", Shown(Content + "TacticsPitchTemplate/FormationText"));
+		Assert.Equal("2-1-1", Shown(Content + "TacticsPitchTemplate/FormationText"));
+		Assert.Equal(new Vector2(62.5f, 150), Slot(2));
 	}
 
 	[Fact]
