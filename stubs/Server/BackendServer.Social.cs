@@ -127,14 +127,7 @@ public partial class BackendServer
 		entry["claimed"] = 1;
 		JObject cd = ClubData(club);
 		cd["credits"] = (int)cd["credits"] + tierCredits[tier - 1];
-		// Manager points raise the level as the game counts it: level x 100 points a level.
-		int points = (int)cd["managerPoints"] + tierManagerPoints[tier - 1];
-		int level = (int)cd["level"];
-		if (points >= level * 100) {
-			points -= level * 100;
-			cd["level"] = level + 1;
-		}
-		cd["managerPoints"] = points;
+		AddManagerPoints(club, tierManagerPoints[tier - 1]);
 		return new JObject { ["success"] = 1, ["AchievementType"] = type, ["achievementsData"] = list, ["clubData"] = cd }.ToString(Formatting.None);
 	}
 

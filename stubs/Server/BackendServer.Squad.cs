@@ -66,8 +66,22 @@ public partial class BackendServer
 		return GameDataReply(club, player != null ? 1 : 0).ToString(Formatting.None);
 	}
 
+	// Manager points raise the level as the game counts it, level x 100 points a level, up to the last
+	// level the config handed to the club has match data for; there the points stop short of another.
+	static void AddManagerPoints(Club club, int earned)
+	{
+		JObject clubData = ClubData(club);
+		int points = (int)clubData["managerPoints"] + earned;
+		int lastLevel = club.ConfigData["configManagerLevel"]["goalWidth"].Count();
+		while (points >= (int)clubData["level"] * 100 && (int)clubData["level"] < lastLevel) {
+			points -= (int)clubData["level"] * 100;
+			clubData["level"] = (int)clubData["level"] + 1;
+		}
+		clubData["managerPoints"] = Math.Min(points, (int)clubData["level"] * 100 - 1);
+	}
+
 	// One level up when the player has the XP for it and the club the cash: the XP and cash are
-	// spent and the manager earns points (a manager level each time they reach level x 100).
+	// spent and the manager earns points.
 	// A refused upgrade sends the data back unchanged.
 	string UpgradePlayer(Club club, int playerDataID)
 	{
@@ -78,13 +92,8 @@ public partial class BackendServer
 		if (upgrade) {
 			clubData["cash"] = (int)clubData["cash"] - LevelStep(player, 100);
 			player["levelProgress"] = (int)player["levelProgress"] - LevelStep(player, 10);
-			int points = (int)clubData["managerPoints"] + LevelStep(player, 5);
+			AddManagerPoints(club, LevelStep(player, 5));
 			player["level"] = (int)player["level"] + 1;
-			while (points >= (int)clubData["level"] * 100) {
-				points -= (int)clubData["level"] * 100;
-				clubData["level"] = (int)clubData["level"] + 1;
-			}
-			clubData["managerPoints"] = points;
 		}
 		return GameDataReply(club, upgrade ? 1 : 0, "clubData", "playerData", "playerDataIDs").ToString(Formatting.None);
 	}
