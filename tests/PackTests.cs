@@ -205,7 +205,8 @@ public class PackTests : EngineTest
 		int[] added = Gm.gameData.packData.addedPlayers;
 		Gm.OpenPackScreenCloseButton();
 		Frames(40);
-		Assert.NotNull(EngineLoop.FindExisting("FreePack-Open"));
+		// The second pack opens at the purchase's second, which the client's whole-second clock may see a second late.
+		Assert.True(RunUntil(() => EngineLoop.FindExisting("FreePack-Open") != null, 2));
 		Assert.Matches("^0(4:00|3:59)$", Shown("FreePack-Timer-Digital"));
 		foreach (int id in added) {
 			Assert.NotNull(EngineLoop.FindExisting("squad" + id));
