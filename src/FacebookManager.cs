@@ -1,10 +1,17 @@
+using Facebook.Unity;
+
 /// <summary>
-/// Starts the Facebook SDK. This platform has no Facebook app, so there is nothing to start.
+/// Starts the Facebook SDK once, then tells it of each activation of the app.
 /// </summary>
 public static class FacebookManager
 {
     public static void FacebookActivate()
     {
-        Util.DebugLog("FacebookManager: no Facebook SDK on this platform");
+        if (FB.IsInitialized) {
+            FB.ActivateApp();
+        }
+        else {
+            FB.Init(FB.ActivateApp);
+        }
     }
 }

@@ -10,6 +10,7 @@ using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 using UnityEngine.Events;
 using UnityEngine.Networking;
+using UnityEngine.SocialPlatforms;
 
 using FSG.iOSKeychain;
 using SimpleJSON;

@@ -251,8 +251,6 @@ public class SocialTests : ServerTest
 		// Only English players: the lineup has others.
 		Tap(tournaments + "TournamentList/TournamentRow2/EnterButton");
 		Assert.True(RunUntil(() => Replied("jointournament")));
-		foreach (var e in EngineLoop.Exceptions) Console.WriteLine("EXC " + e);
-		foreach (var c in Gm.spawnedPlayerCards) Console.WriteLine("CARD " + c.name + " null=" + (c == null) + " parent=" + c.transform.parent?.name + " kids=" + string.Join(",", c.transform.Cast<Transform>().Select(t => t.name)));
 		Assert.True(Gm.tournamentMode);
 		Assert.True(Active("TacticsPitchTemplate/JoinDisabled"));
 		Assert.False(Active("TacticsPitchTemplate/Join"));
