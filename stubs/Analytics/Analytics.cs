@@ -1,4 +1,4 @@
-// Stand-in for Unity Analytics (UnityEngine.Analytics.Analytics): records and logs each event.
+// Stand-in for Unity Analytics (UnityEngine.Analytics.Analytics): logs each event.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -6,13 +6,7 @@ namespace UnityEngine.Analytics
 {
 	public static class Analytics
 	{
-		public static readonly List<string> events = new List<string>();
-
-		static void Record(string e)
-		{
-			events.Add(e);
-			Debug.Log("[Analytics] " + e);
-		}
+		static void Record(string e) => Debug.Log("[Analytics] " + e);
 
 		public static void CustomEvent(string customEventName) => Record(customEventName);
 

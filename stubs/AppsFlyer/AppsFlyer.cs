@@ -1,17 +1,11 @@
-// Stand-in for the AppsFlyer attribution SDK (legacy Unity plugin, global class AppsFlyer): records and logs each call.
+// Stand-in for the AppsFlyer attribution SDK (legacy Unity plugin, global class AppsFlyer): logs each call.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
 public static class AppsFlyer
 {
-	public static readonly List<string> calls = new List<string>();
-
-	static void Record(string call)
-	{
-		calls.Add(call);
-		Debug.Log("[AppsFlyer] " + call);
-	}
+	static void Record(string call) => Debug.Log("[AppsFlyer] " + call);
 
 	public static void setAppsFlyerKey(string key) => Record("setAppsFlyerKey " + key);
 	public static void setAppID(string appID) => Record("setAppID " + appID);

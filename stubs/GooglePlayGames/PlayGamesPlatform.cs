@@ -1,7 +1,6 @@
 // Stand-in for the Google Play Games plugin (GooglePlayGames, GooglePlayGames.BasicApi). There is no Google account
 // on this machine: sign-in always fails and the local user stays signed out.
 using System;
-using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
@@ -12,14 +11,10 @@ namespace GooglePlayGames
 	{
 		static PlayGamesPlatform instance;
 		public static bool DebugLogEnabled;
-		public PlayGamesClientConfiguration configuration { get; private set; }
 
 		public static PlayGamesPlatform Instance => instance ?? (instance = new PlayGamesPlatform());
 
-		public static void InitializeInstance(PlayGamesClientConfiguration configuration)
-		{
-			Instance.configuration = configuration;
-		}
+		public static void InitializeInstance(PlayGamesClientConfiguration configuration) { }
 
 		// Makes Play Games the platform behind UnityEngine.Social.
 		public static PlayGamesPlatform Activate()
@@ -48,28 +43,12 @@ namespace GooglePlayGames.BasicApi
 {
 	public class PlayGamesClientConfiguration
 	{
-		public List<string> Scopes { get; private set; }
-		public bool IsRequestingAuthCode { get; private set; }
-
+		// What it asks for matters only to a Google account, and there is none.
 		public class Builder
 		{
-			readonly List<string> scopes = new List<string>();
-			bool requestAuthCode;
-
-			public Builder AddOauthScope(string scope)
-			{
-				scopes.Add(scope);
-				return this;
-			}
-
-			public Builder RequestServerAuthCode(bool forceRefresh)
-			{
-				requestAuthCode = true;
-				return this;
-			}
-
-			public PlayGamesClientConfiguration Build() =>
-				new PlayGamesClientConfiguration { Scopes = scopes, IsRequestingAuthCode = requestAuthCode };
+			public Builder AddOauthScope(string scope) => this;
+			public Builder RequestServerAuthCode(bool forceRefresh) => this;
+			public PlayGamesClientConfiguration Build() => new PlayGamesClientConfiguration();
 		}
 	}
 }

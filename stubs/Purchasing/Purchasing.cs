@@ -7,7 +7,7 @@ using System.Linq;
 namespace UnityEngine.Purchasing
 {
 	public enum ProductType { Consumable }
-	public enum PurchaseProcessingResult { Complete, Pending }
+	public enum PurchaseProcessingResult { Complete }
 	public enum InitializationFailureReason { NoProductsAvailable }
 	public enum PurchaseFailureReason { ProductUnavailable, PaymentDeclined }
 
