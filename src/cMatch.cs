@@ -748,7 +748,9 @@ public class cMatch
 		matchStats.teams[name(shooter)].shots++;
 		float depth = shotResult == SCORED ? 1f : shotResult == WIDE ? 3f : -0.6f;
 		v3d target = new v3d(goalX + gs * depth, y, z);
-		float flight = Math.Max(0.25f, v3d.dist(from, target) / (18f + 16f * aimPower));
+		// The result is in within 1.2 s: the controller, which plays a shot at 0.7 speed, turns its camera back
+		// about 2 s after the kick, and a result after that shows nothing.
+		float flight = Mathf.Clamp(v3d.dist(from, target) / (18f + 16f * aimPower), 0.25f, 1.2f);
 		ball.player = null;
 		flyBall(from, target, flight, 0.3f);
 		float diveY = shotResult == CAUGHT || shotResult == PARRIED ? y : wrongWay ? -y * 0.8f : y * 0.6f;
