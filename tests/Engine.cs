@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityStandIn;
 using Xunit;
@@ -43,13 +44,23 @@ public abstract class EngineTest : IDisposable
 // realtime room's web RPC.
 public abstract class ServerTest : EngineTest
 {
-	protected readonly BackendServer server = new BackendServer();
+	protected readonly BackendServer server;
 
-	protected ServerTest()
+	// New clubs are made from seed.json with the overlay's game data, if any, laid over it.
+	protected ServerTest(JObject overlay = null)
 	{
+		server = new BackendServer(overlay == null ? "seed.json" : SeedFile(overlay));
 		server.Start(0);
 		AjaxRequest.serverUrl = server.BaseUrl;
 		Photon.Realtime.LoadBalancingClient.WebServiceUrl = server.BaseUrl;
+	}
+
+	// A seed file of the overlay's game data, in the test's own folder.
+	internal static string SeedFile(JObject overlay)
+	{
+		string file = Path.Combine(Application.persistentDataPath, "overlay.json");
+		File.WriteAllText(file, new JObject { ["gameData"] = overlay }.ToString());
+		return file;
 	}
 
 	public override void Dispose()

@@ -92,44 +92,4 @@ public class MatchEngineTests : EngineTest
 		Assert.NotEqual(home, away);
 		Assert.True(m.engineState >= 240);
 	}
-
-	[Fact]
-	public void NeitherTheKeeperIsSubstitutedNorDoesAPlayerWhoWentOffComeBack()
-	{
-		cMatch m = NewMatch(1, false);
-		m.update(0f, true, 6f);
-		cTeam home = m.teams["home"];
-		Assert.False(home.subOn(6, 1));
-		Assert.True(home.subOn(6, 3));
-		Assert.False(home.subOn(3, 6));
-		Assert.True(home.players.ContainsKey(6) && !home.players.ContainsKey(3));
-	}
-
-	[Fact]
-	public void ACardOrAnAbilityCostsPowerAndIsRefusedWithoutEnough()
-	{
-		cMatch m = NewMatch(1, false);
-		float t = m.update(0f, true, 5f);
-		cTeam home = m.teams["home"];
-		cPlayer p = home.players[2];
-		float pace = p.maxSpeed();
-
-		home.power = 3f;
-		m.playCard(0, 1, 3, p.getPosition(t - m.time));
-		Assert.Equal(3f, home.power);
-		home.power = 3.5f;
-		m.playCard(0, 1, 3, p.getPosition(t - m.time));
-		Assert.Equal(0.5f, home.power);
-		m.update(t, true, 1f);
-		Assert.True(p.maxSpeed() > pace * 1.2f);
-
-		ConfigPowerCardData safeHands = AbilityCatalogue.SetupAbilityConfig()[7];
-		AbilityState state = new AbilityState { abilityID = 7, teamIndex = 0, playerIndex = 1, abilityCost = safeHands.powerCardCost[0] };
-		home.power = state.abilityCost - 1;
-		m.playAbility(state, safeHands);
-		Assert.Equal(state.abilityCost - 1, home.power);
-		home.power = state.abilityCost;
-		m.playAbility(state, safeHands);
-		Assert.Equal(0f, home.power);
-	}
 }

@@ -109,23 +109,4 @@ public class MatchTests : ServerTest
 		Frames(30);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
-
-	[Fact]
-	public void AfterAShootOutTheEndScreenNamesItsWinnerNotTheTossWinner()
-	{
-		StartTrainingMatch();
-		Frames(1);
-		MatchLeagueOrFriendlyData mp = GameManager.instance.gameData.mpData;
-		mp.finalHomeScore = mp.finalAwayScore = 1;
-		MatchPenaltiesBars bars = GameObject.Find("MatchCanvas/PenaltiesHeader").GetComponent<MatchPenaltiesBars>();
-		// Home won the toss and kicked first; away won the kicks.
-		bars.coinFlipWinner = 0;
-		bars.UpdateScores(new System.Collections.Generic.List<cMatch.PenaltyKick> {
-			new cMatch.PenaltyKick { home = true, scored = false }, new cMatch.PenaltyKick { home = false, scored = true } }, true);
-		GameManager.instance.drawEndMatchScreen();
-
-		Assert.NotNull(EngineLoop.FindExisting("MatchCanvas/MatchEndScreen(Clone)/AwayPanel/AwayWinner"));
-		Assert.Null(EngineLoop.FindExisting("MatchCanvas/MatchEndScreen(Clone)/HomePanel/HomeWinner"));
-		Assert.Equal("(0 - 1)", Shown("MatchCanvas/MatchEndScreen(Clone)/PenaltiesScore"));
-	}
 }

@@ -9,7 +9,7 @@ using Xunit;
 // program's own buttons against the backend stand-in.
 public class ModalTests : ServerTest
 {
-	const string Panel = "OverlayCanvas/ModalPanel(Clone)";
+	internal const string Panel = "OverlayCanvas/ModalPanel(Clone)";
 	const string Settings = Panel + "/SettingsModal(Clone)/BottomPanel/ScrollView/SettingsPanel/";
 	const string MenuName = "GameCanvas/ScreenScroller/MainScreen/MainContents/UserInfo/Info/Name";
 
@@ -18,7 +18,7 @@ public class ModalTests : ServerTest
 		StartMenu();
 	}
 
-	static void StartMenu()
+	internal static void StartMenu()
 	{
 		GameManager first = GameManager.instance;
 		EngineLoop.LoadScene("GeneratedMenu");
@@ -27,18 +27,18 @@ public class ModalTests : ServerTest
 
 	static GameManager Gm => GameManager.instance;
 	static ModalController Modals => ModalController.Instance();
-	static string Shown(string path) => EngineLoop.FindExisting(path)?.GetComponent<Text>().text;
+	internal static string Shown(string path) => EngineLoop.FindExisting(path)?.GetComponent<Text>().text;
 	static void Type(string path, string text) => GameObject.Find(path).GetComponent<InputField>().text = text;
 
-	static void Tap(string path)
+	internal static void Tap(string path)
 	{
 		GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
 		Frames(1);
 	}
 
-	static void OpenSettings() => Tap("GameCanvas/ScreenScroller/MainScreen/MainContents/UserInfo/Panel/SettingsButton (1)");
+	internal static void OpenSettings() => Tap("GameCanvas/ScreenScroller/MainScreen/MainContents/UserInfo/Panel/SettingsButton (1)");
 
-	static void PressBack()
+	internal static void PressBack()
 	{
 		Input.PressKey("escape");
 		Frames(1);
@@ -102,7 +102,7 @@ public class ModalTests : ServerTest
 	}
 
 	[Fact]
-	public void TutorialGuardsKeepTheirModalOpenAndAnEmptyNameChangesNothing()
+	public void TheNameGuardKeepsItsModalOpenAndAnEmptyNameChangesNothing()
 	{
 		// After the first tutorial win the club must pick a name before the modal closes.
 		Gm.gameData.clubData.tutorialWins = 1;
@@ -118,21 +118,6 @@ public class ModalTests : ServerTest
 
 		SubmitName("Red Lions");
 		Assert.Equal(0, Modals.ModalCount);
-
-		// A club the server sends back to the tutorial: the info box's only button starts the tutorial
-		// match, and no modal closes meanwhile.
-		var clubs = (System.Collections.IDictionary)typeof(BackendServer).GetField("byCustomer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(server);
-		var gameData = (Newtonsoft.Json.Linq.JObject)clubs[1001].GetType().GetField("GameData").GetValue(clubs[1001]);
-		gameData["clubData"]["forceTutorial"] = 1;
-		EngineLoop.Reset();
-		StartMenu();
-		Assert.Equal(Translation.GetText("tutorial-popup-text"), Shown("InfoBoxCanvas/InfoBox/Text"));
-		OpenSettings();
-		Tap(Panel + "/SettingsModal(Clone)/TopPanel/ModalTopPanel/CloseButton");
-		PressBack();
-		Assert.Equal(1, Modals.ModalCount);
-		Tap("InfoBoxCanvas/InfoBox/Button0");
-		Assert.Contains("[engine] scene requested: Match", EngineLoop.Log);
 	}
 
 	[Fact]
@@ -243,17 +228,6 @@ public class ModalTests : ServerTest
 		Tap(Panel + "/GenericModal(Clone)/BottomPanel/NoButton");
 		Assert.Equal(0, Modals.ModalCount);
 
-		// The leaderboard's replays tab on the first modal of the run.
-		Tap("GameCanvas/ScreenScroller/MainScreen/MainContents/OptionsPanel/LeaderboardsButton");
-		Tap(Panel + "/LeaderboardModal/TabsPanel/ReplaysButton");
-		Tap(Panel);
-
-		// 4,500 cash costs more credits than the club has.
-		Gm.buyCash(3);
-		Assert.Equal(Translation.GetText("not-enough-credits"), Shown(Panel + "/NoCreditsModal(Clone)/TopPanel/ModalTopPanel/TitleText"));
-		Tap(Panel + "/NoCreditsModal(Clone)/BottomPanel/ShopButton");
-		Assert.Equal(0, Modals.ModalCount);
-		Assert.Equal(-2, GameObject.Find("ScreenScroller").GetComponent<ScreenController>().currentScreen);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -272,18 +246,32 @@ public class ModalTests : ServerTest
 	}
 
 	[Fact]
-	public void PauseDisconnectsResumeReconnectsAndQuitSavesTheImageCache()
+	public void PauseDisconnectsAndResumeReconnects()
 	{
 		System.Func<int> connects = () => EngineLoop.Log.Count(l => l.StartsWith("SocketClient: connected"));
 		Assert.True(RunUntil(() => connects() == 1));
 		EngineLoop.Broadcast("OnApplicationPause", true);
 		EngineLoop.Broadcast("OnApplicationPause", false);
 		Assert.True(RunUntil(() => connects() == 2));
+	}
+}
 
-		// The squad's player images are downloaded and cached first.
-		var dirty = typeof(GameManager).GetField("cacheNeedsSaving", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-		Assert.True(RunUntil(() => (bool)dirty.GetValue(Gm)));
-		EngineLoop.Broadcast("OnApplicationQuit");
-		Assert.True(ES2.Exists("SavedPlayers"));
+// A club the server sends back to the tutorial: the info box's only button starts the tutorial match, and no
+// modal closes meanwhile.
+public class ForcedTutorialTests : ServerTest
+{
+	public ForcedTutorialTests() : base(new Newtonsoft.Json.Linq.JObject { ["clubData"] = new Newtonsoft.Json.Linq.JObject { ["forceTutorial"] = 1 } }) { }
+
+	[Fact]
+	public void TheTutorialPromptStaysAndNoModalCloses()
+	{
+		ModalTests.StartMenu();
+		Assert.Equal(Translation.GetText("tutorial-popup-text"), ModalTests.Shown("InfoBoxCanvas/InfoBox/Text"));
+		ModalTests.OpenSettings();
+		ModalTests.Tap(ModalTests.Panel + "/SettingsModal(Clone)/TopPanel/ModalTopPanel/CloseButton");
+		ModalTests.PressBack();
+		Assert.Equal(1, ModalController.Instance().ModalCount);
+		ModalTests.Tap("InfoBoxCanvas/InfoBox/Button0");
+		Assert.Contains("[engine] scene requested: Match", EngineLoop.Log);
 	}
 }

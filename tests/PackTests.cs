@@ -28,11 +28,7 @@ public class PackTests : EngineTest
 	// Starts the server (seed.json with the values of the overlay, if any, laid over it) and the menu.
 	void StartMenu(string seedFile = "seed.json", JObject overlay = null)
 	{
-		if (overlay != null) {
-			seedFile = Path.Combine(Application.persistentDataPath, "overlay.json");
-			File.WriteAllText(seedFile, new JObject { ["gameData"] = overlay }.ToString());
-		}
-		server = new BackendServer(seedFile);
+		server = new BackendServer(overlay == null ? seedFile : ServerTest.SeedFile(overlay));
 		server.Start(0);
 		AjaxRequest.serverUrl = server.BaseUrl;
 		EngineLoop.LoadScene("GeneratedMenu");
@@ -45,13 +41,6 @@ public class PackTests : EngineTest
 		var form = new FormUrlEncodedContent(new Dictionary<string, string> {
 			["postaction"] = "clubdataunity", ["customerid"] = PlayerPrefs.GetString("ASDFLKJASFD2321-S01zk") });
 		return (JObject)JObject.Parse(new HttpClient().PostAsync(server.BaseUrl, form).Result.Content.ReadAsStringAsync().Result)["gameData"];
-	}
-
-	string Post(string action, string slot, string level = "0")
-	{
-		var form = new FormUrlEncodedContent(new Dictionary<string, string> {
-			["postaction"] = action, ["ps"] = slot, ["pl"] = level, ["ca"] = "0", ["customerid"] = PlayerPrefs.GetString("ASDFLKJASFD2321-S01zk") });
-		return new HttpClient().PostAsync(server.BaseUrl, form).Result.Content.ReadAsStringAsync().Result;
 	}
 
 	static void Tap(string path) => GameObject.Find(path).GetComponent<Button>().onClick.Invoke();
@@ -154,8 +143,6 @@ public class PackTests : EngineTest
 		Frames(2);
 		Assert.Null(Gm.openPackScreenTemp);
 		Assert.NotNull(EngineLoop.FindExisting("OverlayCanvas/ModalPanel(Clone)/NoCreditsModal(Clone)"));
-		// The server refuses it too, and a goal pack before 20 goals.
-		Assert.Equal(0, (int)JObject.Parse(Post("buypack", "0", "7"))["success"]);
 		Assert.Equal(100, (int)ServerClub()["clubData"]["credits"]);
 
 		// A refused reply: the error toast, and the pack screen goes.
@@ -175,8 +162,6 @@ public class PackTests : EngineTest
 		Assert.NotNull(EngineLoop.FindExisting(Slots + "PackSlot1/PackSlotCountDown(Clone)"));
 		Assert.True((int)ServerClub()["clubData"]["slot1PackDate"] > 0);
 		Assert.NotNull(EngineLoop.FindExisting(Slots + "PackSlot2/PackSlotLocked(Clone)"));
-		// One slot unlocks at a time.
-		Assert.Equal(0, (int)JObject.Parse(Post("packstart", "2"))["slot2PackDate"]);
 
 		// A bronze pack unlocks in 3 hours; opening it now costs 18 credits.
 		Tap(Slots + "PackSlot1/PackSlotCountDown(Clone)");

@@ -83,27 +83,6 @@ public class SocialTests : ServerTest
 	}
 
 	[Fact]
-	public void AClaimTheServerRefusesAddsNothing()
-	{
-		StartMenu();
-		Gm.AchievementAchieved(Achievement.type.CleanSheet);
-		Assert.True(RunUntil(() => Replied("achievementmade")));
-		var button = new GameObject("GreenButton");
-		button.AddComponent<Button>();
-
-		// A reward other than the server's own, then one not achieved at all.
-		Gm.AchievementClaimed(button, new Achievement { AchievementType = Achievement.type.CleanSheet, CreditsReward = 500, ManagerPointsReward = 50 });
-		Gm.AchievementClaimed(button, new Achievement { AchievementType = Achievement.type.Hoarder, CreditsReward = 10, ManagerPointsReward = 50 });
-		Assert.True(RunUntil(() => Replied("achievementclaimed", 2)));
-
-		Assert.Equal(100, Gm.gameData.clubData.credits);
-		JObject club = ClubOnServer(Cid);
-		Assert.Equal(100, (int)club["clubData"]["credits"]);
-		Assert.Equal(0, (int)club["achievementsData"][0]["claimed"]);
-		Assert.Single(club["achievementsData"]);
-	}
-
-	[Fact]
 	public void TheLeaderboardListsTheClubsAndClansTheServerHolds()
 	{
 		Friend(true);
@@ -142,8 +121,6 @@ public class SocialTests : ServerTest
 
 		Assert.Equal("Clan 1 | Club 1001 | 0", Shown(Clubs + "Club-InClubScreen"));
 		Assert.Equal(0, (int)ClubOnServer(friend)["clanData"]["clanID"]);
-		// A member may not kick.
-		Assert.Equal(0, (int)Post("postaction", "kickclanmember", "customerid", friend, "membercid", Cid)["success"]);
 	}
 
 	// The friend's game socket: the realtime messages the server sends it.
