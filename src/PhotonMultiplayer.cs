@@ -124,6 +124,24 @@ public class PhotonMultiplayer : MonoBehaviour
     }
 
     /// <summary>
+    /// The menu's play button: a ranked (ladder) match, against the club the matchmaking finds.
+    /// </summary>
+    public void StartLadderGame()
+    {
+        Util.DebugLog("PhotonMultiplayer.StartLadderGame()");
+        FindMatch(new MatchLeagueOrFriendlyData { isHome = true });
+    }
+
+    /// <summary>
+    /// The squad screen's Join button in a tournament: the club's match of its current round.
+    /// </summary>
+    public void StartTournamentGame()
+    {
+        Util.DebugLog("PhotonMultiplayer.StartTournamentGame()");
+        FindMatch(new MatchLeagueOrFriendlyData { isTournament = true, isHome = true });
+    }
+
+    /// <summary>
     /// Accepting an invite: the match is played in the inviter's room, so the inviter is home.
     /// </summary>
     public void JoinFriendlyGame(int opponentClubId, string roomID, int betAmount)
@@ -224,7 +242,7 @@ public class PhotonMultiplayer : MonoBehaviour
     /// </summary>
     void StartMatch(string roomName, MatchLeagueOrFriendlyData matchData, string opponentName)
     {
-        if (client.InRoom) {
+        if (client.InRoom && client.CurrentRoom.Name != roomName) {
             client.OpLeaveRoom(false);
         }
         Connect();
@@ -243,6 +261,18 @@ public class PhotonMultiplayer : MonoBehaviour
         gd.mpData = matchData;
         RecordMatchStart();
         gm.LoadMatchScene();
+    }
+
+    // A ranked match: the cloud's matchmaking puts the club in a new room, with an opponent found by the
+    // web service (by the match's type) for the engine to play.
+    void FindMatch(MatchLeagueOrFriendlyData matchData)
+    {
+        if (client.InRoom) {
+            client.OpLeaveRoom(false);
+        }
+        Connect();
+        Dictionary<string, string> expected = new Dictionary<string, string> { { "tournament", matchData.isTournament ? "1" : "0" } };
+        client.OpJoinRandomRoom(expected, opponent => StartMatch(client.CurrentRoom.Name, matchData, JsonUtility.FromJson<MPClubData>(opponent).clubName));
     }
 
     // The cloud knows the client as the signed-in customer.

@@ -23,4 +23,8 @@ public class TournamentTypeData
     public int ruleMaxElite = -1;
     public int ruleMaxSuperb = -1;
     public int ruleMaxStandard = -1;
+    // The club's tournament (tournamentData): its draw, paired 1-2, 3-4, ..., and the rounds each club
+    // of it has won.
+    public string[] clubs = new string[0];
+    public int[] roundsWon = new int[0];
 }

@@ -115,10 +115,12 @@ public class Tournaments : MonoBehaviour
         {
             ParseTournamentData(reply["tournamentData"].ToString());
         }
+        // Drawn again with the server's data: the winner box of a round just completed stays.
         if (inTournament)
         {
-            InitTournamentTreeScreen(true, true);
+            InitTournamentTreeScreen(true, !roundComplete);
         }
+        roundComplete = false;
     }
 
     static string RulesText(TournamentTypeData type)
@@ -156,9 +158,9 @@ public class Tournaments : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the tournament panel of the challenge screen with the club's place in the tree, and
-    /// puts the squad screen under the tournament's squad rules. The winner box shows only after a
-    /// completed round, not on login (noWinnerBox).
+    /// Shows the tournament panel of the challenge screen with the club's place in the tree (the draw,
+    /// with the rounds each club has won), and puts the squad screen under the tournament's squad
+    /// rules. The winner box shows only after a completed round, not on login (noWinnerBox).
     /// </summary>
     public void InitTournamentTreeScreen(bool showScreen, bool noWinnerBox)
     {
@@ -166,13 +168,24 @@ public class Tournaments : MonoBehaviour
         Transform tournamentPanel = GameObject.Find("ScreenScroller").transform.Find("ChallengeScreen/Tournaments");
         tournamentPanel.gameObject.SetActive(showScreen);
         tournamentPanel.Find("WinnerBox").gameObject.SetActive(!noWinnerBox && roundComplete);
-        roundComplete = false;
 
         Transform tree = tournamentPanel.Find("TournamentTree");
         tree.gameObject.SetActive(true);
         tree.Find("ArenaText").GetComponent<Text>().text = Util.GetArenaName(TournamentType.ArenaLevel);
         tree.Find("RulesText").GetComponent<Text>().text = RulesText(TournamentType);
         tree.Find("ClubName").GetComponent<Text>().text = gm.gameData.clubData.clubName;
+        Transform draw = tree.Find("Draw");
+        foreach (Transform oldRow in draw)
+        {
+            Destroy(oldRow.gameObject);
+        }
+        for (int i = 0; i < TournamentType.clubs.Length; i++)
+        {
+            GameObject row = Instantiate(ModalController.Instance().playerRow, draw, false);
+            row.name = "DrawRow" + i;
+            row.transform.Find("Name").GetComponent<Text>().text = TournamentType.clubs[i];
+            row.transform.Find("Value").GetComponent<Text>().text = TournamentType.roundsWon[i].ToString();
+        }
 
         gm.tournamentMode = true;
         gm.tournamentModeTypeID = gm.gameData.clubData.tournamentTypeID;

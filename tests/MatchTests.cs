@@ -5,7 +5,7 @@ using UnityStandIn;
 using Xunit;
 
 // The match as the program starts it from the menu, against the backend stand-in.
-public class MatchTests : ServerTest
+public partial class MatchTests : ServerTest
 {
 
 	static string Shown(string path) => GameObject.Find(path).GetComponent<Text>().text;

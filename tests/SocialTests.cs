@@ -261,7 +261,7 @@ public class SocialTests : ServerTest
 		StartMenu();
 		Assert.True(RunUntil(() => Tournaments.instance.TournamentType.ruleCountry == "ENG"));
 		Assert.True(Active("TacticsPitchTemplate/JoinDisabled"));
-		Assert.Equal("Sunday League Ground | ENG | Club 1001", Shown(tournaments + "TournamentTree"));
+		Assert.Equal("Sunday League Ground | ENG | Club 1001 | Club 1001 | 0", Shown(tournaments + "TournamentTree"));
 	}
 
 	[Fact]

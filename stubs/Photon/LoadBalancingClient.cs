@@ -45,6 +45,22 @@ namespace Photon.Realtime
 			return Enter(room);
 		}
 
+		// Matchmaking for a ranked match: the cloud asks the web service whom the user meets (web RPC
+		// "matchopponent" with the properties the client expects) and opens a new room for that match; in
+		// Service() the client is in it and hears the opponent, a club the engine plays. No opponent, no room.
+		public bool OpJoinRandomRoom(Dictionary<string, string> expectedProperties, Action<string> joined)
+		{
+			if (InRoom) return false;
+			return OpWebRpc("matchopponent", expectedProperties, opponent => {
+				if (opponent == null || opponent == "{}") {
+					Debug.Log("[Photon] no match found");
+					return;
+				}
+				OpJoinOrCreateRoom(Guid.NewGuid().ToString("N"));
+				joined(opponent);
+			});
+		}
+
 		// Only a room that is still there (left inactive) can be rejoined.
 		public bool OpRejoinRoom(string roomName)
 		{

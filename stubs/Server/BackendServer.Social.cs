@@ -41,7 +41,27 @@ public partial class BackendServer
 		public List<Club> Members = new List<Club>();
 	}
 
+	// A tournament and its draw, paired 1-2, 3-4, ... in the first round, then the winners of 1-2 and
+	// 3-4, and so on. It takes the clubs that enter it until its first match.
+	const int DrawSize = 8, DrawRounds = 3;
+
+	class Bracket
+	{
+		public int TournamentID, TypeID;
+		public List<Entrant> Draw = new List<Entrant>();
+	}
+
+	// A club of the server's, or a made-up one, in a draw.
+	class Entrant
+	{
+		public Club Club;
+		public JObject MadeUp;
+		public int RoundsWon;
+		public JObject Data => Club != null ? ClubData(Club) : MadeUp;
+	}
+
 	readonly List<ClanRecord> clans = new List<ClanRecord>();
+	readonly List<Bracket> brackets = new List<Bracket>();
 	readonly Dictionary<int, WebSocket> sockets = new Dictionary<int, WebSocket>();
 	int nextTournamentID = 1;
 
@@ -264,22 +284,110 @@ public partial class BackendServer
 	string Tournaments(Club club, NameValueCollection f)
 	{
 		JObject reply = new JObject { ["tournaments"] = tournamentTypes };
-		JToken current = tournamentTypes.FirstOrDefault(t => (int)t["typeID"] == (int)ClubData(club)["tournamentTypeID"]);
-		if ((int)ClubData(club)["tournamentID"] > 0 && current != null) {
+		JObject current = TournamentData(club);
+		if (current != null) {
 			reply["tournamentData"] = current;
 		}
 		return reply.ToString(Formatting.None);
 	}
 
-	// Enters a tournament of the type; a club plays one tournament at a time.
+	// The type of the club's tournament (null when it plays in none) with its draw: the clubs in order
+	// and the rounds each has won.
+	JObject TournamentData(Club club)
+	{
+		Bracket bracket = BracketOf(club);
+		if (bracket == null) {
+			return null;
+		}
+		JObject data = (JObject)tournamentTypes.First(t => (int)t["typeID"] == bracket.TypeID).DeepClone();
+		data["clubs"] = new JArray(bracket.Draw.Select(e => e.Data["clubName"]));
+		data["roundsWon"] = new JArray(bracket.Draw.Select(e => e.RoundsWon));
+		return data;
+	}
+
+	Bracket BracketOf(Club club) => brackets.FirstOrDefault(b => b.TournamentID == (int)ClubData(club)["tournamentID"]);
+
+	// The club's opponent in its current round (its club data, or a made-up club's). The first match of a
+	// tournament fills its draw.
+	JObject TournamentOpponent(Club club)
+	{
+		Bracket bracket = BracketOf(club);
+		if (bracket == null) {
+			return null;
+		}
+		while (bracket.Draw.Count < DrawSize) {
+			bracket.Draw.Add(new Entrant { MadeUp = MadeUpClub((int)ClubData(club)["gamePoints"]) });
+		}
+		return bracket.Draw[Opponent(bracket, club)].Data;
+	}
+
+	// The place of the club's opponent: the club through from the other half of the part of the draw
+	// that the club's next round is played in.
+	static int Opponent(Bracket bracket, Club club)
+	{
+		int place = bracket.Draw.FindIndex(e => e.Club == club), rounds = bracket.Draw[place].RoundsWon;
+		return Through(bracket, (place >> rounds ^ 1) << rounds, rounds);
+	}
+
+	// The club through from the 2^rounds places of the draw from the first on: the one that won those
+	// rounds. A match not played by the time its winner is needed (its clubs are made up, or have not
+	// played it) goes to the club with more trophies, the first placed on a tie.
+	static int Through(Bracket bracket, int first, int rounds)
+	{
+		int through = Enumerable.Range(first, 1 << rounds).FirstOrDefault(i => bracket.Draw[i].RoundsWon >= rounds, -1);
+		if (rounds == 0 || through >= 0) {
+			return rounds == 0 ? first : through;
+		}
+		int a = Through(bracket, first, rounds - 1), b = Through(bracket, first + (1 << rounds - 1), rounds - 1);
+		bool aWins = (int)bracket.Draw[a].Data["gamePoints"] >= (int)bracket.Draw[b].Data["gamePoints"];
+		return Advance(bracket, aWins ? a : b, aWins ? b : a);
+	}
+
+	// The club's match in its current round has ended.
+	void TournamentResult(Club club, bool won)
+	{
+		Bracket bracket = BracketOf(club);
+		if (bracket != null) {
+			int place = bracket.Draw.FindIndex(e => e.Club == club), opponent = Opponent(bracket, club);
+			Advance(bracket, won ? place : opponent, won ? opponent : place);
+		}
+	}
+
+	// The winner goes through to the next round. The loser's run ends, and the winner's after the final.
+	static int Advance(Bracket bracket, int winner, int loser)
+	{
+		bracket.Draw[winner].RoundsWon++;
+		EndRun(bracket.Draw[loser]);
+		if (bracket.Draw[winner].RoundsWon == DrawRounds) {
+			EndRun(bracket.Draw[winner]);
+		}
+		return winner;
+	}
+
+	static void EndRun(Entrant entrant)
+	{
+		if (entrant.Club != null) {
+			ClubData(entrant.Club)["tournamentID"] = 0;
+			ClubData(entrant.Club)["tournamentTypeID"] = 0;
+		}
+	}
+
+	// Enters a tournament of the type, the one whose draw has room (a new one when none has); a club
+	// plays one tournament at a time.
 	string JoinTournament(Club club, NameValueCollection f)
 	{
 		JObject cd = ClubData(club);
 		if ((int)cd["tournamentID"] > 0 || !tournamentTypes.Any(t => (int)t["typeID"] == FormInt(f, "typeid"))) {
 			return new JObject { ["success"] = 0, ["clubData"] = cd }.ToString(Formatting.None);
 		}
-		cd["tournamentID"] = nextTournamentID++;
-		cd["tournamentTypeID"] = FormInt(f, "typeid");
+		Bracket bracket = brackets.FirstOrDefault(b => b.TypeID == FormInt(f, "typeid") && b.Draw.Count < DrawSize);
+		if (bracket == null) {
+			bracket = new Bracket { TournamentID = nextTournamentID++, TypeID = FormInt(f, "typeid") };
+			brackets.Add(bracket);
+		}
+		bracket.Draw.Add(new Entrant { Club = club });
+		cd["tournamentID"] = bracket.TournamentID;
+		cd["tournamentTypeID"] = bracket.TypeID;
 		JObject reply = JObject.Parse(Tournaments(club, f));
 		reply["success"] = 1;
 		reply["clubData"] = cd;

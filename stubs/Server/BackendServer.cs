@@ -184,6 +184,7 @@ public partial class BackendServer
 			case "gettournaments": return Tournaments(club, f);
 			case "jointournament": return JoinTournament(club, f);
 			case "getfaq": return Faq(club, f);
+			case "matchopponent": return MatchOpponent(club, f);
 			case "matchstart": return MatchStart(club, f);
 			case "matchresult": return MatchResult(club, f);
 			case "matchEndData": return MatchEndData(club);
