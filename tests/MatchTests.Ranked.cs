@@ -135,10 +135,12 @@ public partial class MatchTests
 		Assert.Equal("Club 1", mp.GetAwayClubData().clubName);
 		EndWith(2, 0);
 		Assert.Null(EngineLoop.FindExisting(EndScreen + "TrophiesPanel"));
+		int replies = EngineLoop.Log.Count(l => l.StartsWith("AjaxRequest gettournaments"));
 
-		// No tap: the end screen continues after its countdown.
+		// No tap: the end screen continues after its countdown. The tree is drawn again when the
+		// server's tournaments come.
 		BackInTheMenu(mp);
-		Assert.True(RunUntil(() => EngineLoop.FindExisting(Tree + "TournamentTree/Draw/DrawRow7") != null));
+		Assert.True(RunUntil(() => EngineLoop.Log.Count(l => l.StartsWith("AjaxRequest gettournaments")) > replies));
 		Assert.Equal("Club 1001 | 1 | Club 1 | 0 | Club 2 | 0 | Club 3 | 0 | Club 4 | 0 | Club 5 | 0 | Club 6 | 0 | Club 7 | 0",
 			ShownAll(Tree + "TournamentTree/Draw"));
 		Assert.NotNull(EngineLoop.FindExisting(Tree + "WinnerBox"));
