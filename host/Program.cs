@@ -11,7 +11,8 @@ using UnityStandIn;
 // The start: loads a scene by name, runs frames, and delivers a player's taps as typed lines:
 //   <object path>                     clicks the Button on that object
 //   <object path> <method> [argument] calls a script's method with SendMessage
-//   show <object path>                prints the texts shown on that object and its children
+//   show <object path>                prints the texts shown on that object and its children (or that a
+//                                     CanvasGroup's alpha 0 fades it out)
 //   key <key name>                    presses a key for one frame (e.g. "key escape", the back button)
 //   press|release|tap <path> [x y]    the pointer down, up or both on that object at screen point x y
 //   quit                              ends the program
@@ -50,10 +51,13 @@ public static class Program
 		return 0;
 	}
 
+	// A CanvasGroup at alpha 0 on the object or above it shows none of it.
 	static void Show(string path)
 	{
 		var target = EngineLoop.FindExisting(path);
-		Debug.Log(path + ": " + (target == null ? "no active object" : string.Join(" | ", target.GetComponentsInChildren<Text>().Select(t => t.text))));
+		bool faded = false;
+		for (var t = target?.transform; t != null; t = t.parent) faded |= t.GetComponents<CanvasGroup>().Any(g => g.alpha == 0f);
+		Debug.Log(path + ": " + (target == null ? "no active object" : faded ? "faded out" : string.Join(" | ", target.GetComponentsInChildren<Text>().Select(t => t.text))));
 	}
 
 	// press|release|tap <object path> [x y]: the pointer goes down, up or both at screen point x y (else where

@@ -28,7 +28,9 @@ public class PitchCardController : MonoBehaviour
 		int count = 0;
 		foreach (cPlayer player in se.GetAllYourTeamPlayers().Values)
 		{
-			if (!player.onPitch)
+			// Only a player who can come on: on the bench and never taken off (cTeam.subOn refuses those; a
+			// rejoined match has them).
+			if (!player.onPitch && player.slot >= 0)
 			{
 				SubCardController card = Instantiate(subCardPrefab, holder, false).GetComponent<SubCardController>();
 				card.name = "SubCard" + ++count;
@@ -118,7 +120,7 @@ public class PitchCardController : MonoBehaviour
 		ClearAbility();
 	}
 
-	/// <summary>The sub card's bench player replaces the local player off; the card then holds the player who came off.</summary>
+	/// <summary>The sub card's bench player replaces the local player off; the card is then used up (the player who came off cannot come back on).</summary>
 	public void Substitute(int off)
 	{
 		SubCardController card = subSource;
@@ -128,7 +130,7 @@ public class PitchCardController : MonoBehaviour
 		ChooseSub(card);
 		if (made)
 		{
-			ShowOnCard(card, off);
+			Destroy(card.gameObject);
 		}
 	}
 

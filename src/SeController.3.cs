@@ -688,11 +688,14 @@ public partial class SeController : MonoBehaviour {
         passTargetZone.transform.localScale = new Vector3(radScale, radScale, 1);
 
         passTargetVisible = true;
-        // Firm zones hide the child 1 layer and temp zones hide the child 0 icons, so the two
-        // styles never show together.
+        // The zone shows (HidePassTargetZone fades it all out), firm zones with the child 0 icons and
+        // temp zones with the child 1 layer, each hiding the other's, so the two styles never show together.
+        passTargetZone.GetComponent<CanvasGroup>().alpha = 1.0f;
         if (!temp) {
+            passTargetZone.transform.GetChild(0).GetComponent<CanvasGroup>().alpha = 1.0f;
             passTargetZone.transform.GetChild(1).GetComponent<CanvasGroup>().alpha = 0.0f;
         } else {
+            passTargetZone.transform.GetChild(1).GetComponent<CanvasGroup>().alpha = 1.0f;
             passTargetZone.transform.GetChild(0).GetComponent<CanvasGroup>().alpha = 0.0f;
         }
     }

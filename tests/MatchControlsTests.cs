@@ -67,13 +67,18 @@ public class MatchControlsTests : ServerTest
 	public void TheEngineTakesTheTapsToPassDribbleTackleAndRun()
 	{
 		StartMatch();
-		// The user's side (home) on the ball: a tap on a team-mate passes to him.
+		// A swipe away from goal drops the previews (the pass zone hidden).
+		Pointer("press PitchInput" + At(0f, 0f));
+		Pointer("release PitchInput" + At(-20f, 0f));
+		// The user's side (home) on the ball: a tap on a team-mate passes to him, and the pass zone shows, firm.
 		Assert.True(Until(() => InPlay("home")));
 		int mate = Match.teams["home"].players.Keys.First(s => s > 1 && s != Match.playerOnBall);
 		Pointer("press " + Hitbox("Player10" + mate));
 		Assert.True(Taken("requestPass(0, " + mate + ")"));
 		Assert.Equal(2, Match.engineState);
 		Assert.Null(Match.ball.player);
+		Transform zone = GameObject.Find("PitchHolder/PassCircle").transform;
+		Assert.Equal(new[] { 1f, 1f, 0f }, new[] { zone, zone.Find("Icons"), zone.Find("TempIcons") }.Select(t => t.GetComponent<CanvasGroup>().alpha));
 
 		// On the ball again: a press shows the ghost of the player on the ball, the release dribbles him there.
 		Assert.True(Until(() => InPlay("home")));
@@ -248,9 +253,10 @@ public class MatchControlsTests : ServerTest
 		Assert.True(Match.teams["home"].players.ContainsKey(6));
 		Assert.True(v3d.dist(place, At(Match.teams["home"].players[6])) < 0.01f);
 		Assert.False(Match.teams["home"].players.ContainsKey(3));
-		Assert.Equal("Moreno", GameObject.Find(card + "/Name").GetComponent<Text>().text);
 		Assert.False(GameObject.Find("PitchRaycastZone").GetComponent<PitchCardController>().SubSet());
 		Frames(2);
+		// The card is used up: the player who came off (Moreno) cannot come back on.
+		Assert.Null(EngineLoop.FindExisting(card));
 		Assert.Null(EngineLoop.FindExisting("PitchHolder/Player103"));
 		Assert.NotNull(EngineLoop.FindExisting("PitchHolder/Player106"));
 		Assert.Empty(EngineLoop.Exceptions);
