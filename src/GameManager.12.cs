@@ -539,8 +539,8 @@ public partial class GameManager : MonoBehaviour
 	public void DirectFriendlyHandler(string data)
 	{
 		// The JSON object is expected to carry customerID, gamePoints, betAmount, clubName, roomID
-		// and clubID.
-		ClubData club = JsonUtility.FromJson<ClubData> (data);
+		// and clubID. The invite is kept where JoinFriendlyGame reads it.
+		gameData.activeDirectFriendlyRequest = JsonUtility.FromJson<DirectFriendlyData> (data);
 
 		JSONNode dataJson = JSON.Parse(data);
 		int opponentCustomerId = dataJson["customerID"].AsInt;
@@ -559,6 +559,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		JSONNode dataJson = JSON.Parse(data);
 		int requesterCid = dataJson["requesterCid"].AsInt;
+		gameData.activeDirectFriendlyRequest = new DirectFriendlyData ();
 
 		// Hides the invite toast, full or small: closing a modal would bring a small one back full.
 		GameObject popupToast = GameObject.Find ("GeneralCanvas").transform.Find ("PopDownInvite").gameObject;

@@ -224,6 +224,24 @@ public class SocialTests : ServerTest
 	}
 
 	[Fact]
+	public void AnInviteAcceptedFromTheLiveToastIsPlayedAgainstTheInviterOnceForItsOwnStakeInCredits()
+	{
+		string friend = Friend(false);
+		StartMenu();
+		// The stake is in credits: one above the inviter's (though not its cash) is refused.
+		Assert.Equal(0, (int)Post("postaction", "directFriendly", "customerid", friend, "requestedCid", Cid, "betAmount", "500", "roomID", "room-3")["success"]);
+		Post("postaction", "directFriendly", "customerid", friend, "requestedCid", Cid, "betAmount", "10", "roomID", "room-3");
+		Assert.True(RunUntil(() => Active("GeneralCanvas/PopDownInvite")));
+		Tap("GeneralCanvas/PopDownInvite/FriendlyMatchPlayButton");
+		Assert.Equal("Club " + friend, Gm.gameData.mpData.GetHomeClubData().clubName);
+
+		// Its match started, the invite is gone; its result wins the invite's stake, not the one the client sends.
+		Assert.True(RunUntil(() => (int)ClubOnServer(Cid)["activeDirectFriendlyRequest"]["customerID"] == 0));
+		Post("postaction", "matchresult", "customerid", Cid, "room", "room-3", "match", JsonUtility.ToJson(Gm.gameData.mpData), "bet", "50");
+		Assert.Equal(110, (int)ClubOnServer(Cid)["clubData"]["credits"]);
+	}
+
+	[Fact]
 	public void AWithdrawnInviteIsHiddenAlsoBehindAModal()
 	{
 		string friend = Friend(false);
@@ -231,9 +249,11 @@ public class SocialTests : ServerTest
 		Tap(Main + "MainContents/UserInfo/Panel/SettingsButton (1)");
 		Post("postaction", "directFriendly", "customerid", friend, "requestedCid", Cid, "betAmount", "0", "roomID", "room-2");
 		Assert.True(RunUntil(() => Active("GeneralCanvas/PopDownInviteSmall")));
+		Assert.Equal("room-2", Gm.gameData.activeDirectFriendlyRequest.roomID);
 
 		Post("postaction", "cancelDirectFriendly", "customerid", friend, "requestedCid", Cid);
 		Assert.True(RunUntil(() => !Active("GeneralCanvas/PopDownInviteSmall")));
+		Assert.Equal(0, Gm.gameData.activeDirectFriendlyRequest.customerID);
 		ModalController.Instance().closeModal();
 		Frames(1);
 		Assert.False(Active("GeneralCanvas/PopDownInvite"));

@@ -19,6 +19,7 @@ public partial class BackendServer
 		}
 		ClubData(club)["roomID"] = f["room"];
 		club.GameData["mpData"] = JObject.Parse(f["match"]);
+		FriendlyStarted(club, f["room"]);
 		return "{}";
 	}
 
@@ -55,7 +56,7 @@ public partial class BackendServer
 			rewards["tutorialComplete"] = cd["tutorialComplete"];
 		}
 		if ((bool)match["isFriendly"]) {
-			int stake = Math.Min(Math.Max(0, int.Parse(f["bet"] ?? "0")), (int)cd["credits"]);
+			int stake = Math.Min((int?)club.GameData["mpData"]["stake"] ?? 0, (int)cd["credits"]);
 			rewards["creditsWon"] = won ? stake : -stake;
 			cd["credits"] = (int)cd["credits"] + (int)rewards["creditsWon"];
 		}

@@ -155,7 +155,7 @@ public partial class BackendServer
 	{
 		Club friend;
 		int bet = FormInt(f, "betAmount");
-		if (!byCustomer.TryGetValue(FormInt(f, "requestedCid"), out friend) || friend == club || bet < 0 || bet > (int)ClubData(club)["cash"]) {
+		if (!byCustomer.TryGetValue(FormInt(f, "requestedCid"), out friend) || friend == club || bet < 0 || bet > (int)ClubData(club)["credits"]) {
 			return "{\"success\":0}";
 		}
 		JObject invite = new JObject {
@@ -182,6 +182,16 @@ public partial class BackendServer
 		}
 		club.GameData["activeDirectFriendlyRequest"] = new JObject { ["customerID"] = 0, ["gamePoints"] = 0, ["betAmount"] = 0, ["clubID"] = 0, ["clubName"] = "", ["roomID"] = "" };
 		return true;
+	}
+
+	// The invite whose match starts in its room is played now: it is cleared, and its stake is kept with
+	// the match, to be won or lost in credits (MatchResult).
+	void FriendlyStarted(Club club, string room)
+	{
+		JObject invite = (JObject)club.GameData["activeDirectFriendlyRequest"];
+		if ((string)invite["roomID"] == room && ClearInvite(club, (int)invite["customerID"])) {
+			club.GameData["mpData"]["stake"] = invite["betAmount"];
+		}
 	}
 
 	string RejectDirectFriendly(Club club, NameValueCollection f)
