@@ -48,15 +48,18 @@ public class GameData
     public int[] viewedManagerLevelUnlocksData = new int[0];
 
     /// <summary>
-    /// Rewrites the lineup from playerDataIDs to shirt numbers for the match. The match fixture
-    /// lists the lineup in order from shirt 1 (the keeper), so a player's shirt is his lineup slot
-    /// plus one. Calling it again leaves the lineup as it is.
+    /// Gives the match its lineup in shirt numbers: the match fixture, built from tacticsData, lists
+    /// the lineup in order from shirt 1 (the keeper), so a player's shirt is his lineup slot plus one.
+    /// The club's tacticsData becomes a copy that keeps the lineup of playerDataIDs (the next
+    /// tutorial stage builds its fixture from it).
     /// </summary>
     public void ConvertTacticsLineupToShirtNums()
     {
-        for (int i = 0; i < tacticsData.lineup.Length; i++)
+        TacticsData match = tacticsData;
+        tacticsData = new TacticsData { formationID = match.formationID, lineup = (int[])match.lineup.Clone(), powerCards = match.powerCards };
+        for (int i = 0; i < match.lineup.Length; i++)
         {
-            tacticsData.lineup[i] = i + 1;
+            match.lineup[i] = i + 1;
         }
     }
 }
