@@ -19,6 +19,9 @@ public class PhotonMultiplayer : MonoBehaviour
     // Sent to the room while this player watches a replay, and when it is over.
     const byte PLAYBACK_PAUSE_EVENT = 2;
     const byte PLAYBACK_UNPAUSE_EVENT = 3;
+    // A side's command in the match, raised to the room's cache; the match time reached, a room property.
+    const byte COMMAND_EVENT = 4;
+    const string TIME_REACHED = "timeReached";
     // Tactics changes each side may make in a match.
     const int TACTICS_CHANGES = 3;
     // The web service's calls for a match in a room.
@@ -62,6 +65,7 @@ public class PhotonMultiplayer : MonoBehaviour
             return;
         }
         if (paused) {
+            client.CurrentRoom.CustomProperties[TIME_REACHED] = GameObject.Find("PitchHolder").GetComponent<SeController>().GetMatch().now;
             client.Disconnect();
             GameManager.instance.ToggleBadConnectionFeedback(true);
         }
@@ -154,10 +158,23 @@ public class PhotonMultiplayer : MonoBehaviour
     }
 
     /// <summary>
-    /// The next tutorial stage is played in the same room, in a freshly loaded match.
+    /// A rejoined match, its engine new, is played again through the commands the room kept, to the match
+    /// time the room had reached; that time is returned.
+    /// </summary>
+    public float ReplayRoom(cMatch match)
+    {
+        float reached = (float)client.CurrentRoom.CustomProperties[TIME_REACHED];
+        match.replay(client.CurrentRoom.EventCache, reached);
+        return reached;
+    }
+
+    /// <summary>
+    /// The next tutorial stage is played in the same room, in a freshly loaded match (the room forgets the
+    /// last one's commands).
     /// </summary>
     public void TutorialContinue()
     {
+        client.CurrentRoom.EventCache.Clear();
         RecordMatchStart();
         GameManager.instance.LoadMatchScene();
     }
@@ -192,6 +209,12 @@ public class PhotonMultiplayer : MonoBehaviour
     {
         tacticsUses[side]--;
         SendTacticsSyncRequest();
+    }
+
+    /// <summary>A side's command in the match (cMatch.given), kept in the room's cache for a rejoin.</summary>
+    public void SendCommand(object[] command)
+    {
+        client.OpRaiseEvent(COMMAND_EVENT, command, true);
     }
 
     public void SendTutorialFinishedMessage()

@@ -100,6 +100,13 @@ public partial class SeController : MonoBehaviour {
 
 		// Every run builds the engine with the same seed, 7529.
 		sm = new cSoccerEngine (debugSeed, gm, 0);
+		// A rejoined match is played again to the time the room had reached; the 30-second warning is held
+		// back if that is past it, and the ball shows once the first kick-off is made.
+		if (gm.gameData.mpData.isRejoining) {
+			time = GameObject.Find ("Multiplayer").GetComponent<PhotonMultiplayer> ().ReplayRoom (sm.match);
+			rejoinTime = sm.match.clock;
+			showBall = sm.match.clock < cMatch.MATCH_SECONDS;
+		}
 		sm.match.setController (this);
 		System.Random rand = new System.Random ();
 		int t1 = rand.Next (1, 24);

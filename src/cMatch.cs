@@ -30,6 +30,8 @@ public class cMatch
 	// How long the states are kept for replays, and how long a goal's replay goes on after the ball is in.
 	const float REPLAY_KEEP = 10f;
 	const float REPLAY_AFTER_GOAL = 1f;
+	// The step of the clock, possession, power and freshness, whatever the frames.
+	const float TICK = 1f / 30f;
 
 	// Engine states (engineState).
 	const int PLAY = 1;             // open play: the player on the ball runs with it, the others take their places
@@ -116,6 +118,9 @@ public class cMatch
 	// Players given a run in the state being made.
 	readonly HashSet<cPlayer> moved = new HashSet<cPlayer>();
 	float simTime;
+	// Steps of TICK made; the boost card the engine's side plays once the step is over (0 none).
+	int ticks;
+	int botCard;
 	bool acting;
 	cPlayer receiver;
 	bool intercepted;
@@ -163,7 +168,7 @@ public class cMatch
 	/// Steps the match from time by dt and returns the new time (live is true for the live match): each
 	/// state that ends on the way makes the next. A goal's replay starts once its end is reached: the
 	/// controller rewinds (startPlayback), and a time before the simulation's shows the state the match was
-	/// in then, until the live time is back.
+	/// in then, until the live time is back. The match plays the same whatever the frames (advance).
 	/// </summary>
 	public float update(float time, bool live, float dt)
 	{
@@ -174,7 +179,7 @@ public class cMatch
 			replayTo = 0f;
 		}
 		float end = time + dt;
-		if (firstStateReceived && end < simTime)
+		if (firstStateReceived && end < now)
 		{
 			liveMoment = liveMoment ?? new Moment(this);
 			(moments.LastOrDefault(m => m.time <= end) ?? moments[0]).restore(this);
@@ -191,17 +196,54 @@ public class cMatch
 			now = simTime = time;
 			kickoff(time, 0, KICKOFF, 4f);
 		}
-		while (nextStateTime <= end)
-		{
-			float t = nextStateTime;
-			integrate(t);
-			now = t;
-			commit(t);
-			next(t);
-		}
-		integrate(end);
-		now = end;
+		advance(end);
 		return end;
+	}
+
+	// Plays on to end: each state that ends on the way makes the next, and the clock, possession, power and
+	// freshness move on at each state's end and in steps of TICK, never at a frame's end, so that the same
+	// commands at the same times play the same match (replay). The engine's side plays its boost card then.
+	void advance(float end)
+	{
+		for (float tick = (ticks + 1) * TICK; nextStateTime <= end || tick <= end; tick = (ticks + 1) * TICK)
+		{
+			float t = Math.Min(nextStateTime, tick);
+			now = t;
+			integrate(t);
+			if (t == tick)
+			{
+				ticks++;
+			}
+			if (t == nextStateTime)
+			{
+				commit(t);
+				next(t);
+			}
+		}
+		now = end;
+		int slot = botCard;
+		botCard = 0;
+		if (slot > 0)
+		{
+			tell(c => c.PlayBotCardFromHand(slot));
+		}
+	}
+
+	/// <summary>
+	/// A match rejoined, before its controller is set: played again from its kick-off at 0 through the
+	/// commands the room kept (given: each its match time, name and arguments), each at its time, to the
+	/// time the match had reached.
+	/// </summary>
+	public void replay(IEnumerable<object> commands, float reached)
+	{
+		update(0f, true, 0f);
+		foreach (object[] command in commands)
+		{
+			advance((float)command[0]);
+			giveAgain((string)command[1], (object[])command[2]);
+		}
+		advance(reached);
+		replayTo = 0f;
 	}
 
 	// The clock, possession, power and the players' freshness, up to t.
@@ -414,9 +456,8 @@ public class cMatch
 			}
 			if (isAI[a] && rnd() < 0.04f)
 			{
-				// A boost card from its hand, which the controller deals and shows.
-				int slot = 1 + random.Next(4);
-				tell(c => c.PlayBotCardFromHand(slot));
+				// A boost card from its hand, which the controller deals and shows (advance).
+				botCard = 1 + random.Next(4);
 			}
 			if (h.pos.vx * dir(a) > 0f && (toGoal < 9f || toGoal < 18f && rnd() < 0.45f || toGoal < 30f && rnd() < 0.08f) && act(() => requestShot(a)))
 			{
@@ -952,9 +993,10 @@ public class cMatch
 		{
 			return;
 		}
+		given("playCard", teamID, cardID, cost, pos?.vx, pos?.vy);
 		v3d at = pos ?? ball.getPosition(now - time);
 		cPlayer near = tm.players.Values.Where(p => cardID < 1000 || p.slot > 0).OrderBy(p => v3d.dist(p.getPosition(now - time), at)).First();
-		if (cardID > 1000 ? tm.subOn(cardID - 1000, near.playerNum) : apply(soccerEngine.powerCards[cardID - 1], near))
+		if (cardID > 1000 ? act(() => tm.subOn(cardID - 1000, near.playerNum)) : apply(soccerEngine.powerCards[cardID - 1], near))
 		{
 			tm.power -= cost;
 		}
@@ -963,6 +1005,7 @@ public class cMatch
 	/// <summary>Plays a player's ability (the player and team are in state), if his side's power covers its cost.</summary>
 	public void playAbility(AbilityState state, ConfigPowerCardData abilityData)
 	{
+		given("playAbility", state.teamIndex, state.playerIndex, state.abilityID, state.abilityCost);
 		cTeam tm = side(state.teamIndex);
 		cPlayer p;
 		if (tm.power >= state.abilityCost && tm.players.TryGetValue(state.playerIndex, out p) && apply(abilityData, p))
@@ -991,7 +1034,7 @@ public class cMatch
 	{
 		int id = p.playerSetup.abilities[0];
 		ConfigPowerCardData data = soccerEngine.powerCards[id];
-		playAbility(new AbilityState { abilityID = id, teamIndex = team, playerIndex = p.playerNum, abilityCost = data.powerCardCost[0] }, data);
+		act(() => { playAbility(new AbilityState { abilityID = id, teamIndex = team, playerIndex = p.playerNum, abilityCost = data.powerCardCost[0] }, data); return true; });
 	}
 
 	internal bool substitutionAllowed()
@@ -1028,6 +1071,7 @@ public class cMatch
 	/// <summary>The player on the ball passes to the team-mate toShirt (also the keeper holding it).</summary>
 	public bool requestPass(int team, int toShirt)
 	{
+		given("requestPass", team, toShirt);
 		cPlayer to;
 		if (engineState != PLAY && engineState != KEEPER || ball.player == null || index(ball.player.team.homeAway) != team || !side(team).players.TryGetValue(toShirt, out to) || to == ball.player)
 		{
@@ -1047,6 +1091,7 @@ public class cMatch
 	/// <summary>The player on the ball runs with it towards target.</summary>
 	public bool requestDribble(int team, v3d target)
 	{
+		given("requestDribble", team, target.vx, target.vy);
 		if (engineState != PLAY || index(teamInPlay) != team)
 		{
 			return false;
@@ -1062,6 +1107,7 @@ public class cMatch
 	/// <summary>Player shirt runs to target (off the ball, or to a free ball).</summary>
 	public bool requestRun(int team, int shirt, v3d target)
 	{
+		given("requestRun", team, shirt, target.vx, target.vy);
 		cPlayer p;
 		if (engineState != PLAY && engineState != FREE_BALL || !side(team).players.TryGetValue(shirt, out p) || p == ball.player)
 		{
@@ -1086,6 +1132,7 @@ public class cMatch
 	/// <summary>Player shirt tries to win the ball from the opponent on it (the tackle bar shows it).</summary>
 	public bool requestTackle(int team, int shirt)
 	{
+		given("requestTackle", team, shirt);
 		cPlayer tk, h = ball.player;
 		if (engineState != PLAY || h == null || index(teamInPlay) == team || !side(team).players.TryGetValue(shirt, out tk) || tk.busyUntil > now || v3d.dist(tk.getPosition(now - time), h.getPosition(now - time)) > 4f)
 		{
@@ -1122,6 +1169,7 @@ public class cMatch
 	/// </summary>
 	public bool requestShot(int team)
 	{
+		given("requestShot", team);
 		if (engineState != PLAY || index(teamInPlay) != team || ball.getPosition(now - time).vx * dir(team) <= 0f)
 		{
 			tell(c => c.ShotRequestWasInvalid(team));
@@ -1136,6 +1184,7 @@ public class cMatch
 	/// <summary>The shooter's aim in the shot pause: accuracy and power 0..1 (1 the best).</summary>
 	public void shotAim(int team, float accuracy, float power)
 	{
+		given("shotAim", team, accuracy, power);
 		if ((engineState == SHOT_PAUSE || engineState == PEN_PAUSE) && team == shooter && !aimGiven)
 		{
 			aimGiven = true;
@@ -1148,6 +1197,7 @@ public class cMatch
 	/// <summary>The defending keeper's dive in the shot pause: direction -1 (his left) to 1, quality 0..1.</summary>
 	public void keeperAim(int team, float direction, float quality)
 	{
+		given("keeperAim", team, direction, quality);
 		if ((engineState == SHOT_PAUSE || engineState == PEN_PAUSE) && team != shooter && !diveGiven)
 		{
 			diveGiven = true;
@@ -1160,6 +1210,7 @@ public class cMatch
 	/// <summary>The side plays on in formation formationID (formationdata) from now.</summary>
 	public bool requestFormation(int team, int formationID)
 	{
+		given("requestFormation", team, formationID);
 		int[][][] formations = new formationdata().arenaFormations;
 		if (formationID < 0 || formationID >= formations.Length || finished)
 		{
@@ -1168,6 +1219,37 @@ public class cMatch
 		command(team);
 		side(team).formation = formations[formationID];
 		return true;
+	}
+
+	// A side's command from outside the engine (its player's input, its cards and abilities, a substitution):
+	// the room keeps it with its match time, for a rejoined match to give it again (replay).
+	internal void given(string name, params object[] args)
+	{
+		if (!acting)
+		{
+			object[] command = { now, name, args };
+			tell(c => GameObject.Find("Multiplayer").GetComponent<PhotonMultiplayer>().SendCommand(command));
+		}
+	}
+
+	// A command the room kept (given), given again with the arguments it was sent with.
+	void giveAgain(string name, object[] a)
+	{
+		int team = (int)a[0];
+		switch (name)
+		{
+			case "requestPass": requestPass(team, (int)a[1]); break;
+			case "requestDribble": requestDribble(team, new v3d((float)a[1], (float)a[2], 0f)); break;
+			case "requestRun": requestRun(team, (int)a[1], new v3d((float)a[2], (float)a[3], 0f)); break;
+			case "requestTackle": requestTackle(team, (int)a[1]); break;
+			case "requestShot": requestShot(team); break;
+			case "shotAim": shotAim(team, (float)a[1], (float)a[2]); break;
+			case "keeperAim": keeperAim(team, (float)a[1], (float)a[2]); break;
+			case "requestFormation": requestFormation(team, (int)a[1]); break;
+			case "playCard": playCard(team, (int)a[1], (int)a[2], a[3] == null ? null : new v3d((float)a[3], (float)a[4], 0f)); break;
+			case "playAbility": playAbility(new AbilityState { teamIndex = team, playerIndex = (int)a[1], abilityID = (int)a[2], abilityCost = (int)a[3] }, soccerEngine.powerCards[(int)a[2]]); break;
+			case "subOn": side(team).subOn((int)a[1], (int)a[2]); break;
+		}
 	}
 
 	// ---- Helpers ----

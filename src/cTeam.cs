@@ -89,6 +89,7 @@ public class cTeam
 	/// </summary>
 	public bool subOn(int playerOn, int playerOff)
 	{
+		match.given("subOn", homeAway == "home" ? 0 : 1, playerOn, playerOff);
 		cPlayer on, off;
 		if (!playerCache.TryGetValue(playerOn, out on) || on.onPitch || on.slot < 0 || !players.TryGetValue(playerOff, out off) || off.slot == 0 || !match.substitutionAllowed())
 		{

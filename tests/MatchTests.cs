@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -76,28 +77,59 @@ public class MatchTests : ServerTest
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
-	[Fact]
-	public void TheTutorialRedoneFromTheSettingsEndsOnTheStageScreenAndReturnsToTheMenu()
+	// The user aims his side's shots with a straight swipe and dives his keeper straight up (never the wrong
+	// way); the engine plays the rest. In tenth-second frames, until the condition holds.
+	static void PlayWell(Func<bool> until)
 	{
-		StartMatch("GameCanvas/ScreenScroller/MainScreen/MainContents/UserInfo/Panel/SettingsButton (1)",
-			"OverlayCanvas/ModalPanel(Clone)/SettingsModal(Clone)/BottomPanel/ScrollView/SettingsPanel/RedoTutorialButton");
-		Assert.True(GameManager.instance.gameData.mpData.isInteractiveTutorial);
-
-		PlayUntilShown("MatchCanvas/EndTutorialStageScreen(Clone)");
-		string progress = Shown("MatchCanvas/EndTutorialStageScreen(Clone)/TutorialProgressBar/Tutorial-ProgressText");
-		GameData played = GameManager.instance.gameData;
-		Tap("MatchCanvas/EndTutorialStageScreen(Clone)/ContinueButton");
-		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "GeneratedMenu" && GameManager.instance.gameData != played && MenuShown()));
-		Assert.Equal(6, GameManager.instance.gameData.clubData.tutorialStage);
-		Assert.Equal(GameManager.instance.gameData.clubData.tutorialWins + " / 2", progress);
-		Assert.Empty(EngineLoop.Exceptions);
+		for (int i = 0; i < 6000 && !until(); i++)
+		{
+			EngineLoop.Step(0.1f);
+			Program.Pointer("press KeeperSwipe 0 0");
+			Program.Pointer("release KeeperSwipe 0 3");
+			Program.Pointer("press PitchSwipe 0 0");
+			Program.Pointer("release PitchSwipe 0 2.4");
+		}
+		Assert.True(until());
 	}
 
 	[Fact]
-	public void AMatchLeftInTheBackgroundIsRejoinedThroughTheMenu()
+	public void TheTutorialsTwoStagesArePlayedInOneRunAndCompleteIt()
+	{
+		// A new club (the server on seed-tutorial.json) starts the tutorial, as its starter pack's last card does.
+		BackendServer tutorial = new BackendServer("seed-tutorial.json");
+		tutorial.Start(0);
+		AjaxRequest.serverUrl = Photon.Realtime.LoadBalancingClient.WebServiceUrl = tutorial.BaseUrl;
+		EngineLoop.LoadScene("GeneratedMenu");
+		Assert.True(RunUntil(() => GameManager.instance != null && GameManager.instance.openPackScreenTemp != null));
+		GameObject.Find("Multiplayer").GetComponent<PhotonMultiplayer>().StartTutorialGame(0, 0);
+		string end = "MatchCanvas/EndTutorialStageScreen(Clone)";
+		GameObject stage = null;
+		foreach (string progress in new[] { "1 / 2", "2 / 2" })
+		{
+			Assert.True(RunUntil(() => EngineLoop.FindExisting("PitchHolder") != null && EngineLoop.FindExisting("PitchHolder") != stage));
+			stage = EngineLoop.FindExisting("PitchHolder");
+			Frames(1);
+			Assert.True(GameManager.instance.gameData.mpData.isInteractiveTutorial);
+			PlayWell(() => EngineLoop.FindExisting(end) != null);
+			Assert.Equal(progress, Shown(end + "/TutorialProgressBar/Tutorial-ProgressText"));
+			Tap(end + "/ContinueButton");
+		}
+		Assert.Equal("Tutorial complete!", Shown(end + "/MainText"));
+		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "GeneratedMenu" && MenuShown()));
+		Assert.Equal(1, GameManager.instance.gameData.clubData.tutorialComplete);
+		Assert.Empty(EngineLoop.Exceptions);
+		tutorial.Stop();
+	}
+
+	[Fact]
+	public void AMatchLeftInTheBackgroundIsRejoinedThroughTheMenuAndGoesOnFromItsScoreAndClock()
 	{
 		StartTrainingMatch();
-		Frames(60);
+		Func<string> score = () => Shown("MatchCanvas/MatchHeader/HomeScore") + "-" + Shown("MatchCanvas/MatchHeader/AwayScore");
+		string clock = "MatchCanvas/MatchHeader/Time";
+		PlayWell(() => score() != "0-0");
+		Frames(30);
+		string scored = score(), time = Shown(clock);
 		GameObject.Find("Multiplayer").SendMessage("OnApplicationPause", true);
 		Frames(5);
 		GameObject.Find("Multiplayer").SendMessage("OnApplicationPause", false);
@@ -106,9 +138,15 @@ public class MatchTests : ServerTest
 		Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "Match" && EngineLoop.FindExisting("PitchHolder") != null));
 		MatchLeagueOrFriendlyData mp = GameManager.instance.gameData.mpData;
 		Assert.True(mp.isRejoining && mp.isTraining);
+		// The room's commands played again: the score and the clock (to its second, a frame on) go on.
+		Frames(1);
+		Assert.Equal(scored, score());
+		Assert.InRange(Seconds(Shown(clock)), Seconds(time) - 1, Seconds(time));
 		Frames(30);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
+
+	static int Seconds(string clock) => int.Parse(clock.Split(':')[0]) * 60 + int.Parse(clock.Split(':')[1]);
 
 	[Fact]
 	public void AfterAShootOutTheEndScreenNamesItsWinnerNotTheTossWinner()

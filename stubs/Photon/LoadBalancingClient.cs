@@ -14,6 +14,10 @@ namespace Photon.Realtime
 		public string Name { get; }
 		public int PlayerCount { get; internal set; }
 		internal Room(string name) { Name = name; }
+		// What the room keeps for a player who rejoins, as the clients sent it: the contents of the events
+		// raised to its cache, in order, and its custom properties.
+		public List<object> EventCache { get; } = new List<object>();
+		public Dictionary<string, object> CustomProperties { get; } = new Dictionary<string, object>();
 	}
 
 	public class LoadBalancingClient
@@ -70,9 +74,10 @@ namespace Photon.Realtime
 			return true;
 		}
 
-		public bool OpRaiseEvent(byte eventCode, object content)
+		public bool OpRaiseEvent(byte eventCode, object content, bool addToRoomCache = false)
 		{
 			if (!InRoom) return false;
+			if (addToRoomCache) CurrentRoom.EventCache.Add(content);
 			Debug.Log("[Photon] event " + eventCode + " to room " + CurrentRoom.Name + " (no other player)");
 			return true;
 		}
