@@ -34,6 +34,9 @@ public partial class GameManager : MonoBehaviour {
 		CheckForUpgradablePlayers (gameData.playerData);
 		GameObject.Find ("Multiplayer").GetComponent<PhotonMultiplayer>().HideTempInitScreen();
 
+		// The menu's canvas is the scene's: back from a match the menu scene is a new one.
+		gameCanvas = GameObject.Find("GameCanvas");
+
 		//This is the audio controller, very simple play audion functions, gets called a lot
 		ap = GameObject.Find("AudioPlayer");
 		asource = ap.GetComponent<AudioSource>();

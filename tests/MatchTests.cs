@@ -74,6 +74,8 @@ public partial class MatchTests : ServerTest
 		Assert.Equal(1, GameManager.instance.gameData.clubData.matchesPlayed);
 		Assert.Equal("0", GameManager.instance.gameData.clubData.roomID);
 		Assert.Equal(home + "-" + away, GameManager.instance.gameData.mpData.finalHomeScore + "-" + GameManager.instance.gameData.mpData.finalAwayScore);
+		// The new menu scene's squad screen has its cards.
+		Assert.NotNull(EngineLoop.FindExisting("squad107"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
