@@ -29,8 +29,7 @@ public partial class MatchTests : ServerTest
 	// From the menu, the taps that start a match; until the match scene is there.
 	static void StartMatch(params string[] taps)
 	{
-		EngineLoop.LoadScene("GeneratedMenu");
-		Assert.True(RunUntil(MenuShown));
+		Menu();
 		foreach (string tap in taps) Tap(tap);
 		Assert.True(RunUntil(() => EngineLoop.FindExisting("PitchHolder") != null));
 	}

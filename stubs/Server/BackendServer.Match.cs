@@ -141,8 +141,9 @@ public partial class BackendServer
 			["donationMessageData"] = gd["donationMessageData"], ["activeDirectFriendlyRequest"] = gd["activeDirectFriendlyRequest"]
 		};
 		// While the club plays in a tournament, its draw as the match left it.
-		if (TournamentData(club) != null) {
-			reply["tournamentData"] = TournamentData(club);
+		JObject tournament = TournamentData(club);
+		if (tournament != null) {
+			reply["tournamentData"] = tournament;
 		}
 		return reply.ToString(Newtonsoft.Json.Formatting.None);
 	}
