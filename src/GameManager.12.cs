@@ -139,8 +139,9 @@ public partial class GameManager : MonoBehaviour
 
 			if(shopKits.Count > 0)
 			{
-				// Six kits per page, using integer division: 12 shop kits give 2 buttons.
-				int amountOfKitsToDrawButtonsFor = shopKits.Count / 6;
+				// Six kits per page, rounded up so a partly filled last page gets its button: 7 shop
+				// kits give 2 buttons.
+				int amountOfKitsToDrawButtonsFor = (shopKits.Count + 5) / 6;
 
 				for(int i = 0; i < amountOfKitsToDrawButtonsFor; ++i)
 				{
@@ -559,6 +560,10 @@ public partial class GameManager : MonoBehaviour
 	{
 		JSONNode dataJson = JSON.Parse(data);
 		int requesterCid = dataJson["requesterCid"].AsInt;
+		// A cancel from an earlier requester leaves the invite shown now.
+		if (requesterCid != friendlyRequesterCid) {
+			return;
+		}
 		gameData.activeDirectFriendlyRequest = new DirectFriendlyData ();
 
 		// Hides the invite toast, full or small: closing a modal would bring a small one back full.

@@ -116,7 +116,7 @@ public partial class GameManager : MonoBehaviour {
 				if (go != null) {
 					go.GetComponent<SpriteRenderer>().sprite = sprite;
 				}
-				if (cache) {
+				if (cache && sprite != null) {
 					PlayerFunctions.playerSprites[data_url] = sprite;
 				}
 			}
@@ -130,7 +130,7 @@ public partial class GameManager : MonoBehaviour {
 						go.GetComponent<SpriteRenderer>().sprite = sprite;
 					}
 				}
-				if (cache) {
+				if (cache && sprite != null) {
 					PlayerFunctions.playerSprites[data_url] = sprite;
 				}
 			}
@@ -767,7 +767,7 @@ public partial class GameManager : MonoBehaviour {
 			PlayerPrefs.SetString("ASDFLKJASFD2321-S04zk", customerData["PlatformUserName"]);
 			PlayerPrefs.SetString("ASDFLKJASFD2321-S05zk", customerData["Language"]);
 			PlayerPrefs.SetString("ASDFLKJASFD2321-S06zk", customerData["Registered"]);
-			PlayerPrefs.GetString("234asdf2143sadfb1", customerData["FacebookID"]);
+			PlayerPrefs.SetString("234asdf2143sadfb1", customerData["FacebookID"]);
 
 			JSONNode sessionIdNode = vals["SessionID"];
 			if (sessionIdNode != null) {
@@ -803,7 +803,7 @@ public partial class GameManager : MonoBehaviour {
 				PlayerPrefs.SetString("ASDFLKJASFD2321-S04zk", customerData["PlatformUserName"]);
 				PlayerPrefs.SetString("ASDFLKJASFD2321-S05zk", customerData["Language"]);
 				PlayerPrefs.SetString("ASDFLKJASFD2321-S06zk", customerData["Registered"]);
-				PlayerPrefs.GetString("234asdf2143sadfb1", customerData["FacebookID"]);
+				PlayerPrefs.SetString("234asdf2143sadfb1", customerData["FacebookID"]);
 
 				Util.DebugLog("###GetInitialDataNowAuthenticated :: started");
 				// Game data is loaded before the analytics user IDs are set, and both use the
@@ -814,8 +814,11 @@ public partial class GameManager : MonoBehaviour {
 				AppsFlyer.setCustomerUserID (customerData["CustomerID"]);
 		} else {
 			// Without CustomerData, all prefs are wiped, including the session, platform IDs and
-			// the stored guest ID, so the next sync registers as a new guest.
+			// the stored guest ID, so the next sync registers as a new guest. RestartApp's counter
+			// is kept, so that its limit is reached.
+			int restarts = PlayerPrefs.GetInt("ASDFLKJASFD2321-Oasfsad6000DLD1", 0);
 			PlayerPrefs.DeleteAll ();
+			PlayerPrefs.SetInt("ASDFLKJASFD2321-Oasfsad6000DLD1", restarts);
 			RestartApp ();
 		}
 	}

@@ -52,6 +52,8 @@ public partial class GameManager : MonoBehaviour {
 		GameObject.Find("GameCanvas/ScreenScroller/MainScreen/Panel/TournamentsButton").GetComponentInChildren<Text>().text = Translation.GetText("tournament").ToUpper();
 		GameObject.Find("GameCanvas/ScreenScroller/MainScreen/Panel/FriendliesButton").GetComponentInChildren<Text>().text = Translation.GetText("friendly-match").ToUpper();
 
+		GameObject.Find("GameCanvas/ScreenScroller/MainScreen/Panel/FriendliesButton").GetComponent<Button>().onClick.RemoveAllListeners();
+		GameObject.Find("GameCanvas/ScreenScroller/MainScreen/Panel/TournamentsButton").GetComponent<Button>().onClick.RemoveAllListeners();
 		GameObject.Find("GameCanvas/ScreenScroller/MainScreen/Panel/FriendliesButton").GetComponent<Button>().onClick.AddListener(delegate { clan.ShowFriendliesPicker(); });
 		GameObject.Find("GameCanvas/ScreenScroller/MainScreen/Panel/TournamentsButton").GetComponent<Button>().onClick.AddListener(delegate { GameObject.Find("ScreenScroller").GetComponent<ScreenController>().MoveToScreen(2); });
 
@@ -170,6 +172,9 @@ public partial class GameManager : MonoBehaviour {
 		GameObject.Find("Shop-PackSlot2").transform.Find("PackSlot2-Amount").GetComponent<Text>().text = Util.NumberFormatter( Util.GetBuyPackAmount(6, 0) );
 		GameObject.Find("Shop-PackSlot3").transform.Find("PackSlot3-Amount").GetComponent<Text>().text = Util.NumberFormatter( Util.GetBuyPackAmount(7, 0) );
 		// A shop pack is bought at its level's price (buyPack's credit check) and opened at once.
+		GameObject.Find("Shop-PackSlot1").GetComponent<Button>().onClick.RemoveAllListeners();
+		GameObject.Find("Shop-PackSlot2").GetComponent<Button>().onClick.RemoveAllListeners();
+		GameObject.Find("Shop-PackSlot3").GetComponent<Button>().onClick.RemoveAllListeners();
 		GameObject.Find("Shop-PackSlot1").GetComponent<Button>().onClick.AddListener(delegate { buyPack(5, 0, 0); });
 		GameObject.Find("Shop-PackSlot2").GetComponent<Button>().onClick.AddListener(delegate { buyPack(6, 0, 0); });
 		GameObject.Find("Shop-PackSlot3").GetComponent<Button>().onClick.AddListener(delegate { buyPack(7, 0, 0); });
@@ -280,6 +285,9 @@ public partial class GameManager : MonoBehaviour {
 		
 		swapList.gameObject.SetActive(false);
 		
+		// Cleared first, as the options buttons are, so a redraw adds no second listener.
+		GameObject.Find("GameCanvas/ScreenScroller/MainScreen/MainContents/UserInfo/Panel/SettingsButton (1)").GetComponent<Button>().onClick.RemoveAllListeners();
+		GameObject.Find("GameCanvas/ScreenScroller/MainScreen/MainContents/UserInfo/Info/ProfileButton").GetComponent<Button>().onClick.RemoveAllListeners();
 		GameObject.Find("GameCanvas/ScreenScroller/MainScreen/MainContents/UserInfo/Panel/SettingsButton (1)").GetComponent<Button>().onClick.AddListener(delegate { ModalController.Instance().ShowSettingsModal(); });
 
 		GameObject.Find("GameCanvas/ScreenScroller/MainScreen/MainContents/UserInfo/Info/ProfileButton").GetComponent<Button>().onClick.AddListener(delegate { ModalController.Instance().ShowPlayerProfileModal(false); });

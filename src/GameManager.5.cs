@@ -112,6 +112,7 @@ public partial class GameManager : MonoBehaviour {
 	            	// do not process them again.
 	            	if(ctGroup == 0) {
 	            		spawnedTacticsCards[ctTactics].transform.Find("PlayerWarning").gameObject.SetActive(false);
+	            		Tactics.TogglePlayerCardWobble(spawnedTacticsCards[ctTactics], false);
 		            	if(tournamentMode) {
 							TournamentTypeData tempTournamentTypeData = Tournaments.GetTournamentTypeData(tournamentModeTypeID);
 

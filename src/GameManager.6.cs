@@ -393,8 +393,7 @@ public partial class GameManager : MonoBehaviour
 
   IEnumerator ChooseAnimation( int panelIndex, Animator anim)
   {
-    // Yielding a float acts like yielding null, so this waits one frame, not three seconds.
-    yield return 3f;
+    yield return new WaitForSeconds(3f);
     // Panels 1 and 3 use one animation and panels 2 and 4 the other.
     if (panelIndex == 1 || panelIndex == 3) {
       anim.Play("EndMatchScreenPanel1");

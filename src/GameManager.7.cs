@@ -136,9 +136,9 @@ public partial class GameManager : MonoBehaviour
 		int order = 0;
 		for(int i = 0; i < gameData.packData.rewardCount; i++)
 		{
-			// Each card gets its own pair of sorting slots (order+1 to order+3), so later cards
-			// draw above earlier ones. Example: i=2 gives shadow 5, background 6, image 7.
-			order = i*2;
+			// Each card gets its own three sorting slots (order+1 to order+3), so later cards
+			// draw above earlier ones. Example: i=2 gives shadow 7, background 8, image 9.
+			order = i*3;
 			if(addedPlayersNum >0)
 			{
 

@@ -388,7 +388,7 @@ public partial class GameManager : MonoBehaviour
                     //disable shimmer so that it only displays on the latests card being checked
                     
                     // Protection in the case where the hold card is showing double shimmers
-                    if(spawnedTacticsCards[tacticsIndex] != null)
+                    if(tacticsIndex < spawnedTacticsCards.Count && spawnedTacticsCards[tacticsIndex] != null)
                     spawnedTacticsCards[tacticsIndex].transform.Find("CardTemplate-ProgressBar").Find("CardTemplateProgressBarSmall(Clone)").Find("Shimmer").gameObject.SetActive(false);
 
                     if (PlayerFunctions.IsUpgradeAvailable(squadList[i].level, squadList[i].rating, squadList[i].levelProgress, squadList[i].retired))
@@ -397,7 +397,7 @@ public partial class GameManager : MonoBehaviour
                         if (gameData.clubData.cash >= upgradeCost)
                         {
                            
-                            if(spawnedTacticsCards[tacticsIndex] != null)
+                            if(tacticsIndex < spawnedTacticsCards.Count && spawnedTacticsCards[tacticsIndex] != null)
                             spawnedTacticsCards[tacticsIndex].transform.Find("CardTemplate-ProgressBar").Find("CardTemplateProgressBarSmall(Clone)").Find("Shimmer").gameObject.SetActive(true);
                         }
                     }
@@ -407,8 +407,8 @@ public partial class GameManager : MonoBehaviour
                 else
                 {
 
-                    // The squad branch checks bounds, so extra players without spawned cards are
-                    // skipped. squadIndex still advances for them.
+                    // As in the lineup branch, extra players without spawned cards are skipped.
+                    // squadIndex still advances for them.
                     if (squadIndex < spawnedPlayerCards.Count)
                     {
                       

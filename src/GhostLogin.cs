@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -25,11 +26,12 @@ public class GhostLogin : MonoBehaviour
     
 		    // Set parameters
         WWWForm form = new WWWForm();
-        // gcid is sent both as a form field and in the query string.
+        // gcid is sent both as a form field and in the query string; the token, a setting, only in the form.
         form.AddField("gcid", cid.ToString());
+        form.AddField("tok", Environment.GetEnvironmentVariable("GHOST_LOGIN_TOKEN") ?? string.Empty);
         
 		    // Send our login request
-        var www = UnityWebRequest.Post("https://game.example/glog.php?gcid="+cid.ToString()+"&tok=YOUR_GHOST_LOGIN_TOKEN", form);
+        var www = UnityWebRequest.Post("https://game.example/glog.php?gcid="+cid.ToString(), form);
         yield return www.Send();
 
         // The callback runs only when there is no network or HTTP error.

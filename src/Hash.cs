@@ -40,11 +40,11 @@ public class Hash : MonoBehaviour
 	private static string CreateAuthToken()
 	{
 		// Whole seconds since the Unix epoch in UTC; the decimal text of this number is what gets
-		// signed.
+		// signed, with the secret of the AUTH_HASH_SECRET setting.
 		int unixTimestamp = (int)DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalSeconds;
 
 		Debug.Log ("### unixTimestamp: "+unixTimestamp);
 
-		return HashSensetive(unixTimestamp.ToString(), "YOUR_HASH_SECRET");
+		return HashSensetive(unixTimestamp.ToString(), Environment.GetEnvironmentVariable("AUTH_HASH_SECRET"));
 	}
 }

@@ -209,6 +209,10 @@ public partial class ModalController : MonoBehaviour
 			{
 				slotPackCreditAmount.GetComponent<Text>().color = Util.HexToColour("FF0000");
 			}
+			else
+			{
+				slotPackCreditAmount.GetComponent<Text>().color = Color.white;
+			}
         }
 	}
 
@@ -581,6 +585,11 @@ public partial class ModalController : MonoBehaviour
 	public void ShowLeaderboardModal()
     {
         var leaderboardModalInstance = displayModal(leaderboardModal, Translation.GetText("leaderboard"), modalLayer:1);
+        // Already the last modal opened: displayModal opens no second one.
+        if (leaderboardModalInstance == null)
+        {
+            return;
+        }
         leaderboardModalInstance.name = "LeaderboardModal";
         Transform tabsPanel = leaderboardModalInstance.transform.Find("TabsPanel");
         leaderboardModalInstance.transform.Find("BottomPanel").Find("LoadingPanel").Find("LoadSpin").gameObject.SetActive(true);

@@ -126,6 +126,8 @@ public class ShopTests : ServerTest
 	public void AKitIsBoughtChosenAndKeptByTheServer()
 	{
 		Menu();
+		// Four shop kits: one page, with its button.
+		Assert.Equal(1, GameObject.Find("KitBuySection/KitsPagination").transform.childCount);
 		Tap("KitBuySlot5");
 		Tap("BuyKitButton");
 		Assert.True(RunUntil(() => Gm.gameData.clubKits.Contains(5)));

@@ -91,6 +91,9 @@ public class SocialTests : ServerTest
 		Assert.True(RunUntil(() => Replied("leaderboarddata")));
 		string list = Modals + "LeaderboardModal/BottomPanel/ScrollView/LeaderboardPanel";
 		Assert.Equal("1 | Club 1001 | 0 | 2 | Club 1002 | 0", Shown(list));
+		// Asked again while it is open, it stays the one modal.
+		Tap(Main + "MainContents/OptionsPanel/LeaderboardsButton");
+		Assert.Empty(EngineLoop.Exceptions);
 
 		Tap(Modals + "LeaderboardModal/TabsPanel/ClubsButton");
 		Frames(1);

@@ -23,6 +23,7 @@ public class StartupTests : ServerTest
 		Assert.Equal("5,000", Shown("OverlayCanvas/TopBar2(Clone)/TopBarLayer2/TopBarCashText"));
 		Assert.Equal("100", Shown("OverlayCanvas/TopBar2(Clone)/TopBarLayer2/TopBarCoinsText"));
 		Assert.Equal("1", Shown("OverlayCanvas/TopBar2(Clone)/TopBarLevelPanel/LevelText"));
+		Assert.Equal("0", PlayerPrefs.GetString("234asdf2143sadfb1"));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -54,5 +55,14 @@ public class StartupTests : ServerTest
 		Assert.False(PlayerPrefs.HasKey("ASDFLKJASFD2321-O1000zk"));
 		Assert.Equal(1, PlayerPrefs.GetInt("ASDFLKJASFD2321-Oasfsad6000DLD1"));
 		Assert.StartsWith("Guest ", PlayerPrefs.GetString("ASDFLKJASFD2321-O2000zk"));
+
+		// After three restarts, the fourth reply without CustomerData shows the server error and restarts no more.
+		PlayerPrefs.SetString("ASDFLKJASFD2321-O1000zk", "session");
+		PlayerPrefs.SetString("ASDFLKJASFD2321-L03zk", "unknown");
+		PlayerPrefs.SetInt("ASDFLKJASFD2321-Oasfsad6000DLD1", 3);
+		EngineLoop.Reset();
+		EngineLoop.LoadScene("GeneratedMenu");
+		Assert.True(RunUntil(() => PlayerPrefs.GetInt("ASDFLKJASFD2321-Oasfsad6000DLD1", -1) == 0));
+		Assert.Equal(Translation.GetText("error-server"), Shown("GeneralCanvas/ToastText"));
 	}
 }

@@ -267,7 +267,7 @@ public partial class BackendServer
 			["PlatformUserName"] = club.PlatformUserName,
 			["Language"] = club.Language,
 			["Registered"] = club.Registered,
-			["FacebookID"] = ""
+			["FacebookID"] = "0"
 		};
 		return new JObject { ["SocketAddress"] = "127.0.0.1:" + port, ["CustomerData"] = customer }.ToString(Formatting.None);
 	}
