@@ -395,8 +395,9 @@ public partial class GameManager : MonoBehaviour {
 
 	public void RestartApp() {
 	
-		// The counter lives in prefs, so it survives the scene reload. Up to three reloads are
-		// allowed; the fourth call resets it and shows a server error instead of reloading.
+		// The counter lives in prefs, so it survives the scene reload, and a sign-in resets it. Up
+		// to three reloads in a row are allowed; the fourth call resets it and shows a server error
+		// instead of reloading.
 		PlayerPrefs.SetInt("ASDFLKJASFD2321-Oasfsad6000DLD1", PlayerPrefs.GetInt("ASDFLKJASFD2321-Oasfsad6000DLD1", 0)+1);
 	
 		if (PlayerPrefs.GetInt("ASDFLKJASFD2321-Oasfsad6000DLD1", 0) <= 3) {
@@ -804,6 +805,8 @@ public partial class GameManager : MonoBehaviour {
 				PlayerPrefs.SetString("ASDFLKJASFD2321-S05zk", customerData["Language"]);
 				PlayerPrefs.SetString("ASDFLKJASFD2321-S06zk", customerData["Registered"]);
 				PlayerPrefs.SetString("234asdf2143sadfb1", customerData["FacebookID"]);
+				// Signed in: a run of restarts has ended.
+				PlayerPrefs.SetInt("ASDFLKJASFD2321-Oasfsad6000DLD1", 0);
 
 				Util.DebugLog("###GetInitialDataNowAuthenticated :: started");
 				// Game data is loaded before the analytics user IDs are set, and both use the

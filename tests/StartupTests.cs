@@ -53,7 +53,8 @@ public class StartupTests : ServerTest
 		Assert.True(RunUntil(() => GameManager.instance != first && MenuShown()));
 
 		Assert.False(PlayerPrefs.HasKey("ASDFLKJASFD2321-O1000zk"));
-		Assert.Equal(1, PlayerPrefs.GetInt("ASDFLKJASFD2321-Oasfsad6000DLD1"));
+		// The new guest's sign-in ends the run of restarts.
+		Assert.Equal(0, PlayerPrefs.GetInt("ASDFLKJASFD2321-Oasfsad6000DLD1", -1));
 		Assert.StartsWith("Guest ", PlayerPrefs.GetString("ASDFLKJASFD2321-O2000zk"));
 
 		// After three restarts, the fourth reply without CustomerData shows the server error and restarts no more.
