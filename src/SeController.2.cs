@@ -247,7 +247,7 @@ public partial class SeController : MonoBehaviour
 
                     if (packSlot.transform != null && packSlot.transform.childCount > 0)
                     {
-                        Transform transform = packSlot.transform.GetChild(0);
+                        Transform transform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
                         if (transform != null)
                         {
                             GameObject card = transform.gameObject;
@@ -316,7 +316,7 @@ public partial class SeController : MonoBehaviour
 
                     if (packSlot.transform && packSlot.transform.childCount > 0)
                     {
-                        Transform transform = packSlot.transform.GetChild(0);
+                        Transform transform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
                         if (transform != null)
                         {
                             GameObject card = transform.gameObject;
@@ -398,7 +398,7 @@ public partial class SeController : MonoBehaviour
                 }
                 if (packSlot.transform != null && packSlot.transform.childCount > 0)
                 {
-                    Transform transform = packSlot.transform.GetChild(0);
+                    Transform transform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
                     if (transform != null)
                     {
                         GameObject card = transform.gameObject;
@@ -503,7 +503,9 @@ public partial class SeController : MonoBehaviour
         }
                                // This is the slot it was played from; it will be replaced by next card
 
-        Transform transform = packSlot.transform.GetChild(0);
+        // The slot's last card is its current one: a card played from it in the last second is still
+        // there before it, until its delayed Destroy below.
+        Transform transform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
         GameObject card = transform.gameObject;
         BoostCardController cardController = card.GetComponent<BoostCardController>();
         int usedCardID = cardController.cardID;

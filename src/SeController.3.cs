@@ -11,7 +11,7 @@ public partial class SeController : MonoBehaviour {
     public void doSavedActions() {
         DestroyExistingPopup();
         // Saved, missed and post popups show only for a real shot and only once per shot;
-        // doTimeoutActions sets shotMade, so after a timeout none of them can appear.
+        // doTimeoutActions sets shotMessageShown, so after a timeout none of them can appear.
         if (shotMade) {
             if (!shotMessageShown) {
                 currentPopup = Instantiate(savedPopup);
@@ -77,7 +77,7 @@ public partial class SeController : MonoBehaviour {
     }
 
     public void doTimeoutActions() {
-        // Only fires before any shot. Setting shotMade here blocks later shot popups, and both
+        // Only fires before any shot. Setting shotMessageShown here blocks later shot popups, and both
         // swipe handlers are told to stop taking input.
         if (!shotMade) {
             DestroyExistingPopup();
@@ -85,7 +85,7 @@ public partial class SeController : MonoBehaviour {
             currentPopup.transform.SetParent(GameObject.Find("MatchCanvas").transform, false);
             Animator anim = currentPopup.GetComponent<Animator>();
             anim.enabled = true;
-            shotMade = true;
+            shotMessageShown = true;
         
             // Both swipe surfaces are flagged, since either side may be the one taking input when
             // time runs out.
@@ -498,9 +498,9 @@ public partial class SeController : MonoBehaviour {
                 if (IDPlayerOnBall > 0) {
                     if (team1.teamInfo.players[IDPlayerOnBall].name != null) {
                         if (IDPlayerOnBall == 1) {
-                            team1KeeperPlayerDetailsController.SetName(players[IDPlayerOnBall].surname);
+                            team1KeeperPlayerDetailsController.SetName(team1.teamInfo.players[IDPlayerOnBall].surname);
                         } else {
-                            team1PlayerPlayerDetailsController[IDPlayerOnBall - 2].SetName(players[IDPlayerOnBall].surname);
+                            team1PlayerPlayerDetailsController[IDPlayerOnBall - 2].SetName(team1.teamInfo.players[IDPlayerOnBall].surname);
                         }
                     }
                 }
@@ -573,8 +573,8 @@ public partial class SeController : MonoBehaviour {
     }
 
     public void ClearAllGhosts() {
-        // Skipped unless a ghost was shown; HidePlayerGhost also clears the flag after hiding any
-        // one ghost.
+        // Skipped unless a ghost was shown; HidePlayerGhost also clears the flag once it has hidden
+        // the last ghost shown.
         if (ghostVisible) {
             for (int i = 0; i < playerGhosts.Length; i++) {
                 if (playerGhosts[i] != null) {
@@ -588,7 +588,7 @@ public partial class SeController : MonoBehaviour {
     public void HidePlayerGhost(int shirtID) {
         if (playerGhosts[shirtID].activeSelf) {
             playerGhosts[shirtID].SetActive(false);
-            ghostVisible = false;
+            ghostVisible = Array.Exists(playerGhosts, ghost => ghost != null && ghost.activeSelf);
         }
     }
 
@@ -649,11 +649,13 @@ public partial class SeController : MonoBehaviour {
 
     public void ShowPassTargetZone(v3d pitchLocation, float radius, bool homeTeam, bool temp = false) {
         Transform pitch = GameObject.Find("PitchHolder").transform;
-        v3d pitchLoc = pitchLocation;
+        // The zone is drawn from a copy, mirrored only where the players are (getPlayerPosition), so
+        // that it sits on the target and the caller's point stays as it is.
+        v3d pitchLoc = pitchLocation = new v3d(pitchLocation.vx, pitchLocation.vy, pitchLocation.vz);
         // Non-temp zones are tinted in the passing team's colour, keeping each icon's own alpha;
         // temp zones keep their current tint.
         if (!temp) {
-            if (!IsHome) {
+            if (flipPitch) {
                 pitchLocation.vx = pitchLocation.vx * -1;
                 pitchLocation.vy = pitchLocation.vy * -1;
             }
@@ -672,7 +674,7 @@ public partial class SeController : MonoBehaviour {
                 img.color = new Color(passZoneColour.r, passZoneColour.g, passZoneColour.b, alpha);
             }
         } else {
-            if (!IsHome) {
+            if (flipPitch) {
                 pitchLocation.vx = pitchLocation.vx * -1;
                 pitchLocation.vy = pitchLocation.vy * -1;
             }

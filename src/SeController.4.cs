@@ -561,7 +561,7 @@ public partial class SeController : MonoBehaviour {
         float minPressureDistance = 1.5f;
         if(closestDefenderDistance >= maxPressureDistance)return 0.0f;
         if(closestDefenderDistance <= minPressureDistance)return 1.0f;
-        return (closestDefenderDistance - minPressureDistance) / (maxPressureDistance - minPressureDistance);
+        return 1.0f - (closestDefenderDistance - minPressureDistance) / (maxPressureDistance - minPressureDistance);
     }
 
     private float GetPointDistance(v3d vPos, v3d pos){
@@ -799,13 +799,13 @@ public partial class SeController : MonoBehaviour {
 
         float highestXWeight = 25.0f;
         float lowestYWeight = 18.0f;
-		// With anywhereInHalf, any positive vx scores full vx weight and vy is ignored below, so
-		// any ball in the opposition half weighs 1.
+		// With anywhereInHalf, any vx from the halfway line on scores full vx weight and vy is
+		// ignored below, so any ball in the opposition half weighs 1.
 		if(anywhereInHalf)highestXWeight = 0.0f;
 
 		float minimumShootingChance = 0.65f;
 
-		if(ballPosition.vx > highestXWeight){
+		if(ballPosition.vx >= highestXWeight){
 			vxWeight = 1.0f;
 		}else{
 			vxWeight = ballPosition.vx / highestXWeight;

@@ -250,7 +250,7 @@ public partial class SeController : MonoBehaviour {
 
 		team2KeeperPlayerDetailsController.setFitnessColour (awayColour);
 
-		// Tinted once both keepers hold the copies. The home outfield players below use the home
+		// Tinted once both keepers hold the copies. The outfield players below use their side's
 		// copy too.
 		homeTeamHighlightMaterialCopy.color = homeColour;
 		awayTeamHighlightMaterialCopy.color = awayColour;
@@ -335,7 +335,7 @@ public partial class SeController : MonoBehaviour {
 
 					team2PlayerPlayerDetails [i - 1].transform.GetChild (2).GetChild (0).GetComponent<SpriteRenderer> ().color = awayColour;
 					team2PlayerPlayerDetails [i - 1].transform.GetChild (2).GetChild (1).GetComponent<MeshRenderer> ().material = yellowTeamHighlightMaterial;
-					team2PlayerPlayerDetails [i - 1].transform.GetChild (2).GetChild (3).GetComponent<MeshRenderer> ().material = awayTeamHighlightMaterial;
+					team2PlayerPlayerDetails [i - 1].transform.GetChild (2).GetChild (3).GetComponent<MeshRenderer> ().material = awayTeamHighlightMaterialCopy;
 
 
 					team2PlayerPlayerDetails [i - 1].transform.Find ("ClickHitbox").GetComponent<SubPitchButton> ().SetSubButton (i + 1, false);

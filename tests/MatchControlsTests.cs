@@ -132,6 +132,15 @@ public class MatchControlsTests : ServerTest
 		Assert.False(meter.IsOnScreen());
 		Assert.True(Until(() => new[] { "Goal", "Saved", "Missed", "HitPost" }.Any(p => EngineLoop.FindExisting("MatchCanvas/" + p + "Popup(Clone)") != null), 4));
 		Assert.True(Until(() => Se.GetMainCamera().enabled, 4));
+
+		// Shots left unaimed (the shoot-out's kicks, their results quick) time out: their popup shows, and no result popup after it.
+		Match.currentPeriod = 1;
+		Match.clock = 0.5f;
+		Assert.True(Until(() => EngineLoop.FindExisting("MatchCanvas/TimeoutPopup(Clone)") != null));
+		System.Func<int> results = () => GameObject.Find("MatchCanvas").transform.Cast<Transform>().Count(t => new[] { "Saved", "Missed", "HitPost" }.Any(p => t.name == p + "Popup(Clone)"));
+		int shown = results();
+		Assert.True(Until(() => Match.engineState == 250 || results() > shown));
+		Assert.Equal(shown, results());
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -387,7 +396,16 @@ public class MatchControlsTests : ServerTest
 		Vector2 at = label.GetComponent<RectTransform>().anchoredPosition;
 		Assert.Equal(540f * 375f / Screen.width, at.x, 3);
 		Assert.Equal(960f * 667f / Screen.height, at.y, 3);
-		Frames(1);
+
+		// The new card, tapped itself and played within the second (the card before it still fading out): it goes, the next takes its place.
+		CardInputHandler again = slot.GetChild(slot.childCount - 1).GetComponent<CardInputHandler>();
+		int after = GameObject.Find("NextPackSlot").transform.GetChild(0).GetComponent<BoostCardController>().cardID;
+		Match.teams["home"].power = 10f;
+		again.OnPointerDown(null);
+		((UnityEngine.EventSystems.IPointerUpHandler)again).OnPointerUp(null);
+		Pointer("press ValidPlayZone 540 960");
+		Frames(40);
+		Assert.Equal(new[] { after }, slot.Cast<Transform>().Select(t => t.GetComponent<BoostCardController>().cardID));
 		Assert.Empty(EngineLoop.Exceptions);
 	}
 
@@ -422,6 +440,14 @@ public class MatchControlsTests : ServerTest
 		Se.PlayBotCardFromHand(2);
 		Assert.Equal(botNext, botSlot.GetChild(botSlot.childCount - 1).GetComponent<BoostCardController>().cardID);
 		Assert.Equal(10f - botCost, Match.teams["home"].power);
+
+		// A pass (the ability card chosen above put back): its zone is drawn on the team-mate tapped.
+		Pointer("release MatchCanvas/HomeMatchSlots/PowerCards/Card1");
+		Assert.True(Until(() => InPlay("away")));
+		int mate = Match.teams["away"].players.Keys.First(s => s > 1 && s != Match.playerOnBall);
+		Pointer("press " + Hitbox("PitchPlayer2Sprite" + (mate - 1)));
+		Assert.True(Taken("requestPass(1, " + mate + ")"));
+		Assert.True(Vector3.Distance(Se.pitchToWorld(At(Match.teams["away"].players[mate])), GameObject.Find("PitchHolder/PassCircle").transform.localPosition) < 0.01f);
 		Frames(1);
 		Assert.Empty(EngineLoop.Exceptions);
 	}
