@@ -77,14 +77,15 @@ public partial class SeController : MonoBehaviour {
     }
 
     public void doTimeoutActions() {
-        // Only fires before any shot. Setting shotMessageShown here blocks later shot popups, and both
-        // swipe handlers are told to stop taking input.
+        // Only fires before any shot, and once. Setting shotMessageShown here blocks later shot popups,
+        // and both swipe handlers are told to stop taking input.
         if (!shotMade) {
             DestroyExistingPopup();
             currentPopup = Instantiate(timeoutPopup);
             currentPopup.transform.SetParent(GameObject.Find("MatchCanvas").transform, false);
             Animator anim = currentPopup.GetComponent<Animator>();
             anim.enabled = true;
+            shotMade = true;
             shotMessageShown = true;
         
             // Both swipe surfaces are flagged, since either side may be the one taking input when
