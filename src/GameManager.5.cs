@@ -199,8 +199,6 @@ public partial class GameManager : MonoBehaviour {
 									}
 									break;
 							}  
-						} else {
-							Tactics.TogglePlayerCardWobble(spawnedTacticsCards[ctTactics], false);
 						}
 						spawnedTacticsCards[ctTactics].SetActive(true);
 						GameManager gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();

@@ -652,7 +652,8 @@ public partial class SeController : MonoBehaviour {
         Transform pitch = GameObject.Find("PitchHolder").transform;
         // The zone is drawn from a copy, mirrored only where the players are (getPlayerPosition), so
         // that it sits on the target and the caller's point stays as it is.
-        v3d pitchLoc = pitchLocation = new v3d(pitchLocation.vx, pitchLocation.vy, pitchLocation.vz);
+        pitchLocation = new v3d(pitchLocation.vx, pitchLocation.vy, pitchLocation.vz);
+        v3d pitchLoc = pitchLocation;
         // Non-temp zones are tinted in the passing team's colour, keeping each icon's own alpha;
         // temp zones keep their current tint.
         if (!temp) {
