@@ -38,12 +38,12 @@ public partial class GameManager : MonoBehaviour {
 		gameCanvas = GameObject.Find("GameCanvas");
 
 		//This is the audio controller, very simple play audion functions, gets called a lot
-		ap = GameObject.Find("AudioPlayer");
-		asource = ap.GetComponent<AudioSource>();
+		audioPlayer = GameObject.Find("AudioPlayer");
+		audioSource = audioPlayer.GetComponent<AudioSource>();
 		// AudioPlayer must carry at least two AudioSource components. The second is taken by index
 		// 1, and with fewer than two this throws.
-		asource2 = ap.GetComponents<AudioSource>()[1];
-		mac = ap.GetComponent<MatchAudioController>();
+		audioSource2 = audioPlayer.GetComponents<AudioSource>()[1];
+		mac = audioPlayer.GetComponent<MatchAudioController>();
 
 		//This is the buttons on the main screen
 		//Hard coding these values, could be changed easily to values in the data.

@@ -360,7 +360,7 @@ public partial class GameManager : MonoBehaviour {
 		// the loading flag is still set.
 		if (startVal != endVal) {
 			animateTime = time;
-			t = 0f;
+			barProgress = 0f;
 			barTextStart = startVal;
 			barTextEnd = endVal;
 			// Only the bar is clamped to totalVals, not the text. With start 80, end 120 and total
@@ -376,11 +376,11 @@ public partial class GameManager : MonoBehaviour {
 	private void moveProgressBar() {
 		// The bar width is the value times progressChunkWidth, so a value of totalVals fills the
 		// bar.
-		barInner.sizeDelta = new Vector2(Mathf.Lerp(barStart * progressChunkWidth, barEnd * progressChunkWidth, t), barInner.sizeDelta.y);
-		barText.text = Mathf.Round(Mathf.Lerp(barTextStart, barTextEnd, t)).ToString() + barTextAppend;
+		barInner.sizeDelta = new Vector2(Mathf.Lerp(barStart * progressChunkWidth, barEnd * progressChunkWidth, barProgress), barInner.sizeDelta.y);
+		barText.text = Mathf.Round(Mathf.Lerp(barTextStart, barTextEnd, barProgress)).ToString() + barTextAppend;
 		
-		if (t < 1f) {
-			t += Time.deltaTime / animateTime;
+		if (barProgress < 1f) {
+			barProgress += Time.deltaTime / animateTime;
 		}
 		else {
 			// This compares the unclamped end value, so a transition whose endVal is above

@@ -208,7 +208,7 @@ public partial class GameManager : MonoBehaviour
     bool loadingInProgress;
     bool loadingBarFinished;
     float fullWidth;
-    float t;
+    float barProgress;
     float animateTime;
     int barStart;
     int barEnd;
@@ -233,9 +233,9 @@ public partial class GameManager : MonoBehaviour
     public float tAnimation;
     int challengeArena;
     public MatchAudioController mac;
-    GameObject ap;
-    AudioSource asource;
-    AudioSource asource2;
+    GameObject audioPlayer;
+    AudioSource audioSource;
+    AudioSource audioSource2;
     float timeSinceLastTimerUpdate = 0f;
     public bool specialOfferOpenPack;
     [HideInInspector] public int specialOfferCashAmount;
@@ -502,7 +502,7 @@ public partial class GameManager : MonoBehaviour
         try
         {
             //MANAGER LEVEL
-            Transform trans = GameObject.Find("TopBarLevelPanel").transform;
+            Transform levelTrans = GameObject.Find("TopBarLevelPanel").transform;
 
             string barString = Translation.GetText("tooltip-managerlevel1");
             // The translated text carries a placeholder token; it is stripped because the coloured
@@ -626,15 +626,15 @@ public partial class GameManager : MonoBehaviour
         {
             if (useAudioSource2)
             {
-                asource2.volume = 0.5f;
-                asource2.clip = audioClip;
-                asource2.Play();
+                audioSource2.volume = 0.5f;
+                audioSource2.clip = audioClip;
+                audioSource2.Play();
             }
             else
             {
-                asource.volume = 0.5f;
-                asource.clip = audioClip;
-                asource.Play();
+                audioSource.volume = 0.5f;
+                audioSource.clip = audioClip;
+                audioSource.Play();
             }
         }
     }
@@ -732,10 +732,10 @@ public partial class GameManager : MonoBehaviour
             // 0 is the atlas JSON and field 1 is the image bytes. The other packs use two separate
             // resources instead.
             TextAsset dataPackFiles = (TextAsset)Resources.Load(packName);
-            string[] atlasNameTokens = dataPackFiles.text.Split(new char[] { ',' });
+            string[] resourceFields = dataPackFiles.text.Split(new char[] { ',' });
 
             // Setup Texture
-            var textureString = atlasNameTokens[1];
+            var textureString = resourceFields[1];
             var textureExtractedInByteFormat = System.Convert.FromBase64String(textureString);
             // A 1x1 texture is only a placeholder; LoadImage resizes it to the decoded image's
             // dimensions.
@@ -743,7 +743,7 @@ public partial class GameManager : MonoBehaviour
             dpTextureCombinedDict[packName].LoadImage(textureExtractedInByteFormat);
 
             // Get the data json
-            string base64EncodedAtlasData = atlasNameTokens[0];
+            string base64EncodedAtlasData = resourceFields[0];
             byte[] data = System.Convert.FromBase64String(base64EncodedAtlasData);
             string decodedAtlasData = System.Text.Encoding.Default.GetString(data);
             dataJsonAsClass = JsonUtility.FromJson<DPTextureDataList>(decodedAtlasData);
@@ -766,16 +766,16 @@ public partial class GameManager : MonoBehaviour
         dpTextureCombinedIndexDict[packName] = new Dictionary<string, DataPackTextureInfo>();
         for (int i = 0; i < dataJsonAsClass.frames.Length; i++)
         {
-            DPTextureData apiatlas = dataJsonAsClass.frames[i];
-            DataPackTextureInfo dpti = new DataPackTextureInfo();
-            dpti.fileName = apiatlas.filename;
-            dpti.h = apiatlas.frame.h;
-            dpti.w = apiatlas.frame.w;
+            DPTextureData frameData = dataJsonAsClass.frames[i];
+            DataPackTextureInfo textureInfo = new DataPackTextureInfo();
+            textureInfo.fileName = frameData.filename;
+            textureInfo.h = frameData.frame.h;
+            textureInfo.w = frameData.frame.w;
             // x, y, w and h are the frame's rectangle in atlas pixels, which the texture UVs are
             // calculated from.
-            dpti.x = apiatlas.frame.x;
-            dpti.y = apiatlas.frame.y;
-            dpTextureCombinedIndexDict[packName][apiatlas.filename] = dpti;
+            textureInfo.x = frameData.frame.x;
+            textureInfo.y = frameData.frame.y;
+            dpTextureCombinedIndexDict[packName][frameData.filename] = textureInfo;
         }
     }
 
