@@ -40,10 +40,10 @@ public partial class GameManager : MonoBehaviour {
 		string fileName = string.Empty;
 		// Big images get a separate cache key, so the small and big versions of the same URL never
 		// overwrite each other.
-		string data_url = url;
+		string cacheKey = url;
 		
 		if (isBigImg) {
-			data_url += "-big";
+			cacheKey += "-big";
 		}
 		
 		// A URL that fails to parse leaves fileName empty, so neither atlas check matches and the
@@ -74,9 +74,9 @@ public partial class GameManager : MonoBehaviour {
 			}
 
 		}
-		else if (PlayerFunctions.playerTextures.ContainsKey(data_url)) {
+		else if (PlayerFunctions.playerTextures.ContainsKey(cacheKey)) {
 		
-			texture = PlayerFunctions.playerTextures[data_url];
+			texture = PlayerFunctions.playerTextures[cacheKey];
 			
 			if (go != null) {
 				Sprite finalSprite = Sprite.Create (texture, new Rect(new Vector2(0, 0), new Vector2(texture.width, texture.height)), new Vector2(0.5f, 0.5f));
@@ -84,9 +84,9 @@ public partial class GameManager : MonoBehaviour {
 			}
 			
 		}
-		else if (PlayerFunctions.playerSprites.ContainsKey(data_url)) {
+		else if (PlayerFunctions.playerSprites.ContainsKey(cacheKey)) {
 			
-			sprite = (Sprite)PlayerFunctions.playerSprites[data_url];
+			sprite = PlayerFunctions.playerSprites[cacheKey];
 			
 			texture = sprite.texture;
 			
@@ -117,7 +117,7 @@ public partial class GameManager : MonoBehaviour {
 					go.GetComponent<SpriteRenderer>().sprite = sprite;
 				}
 				if (cache && sprite != null) {
-					PlayerFunctions.playerSprites[data_url] = sprite;
+					PlayerFunctions.playerSprites[cacheKey] = sprite;
 				}
 			}
 			else if (isDpPersonaAction) {
@@ -131,7 +131,7 @@ public partial class GameManager : MonoBehaviour {
 					}
 				}
 				if (cache && sprite != null) {
-					PlayerFunctions.playerSprites[data_url] = sprite;
+					PlayerFunctions.playerSprites[cacheKey] = sprite;
 				}
 			}
 			else {
@@ -147,20 +147,20 @@ public partial class GameManager : MonoBehaviour {
 
 	public Sprite getPlayerImageSprite(int playerID, bool isAction = false) {
 
-		Texture2D tex = getPlayerImage(playerID, null, isAction);
-		Sprite s = null;
+		Texture2D texture = getPlayerImage(playerID, null, isAction);
+		Sprite sprite = null;
 		
 		// When no texture is returned yet, a blank 256×256 sprite is used so callers always get a
 		// non-null sprite.
-		if (tex != null) {
-			s = Sprite.Create (tex, new Rect(new Vector2(0, 0), new Vector2(tex.width, tex.height)), new Vector2(0.5f, 0.5f));
+		if (texture != null) {
+			sprite = Sprite.Create (texture, new Rect(new Vector2(0, 0), new Vector2(texture.width, texture.height)), new Vector2(0.5f, 0.5f));
 		}
 		
 		else {
-			s = Sprite.Create (new Texture2D(256,256,TextureFormat.RGB24,false), new Rect(new Vector2(0, 0), new Vector2(256, 256)), new Vector2(0.5f, 0.5f));
+			sprite = Sprite.Create (new Texture2D(256,256,TextureFormat.RGB24,false), new Rect(new Vector2(0, 0), new Vector2(256, 256)), new Vector2(0.5f, 0.5f));
 		}		
 	
-		return s;
+		return sprite;
 	
 	}
 
