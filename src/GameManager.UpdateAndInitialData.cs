@@ -176,14 +176,14 @@ public partial class GameManager : MonoBehaviour {
         // Server-adjusted Unix seconds: local UTC seconds plus the offset taken when club data
         // loaded. If the server said 1000 while local time was 990, the offset is 10, so a later
         // local 1500 becomes 1510. Every countdown below gets this same value.
-        int i = (int)(currentDateTime - epochStart).TotalSeconds + serverTimeDifference;
+        int serverNowSeconds = (int)(currentDateTime - epochStart).TotalSeconds + serverTimeDifference;
         if ( transferTimerStart && gameData.clubData.tutorialWins >= 2) {
             // The controllers lose a whole batch interval (just over 0.5 s) per call. From 1, two
             // batches of 0.51 reach -0.02 and trigger an update, so countdowns refresh about once
             // a second. Resetting to 1 throws away the overshoot.
             transferSecController -= timeSinceLastTimerUpdate;
             if (transferSecController <= 0) {
-                updateTransferCountDown(i);
+                updateTransferCountDown(serverNowSeconds);
                 transferSecController = 1;
             }
         }
@@ -191,7 +191,7 @@ public partial class GameManager : MonoBehaviour {
         if ( leaguePackStart && gameData.clubData.tutorialWins >= 2) {
             leaguePackSecController -= timeSinceLastTimerUpdate;
             if (leaguePackSecController <= 0) {
-                updateLeaguePackCountDown(i);
+                updateLeaguePackCountDown(serverNowSeconds);
                 leaguePackSecController = 1;
             }
         }
@@ -199,7 +199,7 @@ public partial class GameManager : MonoBehaviour {
         if ( requestPlayerStart && gameData.clubData.tutorialWins >= 2) {
             requestPlayerSecController -= timeSinceLastTimerUpdate;
             if (requestPlayerSecController <= 0) {
-                updateRequestPlayerCountDown(i);
+                updateRequestPlayerCountDown(serverNowSeconds);
                 requestPlayerSecController = 1;
             }
         }
@@ -207,7 +207,7 @@ public partial class GameManager : MonoBehaviour {
         if ( freePackStart && gameData.clubData.tutorialWins >= 2) {
             freepackSecController -= timeSinceLastTimerUpdate;
             if (freepackSecController <= 0) {
-                updateFreePackCountDown(i);
+                updateFreePackCountDown(serverNowSeconds);
                 freepackSecController = 1;
             }
         }
@@ -216,7 +216,7 @@ public partial class GameManager : MonoBehaviour {
 
             goalpackSecController -= timeSinceLastTimerUpdate;
             if (goalpackSecController <= 0) {
-                updateGoalPackCountDown(i);
+                updateGoalPackCountDown(serverNowSeconds);
                 goalpackSecController = 1;
             }
         }
@@ -226,7 +226,7 @@ public partial class GameManager : MonoBehaviour {
         if ( slotPackStart) {
             slotpackSecController -= timeSinceLastTimerUpdate;
             if (slotpackSecController <= 0) {
-                updateslotPackCountDown(i);
+                updateslotPackCountDown(serverNowSeconds);
                 slotpackSecController = 1;
             }
         }
@@ -251,21 +251,21 @@ public partial class GameManager : MonoBehaviour {
         // push notifications
         if (!matchJustFinished) {          
             // Push notifications start only on a fresh load, not when returning from a match.
-            GameObject obj = GameObject.Find("NotificationManager");
-            if (obj != null) {
-               obj.GetComponent<PushNotifications>().Startup();
+            GameObject notificationManager = GameObject.Find("NotificationManager");
+            if (notificationManager != null) {
+               notificationManager.GetComponent<PushNotifications>().Startup();
             }
         }
 
 
         Util.DebugLog("###GameManager.GetInitialData()");
         // Each request adds a fresh AjaxRequest component to this object.
-        AjaxRequest request_inst = gameObject.AddComponent<AjaxRequest>();
+        AjaxRequest request = gameObject.AddComponent<AjaxRequest>();
         Dictionary<string, string> inputs = new Dictionary<string, string>();
         inputs.Add("postaction", "clubdataunity");
 
 
-        request_inst.Post(inputs, GetInitialDataCallback);
+        request.Post(inputs, GetInitialDataCallback);
     }
 
     public void GetInitialDataCallback(UnityWebRequest response) {
@@ -284,10 +284,10 @@ public partial class GameManager : MonoBehaviour {
         // The server's power-card config is replaced by the locally built ability config.
         configData.configPowerCards = AbilityCatalogue.SetupAbilityConfig();
 
-        int i = (int) (DateTime.UtcNow - epochStart).TotalSeconds;
+        int localNowSeconds = (int) (DateTime.UtcNow - epochStart).TotalSeconds;
         // Offset kept as server minus local seconds, so countdowns follow the server clock even
         // when the device clock is wrong.
-        serverTimeDifference = gameData.serverTime - i;
+        serverTimeDifference = gameData.serverTime - localNowSeconds;
 
         // save the token for later use
         PlayerPrefs.SetString("ASDFLKJASFD2321-O4000zk", configData.configTok);
@@ -352,9 +352,9 @@ public partial class GameManager : MonoBehaviour {
     public void drawTutorialScreens() {
 
         // hide some stuff
-        GameObject ContentInfo = GameObject.Find("MainPacks");
-        ContentInfo.transform.Find("FreePack").gameObject.SetActive(false);
-        ContentInfo.transform.Find("GoalPack").gameObject.SetActive(false);
+        GameObject mainPacks = GameObject.Find("MainPacks");
+        mainPacks.transform.Find("FreePack").gameObject.SetActive(false);
+        mainPacks.transform.Find("GoalPack").gameObject.SetActive(false);
 
         GameObject.Find("MainScreen").transform.Find("Vid-FacebookButtons").gameObject.SetActive(false);
 
