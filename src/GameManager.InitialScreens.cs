@@ -62,10 +62,10 @@ public partial class GameManager : MonoBehaviour {
 
 		// Every child of CardSlots needs a Text somewhere below it. The four PackSlot lines
 		// further down set the same text again by path.
-		foreach (Transform cs in CardSlots.transform)
+		foreach (Transform cardSlot in CardSlots.transform)
 		{
-			Util.DebugLog(cs.gameObject.name);
-			cs.GetComponentInChildren<Text>().text = Translation.GetText("pack-slot");
+			Util.DebugLog(cardSlot.gameObject.name);
+			cardSlot.GetComponentInChildren<Text>().text = Translation.GetText("pack-slot");
 		}
 
 		//This sets up the free pack and the goal pack on the main screen.
@@ -84,9 +84,9 @@ public partial class GameManager : MonoBehaviour {
 		GoalPack.transform.Find("GoalPack-NextInText").GetComponent<Text>().text = Translation.GetText("pack-next-in");
 		GoalPack.transform.Find("GoalPack-ToOpenText").GetComponent<Text>().text = Translation.GetText("pack-to-open");
 		
-		GameObject mainScreenBtn = GameObject.Find("MainScreen"); 
-		GameObject modalBtn = mainScreenBtn.transform.Find("Vid-FacebookButtons").gameObject;
-		mainScreenFacebookBtn = modalBtn.transform.Find("FacebookButton").gameObject;
+		GameObject mainScreen = GameObject.Find("MainScreen"); 
+		GameObject facebookButtons = mainScreen.transform.Find("Vid-FacebookButtons").gameObject;
+		mainScreenFacebookBtn = facebookButtons.transform.Find("FacebookButton").gameObject;
 		DrawMainScreenFacebookButton();
 
 		//Here is where we draw the arena name, level and image.
@@ -180,11 +180,11 @@ public partial class GameManager : MonoBehaviour {
 		GameObject.Find("Shop-PackSlot3").GetComponent<Button>().onClick.AddListener(delegate { buyPack(7, 0, 0); });
 		
 		// This is the same level computed for the arena panel, shown on all three shop pack slots.
-		string pseudoArenaLevelName = Util.GetArenaLevelName(Util.GetArenaLevel(gameData.clubData.gamePoints));
+		string arenaLevelName = Util.GetArenaLevelName(Util.GetArenaLevel(gameData.clubData.gamePoints));
 		
-		GameObject.Find("Shop-PackSlot1").transform.Find("PackSlot1-ArenaName").GetComponent<Text>().text = pseudoArenaLevelName;
-		GameObject.Find("Shop-PackSlot2").transform.Find("PackSlot2-ArenaName").GetComponent<Text>().text = pseudoArenaLevelName;
-		GameObject.Find("Shop-PackSlot3").transform.Find("PackSlot3-ArenaName").GetComponent<Text>().text = pseudoArenaLevelName;
+		GameObject.Find("Shop-PackSlot1").transform.Find("PackSlot1-ArenaName").GetComponent<Text>().text = arenaLevelName;
+		GameObject.Find("Shop-PackSlot2").transform.Find("PackSlot2-ArenaName").GetComponent<Text>().text = arenaLevelName;
+		GameObject.Find("Shop-PackSlot3").transform.Find("PackSlot3-ArenaName").GetComponent<Text>().text = arenaLevelName;
 		
 		GameObject.Find("ShopHeading-Credits").GetComponentInChildren<Text>().text = Translation.GetText("shopScreen-credits").ToUpper();
 		
@@ -507,8 +507,8 @@ public partial class GameManager : MonoBehaviour {
 
 		// This is seconds since epochStart in UTC, with time of day included. It is passed
 		// straight to the goal pack button.
-		int timeNow2 = (int) (System.DateTime.UtcNow - epochStart).TotalSeconds;
-		drawGoalPackButton(timeNow2, true);
+		int secondsNow = (int) (System.DateTime.UtcNow - epochStart).TotalSeconds;
+		drawGoalPackButton(secondsNow, true);
 
 		// This runs only after every timer field and start flag above is set, so that the first
 		// tick sees the new values.
