@@ -16,12 +16,12 @@ public partial class GameManager : MonoBehaviour {
 	public void redrawSquadScreen(bool initStatsDisplay = false) {
 		
 	
-		PlayerData[] tempSquadPlayers = gameData.playerData;
-		Transform tempTransform = GameObject.Find ("SquadScreen").transform.Find("ScrollView").Find("Viewport").Find("Content").Find("TacticsPitchTemplate");
+		PlayerData[] squadPlayers = gameData.playerData;
+		Transform tacticsPitch = GameObject.Find ("SquadScreen").transform.Find("ScrollView").Find("Viewport").Find("Content").Find("TacticsPitchTemplate");
 		squadList = GameObject.Find ("SquadScreen").transform.Find("ScrollView").Find("Viewport").Find("Content").Find("SquadList");
-		Vector2 startPos = (Vector2)squadList.GetComponent<RectTransform>().position;
+		Vector2 startPos = squadList.GetComponent<RectTransform>().position;
 
-		GameObject.Find("SquadCountText").GetComponent<Text>().text = Translation.GetText("card-collection-found") + ": " + tempSquadPlayers.Length.ToString() + "/" + gameData.allPlayerData.Length.ToString();
+		GameObject.Find("SquadCountText").GetComponent<Text>().text = Translation.GetText("card-collection-found") + ": " + squadPlayers.Length.ToString() + "/" + gameData.allPlayerData.Length.ToString();
 		int rowCount =0;
 		int cardCount = 0;
 		int squadCount = 0;
@@ -30,24 +30,24 @@ public partial class GameManager : MonoBehaviour {
 
         bool squadEligible = true;
 
-		setShimmerOnUpgradablePlayers (tempSquadPlayers);
+		setShimmerOnUpgradablePlayers (squadPlayers);
 
 		int tempFormation = gameData.tacticsData.formationID;
 
-		// squadOrder 1 runs five passes, one per card type cq 0 to 4. squadOrder 2 runs nine
+		// squadOrder 1 runs five passes, one per card type 0 to 4. squadOrder 2 runs nine
 		// passes, one per arena level 1 to 9. Any other value runs one pass. Cards are laid out
 		// pass by pass, which gives the sort order.
-		int ctSquadSplitGroup = 1;        
-        int cq = 0;
-        int ctSquadSplitCount = 1;
+		int sortPassCount = 1;        
+        int sortCardType = 0;
+        int sortArenaLevel = 1;
         if (squadOrder > 0)
         {
-            if (squadOrder == 1) ctSquadSplitGroup = 5;
-            else if (squadOrder == 2) ctSquadSplitGroup = 9;
+            if (squadOrder == 1) sortPassCount = 5;
+            else if (squadOrder == 2) sortPassCount = 9;
         }
         else
         {
-            ctSquadSplitGroup = 1;
+            sortPassCount = 1;
         }
 
         // Shared by all passes and by both lineup and bench, so the hand points at the first
@@ -56,35 +56,35 @@ public partial class GameManager : MonoBehaviour {
 
         float tutorialHandCardHeight = 0.0f;
         Vector3 tutorialHandCardPos = new Vector3(0, 0, 0);
-        RectTransform tempRectTransform;
+        RectTransform cardRect;
 
 
-        for (int ctGroup = 0; ctGroup < ctSquadSplitGroup; ctGroup++)
+        for (int sortPass = 0; sortPass < sortPassCount; sortPass++)
         {            
             if (squadOrder == 1)
             {
-                switch (ctGroup)
+                switch (sortPass)
                 {
                     case 0:
-                        cq = 0;
+                        sortCardType = 0;
                         break;
                     case 1:
-                        cq = 1;
+                        sortCardType = 1;
                         break;
                     case 2:
-                        cq = 2;
+                        sortCardType = 2;
                         break;
                     case 3:
-                        cq = 3;
+                        sortCardType = 3;
                         break;
                     case 4:
-                        cq = 4;
+                        sortCardType = 4;
                         break;
                 }
             }
             else if (squadOrder == 2)
             {
-                ctSquadSplitCount = ctGroup + 1;
+                sortArenaLevel = sortPass + 1;
             }
 
             toggleSquadCardsStats(squadViewStats, true, -1);
@@ -92,139 +92,139 @@ public partial class GameManager : MonoBehaviour {
             // These counters step once per player in array order, so they index
             // spawnedTacticsCards and spawnedPlayerCards only if gameData.playerData has the same
             // order and lineup split as the array drawSquadScreen spawned from.
-            int ctTactics = -1;
-            int ctDefault = -1;
+            int tacticsCardIndex = -1;
+            int squadCardIndex = -1;
             // Card type counts for the tournament limits are kept per pass. Lineup cards are only
             // counted in pass 0, so the limits cover the whole lineup once.
             int legendCount=0, eliteCount=0, superbCount=0, standardCount=0;
 
-			for (int i = 0; i < tempSquadPlayers.Length; i++){
+			for (int i = 0; i < squadPlayers.Length; i++){
 	            // The index into the lineup is also the pitch slot, used below as "playerbox" +
-	            // found.
-	            int found = Array.IndexOf(gameData.tacticsData.lineup , tempSquadPlayers[i].playerDataID);
-	            if (found >= 0){
-					ctTactics++;
+	            // lineupIndex.
+	            int lineupIndex = Array.IndexOf(gameData.tacticsData.lineup , squadPlayers[i].playerDataID);
+	            if (lineupIndex >= 0){
+					tacticsCardIndex++;
 				} else {
-					ctDefault++;
+					squadCardIndex++;
 	            }
-				if (found >= 0)  {			
+				if (lineupIndex >= 0)  {			
 	            	// Lineup cards are placed and checked only in the first pass, so sorted passes
 	            	// do not process them again.
-	            	if(ctGroup == 0) {
-	            		spawnedTacticsCards[ctTactics].transform.Find("PlayerWarning").gameObject.SetActive(false);
-	            		Tactics.TogglePlayerCardWobble(spawnedTacticsCards[ctTactics], false);
+	            	if(sortPass == 0) {
+	            		spawnedTacticsCards[tacticsCardIndex].transform.Find("PlayerWarning").gameObject.SetActive(false);
+	            		Tactics.TogglePlayerCardWobble(spawnedTacticsCards[tacticsCardIndex], false);
 		            	if(tournamentMode) {
-							TournamentTypeData tempTournamentTypeData = Tournaments.GetTournamentTypeData(tournamentModeTypeID);
+							TournamentTypeData tournamentType = Tournaments.GetTournamentTypeData(tournamentModeTypeID);
 
 							// A rule value of 0 (or an empty country) means the rule is off. A
 							// lineup card that breaks a rule stays on the pitch but wobbles and
 							// shows its warning.
-							if(tempTournamentTypeData.ruleArenaLevel > 0) {
-								if(tempSquadPlayers[i].arenaLevel > tempTournamentTypeData.ruleArenaLevel) {
-									Tactics.TogglePlayerCardWobble(spawnedTacticsCards[ctTactics], true);
+							if(tournamentType.ruleArenaLevel > 0) {
+								if(squadPlayers[i].arenaLevel > tournamentType.ruleArenaLevel) {
+									Tactics.TogglePlayerCardWobble(spawnedTacticsCards[tacticsCardIndex], true);
 									squadEligible = false;
-									spawnedTacticsCards[ctTactics].transform.Find("PlayerWarning").gameObject.SetActive(true);
+									spawnedTacticsCards[tacticsCardIndex].transform.Find("PlayerWarning").gameObject.SetActive(true);
 								}
 							}
-							if(tempTournamentTypeData.ruleCountry.Length > 0) {
-								if(tempSquadPlayers[i].countryDataID != tempTournamentTypeData.ruleCountry) {
-									Tactics.TogglePlayerCardWobble(spawnedTacticsCards[ctTactics], true);
+							if(tournamentType.ruleCountry.Length > 0) {
+								if(squadPlayers[i].countryDataID != tournamentType.ruleCountry) {
+									Tactics.TogglePlayerCardWobble(spawnedTacticsCards[tacticsCardIndex], true);
 									squadEligible = false;
-									spawnedTacticsCards[ctTactics].transform.Find("PlayerWarning").gameObject.SetActive(true);
+									spawnedTacticsCards[tacticsCardIndex].transform.Find("PlayerWarning").gameObject.SetActive(true);
 								}
 							} 
-							if(tempTournamentTypeData.ruleCardType > 0) {
+							if(tournamentType.ruleCardType > 0) {
 								// ruleCardType is one higher than the card type, so 0 can mean "no
 								// rule". Example: ruleCardType 1 allows only card type 0.
-								if(PlayerFunctions.GetPlayerCardType(tempSquadPlayers[i].rating, "N")+1 != tempTournamentTypeData.ruleCardType) {
-									Tactics.TogglePlayerCardWobble(spawnedTacticsCards[ctTactics], true);
+								if(PlayerFunctions.GetPlayerCardType(squadPlayers[i].rating, "N")+1 != tournamentType.ruleCardType) {
+									Tactics.TogglePlayerCardWobble(spawnedTacticsCards[tacticsCardIndex], true);
 									squadEligible = false;
-									spawnedTacticsCards[ctTactics].transform.Find("PlayerWarning").gameObject.SetActive(true);
+									spawnedTacticsCards[tacticsCardIndex].transform.Find("PlayerWarning").gameObject.SetActive(true);
 								}
 							}
-							if(tempTournamentTypeData.rulePosition > 0) {
-								if(Util.GetPlayerPosition(tempSquadPlayers[i].positionDescription) != tempTournamentTypeData.rulePosition) {
+							if(tournamentType.rulePosition > 0) {
+								if(Util.GetPlayerPosition(squadPlayers[i].positionDescription) != tournamentType.rulePosition) {
 									// Players whose position is 1 are exempt from the position
 									// rule.
-									if(Util.GetPlayerPosition(tempSquadPlayers[i].positionDescription) != 1) {
-										Tactics.TogglePlayerCardWobble(spawnedTacticsCards[ctTactics], true);
+									if(Util.GetPlayerPosition(squadPlayers[i].positionDescription) != 1) {
+										Tactics.TogglePlayerCardWobble(spawnedTacticsCards[tacticsCardIndex], true);
 										squadEligible = false;
-										spawnedTacticsCards[ctTactics].transform.Find("PlayerWarning").gameObject.SetActive(true);
+										spawnedTacticsCards[tacticsCardIndex].transform.Find("PlayerWarning").gameObject.SetActive(true);
 									}
 								}
 							}
-							int cardType = PlayerFunctions.GetPlayerCardType(tempSquadPlayers[i].rating, "N");
+							int cardType = PlayerFunctions.GetPlayerCardType(squadPlayers[i].rating, "N");
 							switch (cardType) {	
 								case 3:
 									legendCount++;
 									// A negative maximum turns the limit off, and 0 allows none.
 									// Lineup players are counted in lineup order, so the first
 									// ones within the limit pass and every later one is flagged.
-									if(tempTournamentTypeData.ruleMaxLegend >= 0) {
-										if(legendCount > tempTournamentTypeData.ruleMaxLegend) {
-											Tactics.TogglePlayerCardWobble(spawnedTacticsCards[ctTactics], true);
+									if(tournamentType.ruleMaxLegend >= 0) {
+										if(legendCount > tournamentType.ruleMaxLegend) {
+											Tactics.TogglePlayerCardWobble(spawnedTacticsCards[tacticsCardIndex], true);
 											squadEligible = false;
-											spawnedTacticsCards[ctTactics].transform.Find("PlayerWarning").gameObject.SetActive(true);
+											spawnedTacticsCards[tacticsCardIndex].transform.Find("PlayerWarning").gameObject.SetActive(true);
 										}
 									}
 									break;
 								case 2:
 									eliteCount++;
-									if(tempTournamentTypeData.ruleMaxElite >= 0) {
-										if(eliteCount > tempTournamentTypeData.ruleMaxElite) {
-											Tactics.TogglePlayerCardWobble(spawnedTacticsCards[ctTactics], true);
+									if(tournamentType.ruleMaxElite >= 0) {
+										if(eliteCount > tournamentType.ruleMaxElite) {
+											Tactics.TogglePlayerCardWobble(spawnedTacticsCards[tacticsCardIndex], true);
 											squadEligible = false;
-											spawnedTacticsCards[ctTactics].transform.Find("PlayerWarning").gameObject.SetActive(true);
+											spawnedTacticsCards[tacticsCardIndex].transform.Find("PlayerWarning").gameObject.SetActive(true);
 										}
 									}
 									break;
 								case 1:
 									superbCount++;
-									if(tempTournamentTypeData.ruleMaxSuperb >= 0) {
-										if(superbCount > tempTournamentTypeData.ruleMaxSuperb) {
-											Tactics.TogglePlayerCardWobble(spawnedTacticsCards[ctTactics], true);
+									if(tournamentType.ruleMaxSuperb >= 0) {
+										if(superbCount > tournamentType.ruleMaxSuperb) {
+											Tactics.TogglePlayerCardWobble(spawnedTacticsCards[tacticsCardIndex], true);
 											squadEligible = false;
-											spawnedTacticsCards[ctTactics].transform.Find("PlayerWarning").gameObject.SetActive(true);
+											spawnedTacticsCards[tacticsCardIndex].transform.Find("PlayerWarning").gameObject.SetActive(true);
 										}
 									}
 									break;
 								case 0:
 									standardCount++;
-									if(tempTournamentTypeData.ruleMaxStandard >= 0) {
-										if(standardCount > tempTournamentTypeData.ruleMaxStandard) {
-											Tactics.TogglePlayerCardWobble(spawnedTacticsCards[ctTactics], true);
+									if(tournamentType.ruleMaxStandard >= 0) {
+										if(standardCount > tournamentType.ruleMaxStandard) {
+											Tactics.TogglePlayerCardWobble(spawnedTacticsCards[tacticsCardIndex], true);
 											squadEligible = false;
-											spawnedTacticsCards[ctTactics].transform.Find("PlayerWarning").gameObject.SetActive(true);
+											spawnedTacticsCards[tacticsCardIndex].transform.Find("PlayerWarning").gameObject.SetActive(true);
 										}
 									}
 									break;
 							}  
 						}
-						spawnedTacticsCards[ctTactics].SetActive(true);
+						spawnedTacticsCards[tacticsCardIndex].SetActive(true);
 						GameManager gameManager = GameObject.Find("GameManager").GetComponent<GameManager>();
-						gameManager.getPlayerImage(spawnedTacticsCards[ctTactics].transform.GetComponent<PlayerCard>().PlayerData.playerDataID, spawnedTacticsCards[ctTactics].transform.Find("ImageHolder").Find("CardTemplate-Image").gameObject, true);
-						spawnedTacticsCards[ctTactics].transform.SetParent(tempTransform.Find("playerbox" + (found).ToString()),false);
-						spawnedTacticsCards[ctTactics].transform.GetComponent<Button>().enabled = true;
-						tempRectTransform = spawnedTacticsCards[ctTactics].transform.GetComponent<RectTransform>();
+						gameManager.getPlayerImage(spawnedTacticsCards[tacticsCardIndex].transform.GetComponent<PlayerCard>().PlayerData.playerDataID, spawnedTacticsCards[tacticsCardIndex].transform.Find("ImageHolder").Find("CardTemplate-Image").gameObject, true);
+						spawnedTacticsCards[tacticsCardIndex].transform.SetParent(tacticsPitch.Find("playerbox" + (lineupIndex).ToString()),false);
+						spawnedTacticsCards[tacticsCardIndex].transform.GetComponent<Button>().enabled = true;
+						cardRect = spawnedTacticsCards[tacticsCardIndex].transform.GetComponent<RectTransform>();
 						// Centres the card inside its pitch slot; the slot's top-left is the
 						// origin.
-						tempRectTransform.anchoredPosition = new Vector2(tempRectTransform.rect.width/2, -tempRectTransform.rect.height/2);
+						cardRect.anchoredPosition = new Vector2(cardRect.rect.width/2, -cardRect.rect.height/2);
 
                         if(tutorialMode) {
 							if(!tutorialDone) {
-								if(PlayerFunctions.IsUpgradeAvailable(tempSquadPlayers[i].level, tempSquadPlayers[i].rating, tempSquadPlayers[i].levelProgress, tempSquadPlayers[i].retired)) {
-									Util.DebugLog("hand to upgrade? " + tempSquadPlayers[i].playerName);
+								if(PlayerFunctions.IsUpgradeAvailable(squadPlayers[i].level, squadPlayers[i].rating, squadPlayers[i].levelProgress, squadPlayers[i].retired)) {
+									Util.DebugLog("hand to upgrade? " + squadPlayers[i].playerName);
 									tutorialHandPlayer = true;
-									GameObject tempTutorialHand = GameObject.Find("SquadScreen").transform.Find("ScrollView").Find("Viewport").Find("Content").Find("Parent-TutorialHand-Player").gameObject;
-									tempTutorialHand.SetActive(true);
-									tutorialHandCardHeight = spawnedTacticsCards[ctTactics].transform.GetComponent<RectTransform>().rect.height;
-									tutorialHandCardPos = spawnedTacticsCards[ctTactics].transform.position;
-									tempTutorialHand.GetComponent<RectTransform>().position = tutorialHandCardPos;
+									GameObject tutorialHand = GameObject.Find("SquadScreen").transform.Find("ScrollView").Find("Viewport").Find("Content").Find("Parent-TutorialHand-Player").gameObject;
+									tutorialHand.SetActive(true);
+									tutorialHandCardHeight = spawnedTacticsCards[tacticsCardIndex].transform.GetComponent<RectTransform>().rect.height;
+									tutorialHandCardPos = spawnedTacticsCards[tacticsCardIndex].transform.position;
+									tutorialHand.GetComponent<RectTransform>().position = tutorialHandCardPos;
 
-									RectTransform tempHandRect = tempTutorialHand.transform.Find("TutorialHand-Player").GetComponent<RectTransform>();
+									RectTransform handRect = tutorialHand.transform.Find("TutorialHand-Player").GetComponent<RectTransform>();
 									// The hand sits 15 units left of the lineup card and 10 units
 									// below its bottom edge.
-									tempHandRect.anchoredPosition = new Vector2(tempHandRect.anchoredPosition.x-15.0f, -tutorialHandCardHeight-10.0f);
+									handRect.anchoredPosition = new Vector2(handRect.anchoredPosition.x-15.0f, -tutorialHandCardHeight-10.0f);
 								
 
 									tutorialDone=true;
@@ -236,51 +236,51 @@ public partial class GameManager : MonoBehaviour {
 	            }
 	            else {
 					if(tournamentMode) {
-						TournamentTypeData tempTournamentTypeData = Tournaments.GetTournamentTypeData(tournamentModeTypeID);
+						TournamentTypeData tournamentType = Tournaments.GetTournamentTypeData(tournamentModeTypeID);
 
-						if(tempTournamentTypeData.ruleArenaLevel > 0) {
-							if(tempSquadPlayers[i].arenaLevel > tempTournamentTypeData.ruleArenaLevel) {
+						if(tournamentType.ruleArenaLevel > 0) {
+							if(squadPlayers[i].arenaLevel > tournamentType.ruleArenaLevel) {
 								// Bench cards that break a tournament rule are hidden, and
 								// continue skips them, so they take no grid slot.
-								spawnedPlayerCards[ctDefault].SetActive(false);
+								spawnedPlayerCards[squadCardIndex].SetActive(false);
 								continue;
 							}
 						}
-						if(tempTournamentTypeData.ruleCountry.Length > 0) {
-							if(tempSquadPlayers[i].countryDataID != tempTournamentTypeData.ruleCountry) {
-								spawnedPlayerCards[ctDefault].SetActive(false);
+						if(tournamentType.ruleCountry.Length > 0) {
+							if(squadPlayers[i].countryDataID != tournamentType.ruleCountry) {
+								spawnedPlayerCards[squadCardIndex].SetActive(false);
 								continue;
 							}
 						} 
-						if(tempTournamentTypeData.ruleCardType > 0) {
-							if(PlayerFunctions.GetPlayerCardType(tempSquadPlayers[i].rating, "N")+1 != tempTournamentTypeData.ruleCardType) {
-								spawnedPlayerCards[ctDefault].SetActive(false);
+						if(tournamentType.ruleCardType > 0) {
+							if(PlayerFunctions.GetPlayerCardType(squadPlayers[i].rating, "N")+1 != tournamentType.ruleCardType) {
+								spawnedPlayerCards[squadCardIndex].SetActive(false);
 								continue;
 							}
 						}
-						if(tempTournamentTypeData.rulePosition > 0) {
-							if(Util.GetPlayerPosition(tempSquadPlayers[i].positionDescription) != tempTournamentTypeData.rulePosition) {
-								if(Util.GetPlayerPosition(tempSquadPlayers[i].positionDescription) != 1) {
-									spawnedPlayerCards[ctDefault].SetActive(false);
+						if(tournamentType.rulePosition > 0) {
+							if(Util.GetPlayerPosition(squadPlayers[i].positionDescription) != tournamentType.rulePosition) {
+								if(Util.GetPlayerPosition(squadPlayers[i].positionDescription) != 1) {
+									spawnedPlayerCards[squadCardIndex].SetActive(false);
 									continue;
 								}
 							}
 						}
 					}
 					// && binds tighter than ||: under squadOrder 1 the card type must equal this
-					// pass's cq, and under other orders every card passes. The check on the next
+					// pass's card type, and under other orders every card passes. The check on the next
 					// line works the same way for arena level under squadOrder 2.
-					if(cq == PlayerFunctions.GetPlayerCardType(tempSquadPlayers[i].rating, tempSquadPlayers[i].retired) && squadOrder == 1 || squadOrder != 1)
+					if(sortCardType == PlayerFunctions.GetPlayerCardType(squadPlayers[i].rating, squadPlayers[i].retired) && squadOrder == 1 || squadOrder != 1)
                     {
-						if (ctSquadSplitCount == tempSquadPlayers[i].arenaLevel && squadOrder == 2 || squadOrder != 2)
+						if (sortArenaLevel == squadPlayers[i].arenaLevel && squadOrder == 2 || squadOrder != 2)
 						{
-                            int tempPos = Util.GetPlayerPosition(tempSquadPlayers[i].positionDescription);
+                            int playerPosition = Util.GetPlayerPosition(squadPlayers[i].positionDescription);
                             // squadFilter 0 shows every position.
-                            if (tempPos == squadFilter || squadFilter == 0)
+                            if (playerPosition == squadFilter || squadFilter == 0)
                             {
-								spawnedPlayerCards[ctDefault].SetActive(true);
-								spawnedPlayerCards[ctDefault].transform.GetComponent<Button>().enabled = true;
-								spawnedPlayerCards[ctDefault].transform.Find("NewCard").Find("NewCardText").GetComponent<Text>().text= Translation.GetText("new-card").ToUpper();
+								spawnedPlayerCards[squadCardIndex].SetActive(true);
+								spawnedPlayerCards[squadCardIndex].transform.GetComponent<Button>().enabled = true;
+								spawnedPlayerCards[squadCardIndex].transform.Find("NewCard").Find("NewCardText").GetComponent<Text>().text= Translation.GetText("new-card").ToUpper();
 							
 								// The grid is three cards per row, 125 units apart, with rows 180
 								// units apart. cardCount carries across passes, so groups follow
@@ -291,37 +291,37 @@ public partial class GameManager : MonoBehaviour {
 									cardPosY = -(180*rowCount);
 									cardPosX = 0;	    
 									cardCount=0;	
-									tempRectTransform = spawnedPlayerCards[ctDefault].transform.GetComponent<RectTransform>();
-									tempRectTransform.anchoredPosition = new Vector2(startPos.x+tempRectTransform.rect.width/2, cardPosY - tempRectTransform.rect.height / 2);	    	
+									cardRect = spawnedPlayerCards[squadCardIndex].transform.GetComponent<RectTransform>();
+									cardRect.anchoredPosition = new Vector2(startPos.x+cardRect.rect.width/2, cardPosY - cardRect.rect.height / 2);	    	
 								}
 								cardPosX = 125*cardCount;	
 
-								tempRectTransform = spawnedPlayerCards[ctDefault].transform.GetComponent<RectTransform>();
-								tempRectTransform.SetParent(squadList);	
-								tempRectTransform.anchoredPosition = new Vector2(cardPosX + tempRectTransform.rect.width / 2, cardPosY - tempRectTransform.rect.height / 2);
+								cardRect = spawnedPlayerCards[squadCardIndex].transform.GetComponent<RectTransform>();
+								cardRect.SetParent(squadList);	
+								cardRect.anchoredPosition = new Vector2(cardPosX + cardRect.rect.width / 2, cardPosY - cardRect.rect.height / 2);
 
-								if(tempSquadPlayers[i].newPlayer == 1) {
-									spawnedPlayerCards[ctDefault].transform.Find("NewCard").gameObject.SetActive(true);
-									spawnedPlayerCards[ctDefault].transform.Find("CardTemplate-ProgressBar/CardTemplateProgressBar(Clone)/CardTemplate-LevelProgress").gameObject.SetActive(false);
+								if(squadPlayers[i].newPlayer == 1) {
+									spawnedPlayerCards[squadCardIndex].transform.Find("NewCard").gameObject.SetActive(true);
+									spawnedPlayerCards[squadCardIndex].transform.Find("CardTemplate-ProgressBar/CardTemplateProgressBar(Clone)/CardTemplate-LevelProgress").gameObject.SetActive(false);
 								}  
 
 
                                 if(tutorialMode) {
 									if(!tutorialDone) {
-										if(PlayerFunctions.IsUpgradeAvailable(tempSquadPlayers[i].level, tempSquadPlayers[i].rating, tempSquadPlayers[i].levelProgress, tempSquadPlayers[i].retired)) {
-											Util.DebugLog("hand to upgrade? " + tempSquadPlayers[i].playerName);
+										if(PlayerFunctions.IsUpgradeAvailable(squadPlayers[i].level, squadPlayers[i].rating, squadPlayers[i].levelProgress, squadPlayers[i].retired)) {
+											Util.DebugLog("hand to upgrade? " + squadPlayers[i].playerName);
 											tutorialHandPlayer = true;
-											GameObject tempTutorialHand = GameObject.Find("SquadScreen").transform.Find("ScrollView").Find("Viewport").Find("Content").Find("Parent-TutorialHand-Player").gameObject;
-											tempTutorialHand.SetActive(true);
-											tutorialHandCardHeight = spawnedPlayerCards[ctDefault].transform.GetComponent<RectTransform>().rect.height;
-											tutorialHandCardPos = spawnedPlayerCards[ctDefault].transform.position;
-											tempTutorialHand.GetComponent<RectTransform>().position = tutorialHandCardPos;
+											GameObject tutorialHand = GameObject.Find("SquadScreen").transform.Find("ScrollView").Find("Viewport").Find("Content").Find("Parent-TutorialHand-Player").gameObject;
+											tutorialHand.SetActive(true);
+											tutorialHandCardHeight = spawnedPlayerCards[squadCardIndex].transform.GetComponent<RectTransform>().rect.height;
+											tutorialHandCardPos = spawnedPlayerCards[squadCardIndex].transform.position;
+											tutorialHand.GetComponent<RectTransform>().position = tutorialHandCardPos;
 
-											RectTransform tempHandRect = tempTutorialHand.transform.Find("TutorialHand-Player").GetComponent<RectTransform>();
+											RectTransform handRect = tutorialHand.transform.Find("TutorialHand-Player").GetComponent<RectTransform>();
 											// On the bench the hand sits half a card's height down
 											// from the card's position, without the lineup's
 											// offsets.
-											tempHandRect.anchoredPosition = new Vector2(tempHandRect.anchoredPosition.x, -tutorialHandCardHeight/2);
+											handRect.anchoredPosition = new Vector2(handRect.anchoredPosition.x, -tutorialHandCardHeight/2);
 										
 
 											tutorialDone=true;
@@ -334,7 +334,7 @@ public partial class GameManager : MonoBehaviour {
 							}
                             else
                             {
-                                spawnedPlayerCards[ctDefault].SetActive(false);
+                                spawnedPlayerCards[squadCardIndex].SetActive(false);
                             }
 						} 
 					}
@@ -431,11 +431,11 @@ public partial class GameManager : MonoBehaviour {
 		// even when no cards are spawned.
 		if(gameCanvas==null) return;
 		
-		Transform GameController = gameCanvas.transform.Find("ScreenScroller");
+		Transform screenScroller = gameCanvas.transform.Find("ScreenScroller");
 		
-		if(GameController==null) return;
+		if(screenScroller==null) return;
 
-		Transform tempTransform = GameObject.Find ("SquadScreen").transform.Find("ScrollView").Find("Viewport").Find("Content").Find("TacticsPitchTemplate");
+		Transform tacticsPitch = GameObject.Find ("SquadScreen").transform.Find("ScrollView").Find("Viewport").Find("Content").Find("TacticsPitchTemplate");
 		squadList = GameObject.Find ("SquadScreen").transform.Find("ScrollView").Find("Viewport").Find("Content").Find("SquadList");
 
 		Tactics MyTactics = GameObject.Find("GameManager").GetComponent<Tactics>();
@@ -458,7 +458,7 @@ public partial class GameManager : MonoBehaviour {
 		spawnedTacticsCards = new List<GameObject>();
 		Util.DebugLog ("Tactics = " + gameData.tacticsData.lineup.Length);
 		
-		int found = -1;
+		int lineupIndex = -1;
 		int tacticsCount = 0, squadCount = 0;
 
 		// Lineup cards are first parented to the pitch template and moved into their playerbox
@@ -466,20 +466,20 @@ public partial class GameManager : MonoBehaviour {
 		// relies on.
 		for (int i = 0; i < squadPlayers.Length; i++){ 
             RectTransform tempRectTransform;
-            found = Array.IndexOf(gameData.tacticsData.lineup , squadPlayers[i].playerDataID);
-			if (found >= 0) {
+            lineupIndex = Array.IndexOf(gameData.tacticsData.lineup , squadPlayers[i].playerDataID);
+			if (lineupIndex >= 0) {
 
-				spawnedTacticsCards.Add((GameObject)(Instantiate(TacticPlayerCard)));
+				spawnedTacticsCards.Add(Instantiate(TacticPlayerCard));
 				spawnedTacticsCards[tacticsCount].name = "tactics" + squadPlayers[i].playerDataID.ToString();
 				spawnedTacticsCards[tacticsCount].GetComponent<PlayerCard>().PlayerData = squadPlayers[i];
 				spawnedTacticsCards[tacticsCount].GetComponent<PlayerCard>().FillPlayerCard(PlayerCardType.TacticsPlayer, false);
-				spawnedTacticsCards[tacticsCount].transform.SetParent(tempTransform,false);
+				spawnedTacticsCards[tacticsCount].transform.SetParent(tacticsPitch,false);
 	            tempRectTransform = spawnedTacticsCards[tacticsCount].transform.GetComponent<RectTransform>();
 	            tempRectTransform.anchoredPosition = new Vector2(tempRectTransform.rect.width / 2, -tempRectTransform.rect.height / 2);
 	            tacticsCount++;
 	        }
 	        else {
-	            spawnedPlayerCards.Add((GameObject)(Instantiate(PlayerCard)));
+	            spawnedPlayerCards.Add(Instantiate(PlayerCard));
 	            spawnedPlayerCards[squadCount].name = "squad" + squadPlayers[i].playerDataID.ToString();
 	            spawnedPlayerCards[squadCount].GetComponent<PlayerCard>().PlayerData = squadPlayers[i];
 	            spawnedPlayerCards[squadCount].GetComponent<PlayerCard>().FillPlayerCard(PlayerCardType.SquadPlayer, false);
@@ -513,21 +513,21 @@ public partial class GameManager : MonoBehaviour {
             // Seconds since epochStart, shifted by serverTimeDifference so the stored start time
             // is on the server's clock. It is written locally at once and replaced by the server's
             // values when startPackSlotCallback runs.
-            int secondsDiff = (int)(DateTime.UtcNow - epochStart).TotalSeconds + serverTimeDifference;
+            int serverNowSeconds = (int)(DateTime.UtcNow - epochStart).TotalSeconds + serverTimeDifference;
 			// Only slots 1 to 4 store a start time; any other number stores nothing but is still
 			// posted as "ps".
 			switch (packSlot){
 				case 1:
-					gameData.clubData.slot1PackDate = secondsDiff;
+					gameData.clubData.slot1PackDate = serverNowSeconds;
 					break;
 				case 2:
-					gameData.clubData.slot2PackDate = secondsDiff;
+					gameData.clubData.slot2PackDate = serverNowSeconds;
 					break;
 				case 3:
-					gameData.clubData.slot3PackDate = secondsDiff;
+					gameData.clubData.slot3PackDate = serverNowSeconds;
 					break;
 				case 4:
-					gameData.clubData.slot4PackDate = secondsDiff;
+					gameData.clubData.slot4PackDate = serverNowSeconds;
 					break;
 			}
 			// Keeps the slot display paused until the server answers; startPackSlotCallback clears
