@@ -39,8 +39,8 @@ public partial class GameManager : MonoBehaviour
         gameData.packData.rewardCount += 1;
       }
 
-      GameObject Canvas = GameObject.Find( "OverlayCanvas" );
-      GameObject topBar2 = Canvas.transform.Find( "TopBar2(Clone)" ).gameObject;
+      GameObject overlayCanvas = GameObject.Find( "OverlayCanvas" );
+      GameObject topBar2 = overlayCanvas.transform.Find( "TopBar2(Clone)" ).gameObject;
       GameObject topBarLayer2 = topBar2.transform.Find( "TopBarLayer2" ).gameObject;
       GameObject topBarCashText= topBarLayer2.transform.Find( "TopBarCashText" ).gameObject;
       topBarCashText.GetComponent<Text>().text = Util.NumberFormatter(gameData.clubData.cash);
@@ -95,16 +95,16 @@ public partial class GameManager : MonoBehaviour
   {
     // The lineup is only posted when no MatchCanvas exists, so starting a match after that canvas
     // is up skips the save.
-    bool inMatch = GameObject.Find("MatchCanvas") != null;
+    bool matchCanvasShown = GameObject.Find("MatchCanvas") != null;
     //but if we are spectating a match, don't save the tactics!
-    if (!inMatch) {
+    if (!matchCanvasShown) {
       // Each save adds another AjaxRequest component to this object.
-      AjaxRequest cacheLeagueTablesRequest = gameObject.AddComponent<AjaxRequest>();
-      Dictionary<string, string> cacheLeagueTablesRequestParams = new Dictionary<string, string>();
-      cacheLeagueTablesRequestParams.Add("postaction", "saveLineup");
-      cacheLeagueTablesRequestParams.Add("tacticsdata", JsonUtility.ToJson( gameData.tacticsData));
+      AjaxRequest saveLineupRequest = gameObject.AddComponent<AjaxRequest>();
+      Dictionary<string, string> saveLineupParams = new Dictionary<string, string>();
+      saveLineupParams.Add("postaction", "saveLineup");
+      saveLineupParams.Add("tacticsdata", JsonUtility.ToJson( gameData.tacticsData));
 
-      cacheLeagueTablesRequest.Post(cacheLeagueTablesRequestParams, new AjaxRequestWWWCallback(SaveTacticsCallback));
+      saveLineupRequest.Post(saveLineupParams, new AjaxRequestWWWCallback(SaveTacticsCallback));
     }
   }
 
@@ -161,11 +161,11 @@ public partial class GameManager : MonoBehaviour
     RectTransform tutorialProgressBarRect = tutorialProgressBar.GetComponent<RectTransform>() ;
     RectTransform tutorialProgressBarRectInner = tutorialProgressBar.transform.Find("Tutorial-ProgressInner").GetComponent<RectTransform>();
     var progressBarFullLength =  tutorialProgressBarRect.GetComponent<RectTransform>().rect.width;
-    float tutorialPercentageComplete = (float) 1;
+    float tutorialPercentageComplete = 1f;
     // Progress is out of 2 stages, so 1 fills half the bar. Values of 2 or more are capped at 0.96
     // so the bar never looks completely full.
     tutorialPercentageComplete =  ((float) progress)/ 2;
-    tutorialPercentageComplete = (tutorialPercentageComplete >= (float) 1) ? 0.96f : (float) tutorialPercentageComplete;
+    tutorialPercentageComplete = (tutorialPercentageComplete >= 1f) ? 0.96f : tutorialPercentageComplete;
     tutorialProgressBarRectInner.sizeDelta = new Vector2(progressBarFullLength * tutorialPercentageComplete, tutorialProgressBarRectInner.sizeDelta.y);
     // The SpriteRenderer is resized alongside the RectTransform because the inner bar is drawn by
     // the sprite.
@@ -284,8 +284,8 @@ public partial class GameManager : MonoBehaviour
     statsPanelRect.anchoredPosition=new Vector2(0, -statsPanelRect.rect.height/2);
     Animator statsPanelAnimator = endMatchScreenStatsPanel.GetComponent<Animator>();
 
-    string homeStatPr, awayStatPr;
-    float homeStat1, awayStat2;
+    string homeStatText, awayStatText;
+    float homePercent, awayPercent;
     Transform fireworksHome, fireworksAway;
 
     var fireworksHomeRef = endMatchScreenStatsPanel.transform.Find( "FireWorksHomeController/Fireworks Home" ).GetComponent<ParticleSystem>().main;
@@ -300,24 +300,24 @@ public partial class GameManager : MonoBehaviour
       var possessionPercentageHome = System.Math.Round(homeStat * 100);
       var possessionPercentageAway =  System.Math.Round(awayStat * 100);
 
-      homeStat1 = (int) possessionPercentageHome;
-      awayStat2 = (int) possessionPercentageAway;
+      homePercent = (int) possessionPercentageHome;
+      awayPercent = (int) possessionPercentageAway;
 
-      homeStatPr=homeStat1.ToString();
-      awayStatPr = awayStat2.ToString();
+      homeStatText=homePercent.ToString();
+      awayStatText = awayPercent.ToString();
     }
     else {
-      homeStatPr = homeStat.ToString();
-      awayStatPr = awayStat.ToString();
+      homeStatText = homeStat.ToString();
+      awayStatText = awayStat.ToString();
     }
 
     if (displayPercentSymbol) {
-      homeStatPr += "%";
-      awayStatPr += "%";
+      homeStatText += "%";
+      awayStatText += "%";
     }
 
-    endMatchScreenStatsPanel.transform.Find( "HomeStat" ).GetComponent<Text>().text = homeStatPr;
-    endMatchScreenStatsPanel.transform.Find( "AwayStat" ).GetComponent<Text>().text = awayStatPr;
+    endMatchScreenStatsPanel.transform.Find( "HomeStat" ).GetComponent<Text>().text = homeStatText;
+    endMatchScreenStatsPanel.transform.Find( "AwayStat" ).GetComponent<Text>().text = awayStatText;
     endMatchScreenStatsPanel.transform.Find( "Name" ).GetComponent<Text>().text = title;
 
     float ratio = 0.5f;
@@ -342,31 +342,31 @@ public partial class GameManager : MonoBehaviour
     float panelWidth=endMatchScreenStatsPanel.GetComponent<RectTransform>().rect.width;
     // With a 400-wide panel and a 0.75 ratio the bars are 301 and 101 wide. The extra unit on each
     // likely hides a seam between them.
-    float drawVal1 = (panelWidth * ratio)+1;
-    float drawVal2 =(panelWidth *(1 - ratio))+1;
+    float homeBarWidth = (panelWidth * ratio)+1;
+    float awayBarWidth =(panelWidth *(1 - ratio))+1;
 
 
     RectTransform homeProportionRect = endMatchScreenStatsPanel.transform.Find( "HomeProportion" ).GetComponent<RectTransform>();
     RectTransform awayProportionRect = endMatchScreenStatsPanel.transform.Find( "AwayProportion" ).GetComponent<RectTransform>();
 
-    homeProportionRect.sizeDelta = new Vector2(drawVal1, homeProportionRect.sizeDelta.y);
-    awayProportionRect.sizeDelta = new Vector2(drawVal2, awayProportionRect.sizeDelta.y);
+    homeProportionRect.sizeDelta = new Vector2(homeBarWidth, homeProportionRect.sizeDelta.y);
+    awayProportionRect.sizeDelta = new Vector2(awayBarWidth, awayProportionRect.sizeDelta.y);
     // Each bar is offset by half its width from the shared anchor, so the home bar grows one way
     // and the away bar the other from the dividing point.
     homeProportionRect.anchoredPosition = new Vector2(homeProportionRect.rect.width/2, 0);
     awayProportionRect.anchoredPosition = new Vector2(-(awayProportionRect.rect.width/2), 0);
 
-    MPClubData draw1clubData = gameData.mpData.GetHomeClubData();
-    KitData drawKitData1 = GetKitData( draw1clubData.kitID);
+    MPClubData homeClubData = gameData.mpData.GetHomeClubData();
+    KitData homeKitData = GetKitData( homeClubData.kitID);
 
-    MPClubData draw2clubData = gameData.mpData.GetAwayClubData();
-    KitData drawKitData2 = GetKitData( draw2clubData.kitID);
+    MPClubData awayClubData = gameData.mpData.GetAwayClubData();
+    KitData awayKitData = GetKitData( awayClubData.kitID);
 
-    homeProportionRect.GetComponent<Image>().color = Util.HexToColour( drawKitData1.TextColour);
-    awayProportionRect.GetComponent<Image>().color = Util.HexToColour( drawKitData2.TextColour );
+    homeProportionRect.GetComponent<Image>().color = Util.HexToColour( homeKitData.TextColour);
+    awayProportionRect.GetComponent<Image>().color = Util.HexToColour( awayKitData.TextColour );
 
-    fireworksHomeRef.startColor = Util.HexToColour( drawKitData1.TextColour);
-    fireworksAwayRef.startColor = Util.HexToColour( drawKitData2.TextColour );
+    fireworksHomeRef.startColor = Util.HexToColour( homeKitData.TextColour);
+    fireworksAwayRef.startColor = Util.HexToColour( awayKitData.TextColour );
 
     RectTransform homeFireworksController = endMatchScreenStatsPanel.transform.Find( "FireWorksHomeController" ).GetComponent<RectTransform>();
     RectTransform awayFireworksController = endMatchScreenStatsPanel.transform.Find( "FireWorksAwayController" ).GetComponent<RectTransform>();
@@ -481,12 +481,12 @@ public partial class GameManager : MonoBehaviour
     int homeScore = gameData.mpData.finalHomeScore;
     int awayScore = gameData.mpData.finalAwayScore;
 
-    MatchPenaltiesBars penaltyBarsFound = GameObject.Find("MatchCanvas/PenaltiesHeader").GetComponent<MatchPenaltiesBars>();
+    MatchPenaltiesBars penaltyBars = GameObject.Find("MatchCanvas/PenaltiesHeader").GetComponent<MatchPenaltiesBars>();
 
     // A level match is won in the shoot-out (the coin toss only chose who kicked first): 0 home,
     // 1 away, -1 none (the draw text).
-    int[] penaltyScore = penaltyBarsFound.GetHomeAndAwayScore();
-    int levelWinner = !penaltyBarsFound.WentToPenalties() ? -1 : penaltyScore[0] > penaltyScore[1] ? 0 : 1;
+    int[] penaltyScore = penaltyBars.GetHomeAndAwayScore();
+    int levelWinner = !penaltyBars.WentToPenalties() ? -1 : penaltyScore[0] > penaltyScore[1] ? 0 : 1;
     if( (homeScore > awayScore) || (levelWinner == 0) ) {
       awayWinText.SetActive(false);
       drawText.SetActive(false);
@@ -510,11 +510,11 @@ public partial class GameManager : MonoBehaviour
 
     GameObject penaltyTotalGameobject =  endMatchScreenObj.transform.Find("PenaltiesScore").gameObject;
 
-    // penaltyBarsFound was already dereferenced in the winner test above, so this null check
+    // penaltyBars was already dereferenced in the winner test above, so this null check
     // cannot stop an exception from that earlier line.
-    if ( penaltyBarsFound != null) {
-      if ( penaltyBarsFound.WentToPenalties() ) {
-        int[] penaltyTotal =penaltyBarsFound.GetHomeAndAwayScore();
+    if ( penaltyBars != null) {
+      if ( penaltyBars.WentToPenalties() ) {
+        int[] penaltyTotal =penaltyBars.GetHomeAndAwayScore();
         penaltyTotalGameobject.GetComponent<Text>().text = "(" + penaltyTotal[0] + " - "+ penaltyTotal[1] + ")";
 
 }
@@ -527,20 +527,20 @@ else {
   penaltyTotalGameobject.SetActive( false );
 }
 
-MPClubData teamClubData1 = gameData.mpData.GetHomeClubData();
-KitData drawKitData1 = GetKitData( teamClubData1.kitID);
+MPClubData homeTeamClubData = gameData.mpData.GetHomeClubData();
+KitData homeKitData = GetKitData( homeTeamClubData.kitID);
 
-MPClubData teamClubData2 = gameData.mpData.GetAwayClubData();
-KitData drawKitData2 = GetKitData( teamClubData2.kitID);
+MPClubData awayTeamClubData = gameData.mpData.GetAwayClubData();
+KitData awayKitData = GetKitData( awayTeamClubData.kitID);
 
-homePanel.GetComponent<SpriteRenderer>().color = Util.HexToColour( drawKitData1.TextColour );
-awayPanel.GetComponent<SpriteRenderer>().color = Util.HexToColour( drawKitData2.TextColour );
+homePanel.GetComponent<SpriteRenderer>().color = Util.HexToColour( homeKitData.TextColour );
+awayPanel.GetComponent<SpriteRenderer>().color = Util.HexToColour( awayKitData.TextColour );
 
 var fireWorksHomeRef = homeWinText.transform.Find("Fireworks").GetComponent<ParticleSystem>().main;
-fireWorksHomeRef.startColor = Util.HexToColour( drawKitData1.TextColour);
+fireWorksHomeRef.startColor = Util.HexToColour( homeKitData.TextColour);
 
 var fireWorksAwayRef = awayWinText.transform.Find("Fireworks").GetComponent<ParticleSystem>().main;
-fireWorksAwayRef.startColor = Util.HexToColour( drawKitData2.TextColour );
+fireWorksAwayRef.startColor = Util.HexToColour( awayKitData.TextColour );
 
 GameObject adsButton = endMatchScreenObj.transform.Find("BottomPanel").transform.Find("AdsButtonEndMatch").gameObject;
 adsButton.SetActive(false);
@@ -684,15 +684,15 @@ else {
     // The higher score is taken as the user's on a win and the lower as the opponent's on a loss.
     // For example, 3-1 gives goalsJustScored 3 on a win and 1 on a loss. On a level score both are
     // the away score.
-    int myScore = (homeScoreInt > awayScoreInt) ? homeScoreInt : awayScoreInt;
-    int oppoScore = (homeScoreInt > awayScoreInt) ? awayScoreInt : homeScoreInt;
+    int higherScore = (homeScoreInt > awayScoreInt) ? homeScoreInt : awayScoreInt;
+    int lowerScore = (homeScoreInt > awayScoreInt) ? awayScoreInt : homeScoreInt;
 
     if (gameData.mpData.result == MatchResult.Win) {
-      goalsJustScored = myScore;
+      goalsJustScored = higherScore;
 
     }
     else {
-      goalsJustScored = oppoScore;
+      goalsJustScored = lowerScore;
     }
 
     // Goal-pack state and level are snapshotted before the server's new values arrive, so the
