@@ -89,15 +89,15 @@ public partial class GameManager : MonoBehaviour
 		rejoiningMatchAfterDisconnection = true;
 	}
 
-	IEnumerator updateIntTextAnimationCoins(float delayTime, int startAmount, int endAmount, float time, GameObject componentName)
+	IEnumerator updateIntTextAnimationCoins(float delayTime, int startAmount, int endAmount, float time, GameObject textObject)
 	{
 		yield return new WaitForSeconds(delayTime);
-		Util.updateIntTextAnimationCoins(startAmount, endAmount, time, componentName);
+		Util.updateIntTextAnimationCoins(startAmount, endAmount, time, textObject);
 	}
-	public IEnumerator updateIntTextAnimation(float delayTime, int startAmount, int endAmount, float time, GameObject componentName)
+	public IEnumerator updateIntTextAnimation(float delayTime, int startAmount, int endAmount, float time, GameObject textObject)
 	{
 		yield return new WaitForSeconds(delayTime);
-		Util.updateIntTextAnimation(startAmount, endAmount, time, componentName);
+		Util.updateIntTextAnimation(startAmount, endAmount, time, textObject);
 	}
 	//pack
 	public void OpenPackScreenCloseButton()
@@ -124,7 +124,7 @@ public partial class GameManager : MonoBehaviour
 
 		// Tilt counter runs from rewardCount-1 down to 0, so the first card created gets the
 		// largest rotation. Example: rewardCount 4 gives 9, 6, 3 and 0 degrees.
-		int orderInLayerNum = gameData.packData.rewardCount-1;
+		int tiltStep = gameData.packData.rewardCount-1;
 		if(initialPack)
 		{
 			// An initial pack treats every owned player as a progress player and indexes
@@ -146,12 +146,12 @@ public partial class GameManager : MonoBehaviour
 				addedPlayersNum--;
 				// IndexOf returns -1 when the ID is not in playerDataIDs, and playerData[-1] then
 				// throws.
-				int key = System.Array.IndexOf(gameData.playerDataIDs, gameData.packData.addedPlayers[gameData.packData.addedPlayersNum - 1 - addedPlayersNum]);
-				PlayerData playerData = gameData.playerData[key];
-				GameObject playerCardObj = Instantiate(PlayerCardLarge, openPackScreenTemp.transform.Find("OpenPackScreen-CardStack").Find("CardStackHolder"), false) as GameObject;
+				int playerIndex = System.Array.IndexOf(gameData.playerDataIDs, gameData.packData.addedPlayers[gameData.packData.addedPlayersNum - 1 - addedPlayersNum]);
+				PlayerData playerData = gameData.playerData[playerIndex];
+				GameObject playerCardObj = Instantiate(PlayerCardLarge, openPackScreenTemp.transform.Find("OpenPackScreen-CardStack").Find("CardStackHolder"), false);
 			    RectTransform rect = playerCardObj.transform.GetComponent<RectTransform>();
 				rect.anchoredPosition = new Vector2(rect.rect.width/2, -(rect.rect.height/2));
-				rect.localEulerAngles = new Vector3(0f,0f,orderInLayerNum*3);
+				rect.localEulerAngles = new Vector3(0f,0f,tiltStep*3);
 				playerCardObj.transform.Find("CardTemplate-Background/Shadow").GetComponent<SpriteRenderer>().sortingOrder = order+1;
 				playerCardObj.transform.Find("CardTemplate-Background").GetComponent<SpriteRenderer>().sortingOrder = order+2;
 				playerCardObj.transform.Find("CardTemplate-Image").GetComponent<SpriteRenderer>().sortingOrder = order+3;
@@ -162,19 +162,19 @@ public partial class GameManager : MonoBehaviour
 				playerCardObj.transform.Find("CardTemplate-Name").gameObject.SetActive(false);
 				playerCardObj.transform.Find("CardTemplate-Position").gameObject.SetActive(false);
 
-				string barColour = SM.Player.PlayerFunctions.PlayerFunctions.GetPlayerCardColour(gameData.playerData[key].rating, "N");
+				string barColour = SM.Player.PlayerFunctions.PlayerFunctions.GetPlayerCardColour(gameData.playerData[playerIndex].rating, "N");
 				Color theColor = Util.HexToColour(barColour);
 
 				addPlayerToSpawnedArray(playerData.playerDataID, true);
 			}
 			else if(levelProgressPlayersNum >0)
 			{
-				int key = 0;
+				int playerIndex = 0;
 				if(initialPack)
 				{
 					// Card i holds playerData[i]: openInitialPack reveals card c with playerData[c].
 					levelProgressPlayersNum--;
-					key = gameData.playerDataIDs.Length - 1 - levelProgressPlayersNum;
+					playerIndex = gameData.playerDataIDs.Length - 1 - levelProgressPlayersNum;
 				}
 				else
 				{
@@ -182,15 +182,15 @@ public partial class GameManager : MonoBehaviour
 					// branch. Example: total 3 gives progressIndex 0, 1, 2.
 					int progressIndex = gameData.packData.levelProgressPlayersNum - levelProgressPlayersNum;
 					levelProgressPlayersNum--;
-					key = System.Array.IndexOf(gameData.playerDataIDs, gameData.packData.levelProgressPlayers[progressIndex]);
+					playerIndex = System.Array.IndexOf(gameData.playerDataIDs, gameData.packData.levelProgressPlayers[progressIndex]);
 				}
-				PlayerData playerData = gameData.playerData[key];
+				PlayerData playerData = gameData.playerData[playerIndex];
 
-				GameObject playerCardObj = Instantiate(PlayerCardLarge, openPackScreenTemp.transform.Find("OpenPackScreen-CardStack").Find("CardStackHolder"), false) as GameObject;
+				GameObject playerCardObj = Instantiate(PlayerCardLarge, openPackScreenTemp.transform.Find("OpenPackScreen-CardStack").Find("CardStackHolder"), false);
 				GameObject newCard = playerCardObj;
 			    RectTransform rect = playerCardObj.transform.GetComponent<RectTransform>();
 				rect.anchoredPosition = new Vector2(rect.rect.width/2, -(rect.rect.height/2));
-				rect.localEulerAngles = new Vector3(0f,0f,orderInLayerNum*3);
+				rect.localEulerAngles = new Vector3(0f,0f,tiltStep*3);
 				playerCardObj.transform.Find("CardTemplate-Background/Shadow").GetComponent<SpriteRenderer>().sortingOrder = order+1;
 				playerCardObj.transform.Find("CardTemplate-Background").GetComponent<SpriteRenderer>().sortingOrder = order+2;
 				playerCardObj.transform.Find("CardTemplate-Image").GetComponent<SpriteRenderer>().sortingOrder = order+3;
@@ -201,26 +201,26 @@ public partial class GameManager : MonoBehaviour
 				playerCardObj.transform.Find("CardTemplate-Name").gameObject.SetActive(false);
 				playerCardObj.transform.Find("CardTemplate-Position").gameObject.SetActive(false);
 
-				string barColour = SM.Player.PlayerFunctions.PlayerFunctions.GetPlayerCardColour(gameData.playerData[key].rating, "N");
+				string barColour = SM.Player.PlayerFunctions.PlayerFunctions.GetPlayerCardColour(gameData.playerData[playerIndex].rating, "N");
 				Color theColor = Util.HexToColour(barColour);
 
 				//find equiv card in squad or tactics and update xp etc
-				string cardKey = "squad"+gameData.playerData[key].playerDataID.ToString();
+				string cardKey = "squad"+gameData.playerData[playerIndex].playerDataID.ToString();
 				Util.DebugLog("found: "+cardKey);
-				Util.DebugLog("addPlayerToSpawnedArray key: "+key);
+				Util.DebugLog("addPlayerToSpawnedArray key: "+playerIndex);
 				// A player in the tactics lineup is refreshed on its tactics card, which uses the
 				// small progress bar; any other player is refreshed on its squad card.
-				int tacticsKey = System.Array.IndexOf(gameData.tacticsData.lineup, gameData.playerData[key].playerDataID);
-				if(tacticsKey >= 0)
+				int lineupIndex = System.Array.IndexOf(gameData.tacticsData.lineup, gameData.playerData[playerIndex].playerDataID);
+				if(lineupIndex >= 0)
 				{
 					for(int iter = 0; iter < spawnedTacticsCards.Count; iter++)
 					{
 						// Cards are matched by GameObject name, so this depends on tactics cards
 						// being named "tactics" plus the ID and squad cards "squad" plus the ID.
-						if(spawnedTacticsCards[iter].name == "tactics"+gameData.playerData[key].playerDataID.ToString())
+						if(spawnedTacticsCards[iter].name == "tactics"+gameData.playerData[playerIndex].playerDataID.ToString())
 						{
-							spawnedTacticsCards[iter].transform.Find("CardTemplate-ProgressBar/CardTemplateProgressBarSmall(Clone)/CardTemplate-LevelOutterImage").GetComponent<ProgressBarController>().fillProgressBar(gameData.playerData[key].level, gameData.playerData[key].rating, gameData.playerData[key].levelProgress, gameData.playerData[key].retired, true);
-							spawnedTacticsCards[iter].GetComponent<PlayerCard>().PlayerData = gameData.playerData[key];
+							spawnedTacticsCards[iter].transform.Find("CardTemplate-ProgressBar/CardTemplateProgressBarSmall(Clone)/CardTemplate-LevelOutterImage").GetComponent<ProgressBarController>().fillProgressBar(gameData.playerData[playerIndex].level, gameData.playerData[playerIndex].rating, gameData.playerData[playerIndex].levelProgress, gameData.playerData[playerIndex].retired, true);
+							spawnedTacticsCards[iter].GetComponent<PlayerCard>().PlayerData = gameData.playerData[playerIndex];
 							break;
 						}
 					}
@@ -231,8 +231,8 @@ public partial class GameManager : MonoBehaviour
 					{
 						if(spawnedPlayerCards[iter].name == cardKey)
 						{
-							spawnedPlayerCards[iter].transform.Find("CardTemplate-ProgressBar/CardTemplateProgressBar(Clone)/CardTemplate-LevelOutterImage").GetComponent<ProgressBarController>().fillProgressBar(gameData.playerData[key].level, gameData.playerData[key].rating, gameData.playerData[key].levelProgress, gameData.playerData[key].retired, false);
-							spawnedPlayerCards[iter].GetComponent<PlayerCard>().PlayerData = gameData.playerData[key];
+							spawnedPlayerCards[iter].transform.Find("CardTemplate-ProgressBar/CardTemplateProgressBar(Clone)/CardTemplate-LevelOutterImage").GetComponent<ProgressBarController>().fillProgressBar(gameData.playerData[playerIndex].level, gameData.playerData[playerIndex].rating, gameData.playerData[playerIndex].levelProgress, gameData.playerData[playerIndex].retired, false);
+							spawnedPlayerCards[iter].GetComponent<PlayerCard>().PlayerData = gameData.playerData[playerIndex];
 							break;
 						}
 					}
@@ -240,10 +240,10 @@ public partial class GameManager : MonoBehaviour
 			}
 			else if(creditBonus >0)
 			{
-				GameObject rewardCardObj = Instantiate(CreditCardTemplate, openPackScreenTemp.transform.Find("OpenPackScreen-CardStack").Find("CardStackHolder"), false) as GameObject;
+				GameObject rewardCardObj = Instantiate(CreditCardTemplate, openPackScreenTemp.transform.Find("OpenPackScreen-CardStack").Find("CardStackHolder"), false);
 				RectTransform rect = rewardCardObj.transform.GetComponent<RectTransform>();
 				rewardCardObj.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(rect.rect.width/2, -(rect.rect.height/2));
-				rewardCardObj.transform.GetComponent<RectTransform>().localEulerAngles = new Vector3(0f,0f,orderInLayerNum*3);
+				rewardCardObj.transform.GetComponent<RectTransform>().localEulerAngles = new Vector3(0f,0f,tiltStep*3);
 				rewardCardObj.transform.Find("CardTemplate-Background").GetComponent<SpriteRenderer>().sortingOrder = order+2;
 				rewardCardObj.transform.Find("CardTemplate-Image (2)").GetComponent<SpriteRenderer>().sortingOrder = order+3;
 				// Zeroed so only one credit card is shown, whatever the bonus amount.
@@ -251,14 +251,14 @@ public partial class GameManager : MonoBehaviour
 			}
 			else if(cashBonus >0)
 			{
-				GameObject rewardCardObj = Instantiate(CashCardTemplate, openPackScreenTemp.transform.Find("OpenPackScreen-CardStack").Find("CardStackHolder"), false) as GameObject;
+				GameObject rewardCardObj = Instantiate(CashCardTemplate, openPackScreenTemp.transform.Find("OpenPackScreen-CardStack").Find("CardStackHolder"), false);
 				RectTransform rect = rewardCardObj.transform.GetComponent<RectTransform>();
 				rewardCardObj.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(rect.rect.width/2, -(rect.rect.height/2));
 				rewardCardObj.transform.Find("CardTemplate-Background").GetComponent<SpriteRenderer>().sortingOrder = order+2;
 				rewardCardObj.transform.Find("CardTemplate-Image").GetComponent<SpriteRenderer>().sortingOrder = order+3;
 				cashBonus = 0;
 			}
-			orderInLayerNum--;
+			tiltStep--;
 		}
 		// The stack is built hidden; it stays inactive until something else activates it.
 		openPackScreenTemp.transform.Find("OpenPackScreen-CardStack").Find("CardStackHolder").gameObject.SetActive(false);
