@@ -177,7 +177,7 @@ public partial class GameManager : MonoBehaviour
                         // Changing the order changes which card face matches which reward.
                         if (gameData.packData.CashBonus > 0) {
 
-                            GameObject item = (GameObject)Instantiate(OpenPackScreenCashOutter, upgradeCardHolder.Find("OpenPackScreen-InfoHolder"), false);
+                            GameObject item = Instantiate(OpenPackScreenCashOutter, upgradeCardHolder.Find("OpenPackScreen-InfoHolder"), false);
                             item.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
 
                             // clubData.cash already includes the bonus, so the counter animates
@@ -197,7 +197,7 @@ public partial class GameManager : MonoBehaviour
                             packReady = true;
                         } else if (gameData.packData.CreditBonus > 0) {
 
-                            GameObject item = (GameObject)Instantiate(OpenPackScreenCreditOutter, upgradeCardHolder.Find("OpenPackScreen-InfoHolder"), false);
+                            GameObject item = Instantiate(OpenPackScreenCreditOutter, upgradeCardHolder.Find("OpenPackScreen-InfoHolder"), false);
                             item.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
 
                             // Credits already include the bonus and are animated up from the
@@ -223,7 +223,7 @@ public partial class GameManager : MonoBehaviour
                             // The player id must be present in playerDataIDs, and playerData must
                             // be aligned with it by index, or the lookup below fails.
                             int currentIndex = Array.IndexOf(gameData.playerDataIDs, gameData.packData.levelProgressPlayers[gameData.packData.levelProgressPlayersNum]);
-                            PlayerData tmpPlayerData = gameData.playerData[currentIndex];
+                            PlayerData revealedPlayer = gameData.playerData[currentIndex];
 
                             // The card being filled in is the one at the freshly decremented
                             // rewardCount, the same card that was bounced above.
@@ -241,22 +241,22 @@ public partial class GameManager : MonoBehaviour
 
                             // Only card types 0 to 2 restart the fireflies. Any other type leaves
                             // them stopped.
-                            int cardType = PlayerFunctions.GetPlayerCardType(tmpPlayerData.rating, "N");
+                            int cardType = PlayerFunctions.GetPlayerCardType(revealedPlayer.rating, "N");
 
-                            if (cardType == 0) {
+                            if (cardType == (int)Constant.Card.Bronze) {
                                 cardStack.Find("ParticlesFireflies").GetComponent<ParticleSystem>().Play();
                                 cardStack.Find("ParticlesFireflies").GetComponent<ParticleSystem>().startColor = new Color(1f, 0.7f, 0.27f, 0.5f);
                             }
-                            if (cardType == 1) {
+                            if (cardType == (int)Constant.Card.Silver) {
                                 cardStack.Find("ParticlesFireflies").GetComponent<ParticleSystem>().Play();
                                 cardStack.Find("ParticlesFireflies").GetComponent<ParticleSystem>().startColor = new Color(0f, 1f, 1f, 1f);
                             }
-                            if (cardType == 2) {
+                            if (cardType == (int)Constant.Card.Gold) {
                                 cardStack.Find("ParticlesFireflies").GetComponent<ParticleSystem>().Play();
                                 cardStack.Find("ParticlesFireflies").GetComponent<ParticleSystem>().startColor = new Color(1f, 0f, 1f, 1f);
                             }
 
-                            GameObject newObj = (GameObject)Instantiate(OpenPackScreenLevelOutter);
+                            GameObject newObj = Instantiate(OpenPackScreenLevelOutter);
                             newObj.transform.SetParent(upgradeCardHolder.Find("OpenPackScreen-InfoHolder"), false);
                             newObj.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
 
@@ -267,17 +267,17 @@ public partial class GameManager : MonoBehaviour
 
                             ProgressBarController progressbar = newObj.transform.Find("CardTemplate-LevelOutterImage").GetComponent<ProgressBarController>();
 
-                            int levelProgressTarget = PlayerFunctions.GetLevelProgressTarget(tmpPlayerData.level, tmpPlayerData.rating);
+                            int levelProgressTarget = PlayerFunctions.GetLevelProgressTarget(revealedPlayer.level, revealedPlayer.rating);
                             // The bar starts at the progress before this pack. For example,
                             // progress 120 after a gain of 50 animates from 70 to 120 against the
                             // level target.
-                            int lastLevelProgress = tmpPlayerData.levelProgress - gameData.packData.levelProgressPlayersCount[gameData.packData.levelProgressPlayersNum];
+                            int lastLevelProgress = revealedPlayer.levelProgress - gameData.packData.levelProgressPlayersCount[gameData.packData.levelProgressPlayersNum];
 
-                            progressbar.fillProgressBar(tmpPlayerData.level, tmpPlayerData.rating, lastLevelProgress, tmpPlayerData.retired, false);
+                            progressbar.fillProgressBar(revealedPlayer.level, revealedPlayer.rating, lastLevelProgress, revealedPlayer.retired, false);
 
                             // Level progress bar
 
-                            progressbar.startProgressBarTransition(lastLevelProgress, tmpPlayerData.levelProgress, levelProgressTarget, 2f, false);
+                            progressbar.startProgressBarTransition(lastLevelProgress, revealedPlayer.levelProgress, levelProgressTarget, 2f, false);
 
                             Util.DebugLog("addPlayerToSpawnedArray done");
 
@@ -292,7 +292,7 @@ public partial class GameManager : MonoBehaviour
                             gameData.packData.addedPlayersNum--;
 
                             int currentIndex = Array.IndexOf(gameData.playerDataIDs, gameData.packData.addedPlayers[gameData.packData.addedPlayersNum]);
-                            PlayerData tmpPlayerData = gameData.playerData[currentIndex];
+                            PlayerData revealedPlayer = gameData.playerData[currentIndex];
 
                             cardStack.Find("CardStackHolder").GetChild(gameData.packData.rewardCount).gameObject.transform.Find("CardTemplate-Image").gameObject.SetActive(true);
                             cardStack.Find("CardStackHolder").GetChild(gameData.packData.rewardCount).gameObject.transform.Find("CardTemplate-Level").gameObject.SetActive(true);
@@ -306,21 +306,21 @@ public partial class GameManager : MonoBehaviour
                             cardStack.Find("ParticlesNewCard2").GetComponent<ParticleSystem>().Stop();
                             cardStack.Find("ParticlesNewCard3").GetComponent<ParticleSystem>().Stop();
 
-                            int cardType = PlayerFunctions.GetPlayerCardType(tmpPlayerData.rating, "N");
+                            int cardType = PlayerFunctions.GetPlayerCardType(revealedPlayer.rating, "N");
 
                             // White is the fallback when the card type is not 0, 1 or 2.
                             Color startColor = new Color(1f, 1f, 1f, 0.5f);
                             Color startColor2 = new Color(1f, 1f, 1f, 1f);
 
-                            if (cardType == 0) {
+                            if (cardType == (int)Constant.Card.Bronze) {
                                 startColor = new Color(0.22f, 0.33f, 0f, 0.5f);
                                 startColor2 = new Color(0.22f, 0.33f, 0f, 1f);
                             }
-                            if (cardType == 1) {
+                            if (cardType == (int)Constant.Card.Silver) {
                                 startColor = new Color(0f, 1f, 1f, 0.5f);
                                 startColor2 = new Color(0f, 1f, 1f, 1f);
                             }
-                            if (cardType == 2) {
+                            if (cardType == (int)Constant.Card.Gold) {
                                 startColor = new Color(1f, 0f, 1f, 0.5f);
                                 startColor2 = new Color(1f, 0f, 1f, 1f);
                             }
@@ -335,7 +335,7 @@ public partial class GameManager : MonoBehaviour
 
                             upgradeCardHolder.Find("OpenPackScreen-Upgrade").GetComponent<Text>().text = Translation.GetText("string-new");
 
-                            GameObject newObj = (GameObject)Instantiate(OpenPackScreenLevelOutter);
+                            GameObject newObj = Instantiate(OpenPackScreenLevelOutter);
                             newObj.transform.SetParent(upgradeCardHolder.Find("OpenPackScreen-InfoHolder"), false);
                             newObj.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
 
@@ -346,11 +346,11 @@ public partial class GameManager : MonoBehaviour
 
                             ProgressBarController progressbar = newObj.transform.Find("CardTemplate-LevelOutterImage").GetComponent<ProgressBarController>();
 
-                            int levelProgressTarget = PlayerFunctions.GetLevelProgressTarget(tmpPlayerData.level, tmpPlayerData.rating);
+                            int levelProgressTarget = PlayerFunctions.GetLevelProgressTarget(revealedPlayer.level, revealedPlayer.rating);
 
                             // A new player has no gain to animate, so the bar is drawn at its
                             // current progress with no transition.
-                            progressbar.fillProgressBar(tmpPlayerData.level, tmpPlayerData.rating, tmpPlayerData.levelProgress, tmpPlayerData.retired, false);
+                            progressbar.fillProgressBar(revealedPlayer.level, revealedPlayer.rating, revealedPlayer.levelProgress, revealedPlayer.retired, false);
 
                             packReady = true;
                         }
@@ -480,9 +480,7 @@ public partial class GameManager : MonoBehaviour
                         gameData.packData.rewardCount = 0;
                         packReady = false;
 
-                        PhotonMultiplayer photonMulti = GameObject.Find("Multiplayer").GetComponent<PhotonMultiplayer>();
-
-                        photonMulti.StartTutorialGame(0, 0);
+                        GameObject.Find("Multiplayer").GetComponent<PhotonMultiplayer>().StartTutorialGame(0, 0);
 
                         Destroy(cardStack.Find("CardStackHolder").GetChild(gameData.packData.rewardCount).gameObject);
 
@@ -527,7 +525,7 @@ public partial class GameManager : MonoBehaviour
                             // revealed from the last one in playerData down to index 0. For
                             // example, with 4 players, the reveals are 3, 2, 1, then 0.
                             int currentIndex = gameData.packData.rewardCount;
-                            PlayerData tmpPlayerData = gameData.playerData[currentIndex];
+                            PlayerData revealedPlayer = gameData.playerData[currentIndex];
 
                             cardStack.Find("CardStackHolder").GetChild(gameData.packData.rewardCount).gameObject.transform.Find("CardTemplate-Image").gameObject.SetActive(true);
                             cardStack.Find("CardStackHolder").GetChild(gameData.packData.rewardCount).gameObject.transform.Find("CardTemplate-Level").gameObject.SetActive(true);
@@ -543,20 +541,20 @@ public partial class GameManager : MonoBehaviour
 
                             // Starter cards use the same type-to-colour mapping as new players in
                             // a normal pack.
-                            int cardType = PlayerFunctions.GetPlayerCardType(tmpPlayerData.rating, "N");
+                            int cardType = PlayerFunctions.GetPlayerCardType(revealedPlayer.rating, "N");
 
                             Color startColor = new Color(1f, 1f, 1f, 0.5f);
                             Color startColor2 = new Color(1f, 1f, 1f, 1f);
 
-                            if (cardType == 0) {
+                            if (cardType == (int)Constant.Card.Bronze) {
                                 startColor = new Color(0.22f, 0.33f, 0f, 0.5f);
                                 startColor2 = new Color(0.22f, 0.33f, 0f, 1f);
                             }
-                            if (cardType == 1) {
+                            if (cardType == (int)Constant.Card.Silver) {
                                 startColor = new Color(0f, 1f, 1f, 0.5f);
                                 startColor2 = new Color(0f, 1f, 1f, 1f);
                             }
-                            if (cardType == 2) {
+                            if (cardType == (int)Constant.Card.Gold) {
                                 startColor = new Color(1f, 0f, 1f, 0.5f);
                                 startColor2 = new Color(1f, 0f, 1f, 1f);
                             }
@@ -570,7 +568,7 @@ public partial class GameManager : MonoBehaviour
 
                             upgradeCardHolder.Find("OpenPackScreen-Upgrade").GetComponent<Text>().text = Translation.GetText("string-new");
 
-                            GameObject newObj = (GameObject)Instantiate(OpenPackScreenLevelOutter);
+                            GameObject newObj = Instantiate(OpenPackScreenLevelOutter);
                             newObj.transform.SetParent(upgradeCardHolder.Find("OpenPackScreen-InfoHolder"), false);
                             newObj.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
 
@@ -581,11 +579,11 @@ public partial class GameManager : MonoBehaviour
 
                             ProgressBarController progressbar = newObj.transform.Find("CardTemplate-LevelOutterImage").GetComponent<ProgressBarController>();
 
-                            int levelProgressTarget = PlayerFunctions.GetLevelProgressTarget(tmpPlayerData.level, tmpPlayerData.rating);
+                            int levelProgressTarget = PlayerFunctions.GetLevelProgressTarget(revealedPlayer.level, revealedPlayer.rating);
 
                             // The bar shows current progress with no animation, because starter
                             // players have gained nothing yet.
-                            progressbar.fillProgressBar(tmpPlayerData.level, tmpPlayerData.rating, tmpPlayerData.levelProgress, tmpPlayerData.retired, false);
+                            progressbar.fillProgressBar(revealedPlayer.level, revealedPlayer.rating, revealedPlayer.levelProgress, revealedPlayer.retired, false);
 
                             packReady = true;
 
