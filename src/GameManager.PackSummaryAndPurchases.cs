@@ -121,14 +121,13 @@ public partial class GameManager : MonoBehaviour
                 newSummaryRow = Instantiate(packSummaryElement, contents.Find("SummaryRow" + currentSummaryRow), false);
                 // Instantiate the card and set as parent
                 PlayerData player = gameData.playerData[masterListPlayerIndex];
-                PlayerData individualplayer = player;
                 GameObject packCard = Instantiate(smallCardTemplate, newSummaryRow.transform.Find("SummaryCard"), false);
                 RectTransform rect = packCard.transform.GetComponent<RectTransform>();
                 rect.anchorMin = new Vector2(.5f, .5f);
                 rect.anchorMax = new Vector2(.5f, .5f);
                 rect.anchoredPosition = new Vector2(0, 0);
 
-                packCard.GetComponent<PlayerCard>().PlayerData = individualplayer;
+                packCard.GetComponent<PlayerCard>().PlayerData = player;
                 packCard.GetComponent<PlayerCard>().FillPlayerCard(PlayerCardType.SummaryCard, false);
 
                 packCard.transform.Find("CardTemplate-Background").GetComponent<SpriteRenderer>().sortingLayerName = "OverlayNoTopBar";
@@ -155,7 +154,6 @@ public partial class GameManager : MonoBehaviour
                 newSummaryRow = Instantiate(packSummaryElement, contents.Find("SummaryRow" + currentSummaryRow), false);
                 // Instantiate the card and set as parent
                 PlayerData player = gameData.playerData[masterListPlayerIndex];
-                PlayerData individualplayer = player;
 
                 GameObject packCard = Instantiate(smallCardTemplate, newSummaryRow.transform.Find("SummaryCard"), false);
                 RectTransform rect = packCard.transform.GetComponent<RectTransform>();
@@ -163,7 +161,7 @@ public partial class GameManager : MonoBehaviour
                 rect.anchorMax = new Vector2(.5f, .5f);
                 rect.anchoredPosition = new Vector2(0, 0);
 
-                packCard.GetComponent<PlayerCard>().PlayerData = individualplayer;
+                packCard.GetComponent<PlayerCard>().PlayerData = player;
                 packCard.GetComponent<PlayerCard>().FillPlayerCard(PlayerCardType.SummaryCard, false);
 
                 packCard.transform.Find("CardTemplate-Background").GetComponent<SpriteRenderer>().sortingLayerName = "OverlayNoTopBar";
@@ -272,8 +270,7 @@ public partial class GameManager : MonoBehaviour
         }
 
         //Update Goal Bars
-        int packNo = gameData.clubData.goalPackLevel;
-        setGoalPackProgress(packNo);
+        setGoalPackProgress(gameData.clubData.goalPackLevel);
         previousPack = null;
 
     }
@@ -765,26 +762,26 @@ public partial class GameManager : MonoBehaviour
         if (SceneManager.GetActiveScene().name == "Match") {
             
             // ContinueButton
-            GameObject go = GameObject.Find("ContinueButton");
-            Transform t = GameObject.Find("RewardPanel").transform.Find("CashWonPanel").transform;
+            GameObject continueButton = GameObject.Find("ContinueButton");
+            Transform cashWonPanel = GameObject.Find("RewardPanel").transform.Find("CashWonPanel").transform;
 
-            MatchLeagueOrFriendlyData mp = gameData.mpData;
+            MatchLeagueOrFriendlyData matchData = gameData.mpData;
 
-            mp.cashWon = newCashScore;
-            MatchPrefabController mconc = GameObject.Find ("SceneManager").GetComponent<MatchPrefabController> ();
-            GameObject _str = Instantiate (mconc.cashFlying, t, false);
-            ShowCashFlying(newCashScore, _str, go);
+            matchData.cashWon = newCashScore;
+            MatchPrefabController matchPrefabs = GameObject.Find ("SceneManager").GetComponent<MatchPrefabController> ();
+            GameObject cashFlying = Instantiate (matchPrefabs.cashFlying, cashWonPanel, false);
+            ShowCashFlying(newCashScore, cashFlying, continueButton);
 
-            t.Find ("CashWonText").GetComponent<Text> ().text = "+" + mp.cashWon;
+            cashWonPanel.Find ("CashWonText").GetComponent<Text> ().text = "+" + matchData.cashWon;
             
         } else {
 
             
             // Obtain Containert on the screen
-            GameObject go = GameObject.Find(UnityRewardAdsState.activeButton);
+            GameObject adButton = GameObject.Find(UnityRewardAdsState.activeButton);
             
             // Update Cash balance with Feedback
-            UpdateCashBalanceFeedback(oldCashScore, gameData.clubData.cash, go);
+            UpdateCashBalanceFeedback(oldCashScore, gameData.clubData.cash, adButton);
         }
 
         Analytics.CustomEvent("RewardVideo", new Dictionary<string, object>
@@ -814,8 +811,8 @@ public partial class GameManager : MonoBehaviour
             if (GameObject.Find("ArenaImageTemplate") != null) {
                 if (GameObject.Find("SceneManager") != null) {
                     if (GameObject.Find ("SceneManager").GetComponent<MenuPrefabController> ().packReward != null) {
-                        MenuPrefabController mconc = GameObject.Find("SceneManager").GetComponent<MenuPrefabController> ();
-                        GameObject packAnimation = Instantiate(mconc.packReward, GameObject.Find ("GameCanvas/ScreenScroller/MainScreen/MainContents").transform, false);
+                        MenuPrefabController menuPrefabs = GameObject.Find("SceneManager").GetComponent<MenuPrefabController> ();
+                        GameObject packAnimation = Instantiate(menuPrefabs.packReward, GameObject.Find ("GameCanvas/ScreenScroller/MainScreen/MainContents").transform, false);
                         packAnimation.name = "packAnimObj";
                         packAnimation.transform.Find ("PackImageAnimate").GetComponent<PackImageController> ().LoadPackImage (gameData.mpData.packLevelWon);
                         packAnimation.transform.Find ("PackImageAnimate").GetComponent<Animator> ().SetInteger ("SlotNumber", gameData.mpData.packSlot);
