@@ -196,7 +196,7 @@ public partial class GameManager : MonoBehaviour
 	GameObject GoalPackAnimation()
 	{
 		MenuPrefabController mpc = GameObject.Find("SceneManager").GetComponent<MenuPrefabController>();
-		GameObject newball = Instantiate(mpc.ballFlying, GameObject.Find("ArenaImageTemplate").transform, false) as GameObject;
+		GameObject newball = Instantiate(mpc.ballFlying, GameObject.Find("ArenaImageTemplate").transform, false);
 		Animator myAnim = newball.transform.Find("Ball-Animation").GetComponent<Animator>();
 		
 		GameObject arenaBg = GameObject.Find("ArenaImageTemplate");
@@ -223,7 +223,7 @@ public partial class GameManager : MonoBehaviour
 		int newCash = (balance - startCash);
 	
 		MenuPrefabController mpc = GameObject.Find("SceneManager").GetComponent<MenuPrefabController>();
-		GameObject newCashFlying = Instantiate(mpc.cashFlying, cashToastTransform, false) as GameObject;
+		GameObject newCashFlying = Instantiate(mpc.cashFlying, cashToastTransform, false);
 		
 		ShowCashFlying(newCash, newCashFlying, eventSource);
 		
@@ -321,7 +321,7 @@ public partial class GameManager : MonoBehaviour
 		
 		MenuPrefabController mpc = GameObject.Find("SceneManager").GetComponent<MenuPrefabController>();
 		Transform toastTransform = mpc.GetFromDictionary("topBar").transform.Find("TopBarLayer1").Find("TopBarCoinImage").transform;
-		GameObject newCoinsFlying = Instantiate(mpc.coinsFlying, toastTransform, false) as GameObject;
+		GameObject newCoinsFlying = Instantiate(mpc.coinsFlying, toastTransform, false);
 		
 		//count particles to set intensity
 		if (newCredits < 50)
@@ -375,8 +375,8 @@ public partial class GameManager : MonoBehaviour
 		rate.constantMax = particleCount / ps.duration;
 		rate.constantMax += (rate.constantMax / 8);
 		
-		ParticleSystem.EmissionModule ptemm = ps.emission;
-		ptemm.rate = rate;
+		ParticleSystem.EmissionModule emission = ps.emission;
+		emission.rate = rate;
 	}
 
 	/// <summary>
@@ -404,7 +404,7 @@ public partial class GameManager : MonoBehaviour
         GameObject.Find("TopBarLevelPanel").GetComponent<ManagerPointsController>().StartManagerPointsTransition(points, gameData.clubData.level, 5f);
 		
 		MenuPrefabController mpc = GameObject.Find("SceneManager").GetComponent<MenuPrefabController>();
-		GameObject newMPIconFlying = Instantiate(mpc.ManagerLevelBillboard, mpc.GetFromDictionary("topBar").transform.Find("TopBarLayer1").Find("TopBarLevelButtonImage").transform, false) as GameObject;
+		GameObject newMPIconFlying = Instantiate(mpc.ManagerLevelBillboard, mpc.GetFromDictionary("topBar").transform.Find("TopBarLayer1").Find("TopBarLevelButtonImage").transform, false);
 		
 		// This uses EventFirer, so with no eventSource the burst starts at whatever object fired
 		// last.
@@ -477,7 +477,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		RectTransform canvasTransform = (RectTransform)GameObject.Find("OverlayCanvas").transform;
 		
-		upgradeScreen = Instantiate(playerUpgradeScreen, canvasTransform, false) as GameObject;
+		upgradeScreen = Instantiate(playerUpgradeScreen, canvasTransform, false);
 		// The instance name is what other code searches for with GameObject.Find.
 		upgradeScreen.transform.name = "PowerCardUpgradeScreen";	//instantiation clones names, so need to revert these here
 		upgradeScreen.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(canvasTransform.rect.width, canvasTransform.rect.height);
@@ -525,7 +525,7 @@ public partial class GameManager : MonoBehaviour
 
 		RectTransform canvasTransform = (RectTransform)GameObject.Find("OverlayCanvas").transform;
 		
-		upgradeScreen = Instantiate(playerUpgradeScreen, canvasTransform, false) as GameObject;
+		upgradeScreen = Instantiate(playerUpgradeScreen, canvasTransform, false);
 		upgradeScreen.transform.name = "PlayerUpgradeScreen";	//instantiation clones names, so need to revert these here
 		upgradeScreen.transform.GetComponent<RectTransform>().sizeDelta = new Vector2(canvasTransform.rect.width, canvasTransform.rect.height);
 		upgradeScreen.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 0);
@@ -574,7 +574,7 @@ public partial class GameManager : MonoBehaviour
 		//get canvas width and height
 		RectTransform canvasTransform = (RectTransform)GameObject.Find("OverlayCanvas").transform;
 		
-		upgradeScreen = Instantiate(playerUpgradeScreen, canvasTransform, false) as GameObject;
+		upgradeScreen = Instantiate(playerUpgradeScreen, canvasTransform, false);
 		upgradeScreen.transform.name = "PowerCardUpgradeScreen";	//instantiation clones names, so need to revert these here
 		
 		//no background scaling for modals
@@ -678,7 +678,7 @@ public partial class GameManager : MonoBehaviour
 			int playerCardType= PlayerFunctions.GetPlayerCardType(playerEffectsParent.transform.GetComponent<PlayerCard>().PlayerData.rating, "N");
 			// Card type 0, 1 or 2 has its own milestone levels: 3/6/10, 3/6/8 and 3/4/5. An
 			// achievement is only granted when the new level equals a milestone exactly.
-			if (playerCardType == 0)
+			if (playerCardType == (int)Constant.Card.Bronze)
 			{
 				//player card
 				if (playerEffectsParent.transform.GetComponent<PlayerCard>().PlayerData.level == 3)
@@ -694,7 +694,7 @@ public partial class GameManager : MonoBehaviour
 					AchievementAchieved(Achievement.type.VeteranPlayerGood);
 				}
 				
-			} else if (playerCardType == 1)
+			} else if (playerCardType == (int)Constant.Card.Silver)
 			{
 				//super pc
 				if (playerEffectsParent.transform.GetComponent<PlayerCard>().PlayerData.level == 3)
@@ -710,7 +710,7 @@ public partial class GameManager : MonoBehaviour
 					AchievementAchieved(Achievement.type.VeteranPlayerSuperb);
 				}
 				
-			} else if (playerCardType == 2)
+			} else if (playerCardType == (int)Constant.Card.Gold)
 			{
 				//elite pc
 				if (playerEffectsParent.transform.GetComponent<PlayerCard>().PlayerData.level == 3)
@@ -746,7 +746,7 @@ public partial class GameManager : MonoBehaviour
 	public void DrawLoadingActionScreen()
 	{
 		RectTransform canvasTransform = (RectTransform)GameObject.Find("OverlayCanvas").transform;
-		loadingScreen = Instantiate(loadingActionScreen, canvasTransform, false) as GameObject;
+		loadingScreen = Instantiate(loadingActionScreen, canvasTransform, false);
 		
 		// The loading text is chosen each time the screen opens.
 		loadingScreen.transform.Find("Panel").Find("LoadingPanel").Find("LoadingText").GetComponent<Text>().text = Util.GetLoadingText();
@@ -767,7 +767,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		RectTransform canvasTransform = (RectTransform)GameObject.Find("OverlayCanvas").transform;
 		
-		levelUpScreen = Instantiate(managerLevelUpScreen, canvasTransform, false) as GameObject;
+		levelUpScreen = Instantiate(managerLevelUpScreen, canvasTransform, false);
 		levelUpScreen.GetComponent<ManagerLevelUpScreen>().DrawLevelUpScreen(startLevel);
 		
 		levelUpScreen.transform.name = "ManagerLevelUpScreen";	//instantiation clones names, so need to revert these here
@@ -792,7 +792,7 @@ public partial class GameManager : MonoBehaviour
 	{
 		RectTransform canvasTransform = (RectTransform)GameObject.Find("OverlayCanvas").transform;
 		
-		levelUpScreen = Instantiate(managerLevelUpScreen, canvasTransform, false) as GameObject;
+		levelUpScreen = Instantiate(managerLevelUpScreen, canvasTransform, false);
 		levelUpScreen.GetComponent<ManagerLevelUpScreen>().DrawScreen(startLevel);
 		
 		levelUpScreen.transform.name = "ManagerLevelUpScreen";	//instantiation clones names, so need to revert these here
