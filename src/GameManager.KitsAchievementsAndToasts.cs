@@ -218,12 +218,12 @@ public partial class GameManager : MonoBehaviour {
     }
 
     public void AchievementAchievedCallback(UnityWebRequest response) {
-        var Nodeval = SimpleJSON.JSON.Parse(response.downloadHandler.text);
-        Achievement.type achType = (Achievement.type)Nodeval["AchievementType"].AsInt;
+        var replyJson = SimpleJSON.JSON.Parse(response.downloadHandler.text);
+        Achievement.type achType = (Achievement.type)replyJson["AchievementType"].AsInt;
 
-        GameData gd = JsonUtility.FromJson<GameData>(response.downloadHandler.text);
-        if(gd != null && gd.achievementsData != null) {
-            gameData.achievementsData = gd.achievementsData;
+        GameData reply = JsonUtility.FromJson<GameData>(response.downloadHandler.text);
+        if(reply != null && reply.achievementsData != null) {
+            gameData.achievementsData = reply.achievementsData;
         }
 
         ShowTopToast(Translation.GetText("completed") + " " + Achievement.GetAchievementName(achType), "achievement");
@@ -246,12 +246,12 @@ public partial class GameManager : MonoBehaviour {
     }
 
     public void AchievementClaimedCallback(UnityWebRequest response) {
-        var Nodeval = SimpleJSON.JSON.Parse(response.downloadHandler.text);
-        Achievement.type achType = (Achievement.type)Nodeval["AchievementType"].AsInt;
+        var replyJson = SimpleJSON.JSON.Parse(response.downloadHandler.text);
+        Achievement.type achType = (Achievement.type)replyJson["AchievementType"].AsInt;
 
-        GameData gd = JsonUtility.FromJson<GameData>(response.downloadHandler.text);
-        if (gd != null && gd.achievementsData != null) {
-            gameData.achievementsData = gd.achievementsData;
+        GameData reply = JsonUtility.FromJson<GameData>(response.downloadHandler.text);
+        if (reply != null && reply.achievementsData != null) {
+            gameData.achievementsData = reply.achievementsData;
         }
 
         Achievements achievements = new Achievements();
@@ -262,12 +262,12 @@ public partial class GameManager : MonoBehaviour {
 
         Achievements serverAchievements = new Achievements();
         for (int i = 0; i < gameData.achievementsData.Length; i++) {
-            ServerAchievement sa = gameData.achievementsData[i];
-            Util.DebugLog("###ShowAchievementsModal.sa[" + i + "].achievementType = " + sa.achievementType);
-            Util.DebugLog("###ShowAchievementsModal.sa[" + i + "].achieved = " + sa.achieved);
-            Util.DebugLog("###ShowAchievementsModal.sa[" + i + "].claimed = " + sa.claimed);
-            serverAchievements.SetAchieved((Achievement.type)sa.achievementType, Convert.ToBoolean(sa.achieved));
-            serverAchievements.SetClaimed((Achievement.type)sa.achievementType, Convert.ToBoolean(sa.claimed));
+            ServerAchievement serverAchievement = gameData.achievementsData[i];
+            Util.DebugLog("###ShowAchievementsModal.sa[" + i + "].achievementType = " + serverAchievement.achievementType);
+            Util.DebugLog("###ShowAchievementsModal.sa[" + i + "].achieved = " + serverAchievement.achieved);
+            Util.DebugLog("###ShowAchievementsModal.sa[" + i + "].claimed = " + serverAchievement.claimed);
+            serverAchievements.SetAchieved((Achievement.type)serverAchievement.achievementType, Convert.ToBoolean(serverAchievement.achieved));
+            serverAchievements.SetClaimed((Achievement.type)serverAchievement.achievementType, Convert.ToBoolean(serverAchievement.claimed));
         }
 
 
@@ -375,11 +375,9 @@ public partial class GameManager : MonoBehaviour {
                 rowPanel = visualRow;
                 hitBoxPanel = hitboxRow;
 
-                GameObject eventSourceV = visualRow;
-                
-                Transform RewardsPanelV = eventSourceV.transform.Find("RewardsPanel");
-                RewardsPanelV.Find("CreditsTextToast").GetComponent<Text>().text = "+" + achievement.CreditsReward.ToString();
-                RewardsPanelV.Find("LevelTextToast").GetComponent<Text>().text = "+" + achievement.ManagerPointsReward.ToString();
+                Transform rewardsPanel = visualRow.transform.Find("RewardsPanel");
+                rewardsPanel.Find("CreditsTextToast").GetComponent<Text>().text = "+" + achievement.CreditsReward.ToString();
+                rewardsPanel.Find("LevelTextToast").GetComponent<Text>().text = "+" + achievement.ManagerPointsReward.ToString();
                 
             }
             
@@ -396,16 +394,16 @@ public partial class GameManager : MonoBehaviour {
         }
 
         if (foundNewlyDisplayedROW == false && rowPanel != null) {
-            Transform RewardsPanelV = rowPanel.transform.Find("RewardsPanel");
-            RewardsPanelV.Find("GreenButton").gameObject.SetActive(false);
-            RewardsPanelV.Find("tick").gameObject.SetActive(true);
+            Transform rewardsPanel = rowPanel.transform.Find("RewardsPanel");
+            rewardsPanel.Find("GreenButton").gameObject.SetActive(false);
+            rewardsPanel.Find("tick").gameObject.SetActive(true);
 
-            Transform RewardsPanelG = hitBoxPanel.transform.Find("GreenButton");
-            RewardsPanelG.gameObject.SetActive(false);
+            Transform hitboxGreenButton = hitBoxPanel.transform.Find("GreenButton");
+            hitboxGreenButton.gameObject.SetActive(false);
             rowPanel.GetComponent<Animator>().SetTrigger("startbounce");
 
-            RewardsPanelV.Find("CreditsTextToast").GetComponent<Text>().text = "+" + achievement.CreditsReward.ToString();
-            RewardsPanelV.Find("LevelTextToast").GetComponent<Text>().text = "+" + achievement.ManagerPointsReward.ToString();
+            rewardsPanel.Find("CreditsTextToast").GetComponent<Text>().text = "+" + achievement.CreditsReward.ToString();
+            rewardsPanel.Find("LevelTextToast").GetComponent<Text>().text = "+" + achievement.ManagerPointsReward.ToString();
 
         }
         
@@ -434,15 +432,13 @@ public partial class GameManager : MonoBehaviour {
         int balance = gameData.clubData.credits;
         int newCredits = achievement.CreditsReward;
         
-        GameObject eventSource = rowPanel;
-
         //Animate coin count update
         Util.updateIntTextAnimationCoins(balance - newCredits, balance, 2f, GameObject.Find("TopBarCoinsText"));
 
-        Transform RewardsPanel = eventSource.transform.Find("RewardsPanel");
-        if (RewardsPanel)
+        Transform rewardsPanel = rowPanel.transform.Find("RewardsPanel");
+        if (rewardsPanel)
         {
-            GameObject toast = RewardsPanel.Find("CreditsTextToast").gameObject;
+            GameObject toast = rewardsPanel.Find("CreditsTextToast").gameObject;
             toast.GetComponent<Toast>().ShowSelf();
         }
         
@@ -456,9 +452,9 @@ public partial class GameManager : MonoBehaviour {
         }
         GameObject.Find("TopBarLevelPanel").GetComponent<ManagerPointsController>().StartManagerPointsTransition(points, gameData.clubData.level, 5f);
 
-        if (RewardsPanel && RewardsPanel.Find("LevelTextToast"))
+        if (rewardsPanel && rewardsPanel.Find("LevelTextToast"))
         {
-            GameObject toast = RewardsPanel.Find("LevelTextToast").gameObject;
+            GameObject toast = rewardsPanel.Find("LevelTextToast").gameObject;
             toast.GetComponent<Toast>().ShowSelf();
         }
         
@@ -550,8 +546,8 @@ public partial class GameManager : MonoBehaviour {
 
     public void ShowJoinClubSpeechBubbleIfRequired() {
         if (gameData.clanData.clanID == 0 && gameData.clubData.level >= 2) {
-            int sblv = PlayerPrefs.GetInt("ASDFLKJASFD2321-O6000zk", 0);
-            if (sblv <= 15 && (sblv < 3 || sblv % 5 == 0)) {
+            int joinBubbleChecks = PlayerPrefs.GetInt("ASDFLKJASFD2321-O6000zk", 0);
+            if (joinBubbleChecks <= 15 && (joinBubbleChecks < 3 || joinBubbleChecks % 5 == 0)) {
                 GameObject NavBarContainer = GameObject.Find("NavigationBarSlide");
                 GameObject JoinNotificationImage = NavBarContainer.transform.Find("NavImageLayer").transform.Find("ClubImage")
                     .transform.Find("JoinNotificationImage").gameObject;
@@ -559,7 +555,7 @@ public partial class GameManager : MonoBehaviour {
                 JoinNotificationImage.SetActive(true);
             }
             // Every check counts, so after the first three the bubble comes back on every fifth.
-            PlayerPrefs.SetInt("ASDFLKJASFD2321-O6000zk", sblv + 1);
+            PlayerPrefs.SetInt("ASDFLKJASFD2321-O6000zk", joinBubbleChecks + 1);
         }
     }
 
@@ -570,10 +566,10 @@ public partial class GameManager : MonoBehaviour {
 
         NewPlayerNotificationImage.GetComponentInChildren<Text>().text = "0";
 
-        int num = gameData.clubData.newPlayerCount + gameData.clubData.newPlayerUpgrades;
-        NewPlayerNotificationImage.GetComponentInChildren<Text>().text = num.ToString();
+        int notificationCount = gameData.clubData.newPlayerCount + gameData.clubData.newPlayerUpgrades;
+        NewPlayerNotificationImage.GetComponentInChildren<Text>().text = notificationCount.ToString();
 
-        if (num > 0) {
+        if (notificationCount > 0) {
             NewPlayerNotificationImage.SetActive(true);
         } else {
             NewPlayerNotificationImage.SetActive(false);
@@ -593,9 +589,9 @@ public partial class GameManager : MonoBehaviour {
     }
 
     public void SetClubBadge(GameObject imageObjectToSet, int badgeId) {
-        ClanImageController cic = GameObject.Find("MenuGlobals").GetComponent<ClanImageController>() ;
-        if (badgeId < cic.clanBadges.Length) {
-            cic.LoadClanBadge( badgeId, imageObjectToSet.transform );
+        ClanImageController clanImages = GameObject.Find("MenuGlobals").GetComponent<ClanImageController>() ;
+        if (badgeId < clanImages.clanBadges.Length) {
+            clanImages.LoadClanBadge( badgeId, imageObjectToSet.transform );
         }
     }
 
@@ -626,9 +622,9 @@ public partial class GameManager : MonoBehaviour {
             }
         }
         else {
-            MPClubData mpcd = gameData.mpData.GetHomeClubData() ;
-            if( mpcd != null ) {
-                level = Util.GetArenaLevel( mpcd.gamePoints ) ;
+            MPClubData homeClubData = gameData.mpData.GetHomeClubData() ;
+            if( homeClubData != null ) {
+                level = Util.GetArenaLevel( homeClubData.gamePoints ) ;
             }
             else {
                 level = Util.GetArenaLevel( gameData.clubData.gamePoints ) ;
