@@ -67,9 +67,9 @@ public partial class GameManager : MonoBehaviour
 
 		// Find returns null when the coin shop section is not on screen, and the null is passed on
 		// as is.
-		GameObject machine = GameObject.Find ("CoinsBuySection");
+		GameObject coinsBuySection = GameObject.Find ("CoinsBuySection");
 
-		UpdateCreditsBalanceFeedback(gameData.clubData.credits, creditIncrease, machine);
+		UpdateCreditsBalanceFeedback(gameData.clubData.credits, creditIncrease, coinsBuySection);
 	}
 	//you can ask the server for your credits, if you don't want to login again.
 	public void GetCredits()
@@ -104,8 +104,8 @@ public partial class GameManager : MonoBehaviour
 		// Unlike UpdateCredits, a change of zero or less shows no feedback.
 		if(creditIncrease > 0)
 		{
-			GameObject machine = GameObject.Find("CoinsBuySection");
-			UpdateCreditsBalanceFeedback(gameData.clubData.credits, creditIncrease, machine);
+			GameObject coinsBuySection = GameObject.Find("CoinsBuySection");
+			UpdateCreditsBalanceFeedback(gameData.clubData.credits, creditIncrease, coinsBuySection);
 		}
     }
 
@@ -145,7 +145,7 @@ public partial class GameManager : MonoBehaviour
 
 				for(int i = 0; i < amountOfKitsToDrawButtonsFor; ++i)
 				{
-					GameObject pageButton = (GameObject)Instantiate(kitPageIcon, kitPageButtons.transform);
+					GameObject pageButton = Instantiate(kitPageIcon, kitPageButtons.transform);
 
 					// Copied to a local because a for-loop variable is shared by every closure;
 					// without the copy, each button would open the same page.
@@ -246,7 +246,7 @@ public partial class GameManager : MonoBehaviour
 						parent = kitRow2.transform;
 					}
 
-					GameObject newSlot = (GameObject)Instantiate (kitBuySlot, parent);
+					GameObject newSlot = Instantiate (kitBuySlot, parent);
 					// UnlockKit finds the slot by this name.
 					newSlot.name = "KitBuySlot"+kitID;
 
@@ -289,17 +289,17 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	public KitData GetKitData(int kitID)
 	{
-		KitData retData = null;
+		KitData kit = null;
 
 		foreach (KitData data in gameData.kitData) 
 		{
 			if (data.KitID == kitID) 
 			{
-				retData = data;
+				kit = data;
 				break;
 			}	
 		}		
-		return retData;
+		return kit;
 	}
 
 	void DeleteCachedImages()
@@ -380,9 +380,9 @@ public partial class GameManager : MonoBehaviour
 
 			// A new sprite is built over the cached texture (centre pivot, 100 pixels per unit),
 			// so the cached Sprite object itself is never assigned.
-			Sprite cachedSprite2 = Sprite.Create(cachedSprite.texture, new Rect(0, 0, cachedSprite.texture.width, cachedSprite.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
+			Sprite spriteCopy = Sprite.Create(cachedSprite.texture, new Rect(0, 0, cachedSprite.texture.width, cachedSprite.texture.height), new Vector2(0.5f, 0.5f), 100.0f);
 
-			imageToChange.sprite = cachedSprite2;
+			imageToChange.sprite = spriteCopy;
 		}
 		else
 		{
@@ -413,9 +413,9 @@ public partial class GameManager : MonoBehaviour
 			
 				byte[] imageToSave = tex.EncodeToPNG();
 
-				Sprite s = Sprite.Create(tex, new Rect (0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+				Sprite sprite = Sprite.Create(tex, new Rect (0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
 	
-				imageToChange.sprite = s;
+				imageToChange.sprite = sprite;
 
 				imageToChange.gameObject.SetActive(true);
 
@@ -424,12 +424,12 @@ public partial class GameManager : MonoBehaviour
 				{
 					// The stale entry is replaced; the key then exists, so the add below is
 					// skipped.
-					ImageCache.UpdateImageCache(urlToUse, DateTime.Now, s, cachedPlayerImages);
+					ImageCache.UpdateImageCache(urlToUse, DateTime.Now, sprite, cachedPlayerImages);
 				}
 
 				if(!cachedPlayerImages.ContainsKey(urlToUse))
 				{
-					ImageCache.AddImageToCache(urlToUse, DateTime.Now, s, cachedPlayerImages);
+					ImageCache.AddImageToCache(urlToUse, DateTime.Now, sprite, cachedPlayerImages);
 				}
 				// Only marks the cache as changed; nothing is written to disk here.
 				cacheNeedsSaving = true;
@@ -443,7 +443,7 @@ public partial class GameManager : MonoBehaviour
 		ShowFriendlyInviteToast(String.Empty, data.clubName, data.gamePoints, data.betAmount, data.roomID, data.clubID, data.customerID);
 	}
 
-	public void ShowFriendlyInviteToast(string message, string playerName, int GamePoints, int betAmount, string roomID, int opponentClubId, int opponentCustomerId) 
+	public void ShowFriendlyInviteToast(string message, string playerName, int gamePoints, int betAmount, string roomID, int opponentClubId, int opponentCustomerId) 
 	{
 		GameObject smallToast = GameObject.Find ("GeneralCanvas").transform.Find ("PopDownInviteSmall").gameObject;
 		GameObject inviteToast = GameObject.Find ("GeneralCanvas").transform.Find ("PopDownInvite").gameObject;
@@ -471,9 +471,9 @@ public partial class GameManager : MonoBehaviour
 
 		smallToast.transform.Find("PlayerName").GetComponent<Text>().text = playerName;
 
-		inviteToast.transform.Find("PointsPanel").gameObject.transform.Find("GamePoints").GetComponent<Text>().text = GamePoints.ToString();
+		inviteToast.transform.Find("PointsPanel").gameObject.transform.Find("GamePoints").GetComponent<Text>().text = gamePoints.ToString();
 
-		smallToast.transform.Find("PointsPanel").gameObject.transform.Find("GamePoints").GetComponent<Text>().text = GamePoints.ToString();
+		smallToast.transform.Find("PointsPanel").gameObject.transform.Find("GamePoints").GetComponent<Text>().text = gamePoints.ToString();
 
 		inviteToast.transform.Find("FriendlyMatchText").GetComponent<Text>().text = Translation.GetText("looking-for-friendly");
 		smallToast.transform.Find("FriendlyMatchText").GetComponent<Text>().text = Translation.GetText("looking-for-friendly");
@@ -501,11 +501,11 @@ public partial class GameManager : MonoBehaviour
 			playButton.transform.Find("AmountText").gameObject.SetActive(false);
 		}
 
-		var mp = GameObject.Find ("Multiplayer").GetComponent<PhotonMultiplayer> ();
+		var multiplayer = GameObject.Find ("Multiplayer").GetComponent<PhotonMultiplayer> ();
 
 		// The same toast object is reused for every invite, so old listeners are cleared first.
 		playButton.GetComponent<Button> ().onClick.RemoveAllListeners ();
-		playButton.GetComponent<Button> ().onClick.AddListener (() => { mp.JoinFriendlyGame (opponentClubId, roomID, betAmount); inviteToast.SetActive (false); });
+		playButton.GetComponent<Button> ().onClick.AddListener (() => { multiplayer.JoinFriendlyGame (opponentClubId, roomID, betAmount); inviteToast.SetActive (false); });
 
 		cancelButton.GetComponent<Button> ().onClick.RemoveAllListeners ();
 		cancelButton.GetComponent<Button> ().onClick.AddListener (() =>
@@ -517,7 +517,7 @@ public partial class GameManager : MonoBehaviour
 
 	private void RejectDirectFriendlyGame()
 	{
-		var mp = GameObject.Find ("Multiplayer").GetComponent<PhotonMultiplayer> ();
+		var multiplayer = GameObject.Find ("Multiplayer").GetComponent<PhotonMultiplayer> ();
 		// The server is not told when no requester ID above zero was recorded.
 		if (friendlyRequesterCid > 0)
 		{
@@ -545,14 +545,14 @@ public partial class GameManager : MonoBehaviour
 
 		JSONNode dataJson = JSON.Parse(data);
 		int opponentCustomerId = dataJson["customerID"].AsInt;
-		int GamePoints = dataJson["gamePoints"].AsInt;
+		int gamePoints = dataJson["gamePoints"].AsInt;
 		int betAmount = dataJson["betAmount"].AsInt;
 		string clubName = dataJson["clubName"];
 		string roomID = dataJson["roomID"];
 
 		int opponentClubId = dataJson["clubID"].AsInt;
 
-		ShowFriendlyInviteToast (string.Empty, clubName, GamePoints, betAmount, roomID, opponentClubId, opponentCustomerId);
+		ShowFriendlyInviteToast (string.Empty, clubName, gamePoints, betAmount, roomID, opponentClubId, opponentCustomerId);
 
 	}
 
@@ -582,8 +582,8 @@ public partial class GameManager : MonoBehaviour
 
 		// Acts only while the friendly modal is open: it closes the modal and shows the "rejected"
 		// toast.
-		GameObject modalMenu = GameObject.Find ("FriendlyModal(Clone)");
-		if (modalMenu != null)
+		GameObject friendlyModal = GameObject.Find ("FriendlyModal(Clone)");
+		if (friendlyModal != null)
 		{
 			ModalController.Instance ().closeModal ();
 			ShowToast (Translation.GetText ("friendly-rejected"), false);
