@@ -85,8 +85,8 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// League goals count toward the goal pack (end-match panel, GM.6) while the goal pack collects
-	/// goals and no league-pack countdown runs.
+	/// League goals count toward the goal pack (end-match panel, MatchStartAndEndScreens) while the
+	/// goal pack collects goals and no league-pack countdown runs.
 	/// </summary>
 	public void updateLeaguePackCountDown(int now)
 	{
