@@ -539,7 +539,7 @@ public partial class ModalController : MonoBehaviour
         Button openButton = bottomPanel.Find("OpenButton").GetComponent<Button>();
         openButton.transform.Find("Text").GetComponent<Text>().text = Translation.GetText("pack-open");
         slotPackCreditAmount = openButton.transform.Find("PackSlot-CreditAmount").gameObject;
-        slotPackTimer1 = unlockTime;
+        slotPackUnlockTime = unlockTime;
         slotPackStart = true;
         updateslotPackCountDown();
         openButton.onClick.AddListener(delegate

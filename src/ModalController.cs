@@ -94,8 +94,8 @@ public partial class ModalController : MonoBehaviour
 
     private GameObject slotPackCreditAmount;
     private int CreditAmountLeft;
-    private double slotPackTimer1;
-    private double slotpackSecController = 1;
+    private double slotPackUnlockTime;
+    private double slotPackTickTimer = 1;
     private System.DateTime epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
     private bool slotPackStart;
     private GameObject slotPackTimerHourOutter;
@@ -147,8 +147,8 @@ public partial class ModalController : MonoBehaviour
                 {
                     if (!fixtureRows[i].transform.Find("ReplayNotAvailable").gameObject.GetActive())
                     {
-                        ((GameObject)fixtureRows[i].transform.Find("FixtureShareButton").gameObject).SetActive(true);
-                        ((GameObject)fixtureRows[i].transform.Find("FixtureShareButtonDisabled").gameObject).SetActive(false);
+                        fixtureRows[i].transform.Find("FixtureShareButton").gameObject.SetActive(true);
+                        fixtureRows[i].transform.Find("FixtureShareButtonDisabled").gameObject.SetActive(false);
                     }
                 }
             }
@@ -156,11 +156,11 @@ public partial class ModalController : MonoBehaviour
 
 		if(slotPackStart)
 		{
-			slotpackSecController -=Time.deltaTime;
-			if(slotpackSecController <= 0)
+			slotPackTickTimer -=Time.deltaTime;
+			if(slotPackTickTimer <= 0)
 			{
 				updateslotPackCountDown();
-				slotpackSecController = 1;
+				slotPackTickTimer = 1;
 			}
 		}
     }
@@ -168,17 +168,17 @@ public partial class ModalController : MonoBehaviour
     public void updateslotPackCountDown()
     {
 		GameManager gm = GameObject.Find("GameManager").GetComponent<GameManager>();
-		int NOW = (int)(System.DateTime.UtcNow - epochStart).TotalSeconds  + gm.serverTimeDifference;
+		int now = (int)(System.DateTime.UtcNow - epochStart).TotalSeconds  + gm.serverTimeDifference;
         
-        if (slotPackTimer1 < NOW)
+        if (slotPackUnlockTime < now)
         {
             slotPackStart = false;
             closeModal();
         }
         else
         {
-		    float totalTimer = Mathf.Abs((float)(NOW - slotPackTimer1));
-			float cseconds = Mathf.Floor (totalTimer / 60);
+		    float totalTimer = Mathf.Abs((float)(now - slotPackUnlockTime));
+			float wholeMinutesLeft = Mathf.Floor (totalTimer / 60);
 
             float day = Mathf.Floor(totalTimer / 86400);
             totalTimer -= day * 86400;
@@ -197,7 +197,7 @@ public partial class ModalController : MonoBehaviour
             slotPackTimerMinuteOutter.transform.GetComponent<Text>().text = hours.ToString("00") + ":" + minutes.ToString("00");
             slotPackTimerSecondsOutter.transform.GetComponent<Text>().text = "." + seconds.ToString("00");
 
-			float slotpackCost = Mathf.Ceil(cseconds / 10);
+			float slotpackCost = Mathf.Ceil(wholeMinutesLeft / 10);
 			
 			if(slotpackCost < 1)
 				slotpackCost = 1;
@@ -352,10 +352,10 @@ public partial class ModalController : MonoBehaviour
 
             }
 
-            Transform hasClose = newModal.transform.Find("ClosePanel");
-            if (hasClose != null)
+            Transform closePanel = newModal.transform.Find("ClosePanel");
+            if (closePanel != null)
             {
-                Button closePanelBtn = hasClose.Find("CloseButton").GetComponent<Button>();
+                Button closePanelBtn = closePanel.Find("CloseButton").GetComponent<Button>();
                 closePanelBtn.onClick.AddListener(delegate ()
                 {
                     closeModal();
