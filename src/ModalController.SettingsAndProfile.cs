@@ -69,7 +69,7 @@ public partial class ModalController : MonoBehaviour {
             Button languageBtn        = settingsPanel.Find ("LanguageButton").GetComponent<Button> ();
             Button musicBtn           = settingsPanel.Find ("MusicButton").GetComponent<Button> ();
             Button linkBtn            = settingsPanel.Find ("LinkDeviceButton").GetComponent<Button> ();
-            Button chgnmeBtn          = settingsPanel.Find ("ChangeNameButton").GetComponent<Button> ();
+            Button changeNameBtn      = settingsPanel.Find ("ChangeNameButton").GetComponent<Button> ();
             GameObject playServicesConnectBtnObj = settingsPanel.Find ("PlayServicesConnectButton").gameObject;
             Button playServicesBtn    = playServicesConnectBtnObj.GetComponent<Button> ();
             Button fbBtn              = settingsPanel.Find ("FacebookConnectButton").GetComponent<Button> ();
@@ -102,10 +102,10 @@ public partial class ModalController : MonoBehaviour {
             followInstagram.transform.Find("Text").GetComponent<Text> ().text = Translation.GetText ("follow-us");
             followInstagram.gameObject.SetActive(Util.IsFenbeRoPublished());
             
-            GameObject invalidCDKeyBtnObj = settingsPanel.Find ("CdkeyButton").gameObject;
-            Button invalidCDKeyBtn = invalidCDKeyBtnObj.GetComponent<Button> ();
-            invalidCDKeyBtnObj.transform.Find ("CDKeyText").GetComponent<Text> ().text = Translation.GetText ("CodeKey-Modal-Title");
-            invalidCDKeyBtnObj.GetComponent<Button>().onClick.AddListener(delegate
+            GameObject cdKeyBtnObj = settingsPanel.Find ("CdkeyButton").gameObject;
+            Button cdKeyBtn = cdKeyBtnObj.GetComponent<Button> ();
+            cdKeyBtnObj.transform.Find ("CDKeyText").GetComponent<Text> ().text = Translation.GetText ("CodeKey-Modal-Title");
+            cdKeyBtnObj.GetComponent<Button>().onClick.AddListener(delegate
                                                                           {
                   showCDKeyModal(modal);
             });
@@ -158,8 +158,8 @@ public partial class ModalController : MonoBehaviour {
                   ShowOldNewDeviceModal();
             });
 
-            chgnmeBtn.GetComponentInChildren<Text> ().text = Translation.GetText ("settings-change-name");
-            chgnmeBtn.onClick.AddListener (delegate {
+            changeNameBtn.GetComponentInChildren<Text> ().text = Translation.GetText ("settings-change-name");
+            changeNameBtn.onClick.AddListener (delegate {
                   ShowChangeNameModal(modal);
             });
 
@@ -238,13 +238,13 @@ public partial class ModalController : MonoBehaviour {
           FriendData[] friends = gm.gameData.friendsList;
           int[] managerLevelUnlocksToCheck = (opponentViewed) ? gm.gameData.viewedManagerLevelUnlocksData : gm.gameData.managerLevelUnlocksData;
 
-          // Page 2 is used for an opponent's profile and page 1 for the player's own.
-          int pageNumber = (opponentViewed) ? 2 : 1;
+          // Layer 2 is asked for an opponent's profile and layer 1 for the player's own.
+          int modalLayer = (opponentViewed) ? 2 : 1;
 
           // An already open profile modal is reused, so switching between own and opponent views
           // redraws in place instead of stacking a second modal.
           if (getOpenModal ("PlayerProfileModal(Clone)") == null) {
-                modal = displayModal (playerProfileModal, Translation.GetText ("club-profile"), pageNumber, true);
+                modal = displayModal (playerProfileModal, Translation.GetText ("club-profile"), modalLayer, true);
           } else {
                 modal = getOpenModal ("PlayerProfileModal(Clone)");
           }
