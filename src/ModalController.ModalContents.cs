@@ -313,10 +313,10 @@ public partial class ModalController : MonoBehaviour
         StartCoroutine(SetupModalScrollArea(rows, scrollView, 1));
 
         Achievements achievements = new Achievements();
-        foreach (ServerAchievement sa in gm.gameData.achievementsData)
+        foreach (ServerAchievement serverAchievement in gm.gameData.achievementsData)
         {
-            achievements.SetAchieved((Achievement.type)sa.achievementType, Convert.ToBoolean(sa.achieved));
-            achievements.SetClaimed((Achievement.type)sa.achievementType, Convert.ToBoolean(sa.claimed));
+            achievements.SetAchieved((Achievement.type)serverAchievement.achievementType, Convert.ToBoolean(serverAchievement.achieved));
+            achievements.SetClaimed((Achievement.type)serverAchievement.achievementType, Convert.ToBoolean(serverAchievement.claimed));
         }
 
         // Each tier chain shows one row: its first unclaimed tier, or its last tier once all are claimed.
@@ -340,11 +340,11 @@ public partial class ModalController : MonoBehaviour
 
             // Stars as AchievementClaimedCallback sets them: a single achievement uses the middle star.
             int tier = achievement.ChildrenNumber == 1 ? 2 : achievement.ParentOrder;
-            for (int s = 1; s <= 3; s++)
+            for (int star = 1; star <= 3; star++)
             {
-                bool gold = (s < tier && achievement.ChildrenNumber > 1) || (s == tier && achievement.Claimed);
-                visualRow.Find("StarGold" + s).gameObject.SetActive(gold);
-                visualRow.Find("StarWhite" + s).gameObject.SetActive(!gold && (achievement.ChildrenNumber > 1 || s == 2));
+                bool gold = (star < tier && achievement.ChildrenNumber > 1) || (star == tier && achievement.Claimed);
+                visualRow.Find("StarGold" + star).gameObject.SetActive(gold);
+                visualRow.Find("StarWhite" + star).gameObject.SetActive(!gold && (achievement.ChildrenNumber > 1 || star == 2));
             }
 
             bool claimable = achievement.Achieved && !achievement.Claimed;
