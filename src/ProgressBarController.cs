@@ -86,7 +86,7 @@ public class ProgressBarController : MonoBehaviour {
     /// Sets the bar at once, with no animation. It can be called before Awake has run, so
     /// references are set up lazily.
     /// </summary>
-    public void fillProgressBar(int level, int rating, int levelProgress, string Retired, bool vertical = false)
+    public void fillProgressBar(int level, int rating, int levelProgress, string retired, bool vertical = false)
     {
         if (barInnerContainer == null)
         {
@@ -97,7 +97,7 @@ public class ProgressBarController : MonoBehaviour {
         {
 
             Sprite sprite;
-            int cardType = SM.Player.PlayerFunctions.PlayerFunctions.GetPlayerCardType(rating, Retired);
+            int cardType = SM.Player.PlayerFunctions.PlayerFunctions.GetPlayerCardType(rating, retired);
 
             string suffix = string.Empty;
 
@@ -164,13 +164,12 @@ public class ProgressBarController : MonoBehaviour {
         bool maxLevel = level == SM.Player.PlayerFunctions.PlayerFunctions.GetMaximumLevel(rating);
 
         int levelTarget = SM.Player.PlayerFunctions.PlayerFunctions.GetLevelProgressTarget(level, rating);
-        var levelString = levelProgress + " / " + levelTarget;
-        barText.text = levelString;
+        barText.text = levelProgress + " / " + levelTarget;
 
         float progressPercentage = 1f;
 
         // A retired card with no upgrade available keeps a full bar and shows the legacy state.
-        if (Retired == "Y" && !SM.Player.PlayerFunctions.PlayerFunctions.IsUpgradeAvailable(level, playerRating, levelProgress, "N"))
+        if (retired == "Y" && !SM.Player.PlayerFunctions.PlayerFunctions.IsUpgradeAvailable(level, playerRating, levelProgress, "N"))
         {
             //keep progresspercentage at 1 to show activated state 
         }
@@ -179,7 +178,7 @@ public class ProgressBarController : MonoBehaviour {
             //this is to account for the scenario where progress has been updated from the towels
             //but the UI persisted to the user has not allowing new upgrades, but still allowing the bar
             //to fill up.
-            progressPercentage = (float)levelProgress / (float)levelTarget;
+            progressPercentage = (float)levelProgress / levelTarget;
             // Clamped because progress can go past the target while the upgrade has not yet been
             // applied.
             progressPercentage = progressPercentage > 1 ? 1 : progressPercentage;
@@ -188,7 +187,7 @@ public class ProgressBarController : MonoBehaviour {
         barInner.sizeDelta = new Vector2(fullWidth * progressPercentage, barInner.sizeDelta.y);
         barImage.size = new Vector2(fullWidth * progressPercentage, barInner.sizeDelta.y);
 
-        if (Retired == "Y" && !SM.Player.PlayerFunctions.PlayerFunctions.IsUpgradeAvailable(level, playerRating, levelProgress, "N"))
+        if (retired == "Y" && !SM.Player.PlayerFunctions.PlayerFunctions.IsUpgradeAvailable(level, playerRating, levelProgress, "N"))
         {
             if (transform.parent.Find("xp")){ 
             
