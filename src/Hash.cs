@@ -26,15 +26,15 @@ public class Hash : MonoBehaviour
 		return hash;
 	}
 
-	private static string ByteToString(byte[] buff)
+	private static string ByteToString(byte[] bytes)
 	{
-		string sbinary = string.Empty;
+		string hex = string.Empty;
 
-		for (int i = 0; i < buff.Length; i++)
+		for (int i = 0; i < bytes.Length; i++)
 		{
-			sbinary += buff[i].ToString("X2"); // hex format
+			hex += bytes[i].ToString("X2"); // hex format
 		}
-		return sbinary;
+		return hex;
 	}
 
 	private static string CreateAuthToken()

@@ -26,13 +26,13 @@ public class PackOpeningController : MonoBehaviour {
 
         if (initialPack)
         {
-            GameObject GM = GameObject.Find("GameManager");
-            GM.GetComponent<GameManager>().openInitialPack(true);
+            GameObject gameManager = GameObject.Find("GameManager");
+            gameManager.GetComponent<GameManager>().openInitialPack(true);
         }
         else
         {
-            GameObject GM = GameObject.Find("GameManager");
-            GM.GetComponent<GameManager>().openPack(true);
+            GameObject gameManager = GameObject.Find("GameManager");
+            gameManager.GetComponent<GameManager>().openPack(true);
         }
 
 
