@@ -48,9 +48,9 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	public void setGoalPackProgress(int level)
 	{
-		startAmountGoals = Mathf.Lerp(startAmountGoals, goalPackBarGoals, e);
+		startAmountGoals = Mathf.Lerp(startAmountGoals, goalPackBarGoals, goalPackBarProgress);
 		goalPackBarGoals = Math.Min(level, 20);
-		e = 0f;
+		goalPackBarProgress = 0f;
 		startTransistion = true;
 	}
 
@@ -61,9 +61,9 @@ public partial class GameManager : MonoBehaviour
 			return;
 		}
 		// Each slide takes half a second; the ball rides on the end of the bar.
-		e += Time.deltaTime * 2f;
-		startTransistion = e < 1f;
-		float width = gpProgressBar.GetComponent<RectTransform>().rect.width * Mathf.Lerp(startAmountGoals, goalPackBarGoals, e) / 20f;
+		goalPackBarProgress += Time.deltaTime * 2f;
+		startTransistion = goalPackBarProgress < 1f;
+		float width = gpProgressBar.GetComponent<RectTransform>().rect.width * Mathf.Lerp(startAmountGoals, goalPackBarGoals, goalPackBarProgress) / 20f;
 		RectTransform inner = gpProgressInner.GetComponent<RectTransform>();
 		inner.sizeDelta = new Vector2(width, inner.sizeDelta.y);
 		RectTransform ball = gpProgressBall.GetComponent<RectTransform>();

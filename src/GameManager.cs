@@ -323,7 +323,7 @@ public partial class GameManager : MonoBehaviour
     private int TOURNAMENTS_TAB = 1;
     private bool startTransistion;
     private float startAmountGoals;
-    private float e;
+    private float goalPackBarProgress;
     private bool endMatchScreenContinued;
     public int friendlyRequestedCid;
     private int friendlyRequesterCid;
