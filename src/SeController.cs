@@ -31,14 +31,14 @@ public partial class SeController : MonoBehaviour {
 		replayCam = GameObject.Find ("ReplayCamera/Gimble/Camera").GetComponent<Camera> ();
 
 		if (gm.isUltraThinDevice || GameManager.instance.is19by8ResolutionDevice) {
-			CanvasScaler cs = GameObject.Find ("MatchCanvas").GetComponent<CanvasScaler> ();
+			CanvasScaler canvasScaler = GameObject.Find ("MatchCanvas").GetComponent<CanvasScaler> ();
 			// Width is kept and height grows as thinRatio shrinks. For example, thinRatio 0.8
 			// gives 667 / 0.8 = 833.75.
-			cs.referenceResolution = new Vector2 (cs.referenceResolution.x, 667f / gm.thinRatio);
+			canvasScaler.referenceResolution = new Vector2 (canvasScaler.referenceResolution.x, 667f / gm.thinRatio);
 			GameObject.Find ("MatchCanvas/MatchHeader/Background").GetComponent<SpriteRenderer> ().enabled = true;
 			GameObject.Find ("MatchCanvas/PenaltiesHeader/Background").GetComponent<SpriteRenderer> ().enabled = true;
 			// The taunt canvas is resized to match the new reference resolution.
-			GameObject.Find ("MatchCanvas/TauntCanvas").GetComponent<RectTransform> ().sizeDelta = cs.referenceResolution;
+			GameObject.Find ("MatchCanvas/TauntCanvas").GetComponent<RectTransform> ().sizeDelta = canvasScaler.referenceResolution;
 
 			cameraLimitX = 0.4f;
 		}
@@ -108,15 +108,11 @@ public partial class SeController : MonoBehaviour {
 			showBall = sm.match.clock < cMatch.MATCH_SECONDS;
 		}
 		sm.match.setController (this);
-		System.Random rand = new System.Random ();
-		int t1 = rand.Next (1, 24);
 		MPClubData myClub = gm.gameData.mpData.GetHomeClubData ();
-		// From here on, t1 and t2 hold the club kit IDs. Outfield players are generated with them,
-		// and keepers with 0.
-		t1 = myClub.kitID;
-		int t2 = rand.Next (1, 24);
+		// Outfield players are generated with the club kit IDs, and keepers with 0.
+		int homeKitID = myClub.kitID;
 		MPClubData oppClub = gm.gameData.mpData.GetAwayClubData ();
-		t2 = oppClub.kitID;
+		int awayKitID = oppClub.kitID;
 		KitData home_kit = gm.GetKitData (myClub.kitID);
 		KitData away_kit = gm.GetKitData (oppClub.kitID);
 
@@ -127,26 +123,26 @@ public partial class SeController : MonoBehaviour {
 		GameObject.Find ("AwayScoreImage").GetComponent<SpriteRenderer> ().color = awayColour;
 
 		Color teamColor = homeColour;
-		SpriteRenderer spriteRenderer;
-		spriteRenderer = GameObject.Find ("HomeUnderline").GetComponent<SpriteRenderer> ();
+		SpriteRenderer underlineRenderer;
+		underlineRenderer = GameObject.Find ("HomeUnderline").GetComponent<SpriteRenderer> ();
 		// Only the hue comes from the kit; alpha is copied from each renderer so its authored
 		// transparency is kept. teamColor is a struct copy, so this is redone for each renderer.
-		teamColor.a = spriteRenderer.color.a;
-		spriteRenderer.color = teamColor;
-		SpriteRenderer spriteRenderer2;
-		spriteRenderer2 = GameObject.Find ("MatchCanvas/PenaltiesHeader/HomePanel").GetComponent<SpriteRenderer> ();
-		teamColor.a = spriteRenderer2.color.a;
-		spriteRenderer2.color = teamColor;
+		teamColor.a = underlineRenderer.color.a;
+		underlineRenderer.color = teamColor;
+		SpriteRenderer homePanelRenderer;
+		homePanelRenderer = GameObject.Find ("MatchCanvas/PenaltiesHeader/HomePanel").GetComponent<SpriteRenderer> ();
+		teamColor.a = homePanelRenderer.color.a;
+		homePanelRenderer.color = teamColor;
 
 
 		teamColor = awayColour;
-		spriteRenderer = GameObject.Find ("AwayUnderline").GetComponent<SpriteRenderer> ();
-		teamColor.a = spriteRenderer.color.a;
-		spriteRenderer.color = teamColor;
-		SpriteRenderer spriteRenderer3;
-		spriteRenderer3 = GameObject.Find ("MatchCanvas/PenaltiesHeader/AwayPanel").GetComponent<SpriteRenderer> ();
-		teamColor.a = spriteRenderer3.color.a;
-		spriteRenderer3.color = teamColor;
+		underlineRenderer = GameObject.Find ("AwayUnderline").GetComponent<SpriteRenderer> ();
+		teamColor.a = underlineRenderer.color.a;
+		underlineRenderer.color = teamColor;
+		SpriteRenderer awayPanelRenderer;
+		awayPanelRenderer = GameObject.Find ("MatchCanvas/PenaltiesHeader/AwayPanel").GetComponent<SpriteRenderer> ();
+		teamColor.a = awayPanelRenderer.color.a;
+		awayPanelRenderer.color = teamColor;
 
 		Transform matchPlayers = GameObject.Find ("MatchCanvas").transform.Find ("MatchPlayers");
 		matchPlayers.Find ("HomePlayer").GetComponent<SpriteRenderer> ().color = homeColour;
@@ -262,7 +258,7 @@ public partial class SeController : MonoBehaviour {
 			if (i < NUM_PLAYERS) {
 				SeFixtureInfo.SePlayerInfo player = gm.g_fixInfo.fixtureInfo.home.players [i + 1];
 				if (player != null) {
-					team1Players [i - 1] = generator.GeneratePlayer (player, t1);
+					team1Players [i - 1] = generator.GeneratePlayer (player, homeKitID);
 
 					ikControl = team1Players [i - 1].transform.GetChild (0).gameObject.AddComponent<IKControl> ();
 					ikControl.ikActive = true;
@@ -272,7 +268,7 @@ public partial class SeController : MonoBehaviour {
 					ikControl.isHome = isHome;
 
 					team1Players [i - 1].transform.SetParent (this.transform, false);
-					team1Players [i - 1].transform.Translate (Vector2.left * (i * 1));
+					team1Players [i - 1].transform.Translate (Vector2.left * i);
 
 					// Keeps the x and y from Translate and sets z to 20.5 below zPos, which is the
 					// z the pitch quad is given later.
@@ -315,7 +311,7 @@ public partial class SeController : MonoBehaviour {
 
 				SeFixtureInfo.SePlayerInfo player = gm.g_fixInfo.fixtureInfo.away.players [i + 1];
 				if (player != null) {
-					team2Players [i - 1] = generator.GeneratePlayer (player, t2);
+					team2Players [i - 1] = generator.GeneratePlayer (player, awayKitID);
 
 					ikControl = team2Players [i - 1].transform.GetChild (0).gameObject.AddComponent<IKControl> ();
 					ikControl.ikActive = true;
@@ -328,7 +324,7 @@ public partial class SeController : MonoBehaviour {
 					team2PlayerPlayerDetailsController [i - 1] = team2PlayerPlayerDetails [i - 1].GetComponentInChildren<PlayerDetailsCircleController> ();
 					team2Players [i - 1].name = "PitchPlayer2Sprite" + i;
 					team2Players [i - 1].transform.SetParent (this.transform, false);
-					team2Players [i - 1].transform.Translate (Vector2.left * (i * 1));
+					team2Players [i - 1].transform.Translate (Vector2.left * i);
 					team2Players [i - 1].transform.localPosition = new Vector3 (team2Players [i - 1].transform.localPosition.x, team2Players [i - 1].transform.localPosition.y, zPos - 20.5f);
 					team2PlayerPlayerDetails [i - 1].transform.SetParent (team2Players [i - 1].transform, false);
 					team2PlayerPlayerDetails [i - 1].transform.localPosition = new Vector3 (0, 0, 0);
@@ -377,46 +373,46 @@ public partial class SeController : MonoBehaviour {
 
 		cMatch match = sm.match;
 
-		cPlayer p;
+		cPlayer enginePlayer;
 
 		string[] sides = new string[2]{ "home", "away" };
-		int team = 0;
+		int teamIndex = 0;
 
 		foreach (string side in sides) {
-			cTeam t = match.teams [side];
+			cTeam sideTeam = match.teams [side];
 
 			// Visibility from onPitch is applied to every player before any currentObject is
 			// assigned or spawned.
-			foreach (KeyValuePair<int,cPlayer> kvp in t.playerCache) {	
-				p = kvp.Value;
+			foreach (KeyValuePair<int,cPlayer> kvp in sideTeam.playerCache) {	
+				enginePlayer = kvp.Value;
 
-				setActive (team, p.playerNum - 1, p.onPitch);
+				setActive (teamIndex, enginePlayer.playerNum - 1, enginePlayer.onPitch);
 			}
 
 			// teamPos maps onto the same slots the spawn loops filled: teamPos 1 is the keeper,
 			// teamPos 2 is slot 0, and teamPos 5 is slot 3.
-			foreach (KeyValuePair<int,cPlayer> kvp in t.playerCache) {
-				p = kvp.Value;
+			foreach (KeyValuePair<int,cPlayer> kvp in sideTeam.playerCache) {
+				enginePlayer = kvp.Value;
 
 				if (side == "home") {
-					if (p.teamPos == 1) {
-						p.currentObject = team1Keeper;
+					if (enginePlayer.teamPos == 1) {
+						enginePlayer.currentObject = team1Keeper;
 					} else {
-						p.currentObject = team1Players [p.teamPos - 2];
+						enginePlayer.currentObject = team1Players [enginePlayer.teamPos - 2];
 					}
 				} else {
-					if (p.teamPos == 1) {
-						p.currentObject = team2Keeper;
+					if (enginePlayer.teamPos == 1) {
+						enginePlayer.currentObject = team2Keeper;
 					} else {
-						p.currentObject = team2Players [p.teamPos - 2];
+						enginePlayer.currentObject = team2Players [enginePlayer.teamPos - 2];
 					}
 				}
 
-				MakePlayerSpawn (p);
+				MakePlayerSpawn (enginePlayer);
 
 			}
 
-			team++;
+			teamIndex++;
 		}
 
 		cardController = GameObject.Find ("LeftPlayerAbilitySlot").GetComponent<MatchCardCycler> ();
@@ -438,10 +434,10 @@ public partial class SeController : MonoBehaviour {
 				if(gm == null){
 					gm = GameObject.Find("GameManager").GetComponent<GameManager>();
 				}
-				ConfigPowerCardData[] ppcd = gm.configData.configPowerCards;
+				ConfigPowerCardData[] powerCardConfigs = gm.configData.configPowerCards;
 
 				// The on-pitch cost label shows the level-0 cost of the first ability only.
-				int ep = myPlayers [i].abilities [0];
+				int firstAbilityID = myPlayers [i].abilities [0];
 				int abilityTeam = 0;
 				if (!isHome) {
 					abilityTeam = 1;
@@ -459,7 +455,7 @@ public partial class SeController : MonoBehaviour {
 				for (int j = 0; j < myPlayers[i].abilities.Length; j++) {
 
 					
-					PlayerAbility ability = new PlayerAbility(myPlayers [i].abilities [j], ppcd [myPlayers [i].abilities [j]], i, abilityTeam, curPlayer, uses, myPlayers[i].level);
+					PlayerAbility ability = new PlayerAbility(myPlayers [i].abilities [j], powerCardConfigs [myPlayers [i].abilities [j]], i, abilityTeam, curPlayer, uses, myPlayers[i].level);
 
 					ability.SetTargetPlayer(i);
 					ability.SetCardRarity(PlayerFunctions.GetPlayerCardType(myPlayers[i].ratingOrig, "N"));
@@ -473,7 +469,7 @@ public partial class SeController : MonoBehaviour {
 				// Index 1 is the keeper, who has no entry in the outfield controller array. Player
 				// i sits at slot i-2.
 				if (i != 1) {
-					GetDetailsController (i, abilityTeam).setAbilityCost (ppcd [ep].powerCardCost [0]);
+					GetDetailsController (i, abilityTeam).setAbilityCost (powerCardConfigs [firstAbilityID].powerCardCost [0]);
 				}
 
 			}
@@ -509,11 +505,11 @@ public partial class SeController : MonoBehaviour {
 
 		fitnessColour = new Color[2] { Util.HexToColour ("551A8B"), Util.HexToColour ("EED2EE") };
 
-		int mm = gm.GetMPArenaLevel ();
+		int arenaLevel = gm.GetMPArenaLevel ();
 
 		// All three ball renderers switch together, so the pitch, shooting and keeper views show
 		// the same ball.
-		if (mm == 5) {
+		if (arenaLevel == 5) {
 			ballVisual.GetComponent<MeshRenderer> ().material = ballYellowMat;
 			GameObject.Find ("ShootingCamera/Gimble/BallAnchor/BallPrefab").GetComponent<MeshRenderer> ().material = ballYellowMat; // Ball in shooting camera
 			GameObject.Find ("GoalkeeperCamera/Gimble/BallAnchor/BallPrefab").GetComponent<MeshRenderer> ().material = ballYellowMat; // Ball in goalkeeper camera
@@ -568,14 +564,14 @@ public partial class SeController : MonoBehaviour {
 
 		// The left and right bars keep fixed home and away colours. Turning the bar 180 degrees
 		// about Y for the away side swaps which colour sits on which side.
-		float tackleBarz = 0;
+		float tackleBarYAngle = 0;
 		if (!isHome) {
-			tackleBarz = 180;
+			tackleBarYAngle = 180;
 		}
 		Transform tackleParent = GameObject.Find ("MatchCanvas").transform.Find ("HomeMatchSlots").Find ("PlayerCardBar").Find ("TackleBar");
 		tackleParent.Find ("LeftTackleBar/ProgressBar").GetComponent<SpriteRenderer> ().color = homeColour;
 		tackleParent.Find ("RightTackleBar/ProgressBar").GetComponent<SpriteRenderer> ().color = awayColour;
-		tackleParent.eulerAngles = new Vector3 (tackleParent.eulerAngles.x, tackleBarz, tackleParent.eulerAngles.z);
+		tackleParent.eulerAngles = new Vector3 (tackleParent.eulerAngles.x, tackleBarYAngle, tackleParent.eulerAngles.z);
 		if (isHome) {
 			tackleResolutionController.SetAttributeBoxColours (homeColour, awayColour);
 		} else {
@@ -650,10 +646,10 @@ public partial class SeController : MonoBehaviour {
 
 		pitchShootButton.SetActive (false);
 
-		PhotonMultiplayer pm = GameObject.Find ("Multiplayer").GetComponent<PhotonMultiplayer> ();
-		SetTacticalChangeCount (pm.tacticsUses);
+		PhotonMultiplayer multiplayer = GameObject.Find ("Multiplayer").GetComponent<PhotonMultiplayer> ();
+		SetTacticalChangeCount (multiplayer.tacticsUses);
 
 		// Set as the last step of Start, after the tactical change count is applied.
-		pm.tacticsSet = true;
+		multiplayer.tacticsSet = true;
 	}
 }
