@@ -15,7 +15,6 @@ public partial class SeController : MonoBehaviour
 
     public void initMatch(SeFixtureInfo fixInfo)
     {
-        SeUtil gu = new SeUtil();
         int homeFormationID = 0;
         int awayFormationID = 0;
         if (fixInfo != null)
@@ -200,12 +199,11 @@ public partial class SeController : MonoBehaviour
     /** Gets card ID for next card, checks for duplicates within play */
     public int getNextCard(int playedCardID, int teamID)
     {
-        string ret_nextCardName = string.Empty;
         // A new Random is seeded from the clock on every call, so several calls in the same frame,
         // as in doCards, can return identical sequences. The duplicate check against the slots is
         // what keeps the dealt cards distinct.
-        System.Random ran = new System.Random();
-        int ret_nextCardID = 0;
+        System.Random random = new System.Random();
+        int nextCardID = 0;
 
         // Without fixture data the method returns 0, which callers treat as a power-card ID;
         // getPowerCost and getCardPrefab would then index configPowerCards at -1.
@@ -228,9 +226,9 @@ public partial class SeController : MonoBehaviour
             bool containedInCards = false;
 
             /** add the four powerCards to the list if they are not contained by any card in the 4 slots currently*/
-            for (int tmpCardID = 0; tmpCardID < powercardIDs.Length; tmpCardID++)
+            for (int index = 0; index < powercardIDs.Length; index++)
             {
-                int id = powercardIDs[tmpCardID];
+                int id = powercardIDs[index];
                 containedInCards = false;
                 /** Find out if the id is contained in any of the 4 slots*/
                 for (int slot = 1; slot < 5; slot++)
@@ -247,10 +245,10 @@ public partial class SeController : MonoBehaviour
 
                     if (packSlot.transform != null && packSlot.transform.childCount > 0)
                     {
-                        Transform transform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
-                        if (transform != null)
+                        Transform cardTransform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
+                        if (cardTransform != null)
                         {
-                            GameObject card = transform.gameObject;
+                            GameObject card = cardTransform.gameObject;
                             BoostCardController cardController = card.GetComponent<BoostCardController>();
                             int cardID = cardController.cardID;
                             if (cardID == id)
@@ -274,8 +272,8 @@ public partial class SeController : MonoBehaviour
 
                 if (nextPackSlot.transform && nextPackSlot.transform.childCount > 0)
                 {
-                    Transform transform = nextPackSlot.transform.GetChild(0);
-                    GameObject card = transform.gameObject;
+                    Transform cardTransform = nextPackSlot.transform.GetChild(0);
+                    GameObject card = cardTransform.gameObject;
                     BoostCardController cardController = card.GetComponent<BoostCardController>();
                     int cardID = cardController.cardID;
                     if (cardID == id)
@@ -316,10 +314,10 @@ public partial class SeController : MonoBehaviour
 
                     if (packSlot.transform && packSlot.transform.childCount > 0)
                     {
-                        Transform transform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
-                        if (transform != null)
+                        Transform cardTransform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
+                        if (cardTransform != null)
                         {
-                            GameObject card = transform.gameObject;
+                            GameObject card = cardTransform.gameObject;
                             BoostCardController cardController = card.GetComponent<BoostCardController>();
                             int cardID = cardController.cardID;
                             if (cardID == playerID)
@@ -343,8 +341,8 @@ public partial class SeController : MonoBehaviour
 
                 if (nextPackSlot.transform && nextPackSlot.transform.childCount > 0)
                 {
-                    Transform transform = nextPackSlot.transform.GetChild(0);
-                    GameObject card = transform.gameObject;
+                    Transform cardTransform = nextPackSlot.transform.GetChild(0);
+                    GameObject card = cardTransform.gameObject;
                     BoostCardController cardController = card.GetComponent<BoostCardController>();
                     int cardID = cardController.cardID;
                     if (cardID == playerID)
@@ -398,10 +396,10 @@ public partial class SeController : MonoBehaviour
                 }
                 if (packSlot.transform != null && packSlot.transform.childCount > 0)
                 {
-                    Transform transform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
-                    if (transform != null)
+                    Transform cardTransform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
+                    if (cardTransform != null)
                     {
-                        GameObject card = transform.gameObject;
+                        GameObject card = cardTransform.gameObject;
                         BoostCardController cardController = card.GetComponent<BoostCardController>();
                         int cardID = cardController.cardID;
                         if (cardID < 1000)
@@ -434,15 +432,15 @@ public partial class SeController : MonoBehaviour
             List<int> playerPossibleCards = new List<int>();
             List<int> powerPossibleCards = new List<int>();
 
-            for (int tmpID = 0; tmpID < possibleIDs.Count; tmpID++)
+            for (int index = 0; index < possibleIDs.Count; index++)
             {
-                if (possibleIDs[tmpID] < 1000)
+                if (possibleIDs[index] < 1000)
                 {
-                    powerPossibleCards.Add(possibleIDs[tmpID]);
+                    powerPossibleCards.Add(possibleIDs[index]);
                 }
                 else
                 {
-                    playerPossibleCards.Add(possibleIDs[tmpID]);
+                    playerPossibleCards.Add(possibleIDs[index]);
                 }
             }
 
@@ -450,22 +448,22 @@ public partial class SeController : MonoBehaviour
             // override it to keep the hand mixed. If possibleIDs is empty, Next(0, 0) returns 0
             // and the indexing throws, so the deck and lineup must always leave at least one card
             // unused.
-            int next = ran.Next(0, possibleIDs.Count);
-            ret_nextCardID = possibleIDs[next];
+            int next = random.Next(0, possibleIDs.Count);
+            nextCardID = possibleIDs[next];
 
             /** Maximum 2 player cards or power cards in the slots at the same time*/
             if (playerCardCount >= 2 && powerPossibleCards.Count > 0)
             {
-                next = ran.Next(0, powerPossibleCards.Count);
-                ret_nextCardID = powerPossibleCards[next];
+                next = random.Next(0, powerPossibleCards.Count);
+                nextCardID = powerPossibleCards[next];
             }
             else if (powerCardCount >= 2 && playerPossibleCards.Count > 0)
             {
-                next = ran.Next(0, playerPossibleCards.Count);
-                ret_nextCardID = playerPossibleCards[next];
+                next = random.Next(0, playerPossibleCards.Count);
+                nextCardID = playerPossibleCards[next];
             }
         }
-        return ret_nextCardID;
+        return nextCardID;
     }
 
     /// <summary>
@@ -505,8 +503,8 @@ public partial class SeController : MonoBehaviour
 
         // The slot's last card is its current one: a card played from it in the last second is still
         // there before it, until its delayed Destroy below.
-        Transform transform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
-        GameObject card = transform.gameObject;
+        Transform cardTransform = packSlot.transform.GetChild(packSlot.transform.childCount - 1);
+        GameObject card = cardTransform.gameObject;
         BoostCardController cardController = card.GetComponent<BoostCardController>();
         int usedCardID = cardController.cardID;
         string usedCardName = cardController.cardName;
@@ -579,8 +577,8 @@ public partial class SeController : MonoBehaviour
             /** Update the template, */
             if (teamID == 0)
             {
-                int PlayerCardType = PlayerFunctions.GetPlayerCardType(gm.g_fixInfo.fixtureInfo.home.players[cardID - 1000].ratingOrig, "N");
-                cardPrefab.transform.Find("CardTemplate-Background").GetComponent<CardImageController>().LoadCardTypeImage(PlayerCardType);
+                int playerCardType = PlayerFunctions.GetPlayerCardType(gm.g_fixInfo.fixtureInfo.home.players[cardID - 1000].ratingOrig, "N");
+                cardPrefab.transform.Find("CardTemplate-Background").GetComponent<CardImageController>().LoadCardTypeImage(playerCardType);
                 cardPrefab.transform.Find("CardTemplate-Name").GetComponent<Text>().text = gm.g_fixInfo.fixtureInfo.home.players[cardID - 1000].surname;
                 cardPrefab.transform.Find("CardTemplate-Position").GetComponent<Text>().text = gm.g_fixInfo.fixtureInfo.home.players[cardID - 1000].positionString;
                 cardPrefab.transform.Find("CardTemplate-CostImage").Find("CardTemplate-CostText").GetComponent<Text>().text = gm.g_fixInfo.fixtureInfo.home.players[cardID - 1000].playerCost.ToString();
@@ -588,8 +586,8 @@ public partial class SeController : MonoBehaviour
             }
             else
             {
-                int PlayerCardType = PlayerFunctions.GetPlayerCardType(gm.g_fixInfo.fixtureInfo.away.players[cardID - 1000].ratingOrig, "N");
-                cardPrefab.transform.Find("CardTemplate-Background").GetComponent<CardImageController>().LoadCardTypeImage(PlayerCardType);
+                int playerCardType = PlayerFunctions.GetPlayerCardType(gm.g_fixInfo.fixtureInfo.away.players[cardID - 1000].ratingOrig, "N");
+                cardPrefab.transform.Find("CardTemplate-Background").GetComponent<CardImageController>().LoadCardTypeImage(playerCardType);
                 cardPrefab.transform.Find("CardTemplate-Name").GetComponent<Text>().text = gm.g_fixInfo.fixtureInfo.away.players[cardID - 1000].surname;
                 cardPrefab.transform.Find("CardTemplate-Position").GetComponent<Text>().text = gm.g_fixInfo.fixtureInfo.away.players[cardID - 1000].positionString;
                 cardPrefab.transform.Find("CardTemplate-CostImage").Find("CardTemplate-CostText").GetComponent<Text>().text = gm.g_fixInfo.fixtureInfo.away.players[cardID - 1000].playerCost.ToString();
@@ -687,8 +685,7 @@ public partial class SeController : MonoBehaviour
         float xWorld = v.vy / realPitchWidth * width;
         float yWorld = v.vx / realPitchLength * length + playerOffsetY;
         float zWorld = zPos - zOffset;
-        Vector3 pos = new Vector3(xWorld, yWorld, zWorld);
-        return pos;
+        return new Vector3(xWorld, yWorld, zWorld);
     }
 
     public v3d worldToPitch(Vector3 pos)
@@ -760,32 +757,32 @@ public partial class SeController : MonoBehaviour
         }
     }
 
-    void setActive(int team, int index, bool tf)
+    void setActive(int team, int index, bool active)
     {
         if (team == 0)
         {
             if (index == 0)
             {
-                team1Keeper.SetActive(tf);
-                team1KeeperPlayerDetails.SetActive(tf);
+                team1Keeper.SetActive(active);
+                team1KeeperPlayerDetails.SetActive(active);
             }
             else
             {
-                team1Players[index - 1].SetActive(tf);
-                team1PlayerPlayerDetails[index - 1].SetActive(tf);
+                team1Players[index - 1].SetActive(active);
+                team1PlayerPlayerDetails[index - 1].SetActive(active);
             }
         }
         else
         {
             if (index == 0)
             {
-                team2Keeper.SetActive(tf);
-                team2KeeperPlayerDetails.SetActive(tf);
+                team2Keeper.SetActive(active);
+                team2KeeperPlayerDetails.SetActive(active);
             }
             else
             {
-                team2Players[index - 1].SetActive(tf);
-                team2PlayerPlayerDetails[index - 1].SetActive(tf);
+                team2Players[index - 1].SetActive(active);
+                team2PlayerPlayerDetails[index - 1].SetActive(active);
             }
         }
     }
@@ -810,7 +807,6 @@ public partial class SeController : MonoBehaviour
     {
         // Saves the live clock so stopPlayback can restore it, then rewinds to startTime. Remote
         // players are paused over Photon for the length of the replay.
-        cMatch match = sm.match;
         liveMatchTime = time;
         time = startTime;
         playbackEndTime = endTime;
@@ -835,8 +831,6 @@ public partial class SeController : MonoBehaviour
     {
         if (inPlayback)
         {
-            cMatch match = sm.match;
-
             PhotonMultiplayer multiplayer = GameObject.Find("Multiplayer").GetComponent<PhotonMultiplayer>();
             multiplayer.SendPlaybackUnpause();
             time = liveMatchTime;
@@ -935,12 +929,12 @@ public partial class SeController : MonoBehaviour
         /** Apply animations to the keeper so the animation matches when the ball reaches him*/
         if (queuedKeeperAnim != null)
         {
-            v3d p1 = queuedKeeperAnim.keeper.getPosition(liveTime);
-            v3d p2 = ball.getPosition(liveTime);
+            v3d keeperPitchPos = queuedKeeperAnim.keeper.getPosition(liveTime);
+            v3d ballPitchPos = ball.getPosition(liveTime);
 
-            Vector3 v1 = new Vector3(p1.vx, p1.vy, p1.vz);
-            Vector3 v2 = new Vector3(p2.vx, p2.vy, p2.vz);
-            float distance = Vector3.Distance(v1, v2);
+            Vector3 keeperPoint = new Vector3(keeperPitchPos.vx, keeperPitchPos.vy, keeperPitchPos.vz);
+            Vector3 ballPoint = new Vector3(ballPitchPos.vx, ballPitchPos.vy, ballPitchPos.vz);
+            float distance = Vector3.Distance(keeperPoint, ballPoint);
             if (distance < queuedKeeperAnim.distanceToBall)
             {
                 if (queuedKeeperAnim.catching)
@@ -989,15 +983,15 @@ public partial class SeController : MonoBehaviour
                 v3d.scale(sm.match.visionTarget1, -1f, false);
                 v3d.scale(sm.match.visionTarget2, -1f, false);
             }
-            Vector3 t1 = pitchToWorld(sm.match.visionTarget1);
-            Vector3 t2 = pitchToWorld(sm.match.visionTarget2);
+            Vector3 visionEnd1 = pitchToWorld(sm.match.visionTarget1);
+            Vector3 visionEnd2 = pitchToWorld(sm.match.visionTarget2);
             /** Don't show defensive work on the home & away scores, as they are both opposite viewing directions
                 * on the panel. Rubbish in the corner direction occassionally is very confusing.
                 * */
             if (sm.match.visionTargetHomeAway == (IsHome ? 0 : 1))
             {
-                DrawVisionLine(0, sm.match.visionTargetID1, t1);
-                DrawVisionLine(1, sm.match.visionTargetID2, t2);
+                DrawVisionLine(0, sm.match.visionTargetID1, visionEnd1);
+                DrawVisionLine(1, sm.match.visionTargetID2, visionEnd2);
             }
             sm.match.visionReady = false;
         }
@@ -1005,16 +999,16 @@ public partial class SeController : MonoBehaviour
         /** Update penalty progress bars */
         if (sm.match.penaltyUpdate)
         {
-            MatchPenaltiesBars pb = GameObject.Find("MatchCanvas/PenaltiesHeader").GetComponent<MatchPenaltiesBars>();
-            pb.UpdateScores(sm.match.penaltiesResults, sm.match.homeTakingFirstPenalty);
+            MatchPenaltiesBars penaltiesBars = GameObject.Find("MatchCanvas/PenaltiesHeader").GetComponent<MatchPenaltiesBars>();
+            penaltiesBars.UpdateScores(sm.match.penaltiesResults, sm.match.homeTakingFirstPenalty);
 
-            bool[] last = pb.GetLastShotResult();
-            // last[0] reports that the last shot scored, and last[1] is passed on as isHomeGoal.
+            bool[] lastShotResult = penaltiesBars.GetLastShotResult();
+            // lastShotResult[0] reports that the last shot scored, and lastShotResult[1] is passed on as isHomeGoal.
             // GoalPopupShown stops the same goal being shown on later updates.
-            if (last[0] && !pb.GoalPopupShown)
+            if (lastShotResult[0] && !penaltiesBars.GoalPopupShown)
             {
-                doGoalActions(last[1]);
-                pb.GoalPopupShown = true;
+                doGoalActions(lastShotResult[1]);
+                penaltiesBars.GoalPopupShown = true;
             }
 
             sm.match.penaltyUpdate = false;
@@ -1050,11 +1044,11 @@ public partial class SeController : MonoBehaviour
         // animation 3. NextDouble is always below 1, so the last check always passes.
         if (randomNum > 0.4)
         {
-            if ((randomNum < 0.9f))
+            if (randomNum < 0.9f)
             {
                 randomFrustration = 1;
             }
-            else if ((randomNum < 1))
+            else if (randomNum < 1)
             {
                 randomFrustration = 3;
             }
