@@ -126,7 +126,7 @@ public partial class SeController : MonoBehaviour {
 
     public void ShowMaxGoalWinMsg() {
 
-        var popupText = Translation.GetText(("m-3gw"));
+        var popupText = Translation.GetText("m-3gw");
 
         currentPopup = Instantiate(popUpGameText);
         currentPopup.transform.SetParent(GameObject.Find("MatchCanvas").transform, false);
@@ -157,8 +157,7 @@ public partial class SeController : MonoBehaviour {
     }
 
     public void doOtherActions(string type, string subtype = "") {
-        string popupText = string.Empty;
-        popupText = Translation.GetText((type));
+        string popupText = Translation.GetText(type);
         // Card events show no text popup here; only their sound case below runs.
         if (type != "card") {
             if (type == "m-mgw") {
@@ -176,8 +175,8 @@ public partial class SeController : MonoBehaviour {
                 // Extra time reuses the popup with a sudden-death title and a next-goal-wins
                 // subtitle, replacing the text set above.
                 if (type == "m-et") {
-                    text.text = Translation.GetText(("m-sudden-death"));
-                    secondText.text = Translation.GetText(("m-ngw"));
+                    text.text = Translation.GetText("m-sudden-death");
+                    secondText.text = Translation.GetText("m-ngw");
                 } else {
                     secondText.text = string.Empty;
                 }
@@ -202,7 +201,7 @@ public partial class SeController : MonoBehaviour {
 
                 break;
             case "card":
-                popupText = Translation.GetText(("m-" + subtype));
+                popupText = Translation.GetText("m-" + subtype);
                 break;
             case "m-mgw":
                 StartCoroutine(PlayWhistleAndCheer());
@@ -251,13 +250,12 @@ public partial class SeController : MonoBehaviour {
         // bot plays.
         string[] whichTeam = { "home", "away" };
         cTeam team = sm.match.teams[whichTeam[teamID]];
-        v3d v3pos = worldToPitch(pos);
-        int playerID = team.getClosePlayer(v3pos, matchTime);
-        v3d v3vout = team.players[playerID].getPosition(matchTime);
+        v3d pitchPos = worldToPitch(pos);
+        int playerID = team.getClosePlayer(pitchPos, matchTime);
+        v3d playerPitchPos = team.players[playerID].getPosition(matchTime);
         // 0.93 is the height used whenever pitch coordinates are turned back into world space in
         // this class.
-        Vector3 out1 = pitchToWorld(v3vout, 0.93f);
-        return out1;
+        return pitchToWorld(playerPitchPos, 0.93f);
     }
 
     public float GetLiveTime() {
@@ -279,9 +277,9 @@ public partial class SeController : MonoBehaviour {
             yPos = rnd.Next(350, 450);
         }
 
-        int level = getNextCard(cardID, botTeam);
+        int nextCardID = getNextCard(cardID, botTeam);
 
-        string powerType = Util.getPowerCardName(level);
+        string nextCardName = Util.getPowerCardName(nextCardID);
 
         Vector3 powerupTextPos = new Vector3(xPos, yPos, 10.0f);
         // Canvas units are turned into screen pixels by the scale factors from OnGUI. For example,
@@ -291,7 +289,7 @@ public partial class SeController : MonoBehaviour {
         // Team cards snap to the nearest bot player, and their label follows that player on
         // screen.
         if (cardID < 1000) {
-            GameObject powerupCircleObj = (GameObject)Instantiate(powerupCircle);
+            GameObject powerupCircleObj = Instantiate(powerupCircle);
             powerupCircleObj.transform.SetParent(GameObject.Find("MatchCanvas").transform, false);
 
             Vector3 cardPosBotLocal = mainCam.ScreenToWorldPoint(iconPos);
@@ -304,19 +302,19 @@ public partial class SeController : MonoBehaviour {
             powerupCircleObj.GetComponent<Image>().color = new Color(0.2f, 0.5f, 1.0f, 0.4f);
             powerupCircleObj.GetComponent<ParticleSystem>().startColor = new Color(0.3f, 0.7f, 1.0f);
 
-            string powerType2 = Translation.GetText(("m-" + cardName));
+            string cardText = Translation.GetText("m-" + cardName);
 
-            playCard(slotNumber, powerType, level, cardID, cardName, playerPos, botTeam, cost);
+            playCard(slotNumber, nextCardName, nextCardID, cardID, cardName, playerPos, botTeam, cost);
 
 
-            Vector3 ptPos = mainCam.WorldToScreenPoint(playerPos);
-            var textObj = (GameObject)Instantiate(powerUpTextPrefab);
+            Vector3 playerScreenPos = mainCam.WorldToScreenPoint(playerPos);
+            var textObj = Instantiate(powerUpTextPrefab);
             Text txt = textObj.GetComponent<Text>();
-            txt.text = powerType2;
+            txt.text = cardText;
             textObj.transform.SetParent(GameObject.Find("MatchCanvas").transform, false);
             // Screen pixels are divided by the scale to give canvas units again, the reverse of
             // iconPos.
-            textObj.GetComponent<RectTransform>().anchoredPosition = new Vector2(ptPos.x / screenWidthScale, ptPos.y / screenHeightScale);
+            textObj.GetComponent<RectTransform>().anchoredPosition = new Vector2(playerScreenPos.x / screenWidthScale, playerScreenPos.y / screenHeightScale);
             textObj.GetComponent<Text>().color = new Color(0.2f, 0.5f, 1.0f, 0.8f);
 
             // Circle and label remove themselves after 3 seconds; nothing else tracks them.
@@ -326,9 +324,9 @@ public partial class SeController : MonoBehaviour {
             //PLAYER POWERUP
 
             Vector3 cardPosBot = mainCam.ScreenToWorldPoint(iconPos);
-            playCard(slotNumber, powerType, level, cardID, cardName, cardPosBot, botTeam, cost);
+            playCard(slotNumber, nextCardName, nextCardID, cardID, cardName, cardPosBot, botTeam, cost);
 
-            var textObj = (GameObject)Instantiate( powerUpTextPrefab);
+            var textObj = Instantiate( powerUpTextPrefab);
 
             Text txt = textObj.GetComponent<Text>();
             txt.text = getPlayerSurname(botTeam, cardID);
@@ -346,12 +344,12 @@ public partial class SeController : MonoBehaviour {
     /// </summary>
     void OnGUI() {        //scale on gui step not update
         if (runOnce) {
-            Rect hd = (GameObject.Find("MatchCanvas")).GetComponent<RectTransform>().rect;
+            Rect canvasRect = GameObject.Find("MatchCanvas").GetComponent<RectTransform>().rect;
 
             // Pixels per canvas unit. For example, a 2160-pixel-wide screen on a 1080-unit canvas
             // gives 2.0.
-            screenWidthScale = (float)Screen.width / hd.width;
-            screenHeightScale = (float)Screen.height / hd.height;
+            screenWidthScale = Screen.width / canvasRect.width;
+            screenHeightScale = Screen.height / canvasRect.height;
             runOnce = false;
         }
     }
@@ -457,7 +455,7 @@ public partial class SeController : MonoBehaviour {
         
         // Shirt IDs index players directly. Shirt 1 is the keeper, and shirt n is the outfield
         // controller at n - 2; 0 means nobody has the ball.
-        var IDPlayerOnBall = sm.match.playerOnBall;
+        var playerOnBall = sm.match.playerOnBall;
         var teamInPlay = sm.match.teamInPlay; 
         
         SeFixtureInfo.SePlayerInfo[] players = null;
@@ -468,19 +466,19 @@ public partial class SeController : MonoBehaviour {
             players = gm.g_fixInfo.fixtureInfo.away.players;
         }
 
-        if (IDPlayerOnBall > 0) {
-            if (players[IDPlayerOnBall].surname != null) {
+        if (playerOnBall > 0) {
+            if (players[playerOnBall].surname != null) {
                 if (teamInPlay == "home") {
-                    if (IDPlayerOnBall == 1) {
-                        team1KeeperPlayerDetailsController.SetName(players[IDPlayerOnBall].surname);
+                    if (playerOnBall == 1) {
+                        team1KeeperPlayerDetailsController.SetName(players[playerOnBall].surname);
                     } else {
-                        team1PlayerPlayerDetailsController[IDPlayerOnBall - 2].SetName(players[IDPlayerOnBall].surname);
+                        team1PlayerPlayerDetailsController[playerOnBall - 2].SetName(players[playerOnBall].surname);
                     }
                 } else {
-                    if (IDPlayerOnBall == 1) {
-                        team2KeeperPlayerDetailsController.SetName(players[IDPlayerOnBall].surname);
+                    if (playerOnBall == 1) {
+                        team2KeeperPlayerDetailsController.SetName(players[playerOnBall].surname);
                     } else {
-                        team2PlayerPlayerDetailsController[IDPlayerOnBall - 2].SetName(players[IDPlayerOnBall].surname);
+                        team2PlayerPlayerDetailsController[playerOnBall - 2].SetName(players[playerOnBall].surname);
                     }
                 }
             }
@@ -495,13 +493,13 @@ public partial class SeController : MonoBehaviour {
                 justSubbedCountdown = 2.0f;
             } else {
                 string[] whichTeam = { "home", "away" };
-                cTeam team1 = sm.match.teams[whichTeam[0]];
-                if (IDPlayerOnBall > 0) {
-                    if (team1.teamInfo.players[IDPlayerOnBall].name != null) {
-                        if (IDPlayerOnBall == 1) {
-                            team1KeeperPlayerDetailsController.SetName(team1.teamInfo.players[IDPlayerOnBall].surname);
+                cTeam homeTeam = sm.match.teams[whichTeam[0]];
+                if (playerOnBall > 0) {
+                    if (homeTeam.teamInfo.players[playerOnBall].name != null) {
+                        if (playerOnBall == 1) {
+                            team1KeeperPlayerDetailsController.SetName(homeTeam.teamInfo.players[playerOnBall].surname);
                         } else {
-                            team1PlayerPlayerDetailsController[IDPlayerOnBall - 2].SetName(team1.teamInfo.players[IDPlayerOnBall].surname);
+                            team1PlayerPlayerDetailsController[playerOnBall - 2].SetName(homeTeam.teamInfo.players[playerOnBall].surname);
                         }
                     }
                 }
@@ -518,7 +516,7 @@ public partial class SeController : MonoBehaviour {
     /// change the others.
     /// </summary>
     public void SetupPlayerGhost(int playerShirtID) {
-        playerGhosts[playerShirtID] = (GameObject)Instantiate(playerPreview, this.gameObject.transform, false);
+        playerGhosts[playerShirtID] = Instantiate(playerPreview, this.gameObject.transform, false);
         playerGhosts[playerShirtID].SetActive(false);
 
         //animation setup
@@ -597,7 +595,7 @@ public partial class SeController : MonoBehaviour {
     public void DrawVisionLine(int visionID, int shirtID, Vector3 endPos) {
         // Vision ghosts are built on first use and then reused for the same visionID.
         if (visionGhosts[visionID] == null) {
-            visionGhosts[visionID] = (GameObject)Instantiate(playerPreview, this.gameObject.transform, false);
+            visionGhosts[visionID] = Instantiate(playerPreview, this.gameObject.transform, false);
 
             //animation setup
             Animator anim = visionGhosts[visionID].transform.GetChild(0).GetComponent<Animator>();
@@ -637,10 +635,9 @@ public partial class SeController : MonoBehaviour {
         float lineLength = Vector3.Distance(startPos, endPosOfLine) * 4.0f;
 
         visionGhostLineMats[visionID].SetTextureScale("_MainTex", new Vector2(lineLength, 1.0f));
-        int usedVisionID = visionID;
         // Each draw starts a new 1-second hide. An earlier draw's timer can therefore hide a line
         // redrawn less than a second later.
-        StartCoroutine(HideVisionLine(usedVisionID));
+        StartCoroutine(HideVisionLine(visionID));
     }
 
     public IEnumerator HideVisionLine(int visionID) {
@@ -793,14 +790,14 @@ public partial class SeController : MonoBehaviour {
         // The markers of the local user's side: team1 at home, team2 away.
         GameObject[] playerDetails = isHome ? team1PlayerPlayerDetails : team2PlayerPlayerDetails;
         if (allowKeeper) {
-            GameObject player = (isHome ? team1KeeperPlayerDetails : team2KeeperPlayerDetails).transform.GetChild(1).gameObject;
-            player.SetActive(true);
+            GameObject usableMarker = (isHome ? team1KeeperPlayerDetails : team2KeeperPlayerDetails).transform.GetChild(1).gameObject;
+            usableMarker.SetActive(true);
         }
         if (allowPlayers) {
             for (int i = 0; i < playerDetails.Length; i++) {
                 if (playerDetails[i] != null) {
-                    GameObject player = playerDetails[i].transform.GetChild(1).gameObject;
-                    player.SetActive(true);
+                    GameObject usableMarker = playerDetails[i].transform.GetChild(1).gameObject;
+                    usableMarker.SetActive(true);
                 }
             }
         }
@@ -808,12 +805,12 @@ public partial class SeController : MonoBehaviour {
 
     public void HideUsablePlayers() {
         GameObject[] playerDetails = isHome ? team1PlayerPlayerDetails : team2PlayerPlayerDetails;
-        GameObject player = (isHome ? team1KeeperPlayerDetails : team2KeeperPlayerDetails).transform.GetChild(1).gameObject;
-        player.SetActive(false);
+        GameObject usableMarker = (isHome ? team1KeeperPlayerDetails : team2KeeperPlayerDetails).transform.GetChild(1).gameObject;
+        usableMarker.SetActive(false);
         for (int i = 0; i < playerDetails.Length; i++) {
             if (playerDetails[i] != null) {
-                player = playerDetails[i].transform.GetChild(1).gameObject;
-                player.SetActive(false);
+                usableMarker = playerDetails[i].transform.GetChild(1).gameObject;
+                usableMarker.SetActive(false);
             }
         }
     }
