@@ -155,7 +155,7 @@ public partial class SeController : MonoBehaviour {
 
         // Ball position predicted at the next engine state (nextStateTime minus match time), so
         // the dive is chosen from where the ball will be, not where it is now.
-        v3d ballTrajectory = sm.match.ball.getPosition((sm.match.nextStateTime - sm.match.time));
+        v3d ballTrajectory = sm.match.ball.getPosition(sm.match.nextStateTime - sm.match.time);
         float lowBallHeight = 0.8f;
         float highBallHeight = 2.0f;
         // Pitch sides are mirrored: a keeper with negative vx faces the other way, so the
@@ -276,7 +276,7 @@ public partial class SeController : MonoBehaviour {
     public void MakePlayerCatch(cPlayer player, bool high = false)
     {
         Animator playerAnimator = player.currentObject.transform.GetChild(0).GetComponent<Animator>();
-        v3d ballTrajectory = sm.match.ball.getPosition((sm.match.nextStateTime - sm.match.time));
+        v3d ballTrajectory = sm.match.ball.getPosition(sm.match.nextStateTime - sm.match.time);
         float highArmCatchHeight = 2f;
         float lowBallCatchHeight = 0.9f;
         float ballOnDeckHeigth = 0.2f;
@@ -389,18 +389,18 @@ public partial class SeController : MonoBehaviour {
 
     public void MakeAllPlayersPauseMotion(){
         string[] teamArray = new string[]{"home", "away"};
-        foreach(string team in teamArray){
-            cTeam currTeam = sm.match.teams[team];
-            foreach(KeyValuePair<int, cPlayer> p in currTeam.playerCache)
+        foreach(string side in teamArray){
+            cTeam currTeam = sm.match.teams[side];
+            foreach(KeyValuePair<int, cPlayer> entry in currTeam.playerCache)
             {
-                cPlayer p2 = p.Value;
-                Animator playerAnimator = p2.currentObject.transform.GetChild(0).GetComponent<Animator>();
+                cPlayer teamPlayer = entry.Value;
+                Animator playerAnimator = teamPlayer.currentObject.transform.GetChild(0).GetComponent<Animator>();
                 // Slowed to 1% rather than stopped; MakeAllPlayersResumeMotion sets speed back to
                 // 1.
                 playerAnimator.speed = 0.01f;
                 // Only the defending keeper (teamPos 1 on the side not in play) gets ReadyToSave;
                 // the attacking keeper falls through to the on-ball check.
-                if (p.Value.teamPos == 1 && sm.match.teamInPlay != p.Value.team.homeAway) //blocking
+                if (entry.Value.teamPos == 1 && sm.match.teamInPlay != entry.Value.team.homeAway) //blocking
                 {
 
                     // keeperTakingPen records that a keeper's IsGoalkeeper flag was cleared when
@@ -414,12 +414,12 @@ public partial class SeController : MonoBehaviour {
 
                     playerAnimator.SetBool("ReadyToSave", true);
                 }
-                else if (p.Value.teamPos == sm.match.playerOnBall &&
-                      sm.match.teamInPlay == p.Value.team.homeAway)
+                else if (entry.Value.teamPos == sm.match.playerOnBall &&
+                      sm.match.teamInPlay == entry.Value.team.homeAway)
                 {
                     // An attacking keeper on the ball loses IsGoalkeeper so it can use the
                     // shooting set-up; keeperTakingPen lets a later pause put the flag back.
-                    if (p.Value.teamPos == 1 && playerAnimator.GetBool("IsGoalkeeper") == true)
+                    if (entry.Value.teamPos == 1 && playerAnimator.GetBool("IsGoalkeeper") == true)
                     {
                         playerAnimator.SetBool("IsGoalkeeper", false);
                         keeperTakingPen = true;
@@ -435,23 +435,23 @@ public partial class SeController : MonoBehaviour {
 
     public void MakeAllPlayersResumeMotion(){
         string[] teamArray = new string[] { "home", "away" };
-        foreach (string team in teamArray)
+        foreach (string side in teamArray)
         {
-            cTeam currTeam = sm.match.teams[team];
-            foreach (KeyValuePair<int, cPlayer> p in currTeam.playerCache)
+            cTeam currTeam = sm.match.teams[side];
+            foreach (KeyValuePair<int, cPlayer> entry in currTeam.playerCache)
             {
-                cPlayer p2 = p.Value;
-                Animator playerAnimator = p2.currentObject.transform.GetChild(0).GetComponent<Animator>();
+                cPlayer teamPlayer = entry.Value;
+                Animator playerAnimator = teamPlayer.currentObject.transform.GetChild(0).GetComponent<Animator>();
                 playerAnimator.speed = 1;
                 // Both keepers are reset here, not just the one that was blocking, and each gets
                 // layer 5 weight 0.5.
-                if (p.Value.teamPos == 1)
+                if (entry.Value.teamPos == 1)
                 {
                     playerAnimator.SetBool("ReadyToSave", false);
                     playerAnimator.SetLayerWeight(5, 0.5f);
                 }
-                else if (p.Value.teamPos == sm.match.playerOnBall &&
-                        sm.match.teamInPlay == team)
+                else if (entry.Value.teamPos == sm.match.playerOnBall &&
+                        sm.match.teamInPlay == side)
                 {
                     playerAnimator.SetBool("SetUpToShoot", false);
                 }
@@ -481,15 +481,15 @@ public partial class SeController : MonoBehaviour {
 
         GameObject.Find("PitchSwipe").GetComponent<MatchBallSwipe>().shootingAttr = shootingAttr;
 
-        // htnum is the local team's index (0 home, 1 away); a request from that index is a shot,
+        // localTeamIndex is the local team's index (0 home, 1 away); a request from that index is a shot,
         // otherwise the local player is saving.
-        int htnum = 0; int ttnum = 1;
+        int localTeamIndex = 0;
         if(!isHome){
-            ttnum = 0; htnum = 1;
+            localTeamIndex = 1;
         }
 
         topPauseTimerController.StartTimer(true, teamRequesting == 0, 2.5f);
-        if (htnum == teamRequesting)
+        if (localTeamIndex == teamRequesting)
         {
             //this was shot
             shooting3D = true;
@@ -584,7 +584,6 @@ public partial class SeController : MonoBehaviour {
     }
 
     public void UpdateTackleBarLocation(cPlayer homePlayer, cPlayer awayPlayer){
-        string[] teamArray = new string[] { "home", "away" };
         float matchLiveTime = time - sm.match.time;
         v3d homePlayerPosition = homePlayer.getPosition(matchLiveTime);
         v3d awayPlayerPosition = awayPlayer.getPosition(matchLiveTime);
@@ -620,20 +619,20 @@ public partial class SeController : MonoBehaviour {
 
     public PlayerDetailsCircleController[] GetDetailsControllers(int team){
         // Sized from team1's list, so team2's list must be no longer than team1's.
-        PlayerDetailsCircleController[] retArray = new PlayerDetailsCircleController[team1PlayerPlayerDetailsController.Length + 1];
+        PlayerDetailsCircleController[] controllers = new PlayerDetailsCircleController[team1PlayerPlayerDetailsController.Length + 1];
         
         if(team == 0){
-            retArray[0] = team1KeeperPlayerDetailsController;
+            controllers[0] = team1KeeperPlayerDetailsController;
             for(int i = 0; i < team1PlayerPlayerDetailsController.Length; i++){
-                retArray[i + 1] = team1PlayerPlayerDetailsController[i];
+                controllers[i + 1] = team1PlayerPlayerDetailsController[i];
             }
         }else{
-            retArray[0] = team2KeeperPlayerDetailsController;
+            controllers[0] = team2KeeperPlayerDetailsController;
             for(int i = 0; i < team2PlayerPlayerDetailsController.Length; i++){
-                retArray[i + 1] = team2PlayerPlayerDetailsController[i];
+                controllers[i + 1] = team2PlayerPlayerDetailsController[i];
             }
         }
-        return retArray;
+        return controllers;
     }
 
 	/// <summary>
@@ -664,20 +663,20 @@ public partial class SeController : MonoBehaviour {
 	/// receiver is already within 2 units of it.
 	/// </summary>
 	public bool IsInPossession(){
-		bool retBool = false;
+		bool inPossession = false;
 		if(sm.match.teamInPlay == GetTeamTypeString(isHome)){
 			if(sm.match.teamInPlay == sm.match.nextTeamInPlay){
 				if(sm.match.nextPlayerOnBall == sm.match.playerOnBall){
-					retBool = true;
+					inPossession = true;
 				}else{
-					if(IsCloseToBall())retBool = true;
+					if(IsCloseToBall())inPossession = true;
 				}
 			}else{
 				//because match isnt finished
-				if(IsCloseToBall())retBool = true;
+				if(IsCloseToBall())inPossession = true;
 			}
 		}
-		return retBool;
+		return inPossession;
 	}
 
     public bool IsFreeBall(){
@@ -759,25 +758,25 @@ public partial class SeController : MonoBehaviour {
 	/// while the ball is sampled at live time, and "close" means under 2 units.
 	/// </summary>
 	public bool IsCloseToBall() {
-		bool retBool = false;
+		bool closeToBall = false;
 		cMatch seMatch = sm.match;
-		float diff = time - sm.match.time;
+		float matchLiveTime = time - sm.match.time;
 		if(seMatch.teams[GetTeamTypeString(isHome)].players.ContainsKey(seMatch.nextPlayerOnBall)){
 			v3d playerPosition = seMatch.teams[GetTeamTypeString(isHome)].players[seMatch.nextPlayerOnBall].getPosition(0f);
-			v3d ballPosition = seMatch.ball.getPosition(diff);
+			v3d ballPosition = seMatch.ball.getPosition(matchLiveTime);
 			float completedDist = GetPointDistance(playerPosition, ballPosition);
-			if(completedDist < 2.0f)retBool = true;
+			if(completedDist < 2.0f)closeToBall = true;
 		}
-		return retBool;
+		return closeToBall;
 	}
 
 	/// <summary>
 	/// Home attacks positive x and away negative x, matching the mirroring elsewhere.
 	/// </summary>
 	public bool IsInOppositionHalf(){
-		float diff = time - sm.match.time;
-		if(isHome)return sm.match.ball.getPosition(diff).vx > 0.0f;
-		else return sm.match.ball.getPosition(diff).vx < 0.0f;
+		float matchLiveTime = time - sm.match.time;
+		if(isHome)return sm.match.ball.getPosition(matchLiveTime).vx > 0.0f;
+		else return sm.match.ball.getPosition(matchLiveTime).vx < 0.0f;
 	}
 
 	/// <summary>
@@ -787,11 +786,11 @@ public partial class SeController : MonoBehaviour {
 	public float GetShootButtonWeight(bool anywhereInHalf = false)
 	{
         //if allowed for instant shooting applies a 'shooting chance' value
-		float retFloat = 0.0f; //0.0 to 1.0
+		float weight = 0.0f; //0.0 to 1.0
 		float vxWeight = 1.0f;
 		float vyWeight = 1.0f;
-        float diff = time - sm.match.time;
-		v3d ballPosition = sm.match.ball.getPosition(diff);
+        float matchLiveTime = time - sm.match.time;
+		v3d ballPosition = sm.match.ball.getPosition(matchLiveTime);
 		// Both flips put the ball in the local player's attacking half with a non-negative vy, so
 		// one set of thresholds serves both sides.
 		if(ballPosition.vy < 0.0f)ballPosition.vy *= -1; //make positive value. doesnt change weighting.
@@ -820,9 +819,9 @@ public partial class SeController : MonoBehaviour {
 		}
 		if(anywhereInHalf)vyWeight = 1.0f;
 
-		retFloat = vxWeight * vyWeight;
-		if(retFloat < minimumShootingChance)retFloat = minimumShootingChance;
-		return retFloat;
+		weight = vxWeight * vyWeight;
+		if(weight < minimumShootingChance)weight = minimumShootingChance;
+		return weight;
 	}
 
 	/// <summary>
@@ -830,9 +829,9 @@ public partial class SeController : MonoBehaviour {
 	/// </summary>
 	public void ShowOppositionPlayerCard(){
 		((RectTransform)oppPlayerController.transform.parent).gameObject.SetActive(true);
-		float diff = time - sm.match.time;
-		v3d ballTrajectory = sm.match.ball.getPosition(diff);
-		int[] closestPlayers = sm.match.teams[GetTeamTypeString(!isHome)].getClosestPlayers(ballTrajectory, null, null, null);
+		float matchLiveTime = time - sm.match.time;
+		v3d ballPosition = sm.match.ball.getPosition(matchLiveTime);
+		int[] closestPlayers = sm.match.teams[GetTeamTypeString(!isHome)].getClosestPlayers(ballPosition, null, null, null);
 		oppPlayerController.ShowPlayer(closestPlayers[0]);
     }
 	public void HideOppositionPlayerCard(){
@@ -975,14 +974,14 @@ public partial class SeController : MonoBehaviour {
     public void MakeTacticsButtonVisible(bool awayValid = false){
         if(!IsSpectator){
             // and making sure its actually your turn
-            cMatch tempMatch = sm.match;
-            if(tempMatch.playerOnBall != 0){
+            cMatch seMatch = sm.match;
+            if(seMatch.playerOnBall != 0){
                 // The opponent-using-tactics view is shown only while the local tactics modal is
                 // closed.
                 if(awayValid){
                     tacticsController.ShowOppUsingTactics(!tacticsController.tacticsModalVisible);
                 }
-                if(tempMatch.playerOnBall == 1){
+                if(seMatch.playerOnBall == 1){
                     //always can tac
                     tacticsController.ShowTacticsButton(true);
                 }else if(!awayValid){
@@ -1008,19 +1007,19 @@ public partial class SeController : MonoBehaviour {
     }
 
     /// <summary>
-    /// useri is the local team index (0 home); tacticsPause is set for everyone, including
+    /// localTeamIndex is the local team index (0 home); tacticsPause is set for everyone, including
     /// spectators who get no UI.
     /// </summary>
     public void TacticsOpened(int team){
-        int useri = 1; //0 or 1 - 0 is home team
-        if(isHome)useri = 0;
+        int localTeamIndex = 1; //0 or 1 - 0 is home team
+        if(isHome)localTeamIndex = 0;
 
         tacticsPause = true;
         // The match holds (the engine steps only while time is before pauseTime) until the change is made.
         pauseTime = time;
 
         if(IsSpectator){
-        }else if(useri != team){
+        }else if(localTeamIndex != team){
             //a guy used tactics, maybe
             MakeTacticsButtonVisible(true);
         }else{
@@ -1045,8 +1044,8 @@ public partial class SeController : MonoBehaviour {
     /// </summary>
     public void SetTacticalChangeCount(int[] homeAwayValues){
         if(homeAwayValues.Length == 0){
-            PhotonMultiplayer mp = GameObject.Find("Multiplayer").GetComponent<PhotonMultiplayer>();
-            mp.SendTacticsSyncRequest();
+            PhotonMultiplayer multiplayer = GameObject.Find("Multiplayer").GetComponent<PhotonMultiplayer>();
+            multiplayer.SendTacticsSyncRequest();
         }else{
             if(IsSpectator)return;
             //Local player
@@ -1064,15 +1063,15 @@ public partial class SeController : MonoBehaviour {
     /// Keyed by player number; a repeated number keeps the last player seen.
     /// </summary>
     public Dictionary<int, cPlayer> GetAllYourTeamPlayers(){
-        Dictionary<int, cPlayer> ret = new Dictionary<int, cPlayer>();
+        Dictionary<int, cPlayer> players = new Dictionary<int, cPlayer>();
         string teamType = "home";
         if(!IsHome)teamType = "away";
         cTeam yourTeam = sm.match.teams[teamType];
-        foreach(KeyValuePair<int, cPlayer> p in yourTeam.playerCache){
-            cPlayer p1 = p.Value;
-            ret[p1.getPlayerNum()] = p1;   
+        foreach(KeyValuePair<int, cPlayer> entry in yourTeam.playerCache){
+            cPlayer teamPlayer = entry.Value;
+            players[teamPlayer.getPlayerNum()] = teamPlayer;   
         }
-        return ret;
+        return players;
     }
 
     public Transform GetShootButtonHandReference()
