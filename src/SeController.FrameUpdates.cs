@@ -34,33 +34,33 @@ public partial class SeController : MonoBehaviour
 		// Result is in (0, 1]. It is 1 beyond fadeDeadzone + fadeDistance from the nearer player,
 		// and 0 inside fadeDeadzone.
 		float alpha = 0;
-		cMatch match = sm.match;
-		string homeString = GetTeamTypeString (IsHome);
+		cMatch seMatch = sm.match;
+		string yourSide = GetTeamTypeString (IsHome);
 		
-		v3d pos = currentPlayer.getPosition(GetLiveTime());		// Location of the current shirt number
+		v3d shirtPos = currentPlayer.getPosition(GetLiveTime());		// Location of the current shirt number
 		
-		cTeam team1 = match.teams [homeString];
-		cTeam team2 = match.teams[GetTeamTypeString(!IsHome)];
+		cTeam yourTeam = seMatch.teams [yourSide];
+		cTeam oppTeam = seMatch.teams[GetTeamTypeString(!IsHome)];
 		
 		// Find the position of the closest players on each team
-		if(currentPlayer.team == team1)
+		if(currentPlayer.team == yourTeam)
 		{
-			closestYourPlayers = match.teams[GetTeamTypeString(IsHome)].getClosestPlayers(pos, new List<int> {currentPlayer.playerNum, 1});
-			closestOppPlayers = match.teams[GetTeamTypeString (!IsHome)].getClosestPlayers(pos, new List<int> { 1});
+			closestYourPlayers = seMatch.teams[GetTeamTypeString(IsHome)].getClosestPlayers(shirtPos, new List<int> {currentPlayer.playerNum, 1});
+			closestOppPlayers = seMatch.teams[GetTeamTypeString (!IsHome)].getClosestPlayers(shirtPos, new List<int> { 1});
 		}
 		else
 		{
-			closestYourPlayers = match.teams[GetTeamTypeString(IsHome)].getClosestPlayers(pos, new List<int> {1});
-			closestOppPlayers = match.teams[GetTeamTypeString (!IsHome)].getClosestPlayers(pos, new List<int> { currentPlayer.playerNum, 1});
+			closestYourPlayers = seMatch.teams[GetTeamTypeString(IsHome)].getClosestPlayers(shirtPos, new List<int> {1});
+			closestOppPlayers = seMatch.teams[GetTeamTypeString (!IsHome)].getClosestPlayers(shirtPos, new List<int> { currentPlayer.playerNum, 1});
 		}
 		
 		// Both searches must return at least one index.
-		cPlayer p1 = team1.players [closestYourPlayers [0]];
-		cPlayer p2 = team2.players [closestOppPlayers [0]];
+		cPlayer closestYours = yourTeam.players [closestYourPlayers [0]];
+		cPlayer closestOpp = oppTeam.players [closestOppPlayers [0]];
 		
 		// Calculate the distance of both closest players to the shirt number
-		float yourDist = GetPointDistance (pos, p1.getPosition (GetLiveTime ()));
-		float oppDist = GetPointDistance (pos, p2.getPosition (GetLiveTime ()));
+		float yourDist = GetPointDistance (shirtPos, closestYours.getPosition (GetLiveTime ()));
+		float oppDist = GetPointDistance (shirtPos, closestOpp.getPosition (GetLiveTime ()));
 		
 		// The nearer of the two distances decides; on a tie the opposition distance is used. With
 		// deadzone 2, distance 4 and d = 4: alpha = 0.5, squared 0.25, result 0.75.
@@ -107,16 +107,16 @@ public partial class SeController : MonoBehaviour
 			GameObject.Find("ShootingCamera/Gimble/BallAnchor").transform.position       = ballSmallPos;
 			//show ball correctly
 			Transform ballSmall = GameObject.Find("ShootingCamera/Gimble/BallAnchor/BallPrefab").transform;			
-			cBall ball = sm.match.ball;
+			cBall matchBall = sm.match.ball;
 			// Time here is this.time minus the match time, not liveTime.
-			float time = this.time-sm.match.time;
-			v3d pos = ball.getPosition(time);
+			float matchLiveTime = this.time-sm.match.time;
+			v3d ballPosition = matchBall.getPosition(matchLiveTime);
 			float z = 0;
 			// Below the goal height, the small ball sits between -0.85 at ground level and 0 at
 			// the goal height. At half the goal height it sits at -0.425. At or above the goal
 			// height it sits at 0.
-			if (pos.vz < sm.goalSize[-1].vz){
-				z = -0.85f * (1f - (pos.vz / sm.goalSize[-1].vz));
+			if (ballPosition.vz < sm.goalSize[-1].vz){
+				z = -0.85f * (1f - (ballPosition.vz / sm.goalSize[-1].vz));
 			}
 			ballSmall.localPosition = new Vector3(ballSmall.localPosition.x, 
 			                                      z, 
@@ -207,7 +207,7 @@ public partial class SeController : MonoBehaviour
 		timeIntPrev = timeInt;
 
 		string[] teams = new string[2] { "home", "away" } ;
-		int tnum = 0;
+		int teamIndex = 0;
 		
 		ballPos = match.ball.getPosition(liveTime);
 		
@@ -277,9 +277,9 @@ public partial class SeController : MonoBehaviour
 			foreach(KeyValuePair<int, cPlayer> pair in team.playerCache)
 			{
 				player = pair.Value;
-				// tnum is 0 for home and 1 for away, matching the order of teams. Player slots are
+				// teamIndex is 0 for home and 1 for away, matching the order of teams. Player slots are
 				// playerNum-1.
-				setActive(tnum, player.playerNum-1, player.onPitch);
+				setActive(teamIndex, player.playerNum-1, player.onPitch);
 			}
 			#endregion
 			
@@ -289,18 +289,18 @@ public partial class SeController : MonoBehaviour
 				player = pair.Value;
 				v3d pos = getPlayerPosition (player, liveTime);
 	
-				// Forward 'dt' seconds along
-				float dt = 1;
+				// Forward 'lookAhead' seconds along
+				float lookAhead = 1;
 				float rot0, rot1;
 
 				// If the player is locked change the player's rotation
-				bool changeSpeed = false;
+				bool isLockedShooter = false;
 				if ((lockedShooter && lockedShooterShirtNum == pair.Key && lockedShooterTeam == key)) 
 				{
-					changeSpeed = true;
+					isLockedShooter = true;
 				}
 
-				if (changeSpeed) 
+				if (isLockedShooter) 
 				{
 					rot0 = player.getRotation(0, flipPitch, true);
 					rot1 = player.getRotation (0, flipPitch, true);
@@ -320,14 +320,14 @@ public partial class SeController : MonoBehaviour
 				else
 				{
 					rot0 = player.getRotation(liveTime, flipPitch);
-					rot1 = player.getRotation(liveTime + dt, flipPitch);
+					rot1 = player.getRotation(liveTime + lookAhead, flipPitch);
 				}
 				
 				float spd0 = player.getSpeed(liveTime);
-				float spd1 = player.getSpeed(liveTime + dt);
+				float spd1 = player.getSpeed(liveTime + lookAhead);
 
 				float newSpeed;
-				Transform loc;
+				Transform model;
 				float newRotation;
 				
 				// While the keeper is diving, keep the keeper's rotation locked
@@ -337,7 +337,7 @@ public partial class SeController : MonoBehaviour
 					// The per-slot velocity arrays persist between frames and are indexed by
 					// playerNum-1, so they need a slot for every shirt number.
 					newSpeed = Mathf.SmoothDamp(spd0, spd1,
-					                            ref team1PlayerSpeeds[player.playerNum-1], dt/2f);
+					                            ref team1PlayerSpeeds[player.playerNum-1], lookAhead/2f);
 					
 					if(keeperDiving && player.playerNum == 1)
 					{
@@ -353,13 +353,13 @@ public partial class SeController : MonoBehaviour
 					else
 					{
 						newRotation = Mathf.SmoothDamp(rot0, rot1,
-						                               ref team1PlayerRotations[player.playerNum-1], dt/2f);
+						                               ref team1PlayerRotations[player.playerNum-1], lookAhead/2f);
 					}
 				}	
 				else
 				{
 					newSpeed = Mathf.SmoothDamp(spd0, spd1,
-					                            ref team2PlayerSpeeds[player.playerNum-1], dt/2f);
+					                            ref team2PlayerSpeeds[player.playerNum-1], lookAhead/2f);
 					
 					if(keeperDiving && player.playerNum == 1)
 					{
@@ -373,7 +373,7 @@ public partial class SeController : MonoBehaviour
 					else
 					{
 						newRotation = Mathf.SmoothDamp(rot0, rot1,
-						                               ref team2PlayerRotations[player.playerNum-1], dt/2f);
+						                               ref team2PlayerRotations[player.playerNum-1], lookAhead/2f);
 					}
 				}
 								
@@ -407,7 +407,7 @@ public partial class SeController : MonoBehaviour
 					pos.vx = 200;
 					pos.vy = 200;
 				}
-				movePlayer(tnum, player.playerNum-1, pos);
+				movePlayer(teamIndex, player.playerNum-1, pos);
 				
 				// The card controller is looked up once and cached. UpdateBottomBarPlayer also
 				// relies on this assignment.
@@ -446,7 +446,7 @@ public partial class SeController : MonoBehaviour
 							team1KeeperPlayerDetailsController.SetFitnessBar(player.freshness);
 						}					
 							
-						loc = team1Keeper.transform.GetChild(0);	
+						model = team1Keeper.transform.GetChild(0);	
 					}		
 					else
 					{
@@ -469,7 +469,7 @@ public partial class SeController : MonoBehaviour
 							team1PlayerPlayerDetailsController[player.playerNum-2].SetDetailsFadeAmount(GetFadePlayerCircleData(player));
 						}
 						
-						loc = team1Players[player.playerNum-2].transform.GetChild(0);
+						model = team1Players[player.playerNum-2].transform.GetChild(0);
 					}
 				}
 				else
@@ -494,7 +494,7 @@ public partial class SeController : MonoBehaviour
 							team2KeeperPlayerDetailsController.SetFitnessBar(player.freshness);
 						}
 						
-						loc = team2Keeper.transform.GetChild(0);	
+						model = team2Keeper.transform.GetChild(0);	
 					}		
 					else
 					{
@@ -515,82 +515,82 @@ public partial class SeController : MonoBehaviour
 							team2PlayerPlayerDetailsController[player.playerNum-2].SetDetailsFadeAmount(GetFadePlayerCircleData(player));
 						}
 						
-						loc = team2Players[player.playerNum-2].transform.GetChild(0);
+						model = team2Players[player.playerNum-2].transform.GetChild(0);
 					}
 				}
 
 				if (!pauseMovementVisuals)
 				{
-					Animator an = loc.GetComponent<Animator>();
+					Animator animator = model.GetComponent<Animator>();
                     // Each handled action fires its trigger once and is then reset to DEFAULT, so
                     // it does not fire again on the next frame. Unlisted values are left as they
                     // are.
                     switch((int)player.currentAction)
 					{
-						case 6: 		// Shot
-							an.SetFloat("Power", 1.0f);
-							an.SetTrigger("Kick");
+						case (int)AssignedAction.Shot:
+							animator.SetFloat("Power", 1.0f);
+							animator.SetTrigger("Kick");
 							ballObj.transform.Find("ParticlesBallTrail").GetComponent<ParticleSystem>().Play();
 							player.currentAction = (float)AssignedAction.DEFAULT;
 						break;
-						case 1: 		// Pass
-							an.SetFloat("Power", 0f);
-							an.SetTrigger("Kick");
+						case (int)AssignedAction.Pass:
+							animator.SetFloat("Power", 0f);
+							animator.SetTrigger("Kick");
 							player.currentAction = (float)AssignedAction.DEFAULT;
 						break;
-						case 2: 		// Dribble
-						case 12:		// Toe Poke
-							an.SetTrigger("Dribble");
+						case (int)AssignedAction.Dribble:
+						case (int)AssignedAction.ToePoke:
+							animator.SetTrigger("Dribble");
 							player.currentAction = (float)AssignedAction.DEFAULT;
 						break;
-						case 11: 		// Header
-						case 15:        // Volley
-						case 17:        // Bicycle Kick
-							an.SetFloat("Power", 0.5f);
-							an.SetTrigger("Kick");
+						case (int)AssignedAction.Header:
+						case (int)AssignedAction.Volley:
+						case (int)AssignedAction.BicycleKick:
+							animator.SetFloat("Power", 0.5f);
+							animator.SetTrigger("Kick");
 							player.currentAction = (float)AssignedAction.DEFAULT;
 						break;
-						case 3:			// Tackle
-						case 9: 		// Interception
-							an.SetTrigger("Tackle");
+						case (int)AssignedAction.Tackle:
+						case (int)AssignedAction.Interception:
+							animator.SetTrigger("Tackle");
 							player.currentAction = (float)AssignedAction.DEFAULT;
 						break;
 					}
 
-					if(an.GetBool("SetUpToShoot"))
+					if(animator.GetBool("SetUpToShoot"))
 					{
-						an.SetBool("SetUpToShoot", false);
+						animator.SetBool("SetUpToShoot", false);
 					}
 					
 					// Get the local euler angle and then update it using newRotation
-					Vector3 rot = loc.localEulerAngles;
+					Vector3 rot = model.localEulerAngles;
 
 					// Only update the rotation if the players are free
 					if(!this.IsInShootPause())
 					{
-						loc.localEulerAngles = new Vector3(rot.x, newRotation*Mathf.Rad2Deg, rot.z);
+						model.localEulerAngles = new Vector3(rot.x, newRotation*Mathf.Rad2Deg, rot.z);
 					}
 					
 					if(tacticsPause)
 					{
-						an.SetFloat("Speed", 0);
+						animator.SetFloat("Speed", 0);
 					}
 					else
 					{
-						an.SetFloat("Speed", animSpeed);
+						animator.SetFloat("Speed", animSpeed);
 					}
 				}
 				// Pause movement visuals
 				else
 				{
-					Vector3 rot = loc.localEulerAngles;
+					Vector3 rot = model.localEulerAngles;
 					
 					if (player.playerNum == match.playerOnBall && team.homeAway == match.teamInPlay) 
 					{
 						rot0 = player.getRotation (liveTime, flipPitch);
-						loc.localEulerAngles = new Vector3(rot.x, rot0 * Mathf.Rad2Deg, rot.z);
+						model.localEulerAngles = new Vector3(rot.x, rot0 * Mathf.Rad2Deg, rot.z);
 
-						// With these flags set, the changeSpeed branch above freezes this player's
+						// With these flags set, the isLockedShooter branch above freezes this player's
 						// position and rotation on later frames.
 						lockedShooter = true;
 						unlockingShooter = false;
@@ -599,21 +599,21 @@ public partial class SeController : MonoBehaviour
 					} 
 					else if(match.engineState >= 240 && GetGoalkeeperCamera ().enabled) 
 					{
-						loc.localEulerAngles = new Vector3(rot.x, newRotation * Mathf.Rad2Deg, rot.z);
+						model.localEulerAngles = new Vector3(rot.x, newRotation * Mathf.Rad2Deg, rot.z);
 					}
 				}
 				
 				if(player.justSubbed)
 				{
-					PitchEffects pe = GameObject.Find("EffectsController").GetComponent<PitchEffects>();
+					PitchEffects pitchEffects = GameObject.Find("EffectsController").GetComponent<PitchEffects>();
 					
-					pe.AddEffectToGameObject(loc.gameObject, pe.subTPEffect, 1.2f);
+					pitchEffects.AddEffectToGameObject(model.gameObject, pitchEffects.subTPEffect, 1.2f);
 					
 					player.justSubbed = false;
 				}
 			}
 			
-			tnum++;
+			teamIndex++;
 		}
 	}
 	
@@ -724,18 +724,18 @@ public partial class SeController : MonoBehaviour
 		
 		// This is the starting z ( height ) position of the ball visual position and shadow
 
-		float z = 1.02f;
+		float groundHeight = 1.02f;
 		// With vz = 2 and matchHeightScale = 1: 1.02 + 0.29 = 1.31. The result is never below the
 		// ground value of 1.02.
-		float low = z + ((ballPos.vz * 0.145f) / matchHeightScale);
+		float visualHeight = groundHeight + ((ballPos.vz * 0.145f) / matchHeightScale);
 
-		if(low < z)
+		if(visualHeight < groundHeight)
 		{
-			low = z;
+			visualHeight = groundHeight;
 		}
 		
-		Vector3 glowLoc = pitchToWorld(ballPos, z);
-		Vector3 glowHigh = pitchToWorld(ballPos, low);
+		Vector3 glowLoc = pitchToWorld(ballPos, groundHeight);
+		Vector3 glowHigh = pitchToWorld(ballPos, visualHeight);
 		
 		// This is the on pitch ball object (same as parent)
 		ballObj.transform.localPosition = glowLoc;
@@ -842,8 +842,8 @@ public partial class SeController : MonoBehaviour
 	/// </summary>
 	void UpdateCameraPos()
 	{
-		float factor = 0.0f;
-		float factor2 = 0.0f;
+		float cameraTargetY = 0.0f;
+		float cameraTargetX = 0.0f;
 		
 		if(PlayerPrefs.GetInt("Controls") == 0)
 		{
@@ -852,43 +852,43 @@ public partial class SeController : MonoBehaviour
 			// main camera to reveal more of the pitch as the ball moves around,
 			// get a better idea of what's going on
 			// Divide by ? to decrease the hardness of camera movement
-			factor = ballPos.vx + halfwayLineOffset;
-			factor2 =  (float)ballPos.vy / cameraMoveDistanceMultiplier;
+			cameraTargetY = ballPos.vx + halfwayLineOffset;
+			cameraTargetX =  ballPos.vy / cameraMoveDistanceMultiplier;
 
 			// Ahead of and behind the halfway offset use different divisors.
-			if (factor > halfwayLineOffset)
+			if (cameraTargetY > halfwayLineOffset)
 			{
-				factor = factor / cameraPosVerticalMultiplier;
+				cameraTargetY = cameraTargetY / cameraPosVerticalMultiplier;
 			}
 			else
 			{
-				factor = factor / cameraNegVerticalMultiplier;
+				cameraTargetY = cameraTargetY / cameraNegVerticalMultiplier;
 			}
 
-			if (factor > (cameraLimitY + halfwayLineOffset + cameraYOffset + topLimitOffset)) 
+			if (cameraTargetY > (cameraLimitY + halfwayLineOffset + cameraYOffset + topLimitOffset)) 
 			{
-				factor = (cameraLimitY + halfwayLineOffset + cameraYOffset + topLimitOffset);
+				cameraTargetY = (cameraLimitY + halfwayLineOffset + cameraYOffset + topLimitOffset);
 			}
 
-			if (factor < (-cameraLimitY + halfwayLineOffset + cameraYOffset + bottomLimitOffset)) 
+			if (cameraTargetY < (-cameraLimitY + halfwayLineOffset + cameraYOffset + bottomLimitOffset)) 
 			{
-				factor = (-cameraLimitY + halfwayLineOffset + cameraYOffset + bottomLimitOffset);
+				cameraTargetY = (-cameraLimitY + halfwayLineOffset + cameraYOffset + bottomLimitOffset);
 			}
 			
 			// During penalties the camera stays at the top limit.
 			if(penaltiesStarted)
 			{
-				factor = (cameraLimitY + halfwayLineOffset + cameraYOffset + topLimitOffset);
+				cameraTargetY = (cameraLimitY + halfwayLineOffset + cameraYOffset + topLimitOffset);
 			}
 	
-			if (factor2 > cameraLimitX)
+			if (cameraTargetX > cameraLimitX)
 			{
-				factor2 = cameraLimitX;
+				cameraTargetX = cameraLimitX;
 			}
 
-			if (factor2 < -cameraLimitX)
+			if (cameraTargetX < -cameraLimitX)
 			{
-				factor2 = -cameraLimitX;
+				cameraTargetX = -cameraLimitX;
 			}
 		}
 		else
@@ -901,27 +901,27 @@ public partial class SeController : MonoBehaviour
 			halfwayLineOffset = 0;
 			cameraMoveDistanceMultiplier = 10;
 			
-			factor = ballPos.vx  / cameraMoveDistanceMultiplier;
-			factor2 =  ballPos.vy / cameraMoveDistanceMultiplier;
+			cameraTargetY = ballPos.vx  / cameraMoveDistanceMultiplier;
+			cameraTargetX =  ballPos.vy / cameraMoveDistanceMultiplier;
 			
-			if (factor > cameraLimitY)
+			if (cameraTargetY > cameraLimitY)
 			{
-				factor = (cameraLimitY);
+				cameraTargetY = (cameraLimitY);
 			}
 			
-			if (factor < (-cameraLimitY))
+			if (cameraTargetY < (-cameraLimitY))
 			{
-				factor = (-cameraLimitY);
+				cameraTargetY = (-cameraLimitY);
 			}
 			
-			if (factor2 > cameraLimitX)
+			if (cameraTargetX > cameraLimitX)
 			{
-				factor2 = cameraLimitX;
+				cameraTargetX = cameraLimitX;
 			}
 			
-			if (factor2 < (-cameraLimitX))
+			if (cameraTargetX < (-cameraLimitX))
 			{
-				factor2 = (-cameraLimitX);
+				cameraTargetX = (-cameraLimitX);
 			}
 		}
 		
@@ -929,8 +929,8 @@ public partial class SeController : MonoBehaviour
 		
 		// The ball's x drives the camera's y and the ball's y drives its x. Damping uses velocity
 		// fields that persist between frames.
-		float newPosY = Mathf.SmoothDamp(pos.y, factor, ref dampedCameraPosY, 0.5f);
-		float newPosX = Mathf.SmoothDamp(pos.x, factor2, ref dampedCameraPosX, 0.5f);
+		float newPosY = Mathf.SmoothDamp(pos.y, cameraTargetY, ref dampedCameraPosY, 0.5f);
+		float newPosX = Mathf.SmoothDamp(pos.x, cameraTargetX, ref dampedCameraPosX, 0.5f);
 		
 		// Change the main camera parent's posiiton according to the variations calculated above
 		mainCam.transform.parent.localPosition = new Vector3(newPosX, newPosY, pos.z);
@@ -943,7 +943,7 @@ public partial class SeController : MonoBehaviour
 	{
 		int xDist = 25;
 		float baseVolume = 0.2f;
-		float r = 1 - baseVolume;
+		float volumeRange = 1 - baseVolume;
 		int homeGoalPos = 52;
 		float volumeControl;
 		
@@ -961,11 +961,11 @@ public partial class SeController : MonoBehaviour
 		// 0.8 = 0.68. The home goal is checked first.
 		if (homeDist < xDist)
 		{
-			volumeControl += ((xDist - homeDist) / xDist) * r;
+			volumeControl += ((xDist - homeDist) / xDist) * volumeRange;
 		}
 		else if (awayDist < xDist)
 		{
-			volumeControl += ((xDist - awayDist) / xDist) * r;
+			volumeControl += ((xDist - awayDist) / xDist) * volumeRange;
 		}
 		
 		backgroundAudioSource.volume = volumeControl * sfxVolume;
@@ -1027,12 +1027,12 @@ public partial class SeController : MonoBehaviour
 			teamInPossession = 1;
 		}
 		
-		int player = 0;
+		int activeShirt = 0;
 		
 		if (sm.match.teamInPlay == GetTeamTypeString(isHome))
 		{
 			lastPlayerInControl = 0;
-			player = sm.match.playerOnBall;
+			activeShirt = sm.match.playerOnBall;
 			
 			// Ability buttons wait until the handover between players on the ball has finished.
 			if (sm.match.playerOnBall != sm.match.nextPlayerOnBall)
@@ -1047,33 +1047,33 @@ public partial class SeController : MonoBehaviour
 				if (transitioningPlayers)
 				{
 					transitioningPlayers = false;
-					abilitiesButtons.ShowPlayersAbilityButtons(player);
+					abilitiesButtons.ShowPlayersAbilityButtons(activeShirt);
 				}
 			}
 		}
 		else
 		{
-			int[] closePlayer = sm.match.teams[GetTeamTypeString(isHome)].getClosestPlayers(ballPos);
+			int[] closestPlayers = sm.match.teams[GetTeamTypeString(isHome)].getClosestPlayers(ballPos);
 			
-			player = closePlayer[0];
+			activeShirt = closestPlayers[0];
 			
 			// While the opposition is shooting, the keeper is the active player. The block below
 			// never shows ability buttons for shirt 1.
 			if(oppositionShooting)
 			{
-				player = 1;
+				activeShirt = 1;
 			}
 			
 			if(!IsFreeBall())
 			{
-				if (lastPlayerInControl != player)
+				if (lastPlayerInControl != activeShirt)
 				{
-                    if (player != 1)
+                    if (activeShirt != 1)
                     {
-                        abilitiesButtons.ShowPlayersAbilityButtons(player);
+                        abilitiesButtons.ShowPlayersAbilityButtons(activeShirt);
                     }
 					
-					lastPlayerInControl = player;
+					lastPlayerInControl = activeShirt;
 				}				
 			}
 		}
@@ -1083,7 +1083,7 @@ public partial class SeController : MonoBehaviour
 		{
 			// Clear & show respective buttons
 			abilitiesButtons.ClearButtonUsed();
-			abilitiesButtons.ShowPlayersAbilityButtons(player);
+			abilitiesButtons.ShowPlayersAbilityButtons(activeShirt);
 			
 			// Switch the display to show the correct player that is in possession
 			ShowPlayerInPossession (shirtInPossession, teamInPossession);
@@ -1117,29 +1117,29 @@ public partial class SeController : MonoBehaviour
 			activeTeam = 1;
 		}
 		
-		if(player == 1)
+		if(activeShirt == 1)
 		{
 			// Switching to the keeper always clears the button ability.
-			if(lastClosestPlayer != player)
+			if(lastClosestPlayer != activeShirt)
 			{
-				cardController.ShowCard(player);
-                playerController.ShowPlayer(player);
+				cardController.ShowCard(activeShirt);
+                playerController.ShowPlayer(activeShirt);
 
                 abilitiesButtons.ClearButtonUsed();
-                abilitiesButtons.ShowPlayersAbilityButtons(player);
+                abilitiesButtons.ShowPlayersAbilityButtons(activeShirt);
                 pitchInput.ClearButtonAbility();
                 showingAbilityOnButtons = false;
-                lastClosestPlayer = player;
+                lastClosestPlayer = activeShirt;
 			}
 		}
-		else if(lastClosestPlayer != player)
+		else if(lastClosestPlayer != activeShirt)
 		{
-			cardController.ShowCard(player);
-            playerController.ShowPlayer(player);
+			cardController.ShowCard(activeShirt);
+            playerController.ShowPlayer(activeShirt);
 
 
             abilitiesButtons.ClearButtonUsed();
-            abilitiesButtons.ShowPlayersAbilityButtons(player);
+            abilitiesButtons.ShowPlayersAbilityButtons(activeShirt);
             
             // Each change to an outfield player flips the flag, so the button ability is cleared
             // on every second change.
@@ -1153,12 +1153,12 @@ public partial class SeController : MonoBehaviour
 				showingAbilityOnButtons = false;
 			}
 			
-			lastClosestPlayer = player;
+			lastClosestPlayer = activeShirt;
 		}
 		
 		if (sm.match.teamInPlay != GetTeamTypeString (isHome))
 		{
-			ShowPlayerSelectedCircle(player, activeTeam);
+			ShowPlayerSelectedCircle(activeShirt, activeTeam);
 		}
 		else
 		{
@@ -1169,7 +1169,7 @@ public partial class SeController : MonoBehaviour
 		
 		if(PlayerPrefs.GetInt("Controls") == 1)
 		{
-			float playerFitness = sm.match.teams[GetTeamTypeString(isHome)].players[player].getFitness();
+			float playerFitness = sm.match.teams[GetTeamTypeString(isHome)].players[activeShirt].getFitness();
 			
 			// If player has enough cards show ability buttons
 			if(playerFitness > cardController.GetCurrentAbilities()[0].GetAbilityCost())
