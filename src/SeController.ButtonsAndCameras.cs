@@ -84,29 +84,29 @@ public partial class SeController : MonoBehaviour
                 shootButtonVisible = true;
             }
 
-            float w = GetShootButtonWeight(false);
-            pitchShootButtonFill.localScale = new Vector3(w, w, 0);
+            float weight = GetShootButtonWeight(false);
+            pitchShootButtonFill.localScale = new Vector3(weight, weight, 0);
 
-            ParticleSystem.EmissionModule em = pitchShootButtonFlames.emission;
+            ParticleSystem.EmissionModule emission = pitchShootButtonFlames.emission;
 
             // Maps weights 0.65..1 onto about 0..1, since 0.35 * 2.86 = 1.001. Full weight gives
             // about 200 particles per second and 0.65 gives none.
-            w = (w - 0.65f) * 2.86f;
-            em.rateOverTime = 200 * w;
+            weight = (weight - 0.65f) * 2.86f;
+            emission.rateOverTime = 200 * weight;
 
             //keeper
-            w = GetShootButtonWeight(true);
-            w = (w - 0.65f) * 2.86f;
+            weight = GetShootButtonWeight(true);
+            weight = (weight - 0.65f) * 2.86f;
             // Same mapping, capped at 80% for keeper layer 4. At weight 1 the layer gets about
             // 0.8.
-            w *= 0.8f;
+            weight *= 0.8f;
             if (match.teamInPlay == GetTeamTypeString(isHome))
             {
-                team2Keeper.transform.GetChild(0).GetComponent<Animator>().SetLayerWeight(4, w);
+                team2Keeper.transform.GetChild(0).GetComponent<Animator>().SetLayerWeight(4, weight);
             }
             else
             {
-                team1Keeper.transform.GetChild(0).GetComponent<Animator>().SetLayerWeight(4, w);
+                team1Keeper.transform.GetChild(0).GetComponent<Animator>().SetLayerWeight(4, weight);
             }
         }
         else
@@ -247,10 +247,10 @@ public partial class SeController : MonoBehaviour
             }
 
             countTime += 0.1f;
-            float disCountTime = 1;
+            float maxWaitTime = 1;
             // countTime grows in 0.1 steps, so this trips after ten or eleven polls, depending on
             // float rounding.
-            if (countTime > disCountTime)
+            if (countTime > maxWaitTime)
             {
                 cameraEventFinished = true;
                 longCameraEvent = false;
@@ -334,32 +334,32 @@ public partial class SeController : MonoBehaviour
 
         GameObject.Find("ShootingCamera/Gimble/BallAnchor/BallPrefab/ParticlesBallTrail").GetComponent<ParticleSystem>().Play();
 
-        GameObject scam = GameObject.Find("ShootingCamera");
-        scam.transform.position = ballObj.transform.position;//for each shot point this camera to ball and then adjust slightly
-        scam.transform.localPosition += new Vector3(0, -0.016f, 0);//because height of ball is 0.016
+        GameObject shootingCamRig = GameObject.Find("ShootingCamera");
+        shootingCamRig.transform.position = ballObj.transform.position;//for each shot point this camera to ball and then adjust slightly
+        shootingCamRig.transform.localPosition += new Vector3(0, -0.016f, 0);//because height of ball is 0.016
         shootingCam.transform.localPosition = GameObject.Find("ShootingCamera/Gimble/CamTarget").transform.localPosition;
         // Zeroed so camera smoothing carries no speed over from the previous shot.
         smoothCamVelocity = new Vector3(0, 0, 0);
 
         GameObject.Find("ShootingCamera/Gimble/BallAnchor").transform.position = ballSmallPos;
 
-        Vector3 vA = GameObject.Find("3DPitch/GoalTarget").transform.forward;
-        // vB uses the rig position set above, so that move must come first.
-        Vector3 vB = (GameObject.Find("3DPitch/GoalTarget").transform.position - scam.transform.position).normalized;
+        Vector3 goalForward = GameObject.Find("3DPitch/GoalTarget").transform.forward;
+        // toGoal uses the rig position set above, so that move must come first.
+        Vector3 toGoal = (GameObject.Find("3DPitch/GoalTarget").transform.position - shootingCamRig.transform.position).normalized;
 
         // Vector2.Angle ignores z and returns an unsigned angle from 0 to 180. A positive cross z
         // turns it negative: 30 becomes 330, then -30. Exactly 180 stays 180.
-        float rotDeg = Vector2.Angle(vA, vB);
-        if (Vector3.Cross(vA, vB).z > 0)
+        float rotDeg = Vector2.Angle(goalForward, toGoal);
+        if (Vector3.Cross(goalForward, toGoal).z > 0)
         {
             rotDeg = 360 - rotDeg;
             if (rotDeg > 180.0f)
                 rotDeg = -360 + rotDeg;
         }
 
-        Transform rotTForm = GameObject.Find("ShootingCamera/Gimble").transform;
+        Transform gimbal = GameObject.Find("ShootingCamera/Gimble").transform;
         // Only the gimbal's yaw is replaced; its pitch and roll stay as they were.
-        rotTForm.localEulerAngles = new Vector3(rotTForm.localEulerAngles.x, rotDeg, rotTForm.localEulerAngles.z);
+        gimbal.localEulerAngles = new Vector3(gimbal.localEulerAngles.x, rotDeg, gimbal.localEulerAngles.z);
 
 
         shootUI3D.SetActive(true);
@@ -398,22 +398,22 @@ public partial class SeController : MonoBehaviour
 
         GameObject.Find("GoalkeeperCamera/Gimble/BallAnchor").transform.position = ballSmallPos;
 
-        GameObject gcam = GameObject.Find("GoalkeeperCamera");
-        // vA is reversed and vB runs from the ball to the rig, mirroring the shooting view. The
+        GameObject keeperCamRig = GameObject.Find("GoalkeeperCamera");
+        // goalBackward is reversed and toRig runs from the ball to the rig, mirroring the shooting view. The
         // signed-angle folding below works the same way.
-        Vector3 vA = GameObject.Find("3DPitch/GoalTarget").transform.forward * -1;
-        Vector3 vB = (gcam.transform.Find("Gimble").transform.position - ballSmallPos).normalized;
+        Vector3 goalBackward = GameObject.Find("3DPitch/GoalTarget").transform.forward * -1;
+        Vector3 toRig = (keeperCamRig.transform.Find("Gimble").transform.position - ballSmallPos).normalized;
 
-        float rotDeg = Vector2.Angle(vA, vB);
-        if (Vector3.Cross(vA, vB).z > 0)
+        float rotDeg = Vector2.Angle(goalBackward, toRig);
+        if (Vector3.Cross(goalBackward, toRig).z > 0)
         {
             rotDeg = 360 - rotDeg;
             if (rotDeg > 180.0f)
                 rotDeg = -360 + rotDeg;
         }
 
-        Transform rotTForm = GameObject.Find("GoalkeeperCamera/Gimble").transform;
-        rotTForm.localEulerAngles = new Vector3(rotTForm.localEulerAngles.x, rotDeg, rotTForm.localEulerAngles.z);
+        Transform gimbal = GameObject.Find("GoalkeeperCamera/Gimble").transform;
+        gimbal.localEulerAngles = new Vector3(gimbal.localEulerAngles.x, rotDeg, gimbal.localEulerAngles.z);
 
 
 
@@ -575,15 +575,15 @@ public partial class SeController : MonoBehaviour
     /// </summary>
     private void DrawDebugPoint(pitchDebugPoint pitchDebugPoint)
     {
-        float tH = 0.93f;
-        float h = tH + pitchDebugPoint.point.vz * 0.15f / matchHeightScale;
-        Vector3 pos = pitchToWorld(pitchDebugPoint.point, h);
+        float baseHeight = 0.93f;
+        float height = baseHeight + pitchDebugPoint.point.vz * 0.15f / matchHeightScale;
+        Vector3 pos = pitchToWorld(pitchDebugPoint.point, height);
         GameObject point = Instantiate(pitchPoint, this.transform, false);
         // Reading .material gives a per-renderer instance, and a further copy is assigned. Each
         // marker keeps its own colour, so tinting one leaves the others unchanged.
-        Material m = point.transform.GetChild(0).GetComponent<MeshRenderer>().material;
-        m.color = pitchDebugPoint.color;
-        point.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial = new Material(m);
+        Material markerMaterial = point.transform.GetChild(0).GetComponent<MeshRenderer>().material;
+        markerMaterial.color = pitchDebugPoint.color;
+        point.transform.GetChild(0).GetComponent<MeshRenderer>().sharedMaterial = new Material(markerMaterial);
         point.transform.localPosition = pos;
     }
 
@@ -629,20 +629,20 @@ public partial class SeController : MonoBehaviour
 
         // Post index 0 pairs with goalSize[-1] and index 1 with goalSize[1], which gives a marker
         // at each post at that goalSize height.
-        v3d po = new v3d(sm.places.frontPost[0].vx, sm.places.frontPost[0].vy, sm.goalSize[-1].vz);
-        points.Add(new pitchDebugPoint(po));
+        v3d postTop = new v3d(sm.places.frontPost[0].vx, sm.places.frontPost[0].vy, sm.goalSize[-1].vz);
+        points.Add(new pitchDebugPoint(postTop));
 
-        po = new v3d(sm.places.frontPost[1].vx, sm.places.frontPost[1].vy, sm.goalSize[1].vz);
-        points.Add(new pitchDebugPoint(po));
-
-
+        postTop = new v3d(sm.places.frontPost[1].vx, sm.places.frontPost[1].vy, sm.goalSize[1].vz);
+        points.Add(new pitchDebugPoint(postTop));
 
 
-        po = new v3d(sm.places.backPost[0].vx, sm.places.backPost[0].vy, sm.goalSize[-1].vz);
-        points.Add(new pitchDebugPoint(po));
 
-        po = new v3d(sm.places.backPost[1].vx, sm.places.backPost[1].vy, sm.goalSize[1].vz);
-        points.Add(new pitchDebugPoint(po));
+
+        postTop = new v3d(sm.places.backPost[0].vx, sm.places.backPost[0].vy, sm.goalSize[-1].vz);
+        points.Add(new pitchDebugPoint(postTop));
+
+        postTop = new v3d(sm.places.backPost[1].vx, sm.places.backPost[1].vy, sm.goalSize[1].vz);
+        points.Add(new pitchDebugPoint(postTop));
 
 
         points.Add(new pitchDebugPoint(sm.places.centreSpot));
@@ -660,14 +660,14 @@ public partial class SeController : MonoBehaviour
         // outside are red.
         for (float i = 0; i < Mathf.PI * 2; i += Mathf.PI / segs)
         {
-            v3d c = sm.GetPointOnCircle(0.15f, i);
-            if (sm.inPenaltyArea(c, 1, 0.15f))
+            v3d circlePoint = sm.GetPointOnCircle(0.15f, i);
+            if (sm.inPenaltyArea(circlePoint, 1, 0.15f))
             {
-                points.Add(new pitchDebugPoint(c, new Color(0.2f, 1, 0)));
+                points.Add(new pitchDebugPoint(circlePoint, new Color(0.2f, 1, 0)));
             }
             else
             {
-                points.Add(new pitchDebugPoint(c, new Color(1, 0.2f, 0)));
+                points.Add(new pitchDebugPoint(circlePoint, new Color(1, 0.2f, 0)));
             }
         }
 
@@ -683,8 +683,8 @@ public partial class SeController : MonoBehaviour
     /// </summary>
     public bool InOppArea()
     {
-        v3d ball = sm.match.ball.getPosition(GetLiveTime());
-        return sm.inPenaltyArea(ball, IsHome ? 1 : -1, 0.15f);
+        v3d ballPosition = sm.match.ball.getPosition(GetLiveTime());
+        return sm.inPenaltyArea(ballPosition, IsHome ? 1 : -1, 0.15f);
     }
 
     /// <summary>
@@ -736,21 +736,21 @@ public partial class SeController : MonoBehaviour
     public void ShotRequestWasInvalid(int teamID)
     {
         //revert shot icon because it bugged out
-        bool buttonToDeFlag = false;
+        bool clearUsedButton = false;
 
-        bool thisTeamID = teamID == 0 ? true : false;
+        bool homeRequested = teamID == 0 ? true : false;
         if (isHome)
         {
-            if (thisTeamID == true)
-                buttonToDeFlag = true;
+            if (homeRequested == true)
+                clearUsedButton = true;
         }
         else
         {
-            if (thisTeamID == false)
-                buttonToDeFlag = true;
+            if (homeRequested == false)
+                clearUsedButton = true;
         }
 
-        if (buttonToDeFlag)
+        if (clearUsedButton)
             GameObject.Find("AbilityButtons").GetComponent<AbilityButtonController>().ClearButtonUsed();
     }
 
@@ -765,10 +765,10 @@ public partial class SeController : MonoBehaviour
             Color colourWinner = sm.match.tossWin == 0 ? homeColour : awayColour;
             Color colourLoser = sm.match.tossWin == 0 ? awayColour : homeColour;
 
-            String name = sm.match.tossWin == 0 ? gm.gameData.mpData.GetHomeClubData().clubName : gm.gameData.mpData.GetAwayClubData().clubName;
+            String winnerName = sm.match.tossWin == 0 ? gm.gameData.mpData.GetHomeClubData().clubName : gm.gameData.mpData.GetAwayClubData().clubName;
 
             coinFlipController.SetupCoinColours(colourWinner, colourLoser);
-            coinFlipController.SetupWinnerText(name);
+            coinFlipController.SetupWinnerText(winnerName);
             coinFlipController.StartCoinFlip();
 
             coinTossRequired = true;
