@@ -99,8 +99,8 @@ public class CardInputHandler : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         if (runOnce)
         {
             Rect canvasRectSize = GameObject.Find("MatchCanvas").GetComponent<RectTransform>().rect;
-            screenWidthScale = Screen.width / (float)canvasRectSize.width; // same as doing screenWidth / canvasRectSize.width
-            screenHeightScale = Screen.height / (float)canvasRectSize.height; // same as doing screenHeight / canvasRectSize.height
+            screenWidthScale = Screen.width / canvasRectSize.width; // same as doing screenWidth / canvasRectSize.width
+            screenHeightScale = Screen.height / canvasRectSize.height; // same as doing screenHeight / canvasRectSize.height
             runOnce = false;
         }
 
@@ -162,19 +162,19 @@ public class CardInputHandler : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
         // Use proceeds only when the team's power is strictly greater than the cost, so a cost of
         // 5 needs more than 5 power.
-        SeController powerController = GameObject.Find("PitchHolder").GetComponent<SeController>();
+        SeController seController = GameObject.Find("PitchHolder").GetComponent<SeController>();
         // The local user's side: 0 home, 1 away.
-        int team = powerController.GetLocalTeam();
-        float currentTeamsPower = powerController.getTeamsPower(team);
-        int cost = powerController.getPowerCost(cardID);
+        int team = seController.GetLocalTeam();
+        float currentTeamsPower = seController.getTeamsPower(team);
+        int cost = seController.getPowerCost(cardID);
 
         if (currentTeamsPower > cost) {
 
             // The next card ID is fetched before playCard runs, which works from the slot's
             // current card.
-            int nextCard = powerController.getNextCard(cardID, team);
+            int nextCardID = seController.getNextCard(cardID, team);
 
-            string newCardName = Util.getPowerCardName(nextCard);
+            string newCardName = Util.getPowerCardName(nextCardID);
             localAnimator.SetBool("Confirmed", true);
             localAnimator.SetBool("Selected", false);
             localAnimator.SetBool("Released", false);
@@ -193,23 +193,23 @@ public class CardInputHandler : MonoBehaviour, IPointerDownHandler, IPointerUpHa
             // All other IDs are treated as player cards and show the player's surname.
             if (cardID < 1000)
             {
-                GameObject Bubble = Instantiate(powerController.powerupCircle);
+                GameObject bubble = Instantiate(seController.powerupCircle);
 
                 // The false argument keeps local coordinates, so the prefab keeps its scale under
                 // the canvas.
-                Bubble.transform.SetParent(GameObject.Find("MatchCanvas").transform, false); // to be parented in local coordinates
-                Vector3 xyz = Camera.main.ScreenToWorldPoint(startingPosition);
+                bubble.transform.SetParent(GameObject.Find("MatchCanvas").transform, false); // to be parented in local coordinates
+                Vector3 cardWorldPos = Camera.main.ScreenToWorldPoint(startingPosition);
 
-                Bubble.transform.position = xyz;
+                bubble.transform.position = cardWorldPos;
 
-                Bubble.GetComponent<Image>().color = new Color(1f, 0.2f, 0.2f, 0.4f);
+                bubble.GetComponent<Image>().color = new Color(1f, 0.2f, 0.2f, 0.4f);
 
-                Bubble.GetComponent<ParticleSystem>().startColor = new Color(1f, 0.5f, 0.5f);
+                bubble.GetComponent<ParticleSystem>().startColor = new Color(1f, 0.5f, 0.5f);
 
                 string powerUpText = Translation.GetText("m-" + cardName);
 
-                powerController.playCard(slotNumber, newCardName, nextCard, cardID, cardName, xyz, team, cost);
-                GameObject text = Instantiate(powerController.powerUpTextPrefab);
+                seController.playCard(slotNumber, newCardName, nextCardID, cardID, cardName, cardWorldPos, team, cost);
+                GameObject text = Instantiate(seController.powerUpTextPrefab);
                 Text textBubble = text.GetComponent<Text>();
                 textBubble.text = powerUpText;
 
@@ -220,19 +220,19 @@ public class CardInputHandler : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
                 // The bubble and text remove themselves after 3 seconds, and nothing else cleans
                 // them up.
-                Destroy(Bubble, 3f);
+                Destroy(bubble, 3f);
                 Destroy(text, 3f);
 
             } else
             {
 
-                Vector3 xyz = Camera.main.ScreenToWorldPoint(correctedPosition);
-                powerController.playCard(slotNumber, newCardName, nextCard, cardID, cardName, xyz, team, cost);
+                Vector3 cardWorldPos = Camera.main.ScreenToWorldPoint(correctedPosition);
+                seController.playCard(slotNumber, newCardName, nextCardID, cardID, cardName, cardWorldPos, team, cost);
 
                 //player power up
-                GameObject text = Instantiate(powerController.powerUpTextPrefab);
+                GameObject text = Instantiate(seController.powerUpTextPrefab);
                 Text textBubble = text.GetComponent<Text>();
-                textBubble.text = powerController.getPlayerSurname(team,cardID);
+                textBubble.text = seController.getPlayerSurname(team,cardID);
 
                 text.transform.SetParent(GameObject.Find("MatchCanvas").transform, false); // to be parented in local coordinates
                 text.GetComponent<RectTransform>().anchoredPosition = new Vector2(correctedPosition.x / screenWidthScale, correctedPosition.y / screenHeightScale);
@@ -280,21 +280,21 @@ public class CardInputHandler : MonoBehaviour, IPointerDownHandler, IPointerUpHa
         zoneLock = true;
 
 
-        Vector2 sizevalue;
-        Vector3 posvalue;
+        Vector2 zoneSize;
+        Vector3 zonePosition;
 
         // An ID of exactly 1000 takes the full pitch here but takes the player-card branch in Use.
         if (cardID > 1000)
         {
-            sizevalue = SIZE_YOUR_HALF;
-            posvalue = POS_YOUR_HALF;
+            zoneSize = SIZE_YOUR_HALF;
+            zonePosition = POS_YOUR_HALF;
         } else
         {
-            sizevalue = SIZE_FULL_PITCH;
-            posvalue = POS_FULL_PITCH;
+            zoneSize = SIZE_FULL_PITCH;
+            zonePosition = POS_FULL_PITCH;
         }
-        pitchCollider.GetComponent<RectTransform>().sizeDelta = sizevalue;
-        pitchCollider.GetComponent<RectTransform>().localPosition = posvalue;
+        pitchCollider.GetComponent<RectTransform>().sizeDelta = zoneSize;
+        pitchCollider.GetComponent<RectTransform>().localPosition = zonePosition;
     }
 
     private void HidePlayableZone()

@@ -76,9 +76,9 @@ public class PowerCardController : MonoBehaviour {
             PlayerAbility temp = teamAbilities[i];
             // The range starts at i, so an element may stay where it is; that keeps the shuffle
             // unbiased.
-            int rand = UnityEngine.Random.Range(i, teamAbilities.Length);
-            teamAbilities[i] = teamAbilities[rand];
-            teamAbilities[rand] = temp;
+            int swapIndex = UnityEngine.Random.Range(i, teamAbilities.Length);
+            teamAbilities[i] = teamAbilities[swapIndex];
+            teamAbilities[swapIndex] = temp;
         }
 
         for (int i = 0; i < teamAbilities.Length; i++)
@@ -107,17 +107,16 @@ public class PowerCardController : MonoBehaviour {
         GameObject newCard = Instantiate(powerCardPrefab, nextSlotTransform, false);
         AbilityState state = ability.GetCurrentState();
 
-        Transform bgr = newCard.transform.Find("BackgroundPanel");
-        bgr.Find("NamePanel").Find("NameText").GetComponent<Text>().text = state.name;
-        bgr.Find("CardPower").Find("CardPowerText").GetComponent<Text>().text = state.abilityCost.ToString();
+        Transform background = newCard.transform.Find("BackgroundPanel");
+        background.Find("NamePanel").Find("NameText").GetComponent<Text>().text = state.name;
+        background.Find("CardPower").Find("CardPowerText").GetComponent<Text>().text = state.abilityCost.ToString();
 
-        PlayerAbilityImageController controller = GameObject.Find("MenuGlobals").GetComponent<PlayerAbilityImageController>();
-        controller.LoadAbilityImage(state.abilityID, bgr.Find("AbilityIcon"));
+        PlayerAbilityImageController imageController = GameObject.Find("MenuGlobals").GetComponent<PlayerAbilityImageController>();
+        imageController.LoadAbilityImage(state.abilityID, background.Find("AbilityIcon"));
 
-        int rarity = state.rarity;
         Color borderColor = Color.white;
 
-        switch (rarity) {
+        switch (state.rarity) {
             case 0:
                 ColorUtility.TryParseHtmlString("#FFD62CFF", out borderColor);
                 break;
@@ -129,7 +128,7 @@ public class PowerCardController : MonoBehaviour {
                 break;
         }
 
-        bgr.GetComponent<Image>().color = borderColor;
+        background.GetComponent<Image>().color = borderColor;
 
         nextSlotObject = newCard;
         nextAbility = ability;

@@ -28,15 +28,12 @@ public class PowerCardElement : MonoBehaviour, IPointerDownHandler, IPointerUpHa
 
     public void OnPointerUp(PointerEventData data)
     {
-        bool subSet = pitchCardController.SubSet();
-        if (subSet) {
+        if (pitchCardController.SubSet()) {
             pitchCardController.GetSubSource().transform.GetComponent<Animator>().SetTrigger("Deselect");
             pitchCardController.ClearSub();
         }
 
-        bool abilitySet = pitchCardController.AbilitySet();
-
-        if (abilitySet)
+        if (pitchCardController.AbilitySet())
         {
 
             // Clicking the card that is already chosen deselects it. Clicking a different card
@@ -71,29 +68,29 @@ public class PowerCardElement : MonoBehaviour, IPointerDownHandler, IPointerUpHa
     {
 
         int abilityCost = ability.GetAbilityCost();
-        Transform bgr = transform.GetChild(0);
+        Transform background = transform.GetChild(0);
 
         if(abilityCost <= currentPower)
         {
             if (!available)
             {
-                bgr.GetComponent<Animator>().SetTrigger("Available");
+                background.GetComponent<Animator>().SetTrigger("Available");
                 available = true;
                
             }
-            bgr.Find("CooldownGreyTimer").GetComponent<Image>().enabled = false;
-            bgr.Find("CooldownGreyLayer").GetComponent<Image>().enabled = false;
+            background.Find("CooldownGreyTimer").GetComponent<Image>().enabled = false;
+            background.Find("CooldownGreyLayer").GetComponent<Image>().enabled = false;
 
 
         } else
         {
             available = false;
-            bgr.Find("CooldownGreyTimer").GetComponent<Image>().enabled = true;
-            bgr.Find("CooldownGreyLayer").GetComponent<Image>().enabled = true;
+            background.Find("CooldownGreyTimer").GetComponent<Image>().enabled = true;
+            background.Find("CooldownGreyLayer").GetComponent<Image>().enabled = true;
             
             // Example: power 3 and cost 4 give a fill of 1 - 0.75 = 0.25. A cost of 0 never
             // reaches this branch, because 0 <= power whenever power is not negative.
-            bgr.Find("CooldownGreyTimer").GetComponent<Image>().fillAmount = 1-((float)currentPower / (float)abilityCost);
+            background.Find("CooldownGreyTimer").GetComponent<Image>().fillAmount = 1-(currentPower / (float)abilityCost);
         }
     }
 }
