@@ -16,9 +16,9 @@ public partial class SeController : MonoBehaviour {
 	cMatch match;
 	cBall ball;
 	cTeam team;
-	cTeam team1;
+	cTeam searchedTeam;
 	cPlayer player;
-	cPlayer player1;
+	cPlayer searchedPlayer;
 	v3d pos;
 	v3d ballPos;
 	v3d lockedPos;

@@ -225,11 +225,11 @@ public partial class SeController : MonoBehaviour
 		// players on both teams
 		foreach (string teamType in teams) 
 		{
-			team1 = match.teams[teamType];
-			foreach (KeyValuePair<int, cPlayer> pair in team1.teamPos)
+			searchedTeam = match.teams[teamType];
+			foreach (KeyValuePair<int, cPlayer> pair in searchedTeam.teamPos)
 			{
-				player1 = pair.Value;
-				pos = player1.getPosition (liveTime);
+				searchedPlayer = pair.Value;
+				pos = searchedPlayer.getPosition (liveTime);
 				dist = v3d.dist(ballPos, pos);
 
 				if(teamType == "home")
@@ -241,12 +241,12 @@ public partial class SeController : MonoBehaviour
 						minDist12 = minDist1;
 						minPlayer12 = minPlayer1;
 						minDist1 = dist;
-						minPlayer1 = player1.playerNum;
+						minPlayer1 = searchedPlayer.playerNum;
 					}
 					else if(dist < minDist12)
 					{
 						minDist12 = dist;
-						minPlayer12 = player1.playerNum;
+						minPlayer12 = searchedPlayer.playerNum;
 					}
 				}
 				else
@@ -256,12 +256,12 @@ public partial class SeController : MonoBehaviour
 						minDist22 = minDist2;
 						minPlayer22 = minPlayer2;
 						minDist2 = dist;
-						minPlayer2 = player1.playerNum;
+						minPlayer2 = searchedPlayer.playerNum;
 					}
 					else if (dist < minDist22)
 					{
 						minDist22 = dist;
-						minPlayer22 = player1.playerNum;
+						minPlayer22 = searchedPlayer.playerNum;
 					}
 				}
 			}

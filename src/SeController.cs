@@ -74,7 +74,7 @@ public partial class SeController : MonoBehaviour {
 		ballParticles = ballObj.transform.Find ("ParticlesBallTrail");
 		ballLookObj = ballObj.transform.Find ("BallEyeTarget");
 
-		prevClock = 180;
+		prevClock = cMatch.MATCH_SECONDS;
 
 		ap = GameObject.Find ("AudioPlayer");
 		// AudioPlayer needs at least three AudioSource components. They are used in component
@@ -448,9 +448,9 @@ public partial class SeController : MonoBehaviour {
 
 				cPlayer curPlayer = match.teams[GetTeamTypeString(isHome)].playerCache[i];
 
-				int pLevel = getPlayerLevel (curPlayer);
+				int playerLevel = getPlayerLevel (curPlayer);
 				// Uses is worked out once per player and given to every ability of that player.
-				int uses = Util.GetSpecialAbilitiesUses(PlayerFunctions.GetPlayerCardType(myPlayers[i].ratingOrig, "N"), pLevel);
+				int uses = Util.GetSpecialAbilitiesUses(PlayerFunctions.GetPlayerCardType(myPlayers[i].ratingOrig, "N"), playerLevel);
 
 				for (int j = 0; j < myPlayers[i].abilities.Length; j++) {
 
